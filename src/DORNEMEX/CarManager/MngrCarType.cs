@@ -1,0 +1,8 @@
+namespace DORNEMEX.CarManager
+{
+  public enum MngrCarType
+  {
+    UI_CAR,
+    SIM_CAR
+  }
+}

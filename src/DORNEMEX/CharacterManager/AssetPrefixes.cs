@@ -1,0 +1,11 @@
+namespace DORNEMEX.CharacterManager
+{
+  public enum AssetPrefixes
+  {
+    A,
+    L,
+    M,
+    N,
+    S
+  }
+}

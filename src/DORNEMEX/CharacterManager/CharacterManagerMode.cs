@@ -1,0 +1,8 @@
+namespace DORNEMEX.CharacterManager
+{
+  public enum CharacterManagerMode
+  {
+    CMM_CAREER_CHARACTER,
+    CMM_DRIVER
+  }
+}

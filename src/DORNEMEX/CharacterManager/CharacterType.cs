@@ -1,0 +1,10 @@
+namespace DORNEMEX.CharacterManager
+{
+  public enum CharacterType
+  {
+    CT_ANIM,
+    CT_MOCAP,
+    CT_EDITOR,
+    CT_VICTORY
+  }
+}

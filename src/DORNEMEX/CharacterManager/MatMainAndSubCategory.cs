@@ -1,0 +1,7 @@
+namespace DORNEMEX.CharacterManager
+{
+  public enum MatMainAndSubCategory
+  {
+    MSC_HAT_STYLE
+  }
+}

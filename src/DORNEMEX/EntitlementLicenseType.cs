@@ -1,0 +1,12 @@
+namespace DORNEMEX
+{
+    /// <summary>
+    /// NONE comes first, so a default-initialised value means no license.
+    /// </summary>
+    public enum EntitlementLicenseType
+    {
+        NONE,
+        TRIAL,
+        FULL,
+    };
+}

@@ -1,0 +1,10 @@
+namespace DORNEMEX
+{
+    /// <summary>
+    /// Consumable entitlements counted and spent through IPlatformEntitlements.
+    /// </summary>
+    public enum EntitlementType
+    {
+        TRIAL_RACE,
+    };
+}

@@ -1,0 +1,9 @@
+namespace DORNEMEX.EventData
+{
+  public enum TimeOfDay
+  {
+    DAY,
+    SUNSET,
+    NIGHT
+  }
+}

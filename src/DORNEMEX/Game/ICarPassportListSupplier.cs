@@ -1,0 +1,8 @@
+namespace DORNEMEX.Game
+{
+  public interface ICarPassportListSupplier
+  {
+    CarPassport GetPassport(int car);
+    int GetRacingCarCount();
+  }
+}

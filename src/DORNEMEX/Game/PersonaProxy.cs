@@ -1,0 +1,8 @@
+namespace DORNEMEX.Game
+{
+  public struct PersonaProxy
+  {
+    public IPersona persona;
+    public IPersona ProxyPersona;
+  }
+}

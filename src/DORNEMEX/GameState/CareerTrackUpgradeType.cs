@@ -1,0 +1,12 @@
+namespace DORNEMEX.GameState
+{
+  public enum CareerTrackUpgradeType
+  {
+    SHORT,
+    SPEEDWAY,
+    SUPER_SPEEDWAY,
+    ROAD,
+    BANKED,
+    FLAT
+  }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace DORNEMEX.GameState
+{
+  public enum DisconnectReason
+  {
+    UserRequest,
+    HorrificSynchronization,
+    GameIsSuspended,
+    PlayerInactivity,
+    PlayerDrivingBackwards,
+    ReceivedError
+  }
+}

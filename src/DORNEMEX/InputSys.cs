@@ -1,0 +1,15 @@
+using DORNEMEX.Input;
+using DORNEMEX.Types;
+
+namespace DORNEMEX
+{
+    public class InputSys : Singleton<InputSys>
+    {
+        /// <summary>
+        /// Every call returns the one input system held by the singleton.
+        /// </summary>
+        public static IInputSystem Global() { return BaseSingleton<InputSys>.Instance.m_global; }
+
+        private readonly IInputSystem m_global = new DORNEMEXInput2();
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using DORNEMEX;
+using DORNEMEX.AudioSystem;
+using DORNEMEX.GameState;
+using DORNEMEX.SD;
+using Overlay;
+
+namespace DORNEMEX.Platform.Null
+{
+    /// <summary>
+    /// Stub that drops every achievement completion it is told about.
+    /// </summary>
+    public class NullAchievements : IPlatAchievements
+	{
+		public void NotifyAchievementCompleted(AwardType ach)
+        {
+        }
+	}
+}

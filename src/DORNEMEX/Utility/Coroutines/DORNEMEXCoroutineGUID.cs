@@ -1,0 +1,6 @@
+namespace DORNEMEX.Utility.Coroutines
+{
+    public class DORNEMEXCoroutineGUID : RuntimeGUID
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DORNEMEX.UI;
+using DORNEMEX.Types;
+using Core.Types;
+using Rewired;
+
+/// <summary>
+/// Adds nothing to IGO_ColorSetter, so only its type tells it apart.
+/// </summary>
+public class IGO_UIStyle_Image_FocusLight : IGO_ColorSetter
+{
+}

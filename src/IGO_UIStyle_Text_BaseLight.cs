@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using DORNEMEX.UI;
+using DORNEMEX.Types;
+using Core.Types;
+using Rewired;
+
+/// <summary>
+/// Adds nothing to IGO_ColorSetter, so only its type tells it apart.
+/// </summary>
+public class IGO_UIStyle_Text_BaseLight : IGO_ColorSetter
+{
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+namespace NextChassis
+{
+	/// <summary>
+	/// A chassis-side suspension point, returned in world space and mirrored by ax_xf when it holds
+	/// a transform.
+	/// </summary>
+	public class ChassisPoint : MonoBehaviour
+	{
+
+		public Vector3 GetPosition( AxleMate.Xform ax_xf )
+		{
+			return ax_xf.ReflectPosition( this.gameObject.transform.position );
+		}
+
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+
+[Serializable]
+public class TrackId : BaseIdType<string, TrackId>
+{
+    protected TrackId(string val) : base(val) {}
+    /// <summary>
+    /// Builds an id from any string, bypassing the protected constructor.
+    /// </summary>
+    public static TrackId FabricateTrackId(string val) { return new TrackId(val); }
+}
+
+public class TrackIdAsset : BaseIdAsset<string, TrackId> {}

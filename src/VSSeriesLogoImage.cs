@@ -1,0 +1,20 @@
+using DORNEMEX.Types;
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Image))]
+public class VSSeriesLogoImage : MonoBehaviour
+{
+    /// <summary>
+    /// Set once in Awake; a league change afterwards does not swap the sprite.
+    /// </summary>
+    void Awake()
+    {
+        // get graphics component
+        Image images = transform.GetComponent<Image>();
+
+        LeagueInfo leagueInfo = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
+
+        images.sprite = leagueInfo.logo;
+    }
+}
