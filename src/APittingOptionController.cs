@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using DORNEMEX;
 
 /// <summary>
 /// Base for option rows. The chosen value is kept in m_current_value, and selection is shown with

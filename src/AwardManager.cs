@@ -5,6 +5,7 @@ using DORNEMEX.GameState;
 using DORNEMEX.Game;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
+using DORNEMEX;
 
 /// <summary>
 /// Sends platform achievements for race and win milestones and pushes race stats.

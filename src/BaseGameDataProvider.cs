@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DORNEMEX;
 
 /// <summary>
 /// Every property calls GameDataManager.GetLeagueData() on each access and caches nothing, so

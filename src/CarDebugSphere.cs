@@ -1,6 +1,5 @@
 using DORNEMEX.CarManager;
 using DORNEMEX.DamageEstimator;
-using UnityEditor;
 using UnityEngine;
 
 [ExecuteInEditMode]

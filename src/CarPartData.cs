@@ -1,5 +1,6 @@
 using UnityEngine;
 using DORNEMEX.GameState;
+using DORNEMEX;
 
 [CreateAssetMenu(fileName = "New Career Car Part Data.asset", menuName = "DORNEMEX/Career/Career Car Part Data")]
 [System.Serializable]

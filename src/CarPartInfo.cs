@@ -1,5 +1,6 @@
 using DORNEMEX.GameState;
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Fields are readonly, but performanceValues keeps the caller's array, not a copy.

@@ -27,7 +27,7 @@ public class CautionPitStatusBoxController : ACautionController, IVisualRequirin
     private void Update() {
         // Under green only the going-green object shows; otherwise exactly one of open or closed
         // shows, from the focus car of this box's viewport.
-        if (m_gm.GetRaceFlag() == RaceFlag.GREEN) {
+        if (m_gm.GetRaceFlag() == RaceFlag.RF_GREEN) {
             // Green flag
             m_going_green.SetActive(true);
             m_open.SetActive(false);

@@ -4,6 +4,7 @@ using UnityEngine;
 using VSAudio = DORNEMEX.AudioSystem.AudioSource;
 using DORNEMEX.GameState;
 using NHostData;
+using DORNEMEX;
 
 /// <summary>
 /// Builds one player's pit-stop choices and writes them to the pit tasks provider as a PitTasks.

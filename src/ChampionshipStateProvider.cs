@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using DORNEMEX.GameState;
+using DORNEMEX;
 
 /// <summary>
 /// A GameStateProvider implementation for use in championship mode.

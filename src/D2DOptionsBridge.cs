@@ -1,6 +1,5 @@
 using NHostData;
 
-using PhysType = DORNEMEXPhysicsInterface.PhysicsInterfaceTypedefs;
 
 
 /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DORNEMEX;
 
 /// <summary>
 /// Holds unlockables grouped by DLC category. A category is created the first time an item in it is

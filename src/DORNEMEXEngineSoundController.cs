@@ -457,7 +457,7 @@ public class DORNEMEXEngineSoundController : MonoBehaviour, IPauseListener {
 		
 		// While waiting for green, idle RPM wanders. The noise scales with min(ttg, 1), so it
 		// fades over the last second and stops below 0.01 s.
-		if ( DORNEMEXGameMaster.GetGlobal().GetRaceFlag() == RaceFlag.IDLE ) { 
+		if ( DORNEMEXGameMaster.GetGlobal().GetRaceFlag() == PhysType.RaceFlag.RF_NONE ) { 
 			
 			float ttg = DORNEMEXGameMaster.GetGlobal().GetApproxTimeToGreen(); 
 			

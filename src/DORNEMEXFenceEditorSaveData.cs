@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using static DORNEMEXFenceRenderer;
-using Pathfinding.Serialization.JsonFx;
 using UnityEngine.UI;
 using TMPro;
 using static DORNEMEXBuildCommandSet;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.SeasonProgress;
+using static DORNEMEX.GameState.SeasonProgress;
 using DORNEMEX.Game;
 using DORNEMEX.Input;
 using PhysType;

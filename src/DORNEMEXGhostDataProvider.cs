@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using UnityEngine;
 
-using PhysType = DORNEMEXPhysicsInterface.PhysicsInterfaceTypedefs;
 
 //--------------------------------------------------
 /// <summary>

@@ -1,6 +1,6 @@
 using DORNEMEX;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Types;
 using Overlay;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using PhysType = DORNEMEXPhysicsInterface.PhysicsInterfaceTypedefs;
+using DORNEMEX;
 
 /////<summary>
 ///// DORNEMEXOptionsHub.g_global is a pretty central object...

@@ -4,7 +4,7 @@ using DORNEMEX.Pitboxes;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
-using DORNEMEXPitStalls;
+using static DORNEMEXPitStalls;
 using Overlay;
 using PitAnim;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using DLLBridge;
+using static DLLBridge;
 using DORNEMEX;
 using DORNEMEX.AutomatedTest;
 using DORNEMEX.GameState;
@@ -11,6 +11,7 @@ using NextChassis.PhysicsObjects;
 using NHostData;
 using System.Collections;
 using UnityEngine;
+using PhysicsObjects;
 
 //! Top-level object in a car race for persistent objects
 

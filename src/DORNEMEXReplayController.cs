@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using IxvatecDLL;
 using System;
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Single global instance, set by the constructor. It records or plays back all registered

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DORNEMEX.Types;
 using DORNEMEX.TrackSupport;
+using DORNEMEX;
 
 /**
 	\brief A fixed-size, contiguous-memory circular buffer.

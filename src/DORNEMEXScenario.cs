@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using DORNEMEX;
 
 /*! @brief Contains all the info necessary to set up a Phals for a race. */
 [Serializable]

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 
 public class DORNEMEXScenarioCondition :
     MonoBehaviour,

@@ -1,5 +1,6 @@
 using PhysType;
 using UnityEngine;
+using DORNEMEX;
 
 public class DORNEMEXScenarioEvent :
     MonoBehaviour,

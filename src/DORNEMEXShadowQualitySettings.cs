@@ -1,7 +1,7 @@
 using DORNEMEX;
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using UnityEngine;
 using shadow_settings = DORNEMEX.ShadowSettings;
 

@@ -138,7 +138,7 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
             return false;
         if (wheel.m_visible)
             return true;
-        if (RaceCameraPackage.Instance.GetMode() == RaceCameraMode.eFULLSCREEN)
+        if (RaceCameraPackage.Instance.GetMode() == VIEW_MODE.SINGLE)
             return false;
         bool focus_car = false;
         if (DORNEMEXPitboxController.isInstantiated) {
@@ -240,7 +240,7 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
         m_motion_vector_commands[cam_idx].Clear();
         // A null camera makes Unity draw the meshes in every camera, which fullscreen mode relies
         // on.
-        Camera sc = RaceCameraPackage.Instance.GetMode() == RaceCameraMode.eFULLSCREEN ? null : cam;
+        Camera sc = RaceCameraPackage.Instance.GetMode() == VIEW_MODE.SINGLE ? null : cam;
 
         for (int wheel_n = 0; wheel_n < WHEELS_PER_CAR; ++wheel_n) {
             m_mpb.SetMatrix(NONJITTERED_VP_ID, GL.GetGPUProjectionMatrix(cam.nonJitteredProjectionMatrix, true) * cam.worldToCameraMatrix);
@@ -303,7 +303,7 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
         var rcp = RaceCameraPackage.Instance;
 
         // Determine if the wheel should be drawn in the given camera's viewport
-        if (rcp.GetMode() == RaceCameraMode.eFULLSCREEN) {
+        if (rcp.GetMode() == VIEW_MODE.SINGLE) {
             update_xforms_and_indices_for_camera(0);
             m_index_buffer.SetData(m_indices);
             draw_in_camera(0, rcp.GetCamera(0));

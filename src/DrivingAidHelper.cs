@@ -1,5 +1,6 @@
 using System;
 using DORNEMEX.GameState;
+using DORNEMEX;
 
 public static class DrivingAidHelper {
 	/// <summary>

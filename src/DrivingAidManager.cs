@@ -1,6 +1,7 @@
 using UnityEngine;
 using DORNEMEX.GameState;
 using DORNEMEX.TrackData;
+using DORNEMEX;
 
 public class DrivingAidManager {
 	public const DrivingAidPreset DEFAULT_PRESET = DrivingAidPreset.NORMAL;

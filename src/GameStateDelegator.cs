@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using DORNEMEX.GameState;
+using DORNEMEX;
 
 /// <summary>
 /// A game state that forwards its queries to an exchangeable inner game state.

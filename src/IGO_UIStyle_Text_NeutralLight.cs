@@ -4,7 +4,6 @@ using TMPro;
 using DORNEMEX.UI;
 using DORNEMEX.Types;
 using Core.Types;
-using Rewired;
 
 /// <summary>
 /// Adds nothing to IGO_ColorSetter, so only its type tells it apart.

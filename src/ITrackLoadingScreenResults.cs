@@ -1,6 +1,7 @@
 using DORNEMEXGameEvent;
 using DORNEMEXGameState;
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Data the loading screen shows about the race that just ended.

@@ -4,6 +4,7 @@ using UnityEngine;
 using DORNEMEX.Types;
 using DORNEMEX.TrackSupport;
 using PhysType = DORNEMEX.Types.PhysicsInterface.CPhysTypes;
+using DORNEMEX;
 
 /// <summary>
 /// Developer overlay for one car. It draws only while that car is in focus in viewport 0, and it

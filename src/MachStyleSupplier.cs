@@ -1,6 +1,7 @@
 using DORNEMEX;
+using TrackData = DORNEMEX.TrackData;
 using DORNEMEX.Input;
-using DORNEMEX.PlatformType;
+using static DORNEMEX.PlatformType;
 using DORNEMEX.Types;
 using TMPro;
 using UnityEngine;

@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.AudioSystem;
 using TMPro;
+using DORNEMEX;
 
 /// <summary>
 /// A left/right picker over the indices 0 to m_max_idx-1. It is dirty while the current index

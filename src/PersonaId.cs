@@ -42,7 +42,7 @@ public class PersonaId : BaseIdType<string, PersonaId>
     /// </summary>
     public static PersonaId GetCustomPersonaResourcePersonaId(LeagueId l)
     {
-        LeagueInfo li = LeagueManager.Instance.GetLeagueInfo(l);
+        var li = LeagueManager.Instance.GetLeagueInfo(l);
         return new PersonaId(string.Format("{0}_{1}", li.resourceId, CUSTOM_PLAYER_ID.ToString()));
     }
 

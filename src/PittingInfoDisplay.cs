@@ -1,7 +1,7 @@
 using System.Text;
 using DORNEMEX;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
 using TMPro;

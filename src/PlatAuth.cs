@@ -1,6 +1,7 @@
 using WebAPI;
 using WebAPI.Request;
 using Newtonsoft.Json;
+using DORNEMEX;
 
 /// <summary>
 /// Builds session-create requests. GetPlatformID and Create are fixed to Steam here, matching the

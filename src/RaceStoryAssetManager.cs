@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using DORNEMEX;
 
 [Serializable]
 [CreateAssetMenu(fileName = "RaceStoryAssetManager.asset", menuName = "DORNEMEX/Race Story/Race Story Asset Manager")]

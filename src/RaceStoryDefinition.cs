@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using DORNEMEX;
 
 [Serializable]
 [CreateAssetMenu(fileName = "NewRaceStory.asset", menuName = "DORNEMEX/Race Story/Race Story Definition")]

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using Overlay;
 using RaceCameras;
 using UnityEngine;

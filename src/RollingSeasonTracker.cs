@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DORNEMEX;
 
 /// <summary>
 /// Keeps each participant's last five results. m_uniq stamps each batch of results so that

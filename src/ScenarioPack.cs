@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using IO = System.IO;
 using System.Collections;
 using System.Collections.Generic;
+using DORNEMEX;
 
 class ScenarioDefinition
 {

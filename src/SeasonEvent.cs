@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Its place in the season is its index in SeasonInfo's event list.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using DORNEMEX;
 
 [System.Serializable]
 public class SeasonId : BaseIdType<string, SeasonId>

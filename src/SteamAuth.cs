@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Steamworks;
 using Newtonsoft.Json;
 using UnityEngine;
+using DORNEMEX;
 
 // attempts to log into the steam backend and fetch an auth ticket.
 class SteamAuth : IPlatformAuth

@@ -1,4 +1,5 @@
 using Steamworks;
+using DORNEMEX;
 
 /// <summary>
 /// ShouldPause is true while the Steam overlay is open.

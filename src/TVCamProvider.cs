@@ -127,7 +127,7 @@ public class TVCamProvider : NHostData.ITVCamProvider
             return;
         }
         var data = new PhysType.TVCamInfo();
-        PhysDLL.CameraGetTVCamInfo(out data);
+        PhysDLL.CameraGetTVCamInfo(out data, 0);
         // The index comes from the physics side and may fall outside the camera list.
         if (data.active_camera_index >= 0 &&
             data.active_camera_index < m_data.Count)

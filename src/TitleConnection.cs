@@ -3,6 +3,9 @@ using System.Runtime.InteropServices;
 using AOT;
 
 using DORNEMEX;
+using WebAPI.Net;
+using WebAPI.Net.Time;
+using WebAPI;
 
 //==========================================================
 // API for the game to talk to the titleserver

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.Types;
+using DORNEMEX;
 
 public class UILoaderMovieBackground : MonoBehaviour
 {

@@ -155,7 +155,7 @@ public class VSGarage : MonoBehaviour
         GarageSetupWarehouse.Slot slot = gsm.GetCurrentSetupInfo(m_player_idx).slot;
         // The race slot asks for default type 0, and every other slot asks for 1. The default only
         // fills the lists and is not stored until save_garage_setup runs.
-        float setup_type = (slot == GarageSetupWarehouse.Slot.GARAGE_SLOT_RACE ? 0f : 1f);
+        float setup_type = (slot == GarageSetupWarehouse.Slot.Race ? 0f : 1f);
         GarageSetup s2 = provider.GetDefaultPlayerSetup(setup_type);
         load_setup(s2);
     }
@@ -237,7 +237,7 @@ public class VSGarage : MonoBehaviour
         }
 
         GarageSetupWarehouse.Slot slot = gsm.GetCurrentSetupInfo(m_player_idx).slot;
-        m_garage_name.text = (slot == GarageSetupWarehouse.Slot.GARAGE_SLOT_RACE ? "Custom Race Setup" : "Custom Qualify Setup");
+        m_garage_name.text = (slot == GarageSetupWarehouse.Slot.Race ? "Custom Race Setup" : "Custom Qualify Setup");
     }
     #endregion
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.ResultsDisplay;
 
 using TMPro;

@@ -1,5 +1,5 @@
 using UnityEngine;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.ResultsDisplay;
 using TMPro;
 

@@ -45,7 +45,7 @@ public class VSRaceDayShowcase : MonoBehaviour
     /// </summary>
     private void set_showcase_sponsors( ShowcaseDisplay sd )
     {
-        LeagueInfo leagueInfo = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
+        var leagueInfo = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
 
         int cur_series_cnt = 0;
         if (sd != null && sd.currentSeriesSponsors != null)

@@ -13,7 +13,7 @@ public class VSSeriesColor : MonoBehaviour
         // get graphics component
         Graphic graphics = transform.GetComponent<Graphic>();
 
-        LeagueInfo leagueInfo = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
+        var leagueInfo = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
         
         graphics.color = leagueInfo.leagueColor;
     }

@@ -13,7 +13,7 @@ public class VSSeriesLogoImage : MonoBehaviour
         // get graphics component
         Image images = transform.GetComponent<Image>();
 
-        LeagueInfo leagueInfo = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
+        var leagueInfo = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo();
 
         images.sprite = leagueInfo.logo;
     }

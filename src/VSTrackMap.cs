@@ -132,7 +132,7 @@ public class VSTrackMap: MonoBehaviour, IVisualRequiringViewport
 		List<int> playoff_cars = new List<int>();
 		for (int i = 0; i < car_count; ++i)
 		{
-			PhysType.LCarPassport passport = list[i].passport;
+			CarPassport passport = list[i].passport;
 			if (sps.IsParticipantInPlayoffs(passport.participant_id))
 				playoff_cars.Add(i);
 		}

@@ -11,6 +11,7 @@ using DORNEMEX.CarManager;
 using DORNEMEX.CharacterManager;
 using DORNEMEX.Utility;
 using Overlay;
+using DORNEMEX;
 
 /// <summary>
 /// Victory-lane trophy presentation. Update steps an on-transition and then an off-transition state

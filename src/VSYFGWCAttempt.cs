@@ -21,7 +21,7 @@ public class VSYFGWCAttempt: MonoBehaviour
 			return;
 
 		DORNEMEXGameMaster gm = DORNEMEXGameMaster.GetGlobal();
-		if (gm.GetRaceFlag() == RaceFlag.NONE)
+		if (gm.GetRaceFlag() == RaceFlag.RF_NONE)
 		{
 			// ok, time to do this now
 			LDeityMessage m = gm.GetDeityMessage();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using JetBrains.Annotations;
 using DORNEMEX;
 using DORNEMEX.AudioManager;
 using DORNEMEX.CarManager;
@@ -499,9 +498,9 @@ public class ViewportManager
     {
         var rcp = RaceCameraPackage.Instance;
 
-        CameraConfigStates fvp = rcp.GetMode();
+        VIEW_MODE fvp = rcp.GetMode();
 
-        if (fvp == CameraConfigStates.SPLITSCREEN)
+        if (fvp == VIEW_MODE.SPLIT)
             return m_viewports.Length;
 
         return 1;

@@ -43,7 +43,7 @@ class WheelArray {
 		if (m_player_idx < 0) {
 			return false;
 		} else {
-			DORNEMEXCameraProperties cps = DORNEMEXGameMaster.GetGlobal().GetCameraProperties(m_player_idx);
+			CamTypeProperties cps = DORNEMEXGameMaster.GetGlobal().GetCameraProperties(m_player_idx);
 			return cps.ShouldGenerateExtraDustParticles();
 		}
 	}

@@ -10,6 +10,6 @@ namespace DORNEMEX
 		public int currentPlace;
 		public int currentPoints;
 		public bool isSeasonFinished;
-	    public global::ISeasonInfo seasonInfo;
+	    public ISeasonInfo seasonInfo;
 	}
 }

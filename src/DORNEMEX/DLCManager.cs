@@ -2,13 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
-public enum DLCType
-{
-    CHALLENGES,
-    SPOTTERS,
-    UNLOCK
-}
-
 namespace DORNEMEX
 {
 public static class DLCManager

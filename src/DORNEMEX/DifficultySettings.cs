@@ -7,13 +7,12 @@ using Object = UnityEngine.Object;
 using UnityEngine.Video;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using static DORNEMEX.GameState.Settings;
 
 namespace DORNEMEX
 {
 	namespace GameState
 	{
-		namespace Settings
-		{
 			/// <summary>
 			/// Receives changes to the player's Experience setting.
 			/// </summary>
@@ -29,6 +28,5 @@ namespace DORNEMEX
 			{
 				Experience GetExperience();
 			}
-		}
 	}
 }

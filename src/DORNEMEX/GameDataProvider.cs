@@ -104,9 +104,9 @@ namespace DORNEMEX
         /// <summary>
         /// Default seasons offered in the championship season slots.
         /// </summary>
-        List<global::ISeasonInfo> championshipDefaultSeasonSlotList { get; }
+        List<ISeasonInfo> championshipDefaultSeasonSlotList { get; }
         IMultiplayerEventSet[] multiplayerEventSets { get; }
-        global::CareerSeasonDefinition careerSeasonDefinition { get; }
+        CareerSeasonDefinition careerSeasonDefinition { get; }
         ITeamList teamList { get; }
         /// <summary>
         /// Uses the same event-list type as eventList, but for the hot-seat schedule.
@@ -114,7 +114,7 @@ namespace DORNEMEX
         IEventList hotSeatSchedule { get; }
         IHotSeatList hotSeatList { get; }
         IIncentiveOfferList incentiveOfferList { get; }
-        global::IIncentivePayoutSchedule incentivePayoutSchedule { get; }
+        IIncentivePayoutSchedule incentivePayoutSchedule { get; }
         IIncentiveList incentiveList { get; }
         global::PayoutSchedule payoutSchedule { get; }
         ISponsorInfoList sponsorInfoList { get; }

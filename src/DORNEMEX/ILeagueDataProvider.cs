@@ -18,14 +18,14 @@ namespace DORNEMEX
         /// <summary>
         /// Default seasons for this league's season slots.
         /// </summary>
-        List<global::ISeasonInfo> defaultSeasonSlotList { get; }
+        List<ISeasonInfo> defaultSeasonSlotList { get; }
         UpgradeList upgradeList { get; }
-        global::CareerSeasonDefinition careerSeasonDefinition { get; }
+        CareerSeasonDefinition careerSeasonDefinition { get; }
         TeamList teamList { get; }
         EventList hotSeatSchedule { get; }
         HotSeatList hotSeatList { get; }
         IncentiveOfferList incentiveOfferList { get; }
-        global::IIncentivePayoutSchedule incentivePayoutSchedule { get; }
+        IIncentivePayoutSchedule incentivePayoutSchedule { get; }
         IIncentiveList incentiveList { get; }
         global::PayoutSchedule payoutSchedule { get; }
         ISponsorInfoList sponsorInfoList { get; }

@@ -7,11 +7,11 @@ namespace DORNEMEX
     /// </summary>
     public interface ILeagueInfoWarehouse
     {
-        List<global::LeagueInfo> GetLeagueInfos();
+        List<LeagueInfo> GetLeagueInfos();
         /// <summary>
         /// The league ids the game knows.
         /// </summary>
-        global::LeagueId[] GetLeagueIds();
-        global::LeagueId GetDefaultLeagueId();
+        LeagueId[] GetLeagueIds();
+        LeagueId GetDefaultLeagueId();
     }
 }

@@ -16,6 +16,6 @@ namespace DORNEMEX
         /// <summary>
         /// True if the given event belongs to this set.
         /// </summary>
-        bool ContainsEvent(global::IEventInfo ei);
+        bool ContainsEvent(IEventInfo ei);
     }
 }

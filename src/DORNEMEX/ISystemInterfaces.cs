@@ -75,8 +75,8 @@ namespace DORNEMEX
         // Requests that certain debug league availability states should be overridden.
         //
         void OverrideDebugLeagueAvailability(
-            ref global::LeagueInfo.DebugLeagueAvailability dla,
-            global::LeagueId id
+            ref LeagueInfo.DebugLeagueAvailability dla,
+            LeagueId id
         );
 
         // Returns true if the player should automatically spectate the first driver upon loading the track
@@ -226,7 +226,7 @@ namespace DORNEMEX
         /// <summary>
         /// Holds the platform state.
         /// </summary>
-        global::IPlatformState GetPlatformState();
+        IPlatformState GetPlatformState();
 
         /// <summary>
         /// Used to install a handler for when the network drops.
@@ -437,7 +437,7 @@ namespace DORNEMEX
         void StartAddingResults();
 
         // Adds a result with the participant, track, and place.
-        void AddResult(global::ParticipantId id, global::TrackId track_id, int place, global::IStageResultHandler srh);
+        void AddResult(global::ParticipantId id, global::TrackId track_id, int place, IStageResultHandler srh);
 
         // Must be called after all calls to AddResults, before any calls to GetTotalPoints or GetList.
         void FinishAddingResults();

@@ -2,7 +2,6 @@ using UnityEngine;
 
 #if OCTANE_RENDER
 using OctaneCamera = OctaneRender.RenderCamera;
-using OctaneRender;
 #endif
 
 #pragma warning disable 0649 // variable never set

@@ -215,7 +215,7 @@ namespace Overlay
                     }
 
                     DORNEMEXCautionConfirmPresenter.Mode m =
-                        old_rm == PhysType.RaceMode.RM_QUALIFY ? DORNEMEXCautionConfirmPresenter.Mode.QualifyQuit : DORNEMEXCautionConfirmPresenter.Mode.RaceQuit;
+                        old_rm == PhysType.RaceMode.RM_QUALIFY ? DORNEMEXCautionConfirmPresenter.Mode.QualifyAbandon : DORNEMEXCautionConfirmPresenter.Mode.RaceAbandon;
                     IOverlay lp_ret = OverlayHelper.MakeLoseprogressDialog(m_vl, this, new_ov, m, m_player_idx);
                     return lp_ret;
                 }

@@ -156,7 +156,7 @@ namespace Overlay
         {
             DORNEMEXGameMaster gm = DORNEMEXGameMaster.GetGlobal();
             CarPhysStats cp = gm.GetFocusCarStats(m_controlling_player_idx);
-            PhysType.CurrentLapInfo clap = VSCurrentLapPanel.CalculateCurrentLapInfo(gm, cp.cur_lap);
+            VSCurrentLapPanel.CurrentLapInfo clap = VSCurrentLapPanel.CalculateCurrentLapInfo(gm, cp.cur_lap);
             return clap.cur_lap > 0;
         }
         /// <summary>

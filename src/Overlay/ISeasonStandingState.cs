@@ -1,5 +1,6 @@
 using UnityEngine;
 using DORNEMEX.GameState;
+using DORNEMEX;
 
 namespace Overlay {
     /// <summary>

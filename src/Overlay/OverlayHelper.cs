@@ -496,7 +496,7 @@ namespace Overlay {
             if (is_race_intro_movie_enabled()) {  
                 GameStatePolicy gsp = GSProxy.gameState.GetGameStatePolicy();
                 ILeagueManager league_manager = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance;
-                LeagueMiscData miscData = league_manager.GetCurrentLeagueInfo().miscData;
+                MiscLeagueData miscData = league_manager.GetCurrentLeagueInfo().miscData;
                 bool miscLeagueLogic = miscData.GetShouldPlayRaceIntroMovie();
                 return gsp.shouldPlayRaceIntroMovie && miscLeagueLogic && rm == PhysType.RaceMode.RM_RACE;
             } else {

@@ -1,8 +1,8 @@
 namespace Overlay
 {
     /// <summary>
-    /// HEAT_FIRST..HEAT_LAST and MAIN_FIRST..MAIN_LAST alias range ends for range checks, so new
-    /// heats or mains must stay contiguous.
+    /// FIRST_HEAT..LAST_HEAT and FIRST_MAIN..LAST_MAIN alias range ends for range checks, and
+    /// BASE__HEAT/BASE__MAIN the first of each, so new heats or mains must stay contiguous.
     /// </summary>
     public enum RacedayRaceModeType
     {
@@ -26,10 +26,12 @@ namespace Overlay
         MAIN_4,
         MAIN_5,
 
-        HEAT_FIRST = HEAT_0,
-        HEAT_LAST = HEAT_5,
+        FIRST_HEAT = HEAT_0,
+        LAST_HEAT = HEAT_5,
+        BASE__HEAT = HEAT_0,
 
-        MAIN_FIRST = MAIN_0,
-        MAIN_LAST = MAIN_5,
+        FIRST_MAIN = MAIN_0,
+        LAST_MAIN = MAIN_5,
+        BASE__MAIN = MAIN_0,
     }
 }

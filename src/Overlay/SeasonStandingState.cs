@@ -4,33 +4,6 @@ using UnityEngine;
 namespace Overlay
 {
     /// <summary>
-    /// Read-only view of season state for the overlay. The real implementation dereferences the
-    /// season progress without a null check, so callers should check HasSeasonProgress before
-    /// calling anything else.
-    /// </summary>
-    interface ISeasonStandingState
-    {
-        bool                                            HasSeasonProgress();
-        bool                                            HasSeasonStandings();
-        bool                                            IsSeasonFinished();
-        int                                             GetPreviousEventIdx();
-        ParticipantId                                   GetPlayerParticipantId();
-        SeasonData.ISeasonInfo                          GetSeasonInfo();
-        int                                             SeasonGetCurrentBracketTotalDrivers();
-        Sprite                                          GetChaseGraphic(int event_idx);
-        ISPParticipantStandingsInfo[]                   GetStandingsInfoForCurrentEvent();
-        SPParticipantStandingsDisplayRow[]              GetPointsSortedStandings();
-        SPParticipantStandingsDisplayRow[]              GetChaseSortedStandings();
-        int                                             GetPlayerPointsPos();
-        int                                             GetPlayerBracketPos();
-        bool                                            IsPlayerInChase();
-        bool                                            IsParticipantInPlayoffs(ParticipantId participant_id);
-        string                                          GetCurrentBracketDisplayName();
-        SPParticipantStandingsDisplayRow                GetPlayerPreraceStanding();
-        int                                             GetEliminationCount();
-    }
-
-    /// <summary>
     /// Reads everything live from GSProxy.gameState on every call and caches nothing, so values
     /// track the game as it advances.
     /// </summary>
@@ -83,7 +56,7 @@ namespace Overlay
             return get_season_progress().GetPlayerParticipantId();
         }
 
-        SeasonData.ISeasonInfo ISeasonStandingState.GetSeasonInfo()
+        DORNEMEX.ISeasonInfo ISeasonStandingState.GetSeasonInfo()
         {
             return get_season_progress().GetSeasonInfo();
         }
@@ -231,7 +204,7 @@ namespace Overlay
             return null;
         }
 
-        SeasonData.ISeasonInfo ISeasonStandingState.GetSeasonInfo()
+        DORNEMEX.ISeasonInfo ISeasonStandingState.GetSeasonInfo()
         {
             return null;
         }

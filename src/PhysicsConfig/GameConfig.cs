@@ -108,9 +108,9 @@ namespace PhysicsConfig
             if (DORNEMEX.GameState.GSProxy.gameState.GetNetGameModel() == null)
             {
                 PhysType.AIStartingGridSpread raw_spread = DORNEMEX.GameState.GSProxy.playerState.GetSettingsData().aiStartingGridSpread;
-                if (raw_spread == PhysType.AIStartingGridSpread.Default)
+                if (raw_spread == PhysType.AIStartingGridSpread.High)
                 {
-                    // Default widens restart gaps by half, so 10 becomes 15.
+                    // An expanded (High) spread widens restart gaps by half, so 10 becomes 15.
                     gc.restart_intercar *= 1.5f;
                 }
                 else if (raw_spread == PhysType.AIStartingGridSpread.Low)

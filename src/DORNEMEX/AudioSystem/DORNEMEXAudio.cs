@@ -9,7 +9,6 @@ using DORNEMEX.Types;
 using DORNEMEX.Api.Model.Types;
 using DORNEMEX.Globals;
 using FMODUnity;
-using Slate;
 using Application = UnityEngine.Application;
 using Event = FMOD.Studio.EventDescription;
 using Bank = FMOD.Studio.Bank;

@@ -1,6 +1,5 @@
 using DORNEMEX.AudioSystem;
 using DORNEMEX.Types;
-using MiniJSON;
 using UnityEngine;
 
 namespace DORNEMEX.AudioSystem

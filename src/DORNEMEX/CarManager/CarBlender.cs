@@ -326,7 +326,7 @@ namespace DORNEMEX.CarManager {
             }
 
             // The damage mode is static, so one setting applies to every car.
-            if(m_damage_mode == PhysType.DamageMode.NONE) {
+            if(m_damage_mode == PhysType.DamageMode.DMG_OFF) {
                 return;
             }
 

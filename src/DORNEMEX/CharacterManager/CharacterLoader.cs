@@ -116,7 +116,7 @@ namespace DORNEMEX.CharacterManager
 				yield return cr_setup_for_default_driver();
 		}
 
-		public IEnumerator SetUpForDriverDisplay(global::IPersona persona)
+		public IEnumerator SetUpForDriverDisplay(IPersona persona)
 		{
 			m_is_ready = false;
 				yield return cr_setup_for_driver_display(persona);
@@ -264,7 +264,7 @@ namespace DORNEMEX.CharacterManager
 			m_is_ready = true;
 		}
 		
-		IEnumerator cr_setup_for_driver_display(global::IPersona persona)
+		IEnumerator cr_setup_for_driver_display(IPersona persona)
     {
       yield return DORNEMEX.Utility.Coroutines.DORNEMEXCoroutine<int>.Start("CharacterLoader.cr_setup_for_driver_display", cr_load_assets()).theCoroutine;
 			yield return store_driver_assets(persona);
@@ -480,7 +480,7 @@ namespace DORNEMEX.CharacterManager
 			yield return release_assets(false);
 		}
 
-		IEnumerator store_driver_assets(global::IPersona persona)
+		IEnumerator store_driver_assets(IPersona persona)
 		{
 			CharacterState cs = CharacterState.LoadCharacterStateFromIPersona(persona);
 			store_saved_character_assets_helper(cs);

@@ -55,7 +55,7 @@ namespace DORNEMEX.CharacterManager
 
 			for (int i = 0; i < player_cnt; ++i)
 			{
-				global::IPersona persona = get_driver_persona(i);
+				IPersona persona = get_driver_persona(i);
         yield return CharacterManager.Instance.m_character_loader.SetUpForDriverDisplay(persona);
       }
 		}
@@ -92,7 +92,7 @@ namespace DORNEMEX.CharacterManager
 		/// </summary>
 		public static bool PlayerIsCustomDriver(int player_idx)
 		{
-            global::IPersona     persona = get_driver_persona(player_idx);
+            IPersona     persona = get_driver_persona(player_idx);
 
             if (persona == null)
             {
@@ -119,9 +119,9 @@ namespace DORNEMEX.CharacterManager
 		/// <summary>
 		/// Returns null when no car exists for that player index.
 		/// </summary>
-		private static global::IPersona get_driver_persona( int player_idx )
+		private static IPersona get_driver_persona( int player_idx )
 		{
-			global::CarEntry carEntry = global::CarList.GetGlobal().GetPlayerCar(player_idx);
+			CarEntry carEntry = global::CarList.GetGlobal().GetPlayerCar(player_idx);
             if(carEntry == null)
             {
                 return null;

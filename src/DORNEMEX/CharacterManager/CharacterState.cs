@@ -116,7 +116,7 @@ namespace DORNEMEX.CharacterManager
 			return cs;
 		}
 
-		public static bool is_custom_driver( global::IPersona persona )
+		public static bool is_custom_driver( IPersona persona )
 		{
 		    return persona.assetId == PersonaId.CUSTOM_PLAYER_ID || persona.assetId == PersonaId.CAREER_PERSONA_ID;
 		}
@@ -124,7 +124,7 @@ namespace DORNEMEX.CharacterManager
 		/// Custom and career drivers use the career state, other personas use their preset, and the
 		/// rest get the default. A preset that fails to parse returns null, not the default.
 		/// </summary>
-		public static CharacterState LoadCharacterStateFromIPersona(global::IPersona persona)
+		public static CharacterState LoadCharacterStateFromIPersona(IPersona persona)
 		{
 			if (is_custom_driver(persona))
 			{

@@ -1,5 +1,5 @@
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.SeasonProgress;
+using static DORNEMEX.GameState.SeasonProgress;
 using System;
 using UnityEngine;
 

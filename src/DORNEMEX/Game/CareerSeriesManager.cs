@@ -57,7 +57,7 @@ public class CareerSeriesManager
   /// <summary>
   /// A transfer car is used only when a car is given and it is not the career car.
   /// </summary>
-  public CareerSeriesManager(LeagueId league_type, global::ISeasonInfo season_info, CarAppearanceId next_season_car)
+  public CareerSeriesManager(LeagueId league_type, ISeasonInfo season_info, CarAppearanceId next_season_car)
 	{
 		bool use_transfer_car = (next_season_car != null) && (next_season_car != CarAppearanceId.CAREER_ID);
 		CareerPersonaList   car_set = (use_transfer_car) ? new CareerPersonaList(league_type, next_season_car) : new CareerPersonaList(league_type);

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DORNEMEX.GameState.SeasonProgress;
+using static DORNEMEX.GameState.SeasonProgress;
 using DORNEMEX.GameState;
 
 namespace DORNEMEX.Game

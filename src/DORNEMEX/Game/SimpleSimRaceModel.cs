@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using DORNEMEX.GameState.SeasonProgress;
+using static DORNEMEX.GameState.SeasonProgress;
 using UnityEngine;
 using DORNEMEX.GameState;
 

@@ -1,6 +1,6 @@
 using System;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.SeasonProgress;
+using static DORNEMEX.GameState.SeasonProgress;
 
 namespace DORNEMEX.Game
 {

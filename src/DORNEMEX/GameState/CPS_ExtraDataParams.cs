@@ -15,7 +15,7 @@ namespace DORNEMEX.GameState
     public object data;
     public Game.HotSeatScheduler hot_seat_scheduler;
     public Game.TeamManager team_manager;
-    public global::IncentiveFactory incentive_factory;
+    public IncentiveFactory incentive_factory;
     public IIncentiveList incentive_list;
     public SponsorManager sponsor_manager;
     public DORNEMEX.Game.TeamFacility team_facility;

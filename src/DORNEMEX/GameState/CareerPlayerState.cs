@@ -8,7 +8,7 @@ using DORNEMEX.Game;
 using DORNEMEX.Game.Series;
 using DORNEMEX.Graphics;
 using DORNEMEX.SaveData;
-using DORNEMEX.Util;
+using static DORNEMEX.Util;
 using DORNEMEX.Utility;
 
 namespace DORNEMEX.GameState

@@ -11,8 +11,8 @@ using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX.Utility.Coroutines;
 using UnityEngine;
-using HotSeatOfferType = UserInterfaceData.HotSeatOfferDisplay.HotSeatOfferType;
-using ReturnDamageState = UserInterfaceData.RaceResultDisplay.ReturnDamageState;
+using HotSeatOfferType = DORNEMEX.GameState.HotSeatOfferType;
+using ReturnDamageState = DORNEMEX.GameState.ReturnDamageState;
 
 namespace DORNEMEX.GameState
 {

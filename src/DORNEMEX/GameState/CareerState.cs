@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DORNEMEX.Utility.MemCard;
-using PhysType = DORNEMEX.PhysicsOut.Types;
 
 namespace DORNEMEX.GameState
 {

@@ -1,6 +1,5 @@
 using DORNEMEX.Types;
 using System.Collections.Generic;
-using PhysType = DORNEMEX.PhysicsOut.Types;
 
 
 namespace DORNEMEX.GameState

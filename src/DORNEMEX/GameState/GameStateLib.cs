@@ -296,7 +296,7 @@ namespace DORNEMEX.GameState {
 	public class MultiplayerGameState : BaseGameState {
 		private INetGameModel m_net_game_model;
 		private MultiplayerGameDataProvider m_data_provider;
-		private global::IStageResultHandler m_stage_result_handler;
+		private IStageResultHandler m_stage_result_handler;
 		private QuickRacePersonaList m_player_drivers;
 		private IRollingSeasonTracker m_rolling_season_tracker = new RollingSeasonTracker();
 
@@ -329,7 +329,7 @@ namespace DORNEMEX.GameState {
 		/// </summary>
 		public override List<CarEntry> MakeCarList(int car_count) { return m_net_game_model.GetCarList(); }
 
-		public override global::IStageResultHandler GetStageResultHandler() { return m_stage_result_handler; }
+		public override IStageResultHandler GetStageResultHandler() { return m_stage_result_handler; }
 
 		public override IRollingSeasonTracker GetRollingSeasonTracker() { return m_rolling_season_tracker; }
 

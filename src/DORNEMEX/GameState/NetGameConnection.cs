@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using DORNEMEX.NG;
+using WebAPI.Net;
 
 namespace DORNEMEX.GameState
 {

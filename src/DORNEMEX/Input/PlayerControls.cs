@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using UnityEngine;
 using DORNEMEXAppSettings = DORNEMEX.GameState.Settings.PerPlayerSettings;
 

@@ -463,14 +463,14 @@ namespace DORNEMEX.NG
 			return r;
 		}
 
+		/// <summary>
+		/// The web service address comes from the DORNEMEX_WEB_SERVICE_URL setting; unset, it is
+		/// this machine. It must end with '/'.
+		/// </summary>
 		public static string GetBaseURL()
 		{
-			if (InputSys.Global().Debug_GetKeyDown(DORNEMEXKeyCode.LEFT_SHIFT)) {
-				return "http://192.168.2.106:8000/";
-			}
-			else {
-				return "https://racing-service.example/";
-			}
+			string url = Environment.GetEnvironmentVariable("DORNEMEX_WEB_SERVICE_URL");
+			return StringIsValid(url) ? url : "http://127.0.0.1:8000/";
 		}
 	}
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using WebAPI;
 using WebAPI.Responses;
+using WebAPI.Net;
 using TMPro;
 using System;
 using DORNEMEX;

@@ -7,6 +7,8 @@ using DORNEMEX.GameState;
 using System.Linq;
 using Object = System.Object;
 using PhysType;
+using WebAPI.Net;
+using WebAPI;
 
 namespace DORNEMEX.NG
 {

@@ -153,7 +153,7 @@ namespace DORNEMEX.ResultsDisplay
             /// cle supplies the name, the verified flag and the number sprite; src supplies
             /// everything else.
             /// </summary>
-            public void Update(ContestResult src, global::CarEntry cle, bool is_selected, string dnf_text, string empty_time_string) {
+            public void Update(ContestResult src, CarEntry cle, bool is_selected, string dnf_text, string empty_time_string) {
                 bool is_legit_verified_name = cle.persona.isVerifiedPlayer;
                 if(number != null) {    // SP extension: disable number if desired
                     ICarAppearance cai = CarAppearanceManager.GetCarAppearance(cle.passport.appearance_id);

@@ -11,7 +11,7 @@ using DORNEMEX.UI.Screens.Intro_DifficultySelection;
 using DORNEMEX.UI.Screens.Intro_WinJingle;
 using DORNEMEX.UI.Screens.Options_Home;
 using DORNEMEX.UI.Screens.Options_TabRoot;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Utility.MemCard;
 using DORNEMEX.Types;
 using Defaults = DORNEMEX.GameState.Settings.Defaults;

@@ -26,7 +26,7 @@ using DORNEMEX.UI.Screens.Common_TrophyGrid;
 using DORNEMEX.UI.Screens.Common_PaintKit;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.UI.Screens.Intro_ChooseSeason;
-using Policy = DORNEMEX.Types.RuntimePolicy;
+using Policy = DORNEMEX.Policy;
 
 
 namespace DORNEMEX.UI

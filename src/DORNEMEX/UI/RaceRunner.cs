@@ -219,7 +219,7 @@ public class RaceRunner : AModeRunner
                     break;
                 }
 
-                Common_LeagueSelectionHandler cls_handler = new Common_LeagueSelectionHandler(state == STATE.LEAGUE_SELECT_FROM_START ? HandlerAction.FORWARD : HandlerAction.BACK);
+                Common_LeagueSelectionHandler cls_handler = new Common_LeagueSelectionHandler(state == STATE.LEAGUE_SELECT_FROM_START ? HandlerAction.HA_FORWARD : HandlerAction.HA_BACK);
                 // The top bar heading names the mode from the player count, giving SPLIT SCREEN
                 // for more than one player.
                 yield return MachUIWindowManager.DoScreen(cls_handler, ModeTopBar.Instance.SetStartingMode(ModeTopBar.BarMode.ON, (m_player_cnt > 1) ? "SPLIT SCREEN" : "QUICK RACE", "SERIES SELECTION"));
@@ -258,7 +258,7 @@ public class RaceRunner : AModeRunner
                     // out again afterwards, even when a side screen follows.
                     yield return UICar.GetGarageScriptCoordinator().SetMode(UICarCameraMode.DRIVERSELECT);
 
-                    HandlerAction start = (state == STATE.DRIVER_SELECT_LOOP_START_FROM_BEGINNING) ? HandlerAction.FORWARD : HandlerAction.BACK;
+                    HandlerAction start = (state == STATE.DRIVER_SELECT_LOOP_START_FROM_BEGINNING) ? HandlerAction.HA_FORWARD : HandlerAction.HA_BACK;
                     Common_DriverSelectionHandler ds_handler = new Common_DriverSelectionHandler(cur_player_idx, (m_player_cnt > 1), start);
                     yield return MachUIWindowManager.DoScreen(ds_handler);
 

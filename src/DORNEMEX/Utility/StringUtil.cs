@@ -7,7 +7,7 @@ using System.Collections.ObjectModel;
 
 using DORNEMEX.Game;
 using DORNEMEX.GameState;
-using NewsfeedCacheData;
+using static NewsfeedCacheData;
 using DayOfWeek = DORNEMEX.GameState.DayOfWeek;
 
 namespace DORNEMEX.Utility

@@ -1,6 +1,7 @@
 using System.Collections;
 using DORNEMEX.Platform.Null;
 using UnityEngine;
+using Steamworks;
 
 namespace DORNEMEX.Platform.Steam
 {

@@ -20,7 +20,7 @@ namespace DORNEMEX.UI.Elements
     /// entering play mode.
     /// </summary>
     [ExecuteInEditMode]
-    public class ButtonPrompt : AButtonElement, IButtonPromptElement
+    public partial class ButtonPrompt : AButtonElement, IButtonPromptElement
     {
         public string buttonPromptText = "New Prompt";
         public DORNEMEX.Input.CONTROLLER_BUTTONS buttonPromptButton;

@@ -6,18 +6,12 @@ namespace DORNEMEX.UI.Elements
 	using UnityEngine.UI;
 
 	[DisallowMultipleComponent]
-	public class ButtonPrompt : MonoBehaviour
+	public partial class ButtonPrompt
 	{
 		public void SetPrompt(string text, string image)
 		{
 			SetButtonPromptText(text);
 			SetButtonPromptImage(image);
-		}
-
-		public void SetButtonPromptText(string text)
-		{
-			m_Text.text = text;
-			Animatable.Start(m_textAnimatables, text);
 		}
 
 		public void SetButtonPromptImage(string image)
@@ -38,20 +32,6 @@ namespace DORNEMEX.UI.Elements
 				Animatable.SkipToStart(m_textAnimatables);
 				SetOpacityZero();
 			}
-		}
-
-		/// <summary>
-		/// Toggles the child groups; the root object stays active.
-		/// </summary>
-		public void ShowImageAndText(bool show)
-		{
-			m_imageGroup.gameObject.SetActive(show);
-			m_textGroup.gameObject.SetActive(show);
-
-			if( show)
-				Animatable.Start(m_textAnimatables);
-			else
-				Animatable.SkipToStart(m_textAnimatables);
 		}
 
 		public void SetOpacityZero()

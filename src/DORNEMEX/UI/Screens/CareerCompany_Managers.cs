@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.UI;
 
-using DG.Tweening;
 using TMPro;
 
 using DORNEMEX.Common.DataContracts;

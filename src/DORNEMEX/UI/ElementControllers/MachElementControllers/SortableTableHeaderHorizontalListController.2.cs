@@ -9,7 +9,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
     /// <summary>
     /// Horizontal list of sortable table headers; all behaviour is inherited.
     /// </summary>
-    public class SortableTableHeaderHorizontalListController : MachHorizontalListController<MachBasicMenuDataElement, SortableTableHeader>
+    public partial class SortableTableHeaderHorizontalListController : MachHorizontalListController<MachBasicMenuDataElement, SortableTableHeader>
     {
 
     }

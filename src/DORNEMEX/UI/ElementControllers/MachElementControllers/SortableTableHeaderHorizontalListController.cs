@@ -8,7 +8,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 	/// @brief
 	/// Container for selectable text buttons that can move horizontally within a UIParent.
 	[RequireComponent(typeof(RectTransform))]
-	public class SortableTableHeaderHorizontalListController : MachElementController<MachBasicMenuDataElement>
+	public partial class SortableTableHeaderHorizontalListController
 	{
 		[SerializeField]
 		private RectTransform m_selectedArrowGroup = null;

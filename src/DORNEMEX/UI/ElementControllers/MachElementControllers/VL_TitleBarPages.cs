@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DataSystem;
 using PropertyAttributes;
-using JetBrains.Annotations;
 using DORNEMEX;
 using FMODUnity;
 using DORNEMEX.AudioSystem;

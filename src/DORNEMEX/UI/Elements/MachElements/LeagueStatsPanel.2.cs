@@ -8,7 +8,7 @@ using UnityEngine.UI;
 namespace DORNEMEX.UI.Elements.MachElements
 {
     // editor properties
-    public class LeagueStatsPanel : AMachVisual, IMachListable<IMachMenuButtonDisplayable>, IMGIAnimatable
+    public partial class LeagueStatsPanel : AMachVisual, IMachListable<IMachMenuButtonDisplayable>, IMGIAnimatable
     {
         /// <summary>
         /// The alternating background is turned on by the caller through showAlternatingBackground

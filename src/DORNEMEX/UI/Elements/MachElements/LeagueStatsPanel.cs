@@ -10,7 +10,7 @@ namespace DORNEMEX.UI.Elements.MachElements
 	/// Pooled row view. Show and Hide change only the CanvasGroup alpha, so the row stays active
 	/// and keeps its place in the layout.
 	/// </summary>
-	public class LeagueStatsPanel : MachElementBase
+	public partial class LeagueStatsPanel
 	{
 		public void Show()
 		{
@@ -22,14 +22,6 @@ namespace DORNEMEX.UI.Elements.MachElements
 			m_canvas.alpha = 0;
 		}
 
-		/// <summary>
-		/// Only the Image component is toggled; its GameObject stays active.
-		/// </summary>
-		public void showAlternatingBackground(bool show)
-		{
-			m_alternating_background.enabled = show;
-		}
-
 		private List<TextMeshProUGUI> m_stats = new List<TextMeshProUGUI>();
 		private List<Animatable> m_animatables = new List<Animatable>();
 
@@ -38,9 +30,6 @@ namespace DORNEMEX.UI.Elements.MachElements
 
 		[SerializeField]
 		public Image m_driver_img = null;
-
-		[SerializeField]
-		public Image m_alternating_background = null;
 
 		/// <summary>
 		/// 11 is only the default for newly added components; a value saved in the Inspector
@@ -53,15 +42,6 @@ namespace DORNEMEX.UI.Elements.MachElements
 		TextMeshProUGUI[] m_character_spaces = null;
 
 		[SerializeField]
-		TextMeshProUGUI m_pos = null;
-
-		[SerializeField]
-		TextMeshProUGUI m_driver_name = null;
-
-		[SerializeField]
-		TextMeshProUGUI m_wins = null;
-
-		[SerializeField]
 		TextMeshProUGUI m_pole_positions = null;
 
 		[SerializeField]
@@ -72,9 +52,6 @@ namespace DORNEMEX.UI.Elements.MachElements
 
 		[SerializeField]
 		TextMeshProUGUI m_top_20 = null;
-
-		[SerializeField]
-		TextMeshProUGUI m_points = null;
 
 		[SerializeField]
 		TextMeshProUGUI m_avg_finish = null;

@@ -7,7 +7,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-using I2.Loc;
 
 namespace DORNEMEX.UI.Elements.MachElements
 {

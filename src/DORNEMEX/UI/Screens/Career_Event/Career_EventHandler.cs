@@ -19,6 +19,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using DayOfWeek = DORNEMEX.GameState.DayOfWeek;
 
 namespace DORNEMEX.UI.Screens.Career_Event {
 

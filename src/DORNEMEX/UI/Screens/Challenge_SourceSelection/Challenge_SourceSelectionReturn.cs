@@ -4,6 +4,7 @@ namespace DORNEMEX.UI.Screens.Challenge_SourceSelection
 {
     /// <summary>
     /// Reports whether to exit, open the store, or play from the chosen pack in scenario_selection.
+    /// scenario_selection is set only for SELECT_CHALLENGE.
     /// </summary>
     public class Challenge_SourceSelectionReturn : HandlerReturn
     {

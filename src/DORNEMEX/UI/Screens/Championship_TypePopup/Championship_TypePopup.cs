@@ -76,8 +76,8 @@ namespace DORNEMEX.UI.Screens.Championship_TypePopup
 			return false;
 		}
 
-		Elements.MachElements.PopupMenuDataElement make_data_element(ISeasonInfo si) {
-			var d = new Elements.MachElements.PopupMenuDataElement(si.seasonName);
+		Elements.MachElements.PopupMenuDataElement_N19 make_data_element(ISeasonInfo si) {
+			var d = new Elements.MachElements.PopupMenuDataElement_N19(si.seasonName);
 			d.SetPayload(si.id);
 			return d;
 		}
@@ -88,7 +88,7 @@ namespace DORNEMEX.UI.Screens.Championship_TypePopup
 		/// </summary>
 		private IEnumerator init_seasons(Championship_TypeInit season_series_selected)
 		{
-			List<PopupMenuDataElement> data_list = new List<PopupMenuDataElement>();
+			List<PopupMenuDataElement_N19> data_list = new List<PopupMenuDataElement_N19>();
 			
 			m_series_season_list = season_series_selected.season_list;
 

@@ -10,7 +10,7 @@ using DORNEMEX.Race.FE;
 using DORNEMEX.Listings.Providers;
 using DORNEMEX.Types;
 using DORNEMEX.UI;
-using DORNEMEX.Util;
+using static DORNEMEX.Util;
 
 using Events = DORNEMEX.Race.Events;
 

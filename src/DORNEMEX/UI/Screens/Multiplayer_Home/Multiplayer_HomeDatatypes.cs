@@ -1,6 +1,6 @@
 #region Using Statements
 using UnityEngine;
-using EventId = DORNEMEX.EventId;
+using EventId = global::EventId;
 #endregion 
 
 namespace DORNEMEX.UI.Screens.Multiplayer_Home

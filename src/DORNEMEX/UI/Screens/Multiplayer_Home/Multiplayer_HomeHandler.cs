@@ -7,7 +7,7 @@ using DORNEMEX.UI.Screens.Multiplayer_TabRoot;
 
 using DORNEMEX.GameState;
 using DORNEMEX.Utility.Coroutines;
-using EventId = DORNEMEX.EventId;
+using EventId = global::EventId;
 #endregion // Using Statements
 
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CryptoDLL;
+using static CryptoDLL;
 using DORNEMEX.Core.Logging;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.Elements.MachElements;

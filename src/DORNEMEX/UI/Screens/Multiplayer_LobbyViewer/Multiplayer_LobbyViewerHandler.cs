@@ -7,7 +7,7 @@ using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX.Types;
 using UnityEngine;
-using CryptoDLL;
+using static CryptoDLL;
 using PhysType;
 using WebAPI.Responses;
 using DORNEMEX.Utility.Coroutines;

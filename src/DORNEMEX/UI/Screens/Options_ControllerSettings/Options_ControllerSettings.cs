@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Input;
 using DORNEMEX.Input.TelemetryData;
 using DORNEMEX.UI.Elements.MachElements;

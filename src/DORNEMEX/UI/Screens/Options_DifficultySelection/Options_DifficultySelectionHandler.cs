@@ -1,6 +1,6 @@
 using System.Collections;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 
 namespace DORNEMEX.UI.Screens.Options_DifficultySelection
 {

@@ -1,5 +1,5 @@
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using UnityEngine;
 
 namespace DORNEMEX.UI.Screens.Options_DrivingSettings

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using Com.Scaleform.Core;
 using GFx; // Scaleform
 
 using DORNEMEX.Core.UnitySystemConsolidated;

@@ -2,7 +2,7 @@ using System.Collections;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using UnityEngine;
 
 namespace DORNEMEX.UI.Screens.Options_VisualSettings

@@ -4,7 +4,7 @@ using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.GameState;
 using DORNEMEX.Utility.MemCard;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 
 namespace DORNEMEX.UI.Screens.Options_VisualSettings
 {

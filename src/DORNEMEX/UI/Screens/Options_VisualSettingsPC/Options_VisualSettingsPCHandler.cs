@@ -3,7 +3,7 @@ using System.Collections;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.Utility.MemCard;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.UI.MachUI;
 
 namespace DORNEMEX.UI.Screens.Options_VisualSettingsPC

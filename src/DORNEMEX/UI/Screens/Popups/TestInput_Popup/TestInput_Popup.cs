@@ -1,6 +1,6 @@
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Settings;
+using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Input;
 using UnityEngine;
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// A track's AI tuning for one chassis.
+/// </summary>
+[CreateAssetMenu(fileName = "New AI Tuning.asset", menuName = "DORNEMEX/Physics/AI Tuning")]
+public class AITuningAsset : ScriptableObject
+{
+}

@@ -1,0 +1,9 @@
+namespace DORNEMEX
+{
+    /// <summary>
+    /// Read-only incentive offer list, by position or by id.
+    /// </summary>
+    public interface IIncentiveOfferList : IDataList<IIncentiveOfferInfo, IncentiveOfferId>
+    {
+    }
+}

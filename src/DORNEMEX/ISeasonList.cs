@@ -1,0 +1,9 @@
+namespace DORNEMEX
+{
+    /// <summary>
+    /// Read-only season list, by position or by id.
+    /// </summary>
+    public interface ISeasonList : IDataList<ISeasonInfo, SeasonId>
+    {
+    }
+}
