@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using DORNEMEX.UI.Garage;
 using UnityEngine.UI;
 
 /// <summary>

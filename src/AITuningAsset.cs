@@ -6,4 +6,8 @@ using UnityEngine;
 [CreateAssetMenu(fileName = "New AI Tuning.asset", menuName = "DORNEMEX/Physics/AI Tuning")]
 public class AITuningAsset : ScriptableObject
 {
+    /// <summary>
+    /// Whether the AI may make pit stops at this track.
+    /// </summary>
+    public bool can_pit = true;
 }

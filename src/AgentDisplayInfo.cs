@@ -1,12 +1,6 @@
 using UnityEngine;
 
 using DORNEMEX;
-using DORNEMEX.Core.UI;
-using DORNEMEX.Core.Audio;
-using DORNEMEX.Core.Currency;
-using DORNEMEX.Core.UI.XmlSystem;
-using DORNEMEX.Core.XmlData;
-using DORNEMEX.Modes.Career;
 
 /// <summary>
 /// Agent-message counterpart of TweetDisplayInfo. It carries only an agent persona and text, with

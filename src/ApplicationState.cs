@@ -3,12 +3,13 @@ using DORNEMEX;
 using DORNEMEX.Types;
 
 /// <summary>
-/// Where the application is in its flow of screens, and where it has been asked to go back to.
-/// A request to return to a screen stays pending, and interruptible screens leave, until that
-/// screen is entered again. A game year switch returns to the main menu only once the title pass
-/// has loaded the new year.
+/// Where the application is in its flow of screens (each state lies beyond the ones before it),
+/// and where it has been asked to go back to. While the current screen lies beyond that target,
+/// interruptible screens leave; the return ends when the target is entered. A game year switch
+/// keeps screens leaving until the main menu is entered with the new year loaded, which the
+/// title pass does.
 /// </summary>
-public static class ApplicationState
+public class ApplicationState
 {
     public enum ScreenState
     {
@@ -68,7 +69,7 @@ public static class ApplicationState
 
     public static bool ShouldReturnToScreen()
     {
-        return s_return_to != ScreenState.NONE;
+        return s_switching_game_year || (s_return_to != ScreenState.NONE && s_screen_state > s_return_to);
     }
 
     public static ScreenState GetScreenToReturnTo()

@@ -8,6 +8,7 @@ using DORNEMEX.UI.TextureBuilder;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX;
+using DORNEMEX.UI;
 
 public class CarAppearanceLoader
 {

@@ -1,5 +1,4 @@
 using DORNEMEX.CarManager;
-using DORNEMEX.DamageEstimator;
 using UnityEngine;
 
 [ExecuteInEditMode]

@@ -1,5 +1,5 @@
 using DORNEMEX;
-using DORNEMEX.Types;
+using DORNEMEX.GameState;
 
 /// <summary>
 /// One car of the race's car list. The kind of driver is the subclass: a local player, the AI,
@@ -17,14 +17,14 @@ public abstract class CarEntry
     }
 
     /// <summary>
-    /// The driver's persona, looked up in every league; null without a passport.
+    /// The driver's persona from the game mode's persona list; null without a passport.
     /// </summary>
     public virtual IPersona persona
     {
         get
         {
             if (passport == null || passport.persona_id == null) return null;
-            return InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetPersonaFromAnyLeagueByPersonaId(passport.persona_id);
+            return GSProxy.gameState.GetGameDataProvider().personaList.GetById(passport.persona_id);
         }
     }
 

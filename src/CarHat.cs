@@ -291,7 +291,7 @@ public class CarHat : MonoBehaviour {
     [SerializeField] private CarHat.MODE m_mode;
 
     [SerializeField] private Canvas m_canvas;
-    [SerializeField] private DORNEMEX.InGameScreenScaler m_screen_scaler;
+    [SerializeField] private InGameScreenScaler m_screen_scaler;
     [SerializeField] private Material m_hat_material;
 
     [SerializeField] private TextMeshProUGUI m_driver_name_text;

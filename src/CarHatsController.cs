@@ -1,6 +1,5 @@
 using RaceCameras;
 
-using DORNEMEX.Audio;
 using PhysType;
 
 using UnityEngine;

@@ -1,6 +1,4 @@
-using DORNEMEXReplay;
 
-using DORNEMEX.Audio;
 using DORNEMEX.Types;
 
 using UnityEngine;

@@ -1,5 +1,4 @@
 using DORNEMEX;
-using DORNEMEX.Modes.Career;
 using UnityEngine;
 
 /// <summary>

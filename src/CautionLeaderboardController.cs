@@ -1,4 +1,3 @@
-using DORNEMEX.Localization;
 
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using DORNEMEX.AudioSystem;
 using System.Collections.Generic;
 using UnityEngine;
-using VSAudio = DORNEMEX.AudioSystem.AudioSource;
 using DORNEMEX.GameState;
 using NHostData;
 using DORNEMEX;

@@ -19,7 +19,7 @@ public interface ICompanyManager {
 /// The id is not serialized. It stays -1 until SetId runs, and the hire cost is -1 unless set in
 /// the inspector.
 /// </summary>
-public abstract class ABaseCompanyManagerInfo : ScriptableObject, ICompanyManager {
+public abstract class ABaseCompanyManagerInfo : ScriptableObject, DORNEMEX.ICompanyManager {
 	#region Inspector Fields
 	[SerializeField]
 	protected string m_name = "";
@@ -33,7 +33,7 @@ public abstract class ABaseCompanyManagerInfo : ScriptableObject, ICompanyManage
 
 	private int m_id = -1;
 
-	public abstract CompanyManagerType GetManagerType();
+	public abstract DORNEMEX.CompanyManagerType GetManagerType();
 	public abstract float GetIncentivePayoutFactor();
 	public abstract float GetMerchPayoutFactor();
 	public abstract float GetPartsCostFactor();
@@ -42,10 +42,10 @@ public abstract class ABaseCompanyManagerInfo : ScriptableObject, ICompanyManage
 	/// <summary>
 	/// Explicit interface members, reachable only through an ICompanyManager reference.
 	/// </summary>
-	int ICompanyManager.GetId() { return m_id; }
-	string ICompanyManager.GetName() { return m_name; }
-	Sprite ICompanyManager.GetPhoto() { return m_photo; }
-	int ICompanyManager.GetCost() { return m_hire_cost; }
+	int DORNEMEX.ICompanyManager.GetId() { return m_id; }
+	string DORNEMEX.ICompanyManager.GetName() { return m_name; }
+	Sprite DORNEMEX.ICompanyManager.GetPhoto() { return m_photo; }
+	int DORNEMEX.ICompanyManager.GetCost() { return m_hire_cost; }
 
 	public void SetId(int id) { this.m_id = id; }
 }

@@ -1,6 +1,7 @@
 using DORNEMEX.UI;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.Popups;
+using DORNEMEX;
+using BasicPopup = DORNEMEX.UI.Screens.Popups.BasicPopup;
 using System.Collections;
 
 public static class DLCNotificationUI
@@ -13,7 +14,7 @@ public static class DLCNotificationUI
     private static IEnumerator do_new_dlc_notification()
     {
         m_displayed = true;
-        var handler = new BasicPopup.BasicPopupHandler(MachUI.HandlerAction.HA_PRESENT, "New Content Available", "New content is available. Please return to the Main Menu to access this content.", "Ok", "", "");
+        var handler = new BasicPopup.BasicPopupHandler(HandlerAction.HA_PRESENT, "New Content Available", "New content is available. Please return to the Main Menu to access this content.", "Ok", "", "");
         yield return MachUIWindowManager.DoScreen(handler);
     }
 

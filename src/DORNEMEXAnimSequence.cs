@@ -21,7 +21,7 @@ class DORNEMEXAnimSequence : IAnimatable
         return null;
     }
 
-    public DORNEMEXAnimSequence(List<IAnimatableSequenceBlock> anim_seq, bool loop)
+    public DORNEMEXAnimSequence(List<IAnimatableSequenceBlock> anim_seq, bool loop = false)
     {
         sequence = anim_seq;
         m_cur_stage = 0;

@@ -10,7 +10,7 @@ class DORNEMEXAnimSequenceAnimator : IAnimatableSequenceBlock
     DORNEMEXAnimator m_anim;
     bool launch_as_a_coroutine;
 
-    public DORNEMEXAnimSequenceAnimator(DORNEMEXAnimator anim, bool blocks_until_done)
+    public DORNEMEXAnimSequenceAnimator(DORNEMEXAnimator anim, bool blocks_until_done = true)
     {
         m_anim = anim;
         launch_as_a_coroutine = blocks_until_done;

@@ -1,4 +1,3 @@
-using DORNEMEX.Core.Support;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
 using UnityEngine;

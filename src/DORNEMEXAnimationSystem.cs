@@ -95,7 +95,7 @@ public class DORNEMEXAnimationSystem
         return ret_val;
     }
 
-    public IEnumerator PlayTransition(IAnimatable anim, bool allows_skipping)
+    public IEnumerator PlayTransition(IAnimatable anim, bool allows_skipping = true)
     {
         yield return play_transition(anim, allows_skipping, 0);
     }

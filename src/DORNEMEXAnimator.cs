@@ -23,7 +23,7 @@ public class DORNEMEXAnimator : IAnimatable
 		return (our_animator == null) || (our_animator.gameObject.activeInHierarchy && has_started && our_animator.GetCurrentAnimatorStateInfo(BASE_LAYER).normalizedTime >= 1.0f);
 	}
 
-    public DORNEMEXAnimator(Animator animator, string state_name, bool loop)
+    public DORNEMEXAnimator(Animator animator, string state_name, bool loop = false)
     {
         m_animator = animator;
         m_anim_hash = Animator.StringToHash(state_name);

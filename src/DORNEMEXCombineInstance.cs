@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Pairs a mesh with a placement matrix; transform here is a Matrix4x4, not a Unity Transform.

@@ -3,7 +3,6 @@ using UnityEngine;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.Globals;
 using DORNEMEX.GameState;
-using DORNEMEX.Player;
 using DORNEMEX.TrackSupport;
 
 /// <summary>

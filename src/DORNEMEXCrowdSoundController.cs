@@ -4,12 +4,10 @@ using UnityEngine;
 using UnityEngine.Events;
 
 using Overlay;
-using DORNEMEX.Player;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.Globals;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
-using DORNEMEX.SnowdriftSupport;
 
 /// <summary>
 /// Each controller creates at most one cheer. A controller within 25 units of an existing cheer

@@ -2,7 +2,6 @@ using DORNEMEX;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
-using Os;
 using Overlay;
 using System;
 using UnityEngine;

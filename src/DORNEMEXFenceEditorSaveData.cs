@@ -5,15 +5,10 @@ using UnityEngine.UI;
 using TMPro;
 using static DORNEMEXBuildCommandSet;
 using DORNEMEX.Types;
-using RaceManagement;
-using EnhancedUI;
 using DORNEMEX;
 using static RaceManagement.RaceManager;
 using AccidentID = DORNEMEXFenceRenderer.AccidentID;
-using DORNEMEXGateData = DORNEMEXBuildCommand<DORNEMEXBuildCommandSet.GateData>;
-using TriggerData = DORNEMEXBuildCommand<DORNEMEXBuildCommandSet.parameters<string, int, float, float[]>>;
 using EventData = DORNEMEX.EventData;
-using EasyAssetStreaming;
 using Rect = UnityEngine.Rect;
 using Random = UnityEngine.Random;
 

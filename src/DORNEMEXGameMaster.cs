@@ -4,7 +4,6 @@ using static DORNEMEX.GameState.SeasonProgress;
 using DORNEMEX.Game;
 using DORNEMEX.Input;
 using PhysType;
-using DORNEMEX.AutomatedTest;
 using DORNEMEX.Types;
 using WebAPI;
 using DORNEMEX.Globals;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DORNEMEX.Game;
-using DORNEMEX.Leaderboard.Data;
 
 /// <summary>
 /// Only finishing places come from the physics library; every lap and time query returns 0.

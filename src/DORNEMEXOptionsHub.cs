@@ -76,7 +76,7 @@ public class DORNEMEXOptionsHub
     PhysType.StageConfiguration             m_stage_cfg;
 
     //****************************************
-    public static int GetRealPackSizeForEvent(IEventInfo ei, DORNEMEX.PackSizeRules.EventType t)
+    public static int GetRealPackSizeForEvent(IEventInfo ei, PackSizeRules.EventType t)
     {
         // An event's pack-size override applies only to qualifying. Every other event type, and
         // qualifying without an override, uses the league default.

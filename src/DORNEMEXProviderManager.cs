@@ -1,6 +1,5 @@
 using static DLLBridge;
 using DORNEMEX;
-using DORNEMEX.AutomatedTest;
 using DORNEMEX.GameState;
 using DORNEMEX.Globals;
 using DORNEMEX.Pitboxes;
@@ -12,6 +11,7 @@ using NHostData;
 using System.Collections;
 using UnityEngine;
 using PhysicsObjects;
+using DORNEMEX.AutomatedTest;
 
 //! Top-level object in a car race for persistent objects
 
@@ -654,7 +654,7 @@ public class DORNEMEXProviderManager : MonoBehaviour
 					// L toggles lite physics for the player car, and the flag here mirrors that
 					// state.
 					m_player_uses_lite_physics = !m_player_uses_lite_physics;
-					PhysDLL.PhysDLL.PlayerCarSetLitePhysics(m_player_uses_lite_physics);
+					PhysDLL.PlayerCarSetLitePhysics(m_player_uses_lite_physics);
 					}
 
 				if (Event.current.keyCode == KeyCode.D)

@@ -1,5 +1,4 @@
 using DORNEMEX;
-using DORNEMEX.Bridge.SinglePlayer;
 using TMPro;
 using UnityEngine;
 

@@ -59,7 +59,7 @@ public class DORNEMEXReplayController
   {
     DORNEMEX.DORNEMEXCamera camera;
     var raceCameras = DORNEMEX.Types.BaseMonoSingleton<RaceCameras.RaceCameraPackage, RaceCameras.RaceCameraPackage>.Instance;
-    if (raceCameras.GetCamera(CameraView.TV).TryGetComponent<DORNEMEX.DORNEMEXCamera>(out camera))
+    if (raceCameras.GetCamera(0).TryGetComponent<DORNEMEX.DORNEMEXCamera>(out camera))
     {
       return camera.GetPostFXSettings().motionBlur;
     }

@@ -800,7 +800,7 @@ public class DORNEMEXReplayHighlightsController : IReplayableElement, ICarCollis
 		LCarStats stats = new LCarStats();
 		PhysDLL.LMPhysicsGetCarStats(stats, car);
 		OverlayFactory.PittingState ps = OverlayFactory.GetPittingState(rm, stats, car);
-		return ps == OverlayFactory.PittingState.NotPitting || ps == OverlayFactory.PittingState.WantsToPit;
+		return ps == OverlayFactory.PittingState.None || ps == OverlayFactory.PittingState.WantsToPit;
 	}
 
 	void IReplayableElement.UpdateRecording(int tick) {

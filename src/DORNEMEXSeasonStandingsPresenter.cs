@@ -1,5 +1,6 @@
 using UnityEngine;
 using DORNEMEX;
+using DORNEMEX.UI;
 
 public class QuicklyFinishAnimation
 {

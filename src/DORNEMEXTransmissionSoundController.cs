@@ -25,7 +25,7 @@ public class DORNEMEXTransmissionSoundController : MonoBehaviour, IPauseListener
 
 		public override string ToString()
 		{
-			return "transwhine_load: " + trans_load.ToString("0.00").PadRight(5) + "\ntranswhine_direction: " + trans_dir + "\n" + ((sound == TransmissionSound.INPUT_WHINE) ? "transwhine_in_RPM" : "transwhine_out_RPM") + ": " + trans_rpm.ToString("0.00").PadRight(8);
+			return "transwhine_load: " + trans_load.ToString("0.00").PadRight(5) + "\ntranswhine_direction: " + trans_dir + "\n" + ((sound == TransmissionSound.IN) ? "transwhine_in_RPM" : "transwhine_out_RPM") + ": " + trans_rpm.ToString("0.00").PadRight(8);
 		}
 	}
 
@@ -111,7 +111,7 @@ public class DORNEMEXTransmissionSoundController : MonoBehaviour, IPauseListener
 				sound = sound,
 				trans_load = cp.transwhine_load,
 				trans_dir = gear,
-				trans_rpm = ((sound == TransmissionSound.INPUT_WHINE) ? cp.transwhine_in_RPM : cp.transwhine_out_RPM)
+				trans_rpm = ((sound == TransmissionSound.IN) ? cp.transwhine_in_RPM : cp.transwhine_out_RPM)
 			};
 			set_params(m_audio_events, tsp);
 		}
@@ -186,7 +186,7 @@ public class DORNEMEXTransmissionSoundController : MonoBehaviour, IPauseListener
 		dorneMexAudioEvent.Play();
 		dorneMexAudioEvent.SetParameter("transwhine_load", tsp.trans_load);
 		dorneMexAudioEvent.SetParameter("transwhine_direction", tsp.trans_dir);
-		dorneMexAudioEvent.SetParameter((tsp.sound == TransmissionSound.INPUT_WHINE) ? "transwhine_in_RPM" : "transwhine_out_RPM", tsp.trans_rpm);
+		dorneMexAudioEvent.SetParameter((tsp.sound == TransmissionSound.IN) ? "transwhine_in_RPM" : "transwhine_out_RPM", tsp.trans_rpm);
 		dorneMexAudioEvent.FlushParameters();
 	}
 }

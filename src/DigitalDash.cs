@@ -1,7 +1,4 @@
-using DataCenter;
 using UnityEngine;
-using VSAudio = DORNEMEX.AudioSystem.AudioSource;
-using MachStyle;
 
 public class DigitalDash : MonoBehaviour
 {

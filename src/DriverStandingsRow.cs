@@ -1,7 +1,6 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DORNEMEXTextures;
 
 public class DriverStandingsRow : MonoBehaviour
 {

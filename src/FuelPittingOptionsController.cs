@@ -2,7 +2,6 @@ using NHostData;
 using System;
 using TMPro;
 using UnityEngine;
-using VSAudio = DORNEMEX.AudioSystem.AudioSource;
 using PhysType;
 using UnityEngine.UI;
 using static PhysDLL;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DORNEMEX.Tweak;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
 

@@ -1,8 +1,8 @@
-using DORNEMEX.Data;
 using NextChassis;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using DORNEMEX;
 
 /// <summary>
 /// One garage panel, such as the left-front wheel or the gears. It loads the active league's

@@ -63,7 +63,9 @@ public class HeatRules : ScriptableObject
         /// </summary>
         public PhysType.HeatStageDef Export()
         {
-            return new PhysType.HeatStageDef();
+            PhysType.HeatStageDef def = new PhysType.HeatStageDef();
+            def.stage_type = (int)stage_type;
+            return def;
         }
     }
 

@@ -1,5 +1,4 @@
 using DORNEMEX;
-using DORNEMEX.Modes.Career;
 
 /// <summary>
 /// A value type, so copies are independent. A default instance has tweetId 0 and a null personaId.

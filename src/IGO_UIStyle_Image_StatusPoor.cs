@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.UI;
 using DORNEMEX.Types;
-using Core.Types;
 
 /// <summary>
 /// Adds nothing to IGO_ColorSetter, so only its type tells it apart.

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using TMPro;
 using DORNEMEX.UI;
 using DORNEMEX.Types;
-using Core.Types;
 
 /// <summary>
 /// Adds nothing to IGO_ColorSetter, so only its type tells it apart.

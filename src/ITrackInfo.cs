@@ -1,8 +1,6 @@
 using DORNEMEX;
 using DORNEMEX.GameState;
-using DORNEMEX.MGTournamentManagement;
 using DORNEMEX.TrackData;
-using DORNEMEX.WorldInfo;
 using CalmeNo;
 using System.Collections.Generic;
 using UnityEngine;

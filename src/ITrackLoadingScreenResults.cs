@@ -1,5 +1,3 @@
-using DORNEMEXGameEvent;
-using DORNEMEXGameState;
 using UnityEngine;
 using DORNEMEX;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DORNEMEX.AI;
 using DORNEMEX.UpgradeData;
 
 /// <summary>

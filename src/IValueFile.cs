@@ -1,4 +1,3 @@
-using MGFileBankStructs;
 
 #region ================ IValueFileProvider ===============
 // High level interface to hand out value data in our runtime.

@@ -64,8 +64,8 @@ public class LeagueManager : InterfaceSingleton<LeagueManager, ILeagueManager>, 
 	// Moving the Load League info warehouse routien out of Stage Loader so the code can better be shared.
 	static private IEnumerator load_warehouse(GameYearManager.GameYear y)
 	{
-		GameObject appman_go = Globals.AppManager.GetAppManagerGameObject();
-		string warehouseName = Globals.AppManager.AppRunModeIsGameProject() ? "LeagueInfoWarehouse" : "TrackProjectLeagueInfoWarehouse";
+		GameObject appman_go = DORNEMEX.Globals.AppManager.GetAppManagerGameObject();
+		string warehouseName = DORNEMEX.Globals.AppManager.AppRunModeIsGameProject() ? "LeagueInfoWarehouse" : "TrackProjectLeagueInfoWarehouse";
 		string resource_path = System.IO.Path.Combine(GameYearManager.GetYearGameDataPath(y), string.Format("DORNEMEXResources/{0}.prefab", warehouseName));
 
 		// Pulling in the present is mandatory.
@@ -213,7 +213,7 @@ public class LeagueManager : InterfaceSingleton<LeagueManager, ILeagueManager>, 
 		List<ITrackInfo> track_list = new List<ITrackInfo>();
 
 		for_all_data_stores( x => {
-			EventList el = x.eventList;
+			EventList el = ((ILeagueDataProvider)x).eventList;
 			for(int i = 0; i < el.Count; ++i) {
 				IEventInfo ei = el[i];
 				// Tracks are de-duplicated by id, and the first one seen is kept.

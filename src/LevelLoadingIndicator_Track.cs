@@ -1,4 +1,3 @@
-using DORNEMEX.NorthStar.Hud;
 using DORNEMEX.Globals;
 using DORNEMEX.GameState.TrackNetLobbyData;
 using DORNEMEX.Input;

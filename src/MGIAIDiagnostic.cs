@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DORNEMEX.Types;
 using DORNEMEX.TrackSupport;
-using PhysType = DORNEMEX.Types.PhysicsInterface.CPhysTypes;
 using DORNEMEX;
 
 /// <summary>

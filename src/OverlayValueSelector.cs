@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using DORNEMEX.UI;
 using UnityEngine.UI;
 using DORNEMEX.AudioSystem;
 using TMPro;

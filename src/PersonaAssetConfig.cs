@@ -1,4 +1,3 @@
-using DORNEMEXGameState;
 
 /// <summary>
 /// Asset names a persona needs in one league, resolved from the named bundle.

@@ -57,7 +57,7 @@ public static class PersonaUtil
 	static public List<IPersona> FilterLockedPersonas(IPersonaList src)
 	{
 		var ret = new List<IPersona>(src.Count);
-		foreach (var s in src)
+		foreach (IPersona s in src)
 		{
 			if (PersonaIsUnlocked(s))
 			{

@@ -10,7 +10,7 @@ public class PhysicsPrefabChassisData
     public ChassisIdAsset chassis_id;
     public Transform car_shell_for_track_projects;
     public Transform car_collision_assembly;
-    public DORNEMEX.GfxWheelBehaviour car_wheel_for_track_projects;
+    public GfxWheelBehaviour car_wheel_for_track_projects;
 }
 
 /// <summary>

@@ -3,7 +3,6 @@ using UnityEngine;
 using Overlay;
 
 using DORNEMEX;
-using DORNEMEX.CarAppearanceAPI;
 using DORNEMEX.GameState;
 
 public class SeasonStandingsHelper

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using DORNEMEX;
-using DORNEMEX.Marketplace;
 using DORNEMEX.UI;
 
 using DORNEMEX.UI.MachUI;

@@ -1,14 +1,6 @@
 using UnityEngine;
-using DORNEMEX.Loc;
-using DORNEMEX.Tweak;
 using UnityEngine.Events;
-using DORNEMEX.Fentavex02;
 using DORNEMEX.Types;
-using DORNEMEX.Core.Audio;
-using DORNEMEX.Core.Math;
-using DORNEMEX.Graphics;
-using DORNEMEX.Game.Leaderboard;
-using DORNEMEX.Core;
 
 /// <summary>
 /// A value type, so a changed copy does not update the one it was copied from.

@@ -3,7 +3,6 @@ using System.Collections;
 using DORNEMEX;
 using DORNEMEX.Types;
 using DORNEMEX.Utility.AssetBundles;
-using DORNEMEX.Core.UI;
 using DORNEMEX.Utility.Coroutines;
 
 /// <summary>

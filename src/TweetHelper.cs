@@ -1,6 +1,5 @@
 using UnityEngine;
 using DORNEMEX;
-using DORNEMEX.Modes.Career;
 
 public class TweetHelper
 {

@@ -71,7 +71,7 @@ public static class TweetUIScreenRunner
                     // HACK - set dev mode outside release builds to allow skip in movie
                     bool movieIsDevMode = !Policy.IsReleaseBuild();
                     // Release builds pass no playback flags.
-                    yield return BaseSingleton<MoviePlayer>.Instance.PlayFullscreenMovie(videoPath, movieIsDevMode ? MoviePlayer.PlaybackFlags.DevMode : 0);
+                    yield return BaseSingleton<MoviePlayer>.Instance.PlayFullscreenMovie(videoPath, movieIsDevMode ? MoviePlayer.PlaybackFlags.ALLOW_SKIP : 0);
                 }
             }
         }

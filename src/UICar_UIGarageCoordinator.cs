@@ -5,7 +5,6 @@ using UnityEngine.EventSystems;
 using DORNEMEX;
 using DORNEMEX.UI;
 using DORNEMEX.UI.Screens;
-using DORNEMEX.UI.Screens.Widgets;
 
 /// <summary>
 /// Owns at most one active ModeHandler. Switching always leaves the current mode before entering

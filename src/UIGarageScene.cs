@@ -4,7 +4,6 @@ using DORNEMEX.Types;
 using RaceCameras;
 using System.Collections;
 using UnityEngine;
-using static ChassisLibrary;
 
 /// <summary>
 /// Switches the garage's light sets, camera rigs and animators, and takes snapshots through

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using static ChassisLibrary;
 
 /// <summary>
 /// At start, adds a hidden mask that fills this panel, holding a tiled grunge image placed at a

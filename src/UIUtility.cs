@@ -1,6 +1,4 @@
 using UnityEngine;
-using DORNEMEXRenderPipeline.Scene;
-using DORNEMEXRenderPipeline.Bundles;
 using UnityEngine.SceneManagement;
 using DORNEMEX.Types;
 

@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using DORNEMEX.Types;
-using Core.Types;
 using DORNEMEX;
 using DORNEMEX.UI;
-using DORNEMEX.Replay;
 
 public class VS321Go : MonoBehaviour
 {

@@ -6,10 +6,7 @@ using Overlay;
 using PhysType;
 using DORNEMEX;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.CareerMenu;
 using DORNEMEX.GameState;
-using SampleClassLibrary;
-using Hat;
 
 /// <summary>
 /// Per-viewport in-race panel. Every frame it reads the focus car's component status and writes

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 
 /// <summary>
 /// Options menu for driving aids: a preset selector plus one 0–100% selector per aid, editable only

@@ -4,7 +4,6 @@ using DORNEMEX;
 using DORNEMEX.GameState;
 using DORNEMEX.Utility;
 using DORNEMEX.Types;
-using DORNEMEX.Audio;
 using UnityEngine.UI;
 using UnityEngine;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using DORNEMEXOptions;
 using UnityEngine.UI;
-using MGC;
 
 
 /// <summary>

@@ -1,6 +1,7 @@
 using DORNEMEX.Types;
 using UnityEngine;
 using UnityEngine.UI;
+using DORNEMEX;
 
 [RequireComponent(typeof(Graphic))]
 public class VSSeriesColor : MonoBehaviour

@@ -1,6 +1,7 @@
 using DORNEMEX.Types;
 using UnityEngine;
 using UnityEngine.UI;
+using DORNEMEX;
 
 [RequireComponent(typeof(Image))]
 public class VSSeriesLogoImage : MonoBehaviour

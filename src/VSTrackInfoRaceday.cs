@@ -1,4 +1,3 @@
-using DORNEMEXOptions;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

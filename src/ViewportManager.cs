@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using DORNEMEX;
-using DORNEMEX.AudioManager;
 using DORNEMEX.CarManager;
 using DORNEMEX.GameState;
-using DORNEMEX.ReplayUI;
 using DORNEMEX.Types;
 using CalmeNo;
-using DORNEMEXSim;
 using PhysType;
 using RaceCameras;
 using TerrainPackager;
@@ -448,14 +445,14 @@ public class ViewportManager
 
 	/// <summary>
 	/// Uses set_camera_type directly, so restoring does not rewrite the saved preference.
-	/// ReturnToNormal does nothing during replay playback.
+	/// ReturnToPlayerCamera does nothing during replay playback.
 	/// </summary>
 	public void UnforceCamera(int viewport, DORNEMEXGameMaster.UnforceType t)
 	{
 		var view = m_viewports[viewport];
 		view.is_camera_forced = false;
 
-		if (t == DORNEMEXGameMaster.UnforceType.ReturnToNormal)
+		if (t == DORNEMEXGameMaster.UnforceType.ReturnToPlayerCamera)
 		{
             if (!DORNEMEXReplayController.GetGlobal().IsPlaybackMode())
                 set_camera_type(viewport, view.user_preferred_racing_camera_type);

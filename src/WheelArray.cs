@@ -1,9 +1,5 @@
 using System;
-using DORNEMEX.Loc;
 using DORNEMEX.Types;
-using DORNEMEX.Tweak;
-using DORNEMEX.Audio;
-using DORNEMEX.DetailTuner;
 using DORNEMEX.TrackSupport;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using InfoCarScreen;
 using DORNEMEX.CarManager;
 
 namespace DORNEMEX

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using DORNEMEX.Types;
 using DORNEMEX.Utility.AssetBundles;
 
 namespace DORNEMEX
@@ -7,45 +8,41 @@ namespace DORNEMEX
     /// <summary>
     /// The loaded car looks, and which looks each persona may drive. Looks are loaded through
     /// CarAppearanceLoader and kept until unloaded; the persona map comes from the same bundle as
-    /// the loader's master list.
+    /// the loader's master list. SetupManager loads the master list and the map.
     /// </summary>
-    public static class CarAppearanceManager
+    public class CarAppearanceManager : Singleton<CarAppearanceManager>
     {
         private const string UNLOCK_CATEGORY = "CarAppearance";
         private const string MAP_BUNDLE_NAME = "CarAppearances/MasterCarAppearanceList.rab";
         private const string MAP_ASSET_NAME = "MasterCarAppearanceMap.asset";
 
-        private static CarAppearanceLoader s_loader;
-        private static bool s_is_setup;
-        private static MasterCarAppearanceMap s_map;
-        private static Dictionary<CarAppearanceId, ICarAppearance> s_loaded = new Dictionary<CarAppearanceId, ICarAppearance>();
-        private static HashSet<CarAppearanceId> s_invalid = new HashSet<CarAppearanceId>();
+        private CarAppearanceLoader m_loader = new CarAppearanceLoader();
+        private MasterCarAppearanceMap m_map;
+        private Dictionary<CarAppearanceId, ICarAppearance> m_loaded = new Dictionary<CarAppearanceId, ICarAppearance>();
+        private HashSet<CarAppearanceId> m_invalid = new HashSet<CarAppearanceId>();
+
+        private static CarAppearanceLoader s_loader { get { return Instance.m_loader; } }
+        private static MasterCarAppearanceMap s_map { get { return Instance.m_map; } }
+        private static Dictionary<CarAppearanceId, ICarAppearance> s_loaded { get { return Instance.m_loaded; } }
+        private static HashSet<CarAppearanceId> s_invalid { get { return Instance.m_invalid; } }
 
         /// <summary>
-        /// Loads the master list and the persona map; does nothing once done.
+        /// Loads the master list and the persona map.
         /// </summary>
-        public static IEnumerator Setup()
+        public IEnumerator SetupManager()
         {
-            if (s_is_setup)
-            {
-                yield break;
-            }
-            s_is_setup = true;
-
-            s_loader = new CarAppearanceLoader();
-            yield return s_loader.SetupLoader();
+            yield return m_loader.SetupLoader();
 
             yield return AssetBundleManager.LoadBundleAsync(MAP_BUNDLE_NAME);
             var abr = AssetBundleManager.GetAssetFromBundleAsync<MasterCarAppearanceMap>(MAP_BUNDLE_NAME, MAP_ASSET_NAME);
             yield return abr;
-            s_map = abr != null ? abr.asset as MasterCarAppearanceMap : null;
+            m_map = abr != null ? abr.asset as MasterCarAppearanceMap : null;
             AssetBundleManager.UnloadBundle(MAP_BUNDLE_NAME);
         }
 
         #region loaded looks
         public static IEnumerator LoadCarAppearance(CarAppearanceId id, CarAppearanceLoader.PitCrewLoadOptions load_pit_crew_assets)
         {
-            yield return Setup();
             if (GetCarAppearanceCachedState(id) == CarAppearanceCachedState.Valid)
             {
                 yield break;

@@ -6,6 +6,8 @@ namespace DORNEMEX
     public enum CompanyManagerType
     {
         BUSINESS,
-        FACILITY
+        FACILITY,
+        SPONSORSHIP,
+        TECHNICAL
     }
 }

@@ -20,7 +20,7 @@ public class DORNEMEXColorPickerColor : IMGIColor
     /// Newtonsoft.Json uses this constructor when deserialising.
     /// </summary>
     [JsonConstructor]
-    public DORNEMEXColorPickerColor(int color_array_idx, int color_shading_idx, PaletteType palette_type, bool is_rainbow_color)
+    public DORNEMEXColorPickerColor(int color_array_idx, int color_shading_idx, PaletteType palette_type, bool is_rainbow_color = false)
     {
         color_idx = color_array_idx;
         shading_idx = color_shading_idx;

@@ -1,5 +1,4 @@
 using DORNEMEX.CharacterManager;
-using DORNEMEX.UpgradesInfo.Parts;
 using DORNEMEX.Utility;
 using DORNEMEX.Types;
 using System;

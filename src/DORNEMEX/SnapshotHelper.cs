@@ -3,6 +3,7 @@ using DORNEMEX;
 using DORNEMEX.GameState;
 using DORNEMEX.UI;
 using DORNEMEX.UI.TextureBuilder;
+using DORNEMEX.Types;
 using DORNEMEX.Utility.Coroutines;
 using UnityEngine;
 using UnityEngine.Rendering;

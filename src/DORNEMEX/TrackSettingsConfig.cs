@@ -264,6 +264,7 @@ namespace DORNEMEX
 			EXPERT,
 			LEGEND,
 			CUSTOM,
+			INVALID,
 			MAX_TROPHY_CATEGORY = LEGEND
 		}
 

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static NextChassis.NSExport;
 using CalmeNo;
 
 namespace NextChassis

@@ -1,7 +1,7 @@
 using UnityEngine;
 using NSMath;
 using NSHandling;
-using NSExport;
+using static NextChassis.NSExport;
 
 namespace NextChassis
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using NSHandling;
 using NSMath;
-using NSExport;
+using static NextChassis.NSExport;
 
 namespace NextChassis
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using NSMath;
-using NSExport;
+using static NextChassis.NSExport;
 
 namespace NextChassis
 {

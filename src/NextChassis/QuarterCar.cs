@@ -1,5 +1,5 @@
 using UnityEngine;
-using NSExport;
+using static NextChassis.NSExport;
 using NSMath;
 
 namespace NextChassis

@@ -155,7 +155,7 @@ namespace Overlay
         bool is_actually_time_to_show_the_lap()
         {
             DORNEMEXGameMaster gm = DORNEMEXGameMaster.GetGlobal();
-            CarPhysStats cp = gm.GetFocusCarStats(m_controlling_player_idx);
+            PhysType.LCarStats cp = gm.GetFocusCarStats(m_controlling_player_idx);
             VSCurrentLapPanel.CurrentLapInfo clap = VSCurrentLapPanel.CalculateCurrentLapInfo(gm, cp.cur_lap);
             return clap.cur_lap > 0;
         }

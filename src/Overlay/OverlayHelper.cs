@@ -10,7 +10,6 @@ using DORNEMEXRaceView;
 using DORNEMEXRaceView.GameView.TimeOfDayControl;
 using DORNEMEX.AudioSystem;
 using RaceCameras;
-using Visual.TrackMap;
 
 // helper routines for subtasks related to UI overlays
 

@@ -77,7 +77,7 @@ namespace Overlay
         IVisualLibrary m_vl;
         IOverlayLibrary m_lib;
         PhysType.RaceMode m_rm;
-        DORNEMEX.LapCounter m_lc;
+        LapCounter m_lc;
         DORNEMEX.RaceDayAnimations m_rd_anim;
         /// <summary>
         /// Shared by all instances. RacedayIsActive is true while either flag is set.

@@ -166,9 +166,16 @@ namespace PhysType
         public float da_wall_avoidance_f;
     }
 
+    /// <summary>
+    /// One car of the field as the simulation is to build it.
+    /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public class CarPhobConstructionData
     {
+        public int car_idx;
+        public CarType car_type;
+        public bool is_player;
+        public int player_idx;
     }
 
     /// <summary>

@@ -1,6 +1,6 @@
 namespace PhysicsConfig
 {
-    using RaceTrackData;
+    using static RaceTrackData;
 
     /// <summary>
     /// Runtime game settings built only by Make, from track data, filth and cosmetic-roll settings,

@@ -8,7 +8,7 @@ using DORNEMEX.Globals;
 
 using UnityEngine;
 
-using Mixer = DORNEMEX.GameState.Settings.MixerMap;
+using Mixer = DORNEMEX.AudioSystem.Mixer;
 using SerializableTypes = DORNEMEX.AudioSystem.SerializableTypes;
 
 namespace DORNEMEX.AudioSystem

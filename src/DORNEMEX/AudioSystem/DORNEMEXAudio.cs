@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using DORNEMEX.AudioSystem.SerializableTypes;
 using DORNEMEX.Types;
-using DORNEMEX.Api.Model.Types;
 using DORNEMEX.Globals;
 using FMODUnity;
 using Application = UnityEngine.Application;
@@ -26,7 +25,7 @@ namespace DORNEMEX.AudioSystem
         [Header("Mixers")]
         [SerializeField]
         [NamedArray(typeof(Mixer))]
-        private MixerInfo[] Mixers = new MixerInfo[ (int)Mixer.COUNT ];
+        private MixerInfo[] Mixers = new MixerInfo[ (int)Mixer.MAX ];
         [SerializeField]
         [NamedArray(typeof(UILoop))]
         private FMOD_EventWrapper[] UILoops = new FMOD_EventWrapper[ (int)UILoop.COUNT ];
@@ -188,7 +187,7 @@ namespace DORNEMEX.AudioSystem
             // Setup mixers
             var bus_map = new LiteDictionary<Mixer, string>();
             var vol_list = new List<DORNEMEXMixerManager.VolumeInfo>();
-		    // OnValidate keeps Mixers at Mixer.COUNT entries, so index i is the mixer (Mixer)i.
+		    // OnValidate keeps Mixers at Mixer.MAX entries, so index i is the mixer (Mixer)i.
 		    for ( int i = 0; i < Mixers.Length; ++i )
 		    {
 			    bus_map.Add( (Mixer)i, Mixers[ i ].FMOD_Bus );
@@ -274,8 +273,8 @@ namespace DORNEMEX.AudioSystem
         {
             // A wrong length replaces the array outright, which discards every configured mixer
             // entry.
-            if ( Mixers.Length != (int)Mixer.COUNT )
-                Mixers = new MixerInfo[ (int)Mixer.COUNT ];
+            if ( Mixers.Length != (int)Mixer.MAX )
+                Mixers = new MixerInfo[ (int)Mixer.MAX ];
 
             if ( !SurfaceSounds.is_valid() )
                 SurfaceSounds = new SurfaceSoundSet();

@@ -5,7 +5,7 @@ using DORNEMEX.Utility.MemCard;
 
 using UnityEngine;
 
-using Mixer = DORNEMEX.GameState.Settings.MixerMap;
+using Mixer = DORNEMEX.AudioSystem.Mixer;
 
 namespace DORNEMEX.AudioSystem
     {

@@ -295,8 +295,8 @@ namespace DORNEMEX.AudioSystem {
                 return;
             }
 
-            // SP_UNKNOWN and SP_MAX are not real phrases and have no event.
-            if ( phrase == SpotterPhraseID.SP_UNKNOWN || phrase == SpotterPhraseID.SP_MAX) {
+            // SP_NONE and SP_MAX are not real phrases and have no event.
+            if ( phrase == SpotterPhraseID.SP_NONE || phrase == SpotterPhraseID.SP_MAX) {
                 return;
             }
 

@@ -58,10 +58,21 @@ namespace DORNEMEX.AudioSystem
     CountFast = 34,
     InRaceUI = 35,
 
+    Blop = 36,
+    BlopLast = 37,
+    MENU_DOWN = 38,
+    MENU_SWITCH = 39,
+    MENU_BAD_FAIL = 40,
+    OPTIONS_MENU_SELECT = 41,
+    Scroll01 = 42,
+    ScrollBlocked = 43,
+    GoodLap = 44,
+    BadLap = 45,
+
     /// <summary>
     /// MAX is one past the last sound and can size arrays indexed by UISound. Add new sounds before
     /// it and then raise it.
     /// </summary>
-    MAX = 36
+    MAX = 46
   }
 }

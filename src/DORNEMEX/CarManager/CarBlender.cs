@@ -477,7 +477,7 @@ namespace DORNEMEX.CarManager {
                     var pblock_d = new CarPropertyBlockHandler();
                     pblock_d.renderer = mr;
                     pblock_d.pblock = new MaterialPropertyBlock();
-                    m_pbs[(int)CarLOD.SHADOW_CASTER] = pblock_d;
+                    m_pbs[(int)CarLOD.SHADOW] = pblock_d;
 
                     continue;
                 }

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using DORNEMEX.Evt.Database;
-using DORNEMEX.Evt.Types;
 using DORNEMEX.Utility;
 
 namespace DORNEMEX.CharacterManager

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.Utility;
 using DORNEMEX.Utility.Coroutines;
-using DORNEMEX.Evt.Database;
-using DORNEMEX.Evt.Types;
 
 namespace DORNEMEX.CharacterManager
 {

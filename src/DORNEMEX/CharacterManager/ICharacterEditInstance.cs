@@ -2,8 +2,6 @@ using DORNEMEX.CharacterManager;
 using DORNEMEX.Game;
 using UnityEngine;
 using DORNEMEX.CarManager;
-using DORNEMEX.AssetLookupSystem;
-using Common.Platform;
 
 namespace DORNEMEX.CharacterManager
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI = UnityEngine.UI;
 using TMPro;
 using CalmeNo;
 using DORNEMEX.Types;
@@ -7,6 +6,7 @@ using DORNEMEX.Dash;
 
 namespace DORNEMEX.Dash
 {
+using UI = UnityEngine.UI;
 	/// <summary>
 	/// Stretches this rect's width with the tachometer value, always for viewport 0.
 	/// </summary>

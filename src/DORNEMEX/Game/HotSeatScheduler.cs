@@ -56,7 +56,7 @@ namespace DORNEMEX.Game
             // reachable.
             int randomIndex = UnityEngine.Random.Range(0, arrayLastIndex + 1);
 
-            Debug.Assert(0 <= randomIndex && randomIndex <= arrayLastIndex);
+            UnityEngine.Debug.Assert(0 <= randomIndex && randomIndex <= arrayLastIndex);
 
             return hot_seat_candidates[randomIndex];
         }

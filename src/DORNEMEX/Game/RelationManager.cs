@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using DORNEMEX.Common;
 using DORNEMEX.TrackData;
 
 namespace DORNEMEX.Game

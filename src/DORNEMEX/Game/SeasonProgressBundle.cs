@@ -1,4 +1,3 @@
-using DORNEMEX.Common;
 using DORNEMEX.TrackData;
 using DORNEMEX.GameState;
 using UnityEngine.Assertions;

@@ -605,7 +605,7 @@ namespace DORNEMEX.Game
 
 			LeagueId league_id = LeagueManager.GetCurrentLeagueId();
 			
-			TrackRecord player_record = GSProxy.playerState.GetTrackRecord(league_id, track_id, no_player_records_created_behavior: TrackRecordDictionary.NoPlayerRecordsCreatedBehavior.NEVER);
+			TrackRecord player_record = GSProxy.playerState.GetTrackRecord(league_id, track_id, 0);
 
 			// Needs track_id & event_id
 			

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ADBB;
-using MachShared;
 using DORNEMEX;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
@@ -165,7 +163,7 @@ namespace DORNEMEX.Game
         }
 
         /// <summary>
-        /// COUNT and any value outside the four brands get null, so callers must handle a missing
+        /// MAX and any value outside the four brands get null, so callers must handle a missing
         /// sprite.
         /// </summary>
         public static Sprite GetBrandLogo(CarPartBrand brand)
@@ -180,7 +178,7 @@ namespace DORNEMEX.Game
                     return MachStyleSupplier.carPerformanceBrandSprite;
                 case CarPartBrand.PREMIUM:
                     return MachStyleSupplier.carPremiumBrandSprite;
-                case CarPartBrand.COUNT:
+                case CarPartBrand.MAX:
                 default:
                     return null;
             }

@@ -790,9 +790,9 @@ namespace DORNEMEX.Game
         {
             int total = 0;
 
-            // Walks the department enum from TDT_ENGINE up to but not including TDT_COUNT; wings
+            // Walks the department enum from TDT_ENGINE up to but not including TDT_MAX; wings
             // count only when the league chassis has them, and a department with no parts adds 0.
-            for (TeamDepartmentType i = TeamDepartmentType.TDT_ENGINE; i < TeamDepartmentType.TDT_COUNT; ++i)
+            for (TeamDepartmentType i = TeamDepartmentType.TDT_ENGINE; i < TeamDepartmentType.TDT_MAX; ++i)
             {
                int current_depart_value = 0;
 
@@ -820,7 +820,7 @@ namespace DORNEMEX.Game
 
             // Same department walk as above, but over parts already owned, so the total reflects
             // the best part bought for each department whether or not it is installed.
-            for (TeamDepartmentType i = TeamDepartmentType.TDT_ENGINE; i < TeamDepartmentType.TDT_COUNT; ++i)
+            for (TeamDepartmentType i = TeamDepartmentType.TDT_ENGINE; i < TeamDepartmentType.TDT_MAX; ++i)
             {
                 int current_depart_value = 0;
 

@@ -1,5 +1,3 @@
-using DORNEMEX.Core.Persistence;
-using DORNEMEX.GUControls;
 using DORNEMEX.Utility.AssetBundles;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,7 +1,4 @@
 using CareerCalendar;
-using Common;
-using Common.Fsm;
-using DORNEMEX.Common.GameData;
 using DORNEMEX.GameState;
 
 namespace DORNEMEX.GameState

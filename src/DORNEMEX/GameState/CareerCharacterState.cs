@@ -1,8 +1,6 @@
 using DORNEMEX.CharacterManager;
-using DORNEMEX.MSB.Save;
 using DORNEMEX.Types;
 using DORNEMEX.UI.TextureBuilder;
-using DORNEMEX.Utility.Debugging;
 using DORNEMEX.Utility.MemCard;
 using System;
 using System.Collections.Generic;

@@ -317,7 +317,7 @@ namespace DORNEMEX.GameState
         public HotSeatOfferType        offerType;
         public int          finishResult;
         public bool         success;
-        public System.DayOfWeek weekDay;
+        public DayOfWeek weekDay;
         public long moneyStart;
         public long moneyFinish;
         public int fanStart;

@@ -1,13 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DORNEMEX.PersonaNS;
 using DORNEMEX.Types;
-using DORNEMEX.Common.Util;
 using DORNEMEX.Game;
-using DORNEMEX.Game.Series;
-using DORNEMEX.Graphics;
-using DORNEMEX.SaveData;
 using static DORNEMEX.Util;
 using DORNEMEX.Utility;
 

@@ -1,11 +1,7 @@
 using AICar;
-using DORNEMEX.Effect;
 using DORNEMEX.Game;
-using DORNEMEX.NetworkMessages;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
-using NHost.Payloads.Info;
-using NHost.Payloads.Session;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -1858,7 +1854,7 @@ namespace DORNEMEX.GameState
 
 			// With damage turned off for the session, every department gets 1.0 whatever the
 			// report says.
-			if(damage_level == SessionDamageLevel.DAMAGE_LEVEL_0_NO_DAMAGE)
+			if(damage_level == TrackSettingsConfig.DamageSettings.NO_DAMAGE)
 			{
 				return 1.0f;
 			}
@@ -2149,7 +2145,7 @@ namespace DORNEMEX.GameState
 
 			var mod_amount = 0.0f;
 			var departmentpairs = new List<TeamDepartmentFactorPairs>( factors.GetDepartmentFactorPairs() );
-			for(TeamDepartmentType tdt = TeamDepartmentType.TDT_ENGINE; tdt < TeamDepartmentType.TDT_LENGTH; tdt++)
+			for(TeamDepartmentType tdt = TeamDepartmentType.TDT_ENGINE; tdt < TeamDepartmentType.TDT_MAX; tdt++)
 			{
 				var fpidx = departmentpairs.FindIndex( ( x ) => { return x.GetDepartmentType() == tdt; } );
 				if(fpidx >= 0)
@@ -3367,7 +3363,7 @@ namespace DORNEMEX.GameState
 			// Looks at the league's default season list, so the live schedule plays no part in the
 			// answer.
 			var default_season_info = CareerProgressUtil.GetDefaultSeasonInfo( m_league_id );
-			var schedules = default_season_info.seasonEventList;
+			var schedules = ((ISeasonSchedule)default_season_info).seasonEventList;
 			var default_schedule = schedules;
 			for(int i = 0; i < default_schedule.Count; i++)
 			{
@@ -3640,7 +3636,7 @@ namespace DORNEMEX.GameState
 				if(facility != null && facility.IsConfigured())
 				{
 					int player_bay_idx = facility.GetPlayerBayIdx();
-					for(var department_type = TeamDepartmentType.TDT_ENGINE; department_type < TeamDepartmentType.TDT_LENGTH; department_type++)
+					for(var department_type = TeamDepartmentType.TDT_ENGINE; department_type < TeamDepartmentType.TDT_MAX; department_type++)
 					{
 						bool chassis_has_wings =
 							LeagueManager.GetCurrentLeagueInfo().chassisInfo.GetCareerData().HasWing();
@@ -3736,7 +3732,7 @@ namespace DORNEMEX.GameState
 			// intro league, or can afford a new team.
 			bool can_view_league = league_is_unlocked && ((player_own_team) || (company_is_intro_league || player_has_enough_money));
 
-			post_season_status.state = can_view_league ? PostSeasonState.AVAILABLE : PostSeasonState.AVAILABLE_CANT_AFFORD;
+			post_season_status.state = can_view_league ? PostSeasonState.PSS_TEAM : PostSeasonState.PSS_COMPLETE;
 
 			return post_season_status;
 		}

@@ -254,7 +254,7 @@ namespace DORNEMEX.GameState
         /// </summary>
         public void ConnectViewModels()
         {
-            m_season_progress.BeginCaching(
+            ((ISeasonProgress)m_season_progress).BeginCaching(
                 out m_season_progress_view_model, out m_season_progress_player_view_model
                 );
         }
@@ -267,7 +267,7 @@ namespace DORNEMEX.GameState
         {
             m_season_progress_view_model = null;
             m_season_progress_player_view_model = null;
-            m_season_progress.EndCaching();
+            ((ISeasonProgress)m_season_progress).EndCaching();
         }
 
         /// <summary>

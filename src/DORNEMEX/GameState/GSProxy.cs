@@ -130,7 +130,7 @@ namespace DORNEMEX.GameState
             LeagueId league = get_current_league();
             PlayerRaceResult player_result = raceReturn.GetPlayerResult();
 
-            TrackRecord track_record = Instance.m_player_state.GetTrackRecord(league, track_id);
+            TrackRecord track_record = Instance.m_player_state.GetTrackRecord(league, track_id, 0);
             track_record.races += player_result.GetRacesIncrease();
             track_record.wins += player_result.GetWinsIncrease();
 
@@ -152,11 +152,11 @@ namespace DORNEMEX.GameState
             // Trophies...
             TrackSettings.Data track_settings_data = gameState.GetTrackSettingsData();
             // Without track settings the difficulty is INVALID. The next check expects INVALID to
-            // sort above LEVEL_5, so that case skips the per-difficulty update.
+            // sort above MAX_TROPHY_CATEGORY, so that case skips the per-difficulty update.
             TrackSettingsConfig.AIFactorType difficulty = (track_settings_data != null) ? 
                     TrackSettingsConfig.GetTrophyDifficultyLevel(track_settings_data.aiFactor, track_settings_data.custom_ai) : 
                     TrackSettingsConfig.AIFactorType.INVALID;
-            if (difficulty <= TrackSettingsConfig.AIFactorType.LEVEL_5)
+            if (difficulty <= TrackSettingsConfig.AIFactorType.MAX_TROPHY_CATEGORY)
             {
                 // The difficulty value is used directly as the per_difficulty index, so only
                 // values up to LEVEL_5 may reach here.
@@ -294,7 +294,7 @@ namespace DORNEMEX.GameState
             LeagueId level = get_current_league();
             // Stores the Clone() result rather than the live record, which UpdateRaceCompleteData
             // changes in place.
-            Instance.m_track_record_cache = Instance.m_player_state.GetTrackRecord(level, track_id).Clone();
+            Instance.m_track_record_cache = Instance.m_player_state.GetTrackRecord(level, track_id, 0).Clone();
         }
 
 

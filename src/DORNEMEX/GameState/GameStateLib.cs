@@ -7,7 +7,6 @@ using DORNEMEX.Game;
 using DORNEMEX.Utility;
 using DORNEMEX.Types;
 using UnityEngine;
-using UnityEngine.Internal;
 
 namespace DORNEMEX.GameState {
 	#region Teams
@@ -284,11 +283,11 @@ namespace DORNEMEX.GameState {
 
 		public LeagueId GetLeague() { return m_league; }
 		public int GetRaceWinnings() { return m_category_balances[(int)TransactionCategory.RACE_WINNINGS]; }
-		public int GetSponsorPayouts() { return m_category_balances[(int)TransactionCategory.SPONSOR_PAYOUTS]; }
-		public int GetMerchandising() { return m_category_balances[(int)TransactionCategory.MERCHANDISING]; }
-		public int GetTeamCost() { return m_category_balances[(int)TransactionCategory.TEAM_COST]; }
-		public int GetPartsCost() { return m_category_balances[(int)TransactionCategory.PARTS_COST]; }
-		public int GetRepairCosts() { return m_category_balances[(int)TransactionCategory.REPAIR_COSTS]; }
+		public int GetSponsorPayouts() { return m_category_balances[(int)TransactionCategory.SPONSORS]; }
+		public int GetMerchandising() { return m_category_balances[(int)TransactionCategory.MERCH]; }
+		public int GetTeamCost() { return m_category_balances[(int)TransactionCategory.TEAM_COSTS]; }
+		public int GetPartsCost() { return m_category_balances[(int)TransactionCategory.PARTS]; }
+		public int GetRepairCosts() { return m_category_balances[(int)TransactionCategory.REPAIR]; }
 	}
 	/// <summary>
 	/// Game State for Multiplayer Games
@@ -591,9 +590,9 @@ namespace DORNEMEX.GameState {
 			return result;
 		}
 		public TrackRecord() {
-			// Builds one entry per RaceDifficultyLevel below MAX, so (int)difficulty indexes this
+			// Builds one entry per trophy difficulty level, so (int)difficulty indexes this
 			// array directly.
-			per_difficulty = new PerDifficultyData[(int)RaceDifficultyLevel.MAX];
+			per_difficulty = new PerDifficultyData[(int)TrackSettingsConfig.AIFactorType.MAX_TROPHY_CATEGORY + 1];
 			for (int i = 0; i < per_difficulty.Length; ++i)
 				per_difficulty[i] = new PerDifficultyData();
 		}

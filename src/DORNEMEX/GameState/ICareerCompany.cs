@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using CareerCalendar;
-using Common;
-using Common.Fsm;
 using DORNEMEX.Game;
-using DORNEMEX.GameState.Messages;
 using UnityEngine;
 
 namespace DORNEMEX.GameState

@@ -1,7 +1,5 @@
 using DORNEMEX.Game;
-using DORNEMEX.Input.Recordings;
 using System.Collections.Generic;
-using DORNEMEX.Car;
 using DORNEMEX.TrackData;
 
 namespace DORNEMEX.GameState 

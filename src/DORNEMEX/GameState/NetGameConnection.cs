@@ -262,7 +262,7 @@ namespace DORNEMEX.GameState
 			{
 				return lap_override;
 			}
-			TrackSettingsConfig.MultiplayerRaceLengthInfo rle = TrackSettingsConfig.GetRaceLengthInfo(rl);
+			TrackSettingsConfig.RaceLengthInfo rle = TrackSettingsConfig.GetRaceLengthInfo(rl);
 			return rle.GetLapCountForEvent(ei).GetMainEventLaps();
 		}
 

@@ -6,7 +6,6 @@ using System;
 using WebAPI;
 
 using DORNEMEX.NG;
-using DORNEMEX.NG.Types;
 using DORNEMEX.Types;
 using DORNEMEX.Globals;
 using DORNEMEX.AudioSystem;
@@ -585,7 +584,7 @@ namespace DORNEMEX.GameState
                 if (m_cached_race_info.info.enableAI)
                 {
                     // default AI user slots derived from game specification.
-                    DORNEMEX.Evt.Types.EventInfo event_info = EventListUtil.GetEventInfo(m_cached_race_info.info.eventId);
+                    IEventInfo event_info = EventListUtil.GetEventInfo(m_cached_race_info.info.eventId);
                     user_slots = DORNEMEXOptionsHub.GetRealPackSizeForEvent(event_info, PackSizeRules.EventType.Multiplayer);
                 }
 

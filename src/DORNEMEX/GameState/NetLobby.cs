@@ -1,5 +1,4 @@
 using System.Text;
-using Puma.HashedData;
 using UnityEngine;
 
 namespace DORNEMEX.GameState

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Puma.HashedData;
 using UnityEngine;
 
 namespace DORNEMEX.GameState

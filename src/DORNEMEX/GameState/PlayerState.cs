@@ -293,7 +293,7 @@ public class PlayerState : IMemCardSavable, IPreferredDriverSaveData
 		int index = pk_defs.FindIndex(p => p.chassis == chassis);
 		if (index < 0)
 		{
-			ChassisInfo chassis_info = ChassisManager.GetChassisInfo(chassis);
+			IChassisInfo chassis_info = ChassisManager.GetChassisInfo(chassis);
 			TextureBuilder.PaintKitDefinition new_def = new TextureBuilder.PaintKitDefinition(chassis_info.GetDefaultManufacturer().id, chassis);
 			
 			pk_defs.Add(new_def);

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using DORNEMEX.AudioSystem;
-using DORNEMEX.GlobalAssets;
 using static DORNEMEX.GlobalAssets.GlobalAsset;
-using DORNEMEX.UIToolkit;
 using DORNEMEX.Utility.MemCard;
 
 using DORNEMEX.Input;
@@ -1068,8 +1066,8 @@ namespace DORNEMEX.GameState
                 dst.damage = TrackSettingsConfig.DamageSettings.NO_DAMAGE;
                 // Depends on GSProxy.IsCareerMode() at the moment of the call: 15 in career, 10
                 // elsewhere.
-                dst.raceLength = GSProxy.IsCareerMode() ? TrackSettingsConfig.RaceLengthType.LENGTH_15
-                                                          : TrackSettingsConfig.RaceLengthType.LENGTH_10;
+                dst.raceLength = GSProxy.IsCareerMode() ? TrackSettingsConfig.RaceLengthType.LENGTH_2
+                                                          : TrackSettingsConfig.RaceLengthType.LENGTH_1;
                 dst.flag = TrackSettingsConfig.FlagSettingsType.NO_FLAGS;
             }
             else if (e == Settings.Experience.Normal)

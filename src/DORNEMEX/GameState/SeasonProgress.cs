@@ -723,7 +723,7 @@ namespace DORNEMEX.GameState
                 return 0;
             }
 
-            ReadOnlyCollection<int> bracket_event_indices = m_season_info.GetEventIndicesForBracketIdx(current_bracket_index);
+            IList<int> bracket_event_indices = m_season_info.GetEventIndicesForBracketIdx(current_bracket_index);
             // GetEventIndicesForBracketIdx must return at least one index for the bracket.
             int starting_event_idx = bracket_event_indices[0];
             int final_event_idx = event_idx;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using DORNEMEX.Types;
-using DORNEMEX.Utility.SaveLoad;
 using DORNEMEX.GameData;
 using UnityObject = UnityEngine.Object;
 using DORNEMEX.Globals;

@@ -20,7 +20,8 @@ namespace DORNEMEX.GameState
 	public enum TournamentClass
 	{
 		Final_A, Final_B, Final_C, Final_D,
-		RegularSeason, _Delimiter, Invalid
+		RegularSeason, _Delimiter, Invalid,
+		Eighth = _Delimiter, Online = _Delimiter, TC_NonParticipant = _Delimiter, _LicenseEventBoundary = _Delimiter
 	}
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using DORNEMEX.RaceLogic;
 using UnityEngine;
 
 namespace DORNEMEX.GameState

@@ -68,7 +68,7 @@ namespace DORNEMEX.GameState
 
         static bool upgrade_list_contains(IUpgradeList l, Func<IUpgradeInfo, bool> f)
         {
-            foreach (var info in l)
+            foreach (IUpgradeInfo info in l)
             {
                 if (f(info))
                 {

@@ -26,8 +26,8 @@ namespace DORNEMEX.GameState
             private void initialize_data(LeagueId leagueId)
             {
                 m_league_id = leagueId;
-                // One slot per category below LAST; the category's enum value is its index here.
-                m_category_balances = new int[(int)TransactionCategory.LAST];
+                // One slot per category below MAX; the category's enum value is its index here.
+                m_category_balances = new int[(int)TransactionCategory.MAX];
                 for (int i = 0; i < m_category_balances.Length; i++)
                 {
                     m_category_balances[i] = 0;
@@ -64,7 +64,7 @@ namespace DORNEMEX.GameState
             public int GetBalance()
             {
                 int total = 0;
-                for (int i = 0; i < (int)TransactionCategory.LAST; i++)
+                for (int i = 0; i < (int)TransactionCategory.MAX; i++)
                 {
                     total += m_category_balances[i];
                 }
@@ -77,13 +77,13 @@ namespace DORNEMEX.GameState
             }
 
             /// <summary>
-            /// Only categories below LAST_EARNING count, so earning categories must come first in
+            /// Only categories below EXPENSES_START count, so earning categories must come first in
             /// the enum.
             /// </summary>
             public int GetTotalEarnings()
             {
                 int total = 0;
-                for (int i = 0; i < (int)TransactionCategory.LAST_EARNING; i++)
+                for (int i = 0; i < (int)TransactionCategory.EXPENSES_START; i++)
                 {
                     total += m_category_balances[i];
                 }

@@ -106,7 +106,6 @@ public class AppManager : LazySingleton<AppManager>
 		yield return PersonaAssetWarehouse.Setup();
 		var lm = new LeagueManager();
 		yield return lm.Init();
-		yield return CarAppearanceManager.Setup();
 		new DORNEMEX.GameState.CareerCharacterState();
 		yield return load_prefabs();
 		new MoviePlayer();

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
 using DORNEMEX.UI;
-using DORNEMEX.UI.Elements.Native;
 
 /// LoadingIndicator singleton, which is the accessor API for the loading spinning widget.
 /// Pushing loads signals loading widgets, and when the loads are removed, the active loader removes.

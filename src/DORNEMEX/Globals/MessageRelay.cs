@@ -2,7 +2,6 @@ using System;
 using DORNEMEX.Types;
 using DORNEMEX.Debug;
 using UnityEngine;
-using DORNEMEX.Unsupported;
 
 namespace DORNEMEX.Globals
 {

@@ -72,7 +72,7 @@ public class DORNEMEXInput2 : IInputSystem
 	void IInputSystem.ClearAllDeviceAssociations()
 	{
 		for (int player_idx = 0; player_idx < m_player_controls.Length; player_idx++) {
-			m_player_controls[player_idx].ClearAssociatedDevices(false);
+			((IPlayerControls)m_player_controls[player_idx]).ClearAssociatedDevices(false);
 		}
 	}
 
@@ -125,7 +125,7 @@ public class DORNEMEXInput2 : IInputSystem
 	void deregister_device(IMGIInputDevice d)
 	{
 		for (int i = 0; i < m_player_controls.Length; i++) {
-			if (m_player_controls[i].HasAssociatedDevice(d)) {
+			if (((IPlayerControls)m_player_controls[i]).HasAssociatedDevice(d)) {
 				m_player_controls[i].DeassociateDevice(d);
 			}
 		}
@@ -152,7 +152,7 @@ public class DORNEMEXInput2 : IInputSystem
 	bool IInputSystem.AnyPlayerOwnsDevice(IMGIInputDevice d)
 	{
 		for (int i = 0; i < m_player_controls.Length; i++) {
-			if (m_player_controls[i].HasAssociatedDevice(d)) {
+			if (((IPlayerControls)m_player_controls[i]).HasAssociatedDevice(d)) {
 				return true;
 			}
 		}
@@ -163,7 +163,7 @@ public class DORNEMEXInput2 : IInputSystem
 	void IInputSystem.ClearDeviceAssociations(IMGIInputDevice d)
 	{
 		for (int i = 0; i < m_player_controls.Length; i++) {
-			if (m_player_controls[i].HasAssociatedDevice(d)) {
+			if (((IPlayerControls)m_player_controls[i]).HasAssociatedDevice(d)) {
 				m_player_controls[i].DeassociateDevice(d);
 			}
 		}

@@ -1061,8 +1061,8 @@ namespace DORNEMEX.Input
         // Used to poll input for every input buffer during the render tick.
         const float INVALID_REPEAT = -9999f;
 
-        bool[] m_button_hit = new bool[(int)GameDigitalControlType.NUM_TYPES];
-        float[] m_repeat_times = new float[(int)GameDigitalControlType.NUM_TYPES];
+        bool[] m_button_hit = new bool[(int)GameDigitalControlType.MAX];
+        float[] m_repeat_times = new float[(int)GameDigitalControlType.MAX];
 
         Controls curControls;
         Controls lastControls;
@@ -1120,7 +1120,7 @@ namespace DORNEMEX.Input
             // This is weird, but we need to store at the actual end of the tick.
 
             for (GameDigitalControlType i = GameDigitalControlType.UI_UP;
-                i < GameDigitalControlType.NUM_TYPES; i += 1)
+                i < GameDigitalControlType.MAX; i += 1)
             {
                 // A hit is a rising edge measured against lastUIControls, not lastControls.
                 // lastUIControls is refreshed only at the end of this method. If UpdateState runs
@@ -1135,7 +1135,7 @@ namespace DORNEMEX.Input
             float cur_time = Time.realtimeSinceStartup;
 
             for (GameDigitalControlType i = GameDigitalControlType.UI_UP;
-                    i < GameDigitalControlType.NUM_TYPES; i += 1)
+                    i < GameDigitalControlType.MAX; i += 1)
             {
                 if (is_control_repeatable(i))
                 {
@@ -1181,7 +1181,7 @@ namespace DORNEMEX.Input
             m_gamepad_maps = new PlayerControls.GamepadMap[GAMEPAD_MAP_COUNT];
             // Entries not set here stay INVALID. Map 1 below differs only in mirror, view and
             // shifting, and moves the shifts onto the bumpers.
-            PlayerControls.GamepadMap gm = new PlayerControls.GamepadMap((int)GameDigitalControlType.NUM_TYPES);
+            PlayerControls.GamepadMap gm = new PlayerControls.GamepadMap((int)GameDigitalControlType.MAX);
             gm[GameDigitalControlType.UI_DIGITAL_UP] = ControllerDigitalControlType.DPAD_UP;
             gm[GameDigitalControlType.UI_DIGITAL_DOWN] = ControllerDigitalControlType.DPAD_DOWN;
             gm[GameDigitalControlType.UI_DIGITAL_LEFT] = ControllerDigitalControlType.DPAD_LEFT;
@@ -1221,7 +1221,7 @@ namespace DORNEMEX.Input
 
             m_gamepad_maps[0] = gm;
 
-            gm = new PlayerControls.GamepadMap((int)GameDigitalControlType.NUM_TYPES);
+            gm = new PlayerControls.GamepadMap((int)GameDigitalControlType.MAX);
             gm[GameDigitalControlType.UI_DIGITAL_UP] = ControllerDigitalControlType.DPAD_UP;
             gm[GameDigitalControlType.UI_DIGITAL_DOWN] = ControllerDigitalControlType.DPAD_DOWN;
             gm[GameDigitalControlType.UI_DIGITAL_LEFT] = ControllerDigitalControlType.DPAD_LEFT;
@@ -1392,7 +1392,7 @@ namespace DORNEMEX.Input
         void IPlayerControls.ClearButtonHits()
         {
             for (GameDigitalControlType i = GameDigitalControlType.UI_UP;
-                        i < GameDigitalControlType.NUM_TYPES; i += 1)
+                        i < GameDigitalControlType.MAX; i += 1)
             {
                 // Forcing every button to "held" in lastUIControls means a button still down gives
                 // no edge hit at the next StorePrevState; it has to be released and pressed again.

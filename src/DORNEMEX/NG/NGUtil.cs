@@ -3,7 +3,6 @@ using System.Globalization;
 using Object = System.Object;
 using WebAPI;
 using WebAPI.Responses;
-using DORNEMEXRuntimeProtocol;
 using DORNEMEX.Debug;
 using DORNEMEX.GameState;
 using DORNEMEX.Input;

@@ -183,7 +183,7 @@ namespace DORNEMEX.NG
                 // A fixed local port. Headless test builds replace it with 0.
                 uint local_user_port = 34825u;
 
-                CommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
+                IPlatformCommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
                 if (cl.IsHeadlessMultiplayerTestBuild())
                 {
                     // IF this is a headless test client, tell the OS to assign us an ephemeral port.
@@ -225,7 +225,7 @@ namespace DORNEMEX.NG
         /* Determines whether or not to use LAN discovery mode. LAN discovery mode ignores any production web service. */
         static bool should_use_lan_discovery()
         {
-            CommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
+            IPlatformCommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
             return cl.IsLANServiceDiscoveryEnabled();
         }
 
@@ -431,7 +431,7 @@ namespace DORNEMEX.NG
         {
             string session_type = is_kiosk_mode ? KIOSK_LOBBY_BROWSE_KEY : LOBBY_BROWSE_KEY;
 
-            CommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
+            IPlatformCommandLineParams cl = PlatformProxy.platformFeatures.GetCommandLineParams();
             // The command line can override the kiosk or public choice to list every session.
             if (cl.CanBrowseAllMultiplayerGameSessions())
             {

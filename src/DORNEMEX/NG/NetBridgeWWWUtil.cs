@@ -6,7 +6,6 @@ using WebAPI;
 using System.Linq; // I apologize
 using DORNEMEX.Debug;
 using DORNEMEX.GameState;
-using DORNEMEX.Types.FSM;
 using UnityEngine;
 using WebAPI.Responses;
 using PhysType;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using Overlay;
-using DORNEMEX.Core.InfoTweak;
 
 namespace DORNEMEX.ResultsDisplay
 {

@@ -102,7 +102,7 @@ namespace DORNEMEX.UI
                                 case START_STATE.CHARACTER_CREATOR:
                                 {
                                     yield return BaseSingleton<MoviePlayer>.Instance.PlayFullscreenMovie("Career/CareerMode_Intro",
-                                        video_is_skippable ? MoviePlayer.PlaybackFlags.SKIPPABLE : default(MoviePlayer.PlaybackFlags));
+                                        video_is_skippable ? MoviePlayer.PlaybackFlags.ALLOW_SKIP : default(MoviePlayer.PlaybackFlags));
                                     Common_CharacterCreatorHandler intro_creator_handler = new Common_CharacterCreatorHandler(true, true);
                                     yield return MachUIWindowManager.DoScreen(intro_creator_handler, null);
                                     start_state = START_STATE.LOGO_SELECTION;

@@ -209,13 +209,13 @@ public class ChallengeRunner : AModeRunner
 						switch (finishPosThreshold)
 						{
 							case 10:
-								sp.phraseOverride = SpotterPhraseOverride.RACE_WIN_PHRASE_DUP_4_PROPOSITION;
+								sp.phraseOverride = SpotterPhraseOverride.CH_TOP10;
 								break;
 							case 5:
-								sp.phraseOverride = SpotterPhraseOverride.RACE_WIN_PHRASE_DUP_3_PROPOSITION;
+								sp.phraseOverride = SpotterPhraseOverride.CH_TOP5;
 								break;
 							case 1:
-								sp.phraseOverride = SpotterPhraseOverride.RACE_WIN_PHRASE_DUP_2_PROPOSITION;
+								sp.phraseOverride = SpotterPhraseOverride.CH_WIN;
 								break;
 							default:
 								sp.phraseOverride = SpotterPhraseOverride.NONE;

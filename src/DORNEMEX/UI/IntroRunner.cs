@@ -1,15 +1,12 @@
 using System.Collections;
 
-using DORNEMEX.Core.Err;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.MachUI.Animations;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.Screens.Intro_Welcome;
 using DORNEMEX.UI.Screens.Intro_InputSelection;
 using DORNEMEX.UI.Screens.Options_AdjustSettings;
 using DORNEMEX.UI.Screens.Intro_DifficultySelection;
 using DORNEMEX.UI.Screens.Intro_WinJingle;
-using DORNEMEX.UI.Screens.Options_Home;
 using DORNEMEX.UI.Screens.Options_TabRoot;
 using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Utility.MemCard;

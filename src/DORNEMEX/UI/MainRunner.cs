@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX.Globals;
-using DORNEMEX.UI.CrossMedia;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Common_Title;
 using DORNEMEX.UI.Screens.Common_GridMainMenu;
@@ -14,7 +13,6 @@ using DORNEMEX.AudioSystem;
 using DORNEMEX.GameState;
 using DORNEMEX.CarManager;
 using DORNEMEX.Types;
-using LinqTools;
 
 using DORNEMEX.UI.TextureBuilder;
 
@@ -733,11 +731,11 @@ namespace DORNEMEX.UI
         {
             // The paint kit is enabled in outfit mode just long enough to load the saved outfit,
             // and then disabled again.
-            var pkb = BaseMonoSingleton<TextureBuilder, TextureBuilder>.Instance;
+            var pkb = BaseMonoSingleton<TextureBuilder.TextureBuilder, TextureBuilder.TextureBuilder>.Instance;
 
-            yield return pkb.EnablePaintKit (null,null, TextureBuilder.PaintkitMode.OutfitBuilder);
+            yield return pkb.EnablePaintKit (null,null, TextureBuilder.TextureBuilder.PaintkitMode.OutfitBuilder);
             
-            yield return pkb.LoadSavedOutfit (TextureBuilder.PaintkitMode.OutfitBuilder);
+            yield return pkb.LoadSavedOutfit (TextureBuilder.TextureBuilder.PaintkitMode.OutfitBuilder);
 
             yield return pkb.DisablePaintKit();
 

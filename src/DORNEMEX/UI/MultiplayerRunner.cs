@@ -385,7 +385,7 @@ namespace DORNEMEX.UI {
                             if (nlm.CacheRaceInfo()) {
                                 IEventInfo event_info = EventListUtil.GetEventInfo(nlm.GetCachedGameInfo().eventId);
                                 yield return UIRaceEntryPoint.DoRace( race_handler, event_info );
-                                yield return Coroutines.DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start( "MP:record_race_results", record_race_results( race_handler.results ) );
+                                yield return DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start( "MP:record_race_results", record_race_results( race_handler.results ) );
                             }
                             nlm.ClearRaceInfoCache();
 

@@ -6,23 +6,17 @@ using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Utility.Coroutines;
 using DORNEMEX.Input;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.Debugging;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Attach;
-using DORNEMEX.Error;
 using DORNEMEX.Types;
 using DORNEMEX.CarManager;
-using DORNEMEX.Profiler;
 using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX.Utility;
 using DORNEMEX.Utility.AssetBundles;
 using DORNEMEX.TrackSupport;
-using DORNEMEX.Database;
 using Overlay;
-using DORNEMEX.Analytics;
-using DORNEMEX.Utility.Platform;
 using TMPro;
 
 namespace DORNEMEX.UI
@@ -799,7 +793,7 @@ namespace DORNEMEX.UI
       {
         List<IAnimatableSequenceBlock> blocks = new List<IAnimatableSequenceBlock>();
         DORNEMEXAnimator new_item = new DORNEMEXAnimator(m_header_animators[i], (i == m_small_header_idx) ? "OldCategoryGoesAway" : "NewCategoryGoesAway");
-        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, exit_on_skip_to_end: true));
+        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, blocks_until_done: true));
         DORNEMEXAnimSequence disappearing_anims = new DORNEMEXAnimSequence(blocks, false);
         m_anim_system.PlayDecoration(disappearing_anims);
       }
@@ -842,7 +836,7 @@ namespace DORNEMEX.UI
         List<IAnimatableSequenceBlock> blocks = new List<IAnimatableSequenceBlock>();
         // Should only play the fade if its not the last one to go away
         DORNEMEXAnimator new_item = new DORNEMEXAnimator(m_header_animators[i], (i < m_small_header_idx) ? "OldCategoryGoesAway" : "NewCategoryGoesAway");
-        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, exit_on_skip_to_end: true));
+        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, blocks_until_done: true));
         DORNEMEXAnimSequence disappearing_anims = new DORNEMEXAnimSequence(blocks, false);
         m_anim_system.PlayDecoration(disappearing_anims);
       }
@@ -857,7 +851,7 @@ namespace DORNEMEX.UI
       {
         List<IAnimatableSequenceBlock> blocks = new List<IAnimatableSequenceBlock>();
         DORNEMEXAnimator new_item = new DORNEMEXAnimator(m_header_animators[i], (i < m_small_header_idx) ? "ZeroToOldCategory" : "NewCategory");
-        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, exit_on_skip_to_end: true));
+        blocks.Add(new DORNEMEXAnimSequenceAnimator(new_item, blocks_until_done: true));
         DORNEMEXAnimSequence disappearing_anims = new DORNEMEXAnimSequence(blocks, false);
         // Jumps each used slot straight to its end pose instead of animating. The sequences are
         // never handed to m_anim_system.

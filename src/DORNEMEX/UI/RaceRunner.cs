@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using DORNEMEX.Game;
 using DORNEMEX.GameState;
-using DORNEMEX.Tunings.UI;
 using DORNEMEX.Types;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.MachUI;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using DORNEMEX.GameState;
-using MGINGLayers.DotNetInterfaceWrapper;
 using DORNEMEX.Utility.Coroutines;
 using WebAPI.Responses;
 using IEnumerator = System.Collections.IEnumerator;
@@ -22,7 +21,7 @@ namespace DORNEMEX.Utility
 
         // right now, we consider any damage mode != DAMAGE_NONE to be damage on. this function might need to be tweaked to implement "damage only works when aggressiveness is on"
         public static bool IsDamageEnabled(TrackSettingsConfig.DamageSettings d)
-        { return d != TrackSettingsConfig.DamageSettings.NONE; }
+        { return d != TrackSettingsConfig.DamageSettings.NO_DAMAGE; }
 
         /// <summary>
         /// Linear search on resourceId; the first match wins and null means no set has that id.
@@ -44,7 +43,7 @@ namespace DORNEMEX.Utility
         {
             EventList el = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetLeagueDataProvider(league).eventList;
             List<IEventInfo> result = new List<IEventInfo>(el.Count);
-            foreach (var ei in el)
+            foreach (IEventInfo ei in el)
             {
                 if (!EventUtil.IsEventVisibleInEventChoosers(ei))
                     continue;

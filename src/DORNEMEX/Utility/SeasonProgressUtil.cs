@@ -172,7 +172,7 @@ namespace DORNEMEX.Utility
 		/// </summary>
 		static public ISeasonInfo GetSeasonInfoBeforeSeasonProgressCreation(SeasonId season_id)
 		{
-           foreach (var season_info in GSProxy.gameState.GetGameDataProvider().championshipSeasonList)
+           foreach (ISeasonInfo season_info in GSProxy.gameState.GetGameDataProvider().championshipSeasonList)
            {
                if (season_info.id == season_id)
 					return season_info;
@@ -186,7 +186,7 @@ namespace DORNEMEX.Utility
 		/// </summary>
 		static public List<SeasonEvent> GetSeasonScheduleBeforeSeasonProgressCreation(SeasonId season_id, ISeasonList season_list)
 		{
-            foreach (var season_info in season_list)
+            foreach (ISeasonInfo season_info in season_list)
 			{
 				if (season_info.id == season_id && season_info is ISeasonSchedule)
 					return ((ISeasonSchedule)season_info).seasonEventList;

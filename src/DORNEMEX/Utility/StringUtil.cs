@@ -123,7 +123,7 @@ namespace DORNEMEX.Utility
         /// Whole part plus the closest fraction in the table, e.g. 2.3 gives "2 3/10" and 0.5 gives
         /// "1/2". Negative values floor first, so -0.5 gives "-1 1/2".
         /// </summary>
-        public static string MakeFraction( float amount )
+        public static string MakeFraction( this float amount )
         {
             string[] fraction_strs = new string[] { "1/2", "1/3", "2/3", "1/4", "3/4", "1/5", "4/10", "3/5", "4/5", "1/8", "3/8", "5/8", "7/8", "1/10", "3/10", "7/10", "9/10" };
 
@@ -239,7 +239,7 @@ namespace DORNEMEX.Utility
             return null;
         }
 
-        public static string PluralSuffix( int n)
+        public static string PluralSuffix( this int n)
         {
             // Only exactly 1 is singular, so 0 and negatives take "s".
             return (n != 1) ? "s" : "";
@@ -250,7 +250,7 @@ namespace DORNEMEX.Utility
         /// </summary>
         /// <param name="article_object"></param>
         /// <returns></returns>
-        public static string GetIndefiniteArticle(string article_object)
+        public static string GetIndefiniteArticle(this string article_object)
         {
             // Only the first letter is checked against a, e, i, o, u. "hour" gets "a" and "user"
             // gets "an", while null or empty gets "a".

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DORNEMEX.Globals;
-using DORNEMEX.Script;
 using DORNEMEX.Types;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Utility;

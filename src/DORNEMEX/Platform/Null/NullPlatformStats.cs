@@ -2,7 +2,6 @@ using UnityEngine;
 using DORNEMEX;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.GameState;
-using DORNEMEX.SD;
 using Overlay;
 
 namespace DORNEMEX.Platform.Null

@@ -1,7 +1,5 @@
 using UnityEngine;
 using DORNEMEX.Utility.Coroutines;
-using DORNEMEX.Core.Application;
-using DORNEMEX.Core.Machine;
 using Platform = DORNEMEX.Core.Machine.GamingPlatform;
 
 /* This is a fake implementation of invites that is basically a no-op for release builds. */

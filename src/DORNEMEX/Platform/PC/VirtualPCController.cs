@@ -971,8 +971,8 @@ namespace DORNEMEX.Platform.PC
             m_active_controllers = new List<IPCController>();
             m_states = new List<NormalizedPCControllerState>();
             // Capacity is presized to one entry per virtual control.
-            m_dig_controls = new List<InputMapping<ControllerDigitalControlType>>((int)ControllerDigitalControlType.Count);
-            m_ana_controls = new List<InputMapping<ControllerAnalogControlType>>((int)ControllerAnalogControlType.Count);
+            m_dig_controls = new List<InputMapping<ControllerDigitalControlType>>((int)ControllerDigitalControlType.MAX);
+            m_ana_controls = new List<InputMapping<ControllerAnalogControlType>>((int)ControllerAnalogControlType.MAX);
         }
 
         /// <summary>
@@ -1078,9 +1078,7 @@ namespace DORNEMEX.Platform.PC
             {
                 case ControllerAnalogControlType.L_TRIGGER:
                 case ControllerAnalogControlType.R_TRIGGER:
-                case ControllerAnalogControlType.CLUTCH:
-                case ControllerAnalogControlType.BLIMP_L_TRIGGER:
-                case ControllerAnalogControlType.BLIMP_R_TRIGGER:
+                case ControllerAnalogControlType.CLUTCH_PEDAL:
                     iter = add_unidirection_analog_mapping(con);
                     break;
                 default:

@@ -1,7 +1,6 @@
 using System.Collections;
 using DORNEMEX.Platform.Null;
 using DORNEMEX.Platform.PC;
-using DORNEMEX.Wrappers;
 using UnityEngine;
 
 namespace DORNEMEX.Platform.Steam

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine.SceneManagement;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.StateMachine;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
 using DORNEMEX.Utility.Coroutines;
@@ -193,7 +192,7 @@ namespace DORNEMEX.UI.MachUI
             SetReturnValue(GetExitValue());
         }
 
-        string IMachScreenHandler.GetScreenId()
+        public string GetScreenId()
         {
             // With the default empty tab name, screen "Options" gets the id "Options.".
             return m_screen_name + "." + get_tab_name();

@@ -5,7 +5,6 @@ using DORNEMEX.Utility;
 using DORNEMEX.Utility.Coroutines;
 using System.Collections;
 using System.Collections.Generic;
-using UI.Screens;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using DORNEMEX.Common.DataContracts;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
@@ -15,8 +14,6 @@ using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens;
 using DORNEMEX.UI.Screens.CareerCompany_Managers;
 using DORNEMEX.Utility;
-using DORNEMEX.Utility.Lib;
-using MachValues = DORNEMEX.UI.MachUI.MachValues;
 
 
 namespace DORNEMEX.UI.Screens

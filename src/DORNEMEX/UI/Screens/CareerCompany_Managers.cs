@@ -7,7 +7,6 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using DORNEMEX.Common.DataContracts;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI.Elements;
@@ -18,8 +17,6 @@ using DORNEMEX.UI.Screens;
 using DORNEMEX.UI.Screens.Career_TabRoot;
 using DORNEMEX.UI.Screens.Popups.TutorialScreens;
 using DORNEMEX.Utility;
-using DORNEMEX.Utility.Lib;
-using MachValues = DORNEMEX.UI.MachUI.MachValues;
 
 namespace DORNEMEX.UI.Screens
 {

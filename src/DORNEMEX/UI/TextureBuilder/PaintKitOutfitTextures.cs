@@ -1,8 +1,5 @@
 using UnityEngine;
-using Playgroom;
 using DORNEMEX;
-using DataSystem;
-using PropertyAttributes;
 
 namespace DORNEMEX.UI.TextureBuilder {
     /// <summary>

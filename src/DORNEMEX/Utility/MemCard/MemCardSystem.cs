@@ -69,7 +69,7 @@ namespace DORNEMEX.Utility.MemCard
 			the_node.hdr.data = null;
 
 			// Add to both the AGNOSTIC & DEPENDENT blocks
-			for (GameYearDependence i = GameYearDependence.AGNOSTIC; i < GameYearDependence.NUM_DEPS; ++i)
+			for (GameYearDependence i = GameYearDependence.AGNOSTIC; i < GameYearDependence.MAX; ++i)
 			{
 				var chunk_list = get_blob_chunk_list(blob_idx, i);
 
@@ -387,7 +387,7 @@ namespace DORNEMEX.Utility.MemCard
 		{
 			for (int i = 0; i < m_blobs.Length; ++i)
 			{
-				for (GameYearDependence j = GameYearDependence.AGNOSTIC; j < GameYearDependence.NUM_DEPS; ++j)
+				for (GameYearDependence j = GameYearDependence.AGNOSTIC; j < GameYearDependence.MAX; ++j)
 				{
 					reset_save_data(i, j);
 				}
@@ -647,7 +647,7 @@ namespace DORNEMEX.Utility.MemCard
 
 			for (int blob_idx = 0; blob_idx < m_blobs.Length; ++blob_idx)
 			{
-				for (GameYearDependence gydep = GameYearDependence.AGNOSTIC; gydep < GameYearDependence.NUM_DEPS; ++gydep)
+				for (GameYearDependence gydep = GameYearDependence.AGNOSTIC; gydep < GameYearDependence.MAX; ++gydep)
 				{
 					var chunk_list = get_blob_chunk_list(blob_idx, gydep);
 
@@ -773,7 +773,7 @@ namespace DORNEMEX.Utility.MemCard
 
 			for (int blob_idx = 0; blob_idx < m_blobs.Length && !abort_load; ++blob_idx)
 			{
-				for (GameYearDependence gydep = GameYearDependence.AGNOSTIC; gydep < GameYearDependence.NUM_DEPS; ++gydep)
+				for (GameYearDependence gydep = GameYearDependence.AGNOSTIC; gydep < GameYearDependence.MAX; ++gydep)
 				{
 					string save_id = get_save_id(blob_idx, gydep);
 

@@ -77,8 +77,8 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
         [SerializeField] private MachListScrollBar m_scroll_bar = null;
         [SerializeField] protected Animator m_decrement_arrow_anim = null;
         [SerializeField] protected Animator m_increment_arrow_anim = null;
-        private ArrowAnims m_decrement_arrow = null;
-        private ArrowAnims m_increment_arrow = null;
+        private ArrowAnims m_decrement_arrow;
+        private ArrowAnims m_increment_arrow;
         private bool m_unlock_next_update = false;
         /// <summary>
         /// Set after a bonk so repeated failures stay quiet.
@@ -933,7 +933,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 
             for (int i = 0; i < display_btns.Count; i++)
             {
-                display_btns[i].SetAnimSystem(anim_system);
+                ((IMGIAnimatable)display_btns[i]).SetAnimSystem(anim_system);
             }
 
             m_data_els = data_els;

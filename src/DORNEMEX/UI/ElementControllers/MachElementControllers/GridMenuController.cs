@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.UI.ElementManager;
 using UnityEngine;
-using Core.Logging;
 using DORNEMEX.UI.Screens.Common_PaintKit;
 using DORNEMEX.UI.TextureBuilder;
 

@@ -1,4 +1,3 @@
-using GameEvents.MachEvents;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using UnityEngine;

@@ -3,9 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.Core.Leaderboard.Data;
 using DORNEMEX.Types;
-using Mach.Localization;
 
 namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 {

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.AudioSystem;
-using GameEvents.MachEvents;
 using DORNEMEX.Types;
 
 namespace DORNEMEX.UI.ElementControllers.MachElementControllers

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using DORNEMEX.Core.Enums;
 using DORNEMEX.Utility.Coroutines;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;

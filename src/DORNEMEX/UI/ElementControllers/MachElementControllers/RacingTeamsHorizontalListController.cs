@@ -1,4 +1,3 @@
-using DORNEMEX.Core.Enums;
 using DORNEMEX.UI.Elements.MachElements;
 
 namespace DORNEMEX.UI.ElementControllers.MachElementControllers

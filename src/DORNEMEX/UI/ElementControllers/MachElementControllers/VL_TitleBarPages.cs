@@ -4,24 +4,11 @@ using System.Collections.Generic;
 using Text = TMPro.TextMeshProUGUI;
 using UnityEngine;
 using UnityEngine.UI;
-using DataSystem;
-using PropertyAttributes;
 using DORNEMEX;
 using FMODUnity;
 using DORNEMEX.AudioSystem;
-using DORNEMEXRendering;
-using MGIUI;
-using static MGIUI.DORNEMEXButton;
-using UIMetrics;
-using DORNEMEX.IO;
-using DORNEMEX.WMG;
-using EventProperties;
-using DORNEMEXEvents;
 using DORNEMEX.UI;
 using DORNEMEX.UI.ElementControllers;
-using DORNEMEXAudioDefinitions;
-using DORNEMEXInput;
-using static DORNEMEXStyleSupplier;
 using Debug = UnityEngine.Debug;
 
 namespace DORNEMEX.UI.ElementControllers.MachElementControllers

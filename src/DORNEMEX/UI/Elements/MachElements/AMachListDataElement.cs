@@ -88,7 +88,7 @@ namespace DORNEMEX.UI.Elements.MachElements
             return (m_is_enabled);
         }
 
-        bool IMachMenuButtonDisplayable.IsSelectable()
+        public bool IsSelectable()
         {
             return (m_is_selectable);
         }
@@ -292,11 +292,11 @@ namespace DORNEMEX.UI.Elements.MachElements
         }
 
         /// <summary>
-        /// A fresh default TeamId is returned on each call.
+        /// Rows without a team return the none team.
         /// </summary>
         public virtual TeamId GetTeamId()
         {
-            return (new TeamId());
+            return (TeamId.NONE_TEAM_ID);
         }
 
         public virtual ISeasonProgress GetSeasonProgress()

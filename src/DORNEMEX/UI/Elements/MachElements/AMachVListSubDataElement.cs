@@ -1,6 +1,5 @@
 using System.Collections.Generic; // List
 using UnityEngine;
-using DORNEMEX.Common.Util;
 using System.Numerics;
 
 namespace DORNEMEX.UI.Elements.MachElements

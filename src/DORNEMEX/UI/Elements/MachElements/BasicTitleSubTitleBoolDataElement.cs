@@ -2,7 +2,6 @@ using System.Collections.Generic; // List
 
 using UnityEngine;
 
-using DORNEMEX.UI.State.Views;
 
 namespace DORNEMEX.UI.Elements.MachElements
 {

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using DORNEMEX.Utility;
-using DORNEMEX.Core;
 
 namespace DORNEMEX.UI.Elements.MachElements
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic; // List
 
 using UnityEngine;
+using CareerCompany_MyCars = DORNEMEX.UI.Screens.CareerCompany_MyCars;
 
 using DORNEMEX.UI.Screens;
 

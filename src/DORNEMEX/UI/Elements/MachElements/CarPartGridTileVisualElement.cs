@@ -1,5 +1,4 @@
 using DORNEMEX;
-using DORNEMEX.Career.UI.MachElements;
 using DORNEMEX.Game;
 using DORNEMEX.UI.Elements.MachElements;
 using System;

@@ -1,6 +1,5 @@
 using System.Collections.Generic; // List
 using UnityEngine;
-using DORNEMEX.Common.Event;
 using System.Runtime.Versioning;
 
 

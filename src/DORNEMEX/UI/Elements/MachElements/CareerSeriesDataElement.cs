@@ -1,5 +1,4 @@
 using System.Collections.Generic; // List
-using DORNEMEX.Common.Event;
 using UnityEngine;
 
 namespace DORNEMEX.UI.Elements.MachElements

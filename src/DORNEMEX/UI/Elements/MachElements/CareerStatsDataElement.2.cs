@@ -1,6 +1,5 @@
 using System.Collections.Generic; // List
 using UnityEngine;
-using DORNEMEX.Common.Event;
 using System.Runtime.Versioning;
 
 
@@ -9,7 +8,7 @@ namespace DORNEMEX.UI.Elements.MachElements
     /// <summary>
     /// A standings row. Its fields are public, so they can be changed after construction.
     /// </summary>
-    public class CareerStatsDataElement : AMachListDataElement
+    public partial class CareerStatsDataElement : AMachListDataElement
     {
         // #####
         // member data
@@ -34,6 +33,8 @@ namespace DORNEMEX.UI.Elements.MachElements
         public CareerStatsDataElement(string _driver_name, Sprite _driver_number, int _pos, int _points, int _poles, int _top20, int top_10, int top_5, int _wins, int _average_finish, bool _is_player)
         {
             init(_driver_name, _driver_number, _pos, _points, _poles, _top20, top_10, top_5, _wins, _average_finish, _is_player);
+            // -1 marks races as not available for current-season rows.
+            races = -1;
         }
 
         private void init(string _driver_name, Sprite _driver_number, int _pos, int _points, int _poles, int _top20, int _top10, int _top5, int _wins, int _average_finish, bool _is_player)

@@ -1,6 +1,5 @@
 using System.Collections.Generic; // List
 
-using DORNEMEX.UI.State.Views;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -50,7 +50,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
         /// unpresent, then an optional 0.35 s. Fixed waits total 0.7 s or 1.05 s. If the animator
         /// is inactive, it returns at once without updating the text.
         /// </summary>
-        public IEnumerator CountUp(int from_count, int to_count, DORNEMEXAnimationSystem anim_system, bool should_pause_after_unpresent) {
+        public IEnumerator CountUp(int from_count, int to_count, DORNEMEXAnimationSystem anim_system, bool should_pause_after_unpresent = false) {
             if (!m_count_box_animator.isActiveAndEnabled)
                 yield break;
 

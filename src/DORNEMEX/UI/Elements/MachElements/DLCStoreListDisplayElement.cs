@@ -2,9 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using DORNEMEX.Platform.Abstractions;
-using DORNEMEX.Common.Util;
-using DORNEMEXUtilities;
 using DORNEMEX.UI.Screens;
 
 namespace DORNEMEX.UI.Elements.MachElements

@@ -1,6 +1,5 @@
 using System.Collections;
 using DORNEMEX;
-using DORNEMEX.MoveTo;
 using TMPro;
 using UnityEngine;
 

@@ -21,9 +21,6 @@ namespace DORNEMEX.UI.Elements.MachElements
         bool IsVisible();
         bool IsBlankLine();
 
-        void SetPayload<T>(T payload);
-        T GetPayload<T>();
-
         string GetTitle();
         string GetSubHeading();
         string GetLabel();

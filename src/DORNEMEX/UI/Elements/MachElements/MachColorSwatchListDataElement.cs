@@ -14,13 +14,13 @@ namespace DORNEMEX.UI.Elements.MachElements
         private bool m_is_hairtone;
         private bool m_is_valid;
 
-        public MachColorSwatchListDataElement(string id, Color color, bool rainbow, bool hairtone, bool is_valid) : base(id)
+        public MachColorSwatchListDataElement(string id, Color color, bool is_rainbow, bool is_hair_texture, bool is_clickable) : base(id)
         {
             m_id = id;
             m_color = color;
-            m_is_rainbow = rainbow;
-            m_is_hairtone = hairtone;
-            m_is_valid = is_valid;
+            m_is_rainbow = is_rainbow;
+            m_is_hairtone = is_hair_texture;
+            m_is_valid = is_clickable;
         }
 
         public override string GetId()

@@ -69,7 +69,7 @@ namespace DORNEMEX.UI.Elements.MachElements
         /// Needs at least two labels, and the first label always goes on the first node. Ids "True"
         /// and "False" match bool.ToString, so these nodes can be selected by a bool's text.
         /// </summary>
-        public static List<MachVListBasicControlNode> CreateBoolControlNodes(string[] labels, bool flipped_true_false)
+        public static List<MachVListBasicControlNode> CreateBoolControlNodes(string[] labels, bool flipped_true_false = false)
         {
             var controls = new List<MachVListBasicControlNode>();
 

@@ -113,7 +113,7 @@ public class MachMultiplayerGlobalLeaderboardRow : AMachVisual, IMachListable<IM
         gameObject.SetActive(m_data.IsVisible());
 	}
 
-	void IMachListable<IMachMenuButtonDisplayable>.OnSelected()
+	public void OnSelected()
 	{
 		set_state_to_selected();
 	}
@@ -123,7 +123,7 @@ public class MachMultiplayerGlobalLeaderboardRow : AMachVisual, IMachListable<IM
 		yield break;
 	}
 
-	void IMachListable<IMachMenuButtonDisplayable>.OnDeselected()
+	public void OnDeselected()
 	{
         set_state_to_deselected();
 	}

@@ -139,9 +139,8 @@ public class Mach_ChallengeButton : AMachVisual, IMachListable<IMachMenuButtonDi
 
     public IEnumerator PlayCheckMark()
     {
-        // Plays the DisplayComplete state with playForward false and waits for the transition
-        // through m_anim_system.
-        DORNEMEXAnimator checkmark_anim = new DORNEMEXAnimator(m_passed_animator, "DisplayComplete", playForward:false);
+        // Plays the DisplayComplete state once and waits for the transition through m_anim_system.
+        DORNEMEXAnimator checkmark_anim = new DORNEMEXAnimator(m_passed_animator, "DisplayComplete", loop:false);
         yield return m_anim_system.PlayTransition(checkmark_anim, false);
         
     }

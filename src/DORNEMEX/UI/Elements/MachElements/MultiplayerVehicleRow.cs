@@ -1,4 +1,3 @@
-using DORNEMEX.Common.Constants;
 
 using System.Collections;
 using TMPro;

@@ -89,7 +89,7 @@ public class RollingSeasonPointsDisplay : MonoBehaviour
    public IEnumerator Animate_Update(bool plays_sound)
    {
       m_total_points = 0;
-      DORNEMEXAnimator update = new DORNEMEXAnimator(m_anim, UPDATE, IS_LOOPING: IS_NOT_LOOPING);
+      DORNEMEXAnimator update = new DORNEMEXAnimator(m_anim, UPDATE, loop: IS_NOT_LOOPING);
 
       yield return update.Animate();
 
@@ -130,9 +130,9 @@ public class RollingSeasonPointsDisplay : MonoBehaviour
       DORNEMEXAnimator anim;
 
       if (show)
-         anim = new DORNEMEXAnimator(m_anim, PRESENT, IS_LOOPING: IS_NOT_LOOPING);
+         anim = new DORNEMEXAnimator(m_anim, PRESENT, loop: IS_NOT_LOOPING);
       else
-         anim = new DORNEMEXAnimator(m_anim, UNPRESENT, IS_LOOPING: IS_NOT_LOOPING);
+         anim = new DORNEMEXAnimator(m_anim, UNPRESENT, loop: IS_NOT_LOOPING);
 
       return anim;
    }

@@ -63,7 +63,7 @@ public class RollingSeasonTrackDisplay : MonoBehaviour
    public IEnumerator Animate_Update(bool plays_sound)
    {
       List<IAnimatableSequenceBlock> blocks = new List<IAnimatableSequenceBlock>();
-      DORNEMEXAnimator update = new DORNEMEXAnimator(m_anim, UPDATE, IS_LOOPING: IS_NOT_LOOPING);
+      DORNEMEXAnimator update = new DORNEMEXAnimator(m_anim, UPDATE, loop: IS_NOT_LOOPING);
       blocks.Add(new DORNEMEXAnimSequenceAnimator(update));
       DORNEMEXAnimSequence seq = new DORNEMEXAnimSequence(blocks);
 

@@ -17,7 +17,7 @@ public class SeriesInvolvementCardDataElement : AMachListDataElement
     private bool m_is_abandoned;
     private bool m_is_confirmed;
 
-    public SeriesInvolvementCardDataElement(string series_name, Sprite series_logo, int star_count, int team_cost, bool has_team, bool is_involved, bool is_abandoned, bool is_confirmed)
+    public SeriesInvolvementCardDataElement(string series_name, Sprite series_logo, int star_count, int team_cost, bool has_team, bool is_involved, bool is_abandoned, bool is_confirmed = false)
     {
         m_series_name = series_name;
         m_series_logo = series_logo;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DataSerialization;
-using DORNEMEX.Data;
 
 namespace DORNEMEX.UI.Elements.MachElements
 {

@@ -88,7 +88,7 @@ namespace DORNEMEX.UI.Elements.MachElements
             m_is_selected = false;
         }
 
-        void IMachListable<IMachMenuButtonDisplayable>.SetData(IMachMenuButtonDisplayable data)
+        public void SetData(IMachMenuButtonDisplayable data)
         {
             m_data = data;
             if (m_data.IsEnabled())

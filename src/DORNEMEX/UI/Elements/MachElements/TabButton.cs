@@ -52,7 +52,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
             m_is_selected = false;
         }
 
-        void IMachListable<IMachMenuButtonDisplayable>.SetData(IMachMenuButtonDisplayable data)
+        public void SetData(IMachMenuButtonDisplayable data)
         {        
             m_data = data;
             if (m_data.IsEnabled())
@@ -73,7 +73,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
         {
 
         }		
-        void IMachListable<IMachMenuButtonDisplayable>.OnSelected()
+        public void OnSelected()
         {
             set_state_to_selected();
         }
@@ -81,7 +81,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
         {
             yield break;
         }
-        void IMachListable<IMachMenuButtonDisplayable>.OnDeselected()
+        public void OnDeselected()
         {
             set_state_to_deselected();
         }

@@ -70,9 +70,9 @@ namespace DORNEMEX.UI.Elements.MachElements {
             // and CriteriaIcon. A hidden row is still filled.
             m_criteria[idx].SetActive(visible);
 
-            var text_label = m_criteria[idx].FindChildComponent<TextMeshProUGUI>("CriteriaLabel");
-            var text_progress = m_criteria[idx].FindChildComponent<TextMeshProUGUI>("CriteriaProgress");
-            GameObject icon_complete = m_criteria[idx].FindChildComponent<Transform>("CriteriaIcon").gameObject;
+            var text_label = VSUtil.FindChildComponent<TextMeshProUGUI>(m_criteria[idx], "CriteriaLabel");
+            var text_progress = VSUtil.FindChildComponent<TextMeshProUGUI>(m_criteria[idx], "CriteriaProgress");
+            GameObject icon_complete = VSUtil.FindChildComponent<Transform>(m_criteria[idx], "CriteriaIcon").gameObject;
 
             text_label.text = label;
             // The value is drawn at size 28 in the SecondAccent style, followed by " / " and the
@@ -101,7 +101,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
             }
         }
 
-        void IMachListable<IMachMenuButtonDisplayable>.SetData(IMachMenuButtonDisplayable data)
+        public void SetData(IMachMenuButtonDisplayable data)
         {
             m_data = data;
             if (m_data.IsEnabled())

@@ -221,9 +221,9 @@ public class TrophyMenuRow : AMachVisual, IMachListable<IMachMenuButtonDisplayab
     /// <summary>
     /// Rows have no selection or interaction visuals.
     /// </summary>
-    void IMachListable<IMachMenuButtonDisplayable>.OnSelected() {}
+    public void OnSelected() {}
     IEnumerator IMachListable<IMachMenuButtonDisplayable>.OnInteracted() { yield break; }
-    void IMachListable<IMachMenuButtonDisplayable>.OnDeselected() {}
+    public void OnDeselected() {}
 
     bool IMachListable<IMachMenuButtonDisplayable>.IsEnabled()
     {

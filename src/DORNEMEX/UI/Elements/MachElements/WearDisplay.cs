@@ -71,8 +71,9 @@ public class WearDisplay : MonoBehaviour
 		if (m_current_stat > -1)
 		{
             Color color = CareerProgressUtil.GetPartConditionThresholdColor(m_start_condition);
-			// Warns at WORN and at any status with a higher enum value, so the enum order matters.
-			m_warning.SetActive((int)m_start_condition >= (int)CarPartConditionStatus.WORN);
+			// Warns at POOR (as the part card does) and at any status with a higher enum value, so the
+			// enum order matters.
+			m_warning.SetActive((int)m_start_condition >= (int)CarPartConditionStatus.CPCS_POOR);
 
 			// m_max_stat is a float, so this is not integer division. With max 100, width 200,
 			// original 80 and current 60: orig 160, curr 120, giving a 40-wide wear bar at x 120.
@@ -176,7 +177,7 @@ public class WearDisplay : MonoBehaviour
 
         // Applied whether or not the bar animated.
         m_new_value_bar.GetComponentInChildren<Image>().color = end_color;
-		m_warning.SetActive((int)m_end_condition >= (int)CarPartConditionStatus.WORN);
+		m_warning.SetActive((int)m_end_condition >= (int)CarPartConditionStatus.CPCS_POOR);
     }
 }
 }

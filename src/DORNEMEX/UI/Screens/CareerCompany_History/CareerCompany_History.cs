@@ -1,4 +1,3 @@
-using DORNEMEX.Common.Data;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;

@@ -129,7 +129,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_Managers
 						yield return m_screen.DoAction("AnimateOff");
 
 						//Do yes or no popup
-						BasicPopup.BasicPopupHandler htmh_popupHandler = new BasicPopup.BasicPopupHandler(HandlerAction.HA_ACCEPT, "Replace Manager", message, "Confirm", "Cancel", true);
+						Popups.BasicPopup.BasicPopupHandler htmh_popupHandler = new Popups.BasicPopup.BasicPopupHandler(HandlerAction.HA_ACCEPT, "Replace Manager", message, "Confirm", "Cancel", true);
 						yield return MachUIWindowManager.DoScreen(htmh_popupHandler);
 
 						//if yes

@@ -78,7 +78,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_MyCars
 			htmyc_garage_scene.EnableGarageCameraAnimator(false);
 			htmyc_garage_scene.SwitchToPaintKitLightingAndEffects();
 
-			UICar_UIGarageCoordinator.Mode htmyc_initial_ui_garage_mode = htmyc_ui_garage_sc.GetMode();
+			UICarCameraMode htmyc_initial_ui_garage_mode = htmyc_ui_garage_sc.GetMode();
 
 			m_is_loading_snapshots = true;
 			// Loads run one after another; each finishes before the next one starts.

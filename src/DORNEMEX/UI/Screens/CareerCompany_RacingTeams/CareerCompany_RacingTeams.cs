@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using DORNEMEX.Common;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI.MachUI;

@@ -39,7 +39,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_RacingTeams
 				bool htdrt_has_more_dlc_avail = htdrt_cp.HasMoreDLCAvailable();
 				// Reward stars count as earned only for a started league team with at least one
 				// championship win. An unstarted team gets false without asking for the win count.
-				bool htdrt_has_earned_any_rwr_stars = htdrt_lgsum.IsLeagueTeamStarted() ? htdrt_ss.CalcTotalChampionshipWinsInLeague(htdrt_league) > 0 : false;
+				bool htdrt_has_earned_any_rwr_stars = htdrt_lgsum.IsLeagueTeamStarted() ? htdrt_ss.CalcTotalChampionshipWinsInLeague(htdrt_league, false) > 0 : false;
 				int htdrt_current_stars = htdrt_lgsum.GetDLCStarCount();
 				int htdrt_star_cap = htdrt_lgsum.GetDLCStarCountMax();
 				htdrt_cti.Add(new RacingTeamInfo(htdrt_cpsums[i],

@@ -4,7 +4,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.Common;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI.MachUI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DORNEMEX.Common;
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.MachUI;

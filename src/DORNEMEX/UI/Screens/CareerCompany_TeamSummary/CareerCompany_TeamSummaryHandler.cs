@@ -11,7 +11,6 @@ using DORNEMEX.UI.Screens.CareerCompany_EditActiveLeague;
 using UnityEngine.Video;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
-using SaveLoad;
 
 namespace DORNEMEX.UI.Screens.CareerCompany_TeamSummary
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using DORNEMEX.GameState;
 
-using DORNEMEX.UIUtility;
 
 namespace DORNEMEX.UI.Screens.Career_Event
 {

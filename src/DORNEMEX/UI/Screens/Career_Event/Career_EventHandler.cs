@@ -454,7 +454,7 @@ namespace DORNEMEX.UI.Screens.Career_Event {
                     {
                         ISeasonProgress progress = career_progress.GetSeasonProgressByLeague(LeagueManager.GetCurrentLeagueId());
                         int event_index = SeasonProgressUtil.GetValidCurrentEventIndex(progress);
-                        Event event_info = progress.GetSeasonSchedule()[event_index].eventInfo;
+                        IEventInfo event_info = progress.GetSeasonSchedule()[event_index].eventInfo;
 
                         m_screen.DoImmediateAction("SetAcceptButtonText", WAITING_TO_SIM_TEXT);
                         yield return set_up_main_display(should_show_main_display(state), false);
@@ -1124,7 +1124,7 @@ namespace DORNEMEX.UI.Screens.Career_Event {
                 CarPartDisplay part = car_part_list[index];
                 // A null part still produces an entry, so the output stays one-to-one with the
                 // input. Its manufacturer name comes from the ENGINE department.
-                string manufacturer_name = career_progress.GetDepartment(desired_series, desired_bay_index, part != null ? part.partType : TeamDepartmentType.ENGINE).name;
+                string manufacturer_name = career_progress.GetDepartment(desired_series, desired_bay_index, part != null ? part.partType : TeamDepartmentType.TDT_ENGINE).name;
                 screen_version.Add(new CarPartScreenDisplay(part, manufacturer_name));
             }
             return screen_version;

@@ -10,7 +10,6 @@ using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Career_TabRoot;
-using DORNEMEX.UI.Screens.Carousel_Item;
 using DORNEMEX.UI.Screens.Career_PartCatalog;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.Utility;

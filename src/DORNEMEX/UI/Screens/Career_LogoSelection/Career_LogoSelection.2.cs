@@ -75,7 +75,7 @@ namespace DORNEMEX.UI.Screens.Career_LogoSelection
 
                         // Exit states other than SUCCEEDED and CANCELED fall through both
                         // branches, so the keyboard is shown again.
-                        if (custom_team_name_keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.SUCCEEDED)
+                        if (custom_team_name_keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.ACCEPTED)
                         {
                             name = custom_team_name_keyboard.GetLastResult().text;
                             // Formatting is stripped before the blank check, so a name made only

@@ -4,14 +4,9 @@ using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Elements.MachElements;
 using UnityEngine;
-using Mach;
-using Mach.HandlerParams;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;
-using DORNEMEX.Data;
 using DORNEMEX.AudioSystem;
-using Mach.Values;
-using UI.Screens.Global_SimDetails;
 using DORNEMEX.UI.Elements;
 
 

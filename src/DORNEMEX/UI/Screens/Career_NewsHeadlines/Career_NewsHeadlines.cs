@@ -1,8 +1,7 @@
 using System;
 using System.Collections;
-using Mach.HandlerParams;
-using DORNEMEX.Data;
 using DORNEMEX.Game;
+using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.MachUI;
@@ -140,7 +139,7 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
         {
             Array.ForEach(m_series_logos, (sl) =>
             {
-                sl.sprite = LeagueManager.instance.GetLeagueInfo(desired_series).logo;
+                sl.sprite = LeagueManager.Instance.GetLeagueInfo(desired_series).logo;
             });
         }
 
@@ -239,7 +238,7 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
 
             // The career driver is always set first. The SINGLE style with a persona replaces it
             // below.
-            var player_persona = LeagueManager.instance.GetPersonaFromAnyLeagueByPersonaId(PersonaId.CAREER_PERSONA_ID);
+            var player_persona = LeagueManager.Instance.GetPersonaFromAnyLeagueByPersonaId(PersonaId.CAREER_PERSONA_ID);
             m_screen.DoImmediateAction("SetDriverImage", player_persona);
 
             if (m_news_display_info != null)
@@ -250,14 +249,14 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
 
                 if(m_news_display_info.newsMessageStyle == NewsMessageStyle.SINGLE && m_news_display_info.persona != null)
                 {
-                    m_screen.DoImmediateAction("SetDriverImage", LeagueManager.instance.GetPersonaFromAnyLeagueByPersonaId(m_news_display_info.persona));
+                    m_screen.DoImmediateAction("SetDriverImage", LeagueManager.Instance.GetPersonaFromAnyLeagueByPersonaId(m_news_display_info.persona));
                 }
 
                 // The second driver image is set whenever the persona id is valid, whatever the
                 // article style.
                 if (PersonaId.IsValid(m_news_display_info.persona))
                 {
-                    m_screen.DoImmediateAction("SetSecondDriverImage", LeagueManager.instance.GetPersonaFromAnyLeagueByPersonaId(m_news_display_info.persona));
+                    m_screen.DoImmediateAction("SetSecondDriverImage", LeagueManager.Instance.GetPersonaFromAnyLeagueByPersonaId(m_news_display_info.persona));
                 }
 
                 // A supplied photo takes priority over the event's images. With neither, the big
@@ -343,7 +342,7 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
         /// </summary>
         void set_event_images(EventId event_id)
         {
-            var event_info = LeagueManager.instance.GetEventInfoFromAnyLeagueByEventId(event_id);
+            var event_info = LeagueManager.Instance.GetEventInfoFromAnyLeagueByEventId(event_id);
             m_screen.DoImmediateAction("SetBigPhoto", new TrackSelectionPictureData(event_info.track.id, event_info.timeOfDay));
             m_screen.DoImmediateAction("SetSticker", event_info.track.logoTexture);
         }
@@ -360,7 +359,7 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
             }
             else
             {
-                var event_info = LeagueManager.instance.GetEventInfoFromAnyLeagueByEventId(m_event_id);
+                var event_info = LeagueManager.Instance.GetEventInfoFromAnyLeagueByEventId(m_event_id);
                 string cur_track_name = event_info.track.fullName + " To Host Prestigious Sponsor Showcase";
 
                 m_screen.DoImmediateAction("SetHeadline", cur_track_name);

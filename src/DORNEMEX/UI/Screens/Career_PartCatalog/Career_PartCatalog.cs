@@ -42,7 +42,7 @@ namespace DORNEMEX.UI.Screens.Career_PartCatalog
         [SerializeField]
         private Transform m_tab_attach_point = null;
         [SerializeField]
-        private ElementControllers.CarPartGridMenuController m_car_part_grid_controller = null;
+        private ElementControllers.MachElementControllers.CarPartGridMenuController m_car_part_grid_controller = null;
         [SerializeField]
         private RectTransform m_grid_moving_rect_transform = null;
         [SerializeField]

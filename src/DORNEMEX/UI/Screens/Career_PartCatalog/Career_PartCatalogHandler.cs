@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Mach.HandlerParams;
 using DORNEMEX.Game;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
@@ -28,7 +27,7 @@ namespace DORNEMEX.UI.Screens.Career_PartCatalog
             refresh_screen();
 
             var career = get_career_progress();
-            var league = LeagueManager.instance.GetCurrentLeagueInfo().id;
+            var league = LeagueManager.Instance.GetCurrentLeagueInfo().id;
             var playerBayIdx = career.GetPlayerBayIndex(league);
             m_screen.DoImmediateAction("InitializeTabs", career.GetDepartment(league, playerBayIdx, m_car_part_type).name);
 
@@ -59,7 +58,7 @@ namespace DORNEMEX.UI.Screens.Career_PartCatalog
 
             m_screen.DoImmediateAction<int>("SetWallet", career.GetCareerPlayerState().GetMoney());
 
-            LeagueId league = LeagueManager.instance.GetCurrentLeagueInfo().id;
+            LeagueId league = LeagueManager.Instance.GetCurrentLeagueInfo().id;
             var playerBayIdx = career.GetPlayerBayIndex(league);
 
             // The catalogue lists only the parts returned here. An owned part that is not in this

@@ -4,7 +4,6 @@ using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Resources;
 using DORNEMEX.Utility;
 using System;
 using System.Collections;
@@ -126,7 +125,7 @@ namespace DORNEMEX.UI.Screens.Career_SeasonSummary
 
                 // Showcase events are numbered by their own counter, while races use the event
                 // index. For race, showcase, race the labels are "Race 1", "Showcase 1", "Race 3".
-                scatterplotPoint.SetData(yPos, isShowcase ? $"Showcase {numShowcaseEvents}" : $"Race {iEvent + 1}", "", isShowcase, animate: true, dotted_line: false);
+                scatterplotPoint.SetData(yPos, isShowcase ? $"Showcase {numShowcaseEvents}" : $"Race {iEvent + 1}", "", isShowcase);
             }
 
             int seasonFinishBracketSize = 10;

@@ -1,6 +1,5 @@
 using DORNEMEX.GameState;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Models.View;
 using DORNEMEX.UI.Screens.Career_TabRoot;
 using System.Collections;
 using System.Collections.Generic;

@@ -150,7 +150,7 @@ namespace DORNEMEX.UI.Screens.Career_Stats
 		/// </summary>
 		private CareerStatsDataElement make_new_historic_season_data_element(StatPacket stats, int pos)
 		{
-			return new CareerStatsDataElement(
+			return CareerStatsDataElement.Historic(
 				stats.driverName,
 				stats.driverNumber,
 				pos,

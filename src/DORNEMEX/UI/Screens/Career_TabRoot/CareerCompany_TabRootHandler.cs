@@ -135,7 +135,7 @@ namespace DORNEMEX.UI.Screens.Career_TabRoot
         //--------------------
         protected override IEnumerator mach_update()
         {
-            int current_league_id = LeagueManager.Instance.GetCurrentLeagueInfo().id;
+            LeagueId current_league_id = LeagueManager.Instance.GetCurrentLeagueInfo().id;
 
             bool should_exit = false;
 
@@ -310,7 +310,7 @@ namespace DORNEMEX.UI.Screens.Career_TabRoot
                 return false;
 
             // A hireable manager is enough on its own.
-            CompanyManager hireable = lead.GetHireableCompanyManager();
+            ICompanyManager hireable = lead.GetHireableCompanyManager();
             if (hireable != null)
                 return true;
 

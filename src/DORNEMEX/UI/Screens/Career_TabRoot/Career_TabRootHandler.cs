@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using DORNEMEX.Utility;
-using DORNEMEX.Inspiration;
 using DORNEMEX.Types;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Elements;

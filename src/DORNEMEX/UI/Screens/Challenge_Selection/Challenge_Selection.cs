@@ -1,6 +1,3 @@
-using DORNEMEX.Core.UI;
-using DORNEMEX.Core.XML;
-using DORNEMEX.GameData.c3x;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
 using DORNEMEX.UI;
@@ -9,7 +6,6 @@ using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.GarageMenu;
 using DORNEMEX.Utility;
 using System;
 using System.Collections;

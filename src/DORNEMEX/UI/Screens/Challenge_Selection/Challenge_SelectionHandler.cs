@@ -5,7 +5,6 @@ using DORNEMEX.UI;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.GarageMenu;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.Utility.MemCard;
 using System;

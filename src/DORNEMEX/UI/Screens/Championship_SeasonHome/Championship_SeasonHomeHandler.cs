@@ -1,4 +1,3 @@
-using DORNEMEX.Core.Util;
 using DORNEMEX.Utility;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +7,6 @@ using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.UI.Screens.Championship_SeriesSelectionPopup;
 using DORNEMEX.UI.Screens.Championship_TabRoot;
 using DORNEMEX.UI.Screens.Championship_TypePopup;
-using DORNEMEX.UI.Screens.CompetitionModeWarningPopup;
-using Alerts.ViewModels;
 
 namespace DORNEMEX.UI.Screens.Championship_SeasonHome
 {
@@ -180,10 +177,10 @@ namespace DORNEMEX.UI.Screens.Championship_SeasonHome
                     ClearInput();
                     var trr = new Championship_TabRootReturn(HandlerAction.HA_BACK);
                     var season_progress = get_season_progress();
-                    // Backing out of a finished season reports SEASON_COMPLETE instead of EXIT.
+                    // Backing out of a finished season reports END_SEASON instead of NONE.
                     trr.selection = season_progress.IsSeasonFinished()
-                        ? Championship_TabRootReturn.ReturnValue.SEASON_COMPLETE
-                        : Championship_TabRootReturn.ReturnValue.EXIT;
+                        ? Championship_TabRootReturn.ReturnValue.END_SEASON
+                        : Championship_TabRootReturn.ReturnValue.NONE;
                     SetReturnValue(trr);
                     m_should_exit = true;
                 }
@@ -206,7 +203,7 @@ namespace DORNEMEX.UI.Screens.Championship_SeasonHome
         {
             return new Championship_TabRootReturn(HandlerAction.HA_EXIT);
         }
-        public Championship_SeasonHomeHandler() : base(typeof(Championship_SeasonHome.Championship_SeasonHome).ToString()
+        public Championship_SeasonHomeHandler() : base(typeof(Championship_SeasonHome).ToString()
             , HandlerAction.HA_PRESENT) { }
 
         private ISeasonProgress get_season_progress()

@@ -1,7 +1,6 @@
 using DORNEMEX.Input;
 using DORNEMEX.Types;
 using DORNEMEX.UI.Elements;
-using DORNEMEX.UI.Screens.Common_ScrollingList;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
@@ -11,7 +10,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
 using System;
-using DORNEMEX.UI.Screens.Common_Achievements;
 using DORNEMEX.UI.Screens.Common_PaintKit;
 
 namespace DORNEMEX.UI.Screens.Common_CharacterCreator
@@ -84,9 +82,9 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         public class SFDValueSetter
         {
             public string m_menu_option;
-            public TextureBuilder.SpriteFinderData m_cur_value;
+            public TextureBuilder.TextureBuilder.SpriteFinderData m_cur_value;
 
-            public SFDValueSetter(string menu_option, TextureBuilder.SpriteFinderData cur_value)
+            public SFDValueSetter(string menu_option, TextureBuilder.TextureBuilder.SpriteFinderData cur_value)
             {
                 m_menu_option = menu_option;
                 m_cur_value = cur_value;
@@ -200,7 +198,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         /// This one instance is kept for the screen's lifetime. It is handed out by
         /// GetLiveOutfitDef and passed to every TextureBuilder call.
         /// </summary>
-        TextureBuilder.OutfitDefinition m_outfit_def = new TextureBuilder.OutfitDefinition();
+        TextureBuilder.TextureBuilder.OutfitDefinition m_outfit_def = new TextureBuilder.TextureBuilder.OutfitDefinition();
 
         void init_settings_controller()
         {
@@ -724,7 +722,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
 
                 int decal_idx = get_decal_idx(my_control_title);
 
-                m_outfit_def.decals[decal_idx] = new TextureBuilder.DecalPanelData(mdlde.decal);
+                m_outfit_def.decals[decal_idx] = new TextureBuilder.TextureBuilder.DecalPanelData(mdlde.decal);
                 m_outfit_def.decals[decal_idx].panel_set = BaseMonoSingleton<TextureBuilder.TextureBuilder, TextureBuilder.TextureBuilder>.Instance.GetPanelSetIdx();
 
                 update_alt_1_decal_button(our_sprite_picker);
@@ -797,14 +795,14 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         /// null slot gets panel_set 0 and a null name. The model slot receives the same reference
         /// that was passed in, not a copy.
         /// </summary>
-        private void set_decal_sprite_data(string control_id, TextureBuilder.DecalPanelData decal_panel_data)
+        private void set_decal_sprite_data(string control_id, TextureBuilder.TextureBuilder.DecalPanelData decal_panel_data)
         {
             PaintKitSpriteChooserData our_sprite_picker = m_sprite_picker_controls[control_id];
             int decal_idx = get_decal_idx(control_id);
 
             if (our_sprite_picker != null)
             {
-                our_sprite_picker.sfd = new TextureBuilder.SpriteFinderData(decal_panel_data);
+                our_sprite_picker.sfd = new TextureBuilder.TextureBuilder.SpriteFinderData(decal_panel_data);
                 our_sprite_picker.panel_set = decal_panel_data != null ? decal_panel_data.panel_set : 0;
 
                 if (decal_panel_data != null && decal_panel_data.sfd_set >= 0)
@@ -855,10 +853,10 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         /// <summary>
         /// Returns null for a null slot, so empty decal slots stay empty after copying.
         /// </summary>
-        private TextureBuilder.DecalPanelData copy_dpd(TextureBuilder.DecalPanelData dpd)
+        private TextureBuilder.TextureBuilder.DecalPanelData copy_dpd(TextureBuilder.TextureBuilder.DecalPanelData dpd)
         {
             if(dpd != null)
-                return new TextureBuilder.DecalPanelData(dpd);
+                return new TextureBuilder.TextureBuilder.DecalPanelData(dpd);
             return null;
         }
 
@@ -878,7 +876,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         /// existing shared colour objects, and the decals are deep-copied so that later edits never
         /// alter od.
         /// </summary>
-        private void set_from_outfit_def(TextureBuilder.OutfitDefinition od)
+        private void set_from_outfit_def(TextureBuilder.TextureBuilder.OutfitDefinition od)
         {
             m_menu_controller.SetSubControlSelectedById("Outfit Style", od.outfit_pinstripe_idx.ToString());
             m_menu_controller.SetSubControlSelectedById("Hat Pinstripe", od.outfit_hat_pinstripe_idx.ToString());
@@ -1090,7 +1088,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
         /// Returns the live model itself, so a caller that edits it changes this screen's state
         /// directly.
         /// </summary>
-        private TextureBuilder.OutfitDefinition get_live_outfit_def()
+        private TextureBuilder.TextureBuilder.OutfitDefinition get_live_outfit_def()
         {
             return m_outfit_def;
         }
@@ -1329,10 +1327,10 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
             m_msg_handler_registry.RegisterImmediateAction<SwitchValueSetter>("SetValue", set_value);
 
             m_msg_handler_registry.RegisterImmediateAction<ColorValueSetter>("SetColorValue", set_color_value);
-            m_msg_handler_registry.RegisterImmediateAction<TextureBuilder.OutfitDefinition>("SetFromOutfitDef", set_from_outfit_def);
+            m_msg_handler_registry.RegisterImmediateAction<TextureBuilder.TextureBuilder.OutfitDefinition>("SetFromOutfitDef", set_from_outfit_def);
             m_msg_handler_registry.RegisterImmediateAction("SetOutfitOverride", set_outfit_override);
 
-            m_msg_handler_registry.RegisterRequest<TextureBuilder.OutfitDefinition>("GetLiveOutfitDef", get_live_outfit_def);
+            m_msg_handler_registry.RegisterRequest<TextureBuilder.TextureBuilder.OutfitDefinition>("GetLiveOutfitDef", get_live_outfit_def);
 
             m_msg_handler_registry.RegisterImmediateAction<string>("SetSelectedMenuOption", set_selected_menu_option);
 

@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.UI.TextureBuilder;
-using DORNEMEX.UI.LandingPage;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.Utility.MemCard;
@@ -613,7 +612,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
                                         // save), then assets, then name. The outfit textures are
                                         // only flagged here and are written in mach_transition_off
                                         // after the default display is set up.
-                                        CareerCharacterState.SetCharacterState(m_character_state, save_eventually: false);
+                                        CareerCharacterState.SetCharacterState(m_character_state, is_default: false);
                                         CharacterManager.CharacterManager.SaveCharacterAssets(m_character_state);
 
                                         yield return store_name();
@@ -769,7 +768,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
                                     // non-empty name or cancels. A blank finish shows an error
                                     // popup first, and any other exit state simply reopens the
                                     // keyboard.
-                                    if (keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.FINISHED)
+                                    if (keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.ACCEPTED)
                                     {
                                         new_name = keyboard.GetLastResult().text;
                                         if (string.IsNullOrEmpty(new_name) == false)

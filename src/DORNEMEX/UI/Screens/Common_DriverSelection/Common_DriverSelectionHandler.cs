@@ -106,7 +106,7 @@ namespace DORNEMEX.UI.Screens.Common_DriverSelection
 
             if (m_player_idx != 0 && isMobileUnity)
             {
-                InputSys.Global().GetPlayerControls(m_player_idx).ClearAssociatedDevices();
+                InputSys.Global().GetPlayerControls(m_player_idx).ClearAssociatedDevices(false);
             }
         }
 

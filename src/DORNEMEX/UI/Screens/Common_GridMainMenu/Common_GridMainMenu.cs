@@ -8,12 +8,9 @@ using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Attach;
-using DORNEMEX.UI.BaseScreens.Skins;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
-using DORNEMEX.UI.Animation;
-using DORNEMEX.UI.BaseScreens.Skins.MachAttachments;
 using DORNEMEX.Utility;
 
 namespace DORNEMEX.UI.Screens.Common_GridMainMenu

@@ -7,7 +7,6 @@ using WebAPI.Responses;
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX.AudioSystem;
-using DORNEMEX.FE.Demo;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.UI.MachUI;
 

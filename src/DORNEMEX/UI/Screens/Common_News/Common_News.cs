@@ -343,7 +343,7 @@ namespace DORNEMEX.UI.Screens.Common_News
         {
             bool should_exit = false;
           
-            Input.IPlayerControls pc = Input.InputSys.Global().GetPlayerControls(0);
+            Input.IPlayerControls pc = InputSys.Global().GetPlayerControls(0);
 
             // An empty feed unpresents right away, without entering the input loop.
             if (NewsfeedManager.Instance.Items().Count == 0)

@@ -4,7 +4,6 @@ using System.IO;
 using UnityEngine;
 using TMPro;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Animations;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.TextureBuilder;
@@ -108,7 +107,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		private DORNEMEXAnimator m_paint_kit_transition_on;
 		private DORNEMEXAnimator m_paint_kit_transition_off;
 
-		private TextureBuilder.PaintKitDefinition m_our_paint_kit_def;
+		private TextureBuilder.TextureBuilder.PaintKitDefinition m_our_paint_kit_def;
 		private PersonaId m_persona_id;
 
 		private bool m_update_car_with_camera = true;
@@ -749,7 +748,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 
 				int decal_slot_idx = get_decal_idx( current_id );
 
-				m_our_paint_kit_def.decals[decal_slot_idx] = new TextureBuilder.DecalPanelData( selected_decal.decal );
+				m_our_paint_kit_def.decals[decal_slot_idx] = new TextureBuilder.TextureBuilder.DecalPanelData( selected_decal.decal );
 				m_our_paint_kit_def.decals[decal_slot_idx].panel_set = TextureBuilder.TextureBuilder.Instance.GetPanelSetIdx();
 				
 				set_decal_sprite_data( m_menu_controller.GetCurrentSelectedID(), selected_decal.decal.sfd );
@@ -1287,7 +1286,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		{
 			if( m_persona_id == null )
 			{ // Default Player Paint Kit
-				var saving_paint_kit_def = new TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
+				var saving_paint_kit_def = new TextureBuilder.TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
 				saving_paint_kit_def.CopyPaintKitDefinition( m_our_paint_kit_def );
 
 				GSProxy.playerState.SetPaintKitDefinitionOnAllSeries( saving_paint_kit_def );
@@ -1302,7 +1301,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 				string pkdef_path = TextureBuilder.TextureBuilder.Instance.GetPersonaPaintKitDefPath( m_persona_id );
 				// We will save out the new default paint kit for every season, so use the current League for comparison
 				string current_leagues_string = LeagueManager.Instance.GetCurrentLeagueInfo().resourceId.ToString();
-				var saving_paint_kit_def = new TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
+				var saving_paint_kit_def = new TextureBuilder.TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
 				saving_paint_kit_def.CopyPaintKitDefinition( m_our_paint_kit_def );
 
 				// Runs once per valid league. Each league gets its own copy of the saved
@@ -1313,7 +1312,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 					// Since we will be using the current League as the search string, we will also
 					// be using it as the replacement when processing the current LeagueId
 					string new_pkdef_path = pkdef_path.Replace( "\\" + current_leagues_string + "_", "\\" + LeagueManager.Instance.GetLeagueInfo( lt ).resourceId.ToString() + "_" );
-					var league_paint_kit_def = new TextureBuilder.PaintKitDefinition();
+					var league_paint_kit_def = new TextureBuilder.TextureBuilder.PaintKitDefinition();
 					league_paint_kit_def.CopyPaintKitDefinition( saving_paint_kit_def );
 					league_paint_kit_def.chassis = chassis.id;
 					league_paint_kit_def.CopyDecals( league_paint_kit_def.decals.Count, saving_paint_kit_def.decals );
@@ -1330,13 +1329,13 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 					// existing outfit is loaded and only its paint colours and decals are
 					// overwritten. Otherwise a fresh outfit is created.
 					string outfit_path = new_pkdef_path.Replace( "_Paintjob.json", "_Outfit.json" );
-					TextureBuilder.OutfitDefinition outfit_def = null;
+					TextureBuilder.TextureBuilder.OutfitDefinition outfit_def = null;
 					if( System.IO.File.Exists( outfit_path ) ) {
 						string outfit_file_data = System.Text.Encoding.UTF8.GetString( System.IO.File.ReadAllBytes( outfit_path ) );
-						outfit_def = TextureBuilder.OutfitDefinition.DeserializeFromJSON( outfit_file_data );
+						outfit_def = TextureBuilder.TextureBuilder.OutfitDefinition.DeserializeFromJSON( outfit_file_data );
 					}
 					else {
-						outfit_def = new TextureBuilder.OutfitDefinition();
+						outfit_def = new TextureBuilder.TextureBuilder.OutfitDefinition();
 					}
 					outfit_def.CopyPaintKitColorsAndDecals( league_paint_kit_def );
 					if( DORNEMEXFileUtil.CanWriteFile( outfit_path ) )
@@ -1355,7 +1354,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		/// </summary>
 		private void save_car_paint_kit()
 		{
-			var paint_kit = new TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
+			var paint_kit = new TextureBuilder.TextureBuilder.PaintKitDefinition( m_our_paint_kit_def.manufacturer, m_our_paint_kit_def.chassis );
 			paint_kit.CopyPaintKitDefinition( m_our_paint_kit_def );
 
 			if( m_persona_id == null )
@@ -1403,7 +1402,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		/// <summary>
 		/// A null finder, or one with a set below 0, clears the row's name so it shows as empty.
 		/// </summary>
-		private void set_decal_sprite_data( string control_id, TextureBuilder.SpriteFinderData sprite_finder )
+		private void set_decal_sprite_data( string control_id, TextureBuilder.TextureBuilder.SpriteFinderData sprite_finder )
 		{
 			PaintKitSpriteChooserData psc = m_sprite_picker_controls[control_id];
 			if( psc != null )
@@ -1424,12 +1423,12 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		/// Rebuilds the row's sprite data from a stored decal, including its panel set. A decal
 		/// with a set below 0 leaves the row without a name.
 		/// </summary>
-		private void set_decal_sprite_data( string control_id, TextureBuilder.DecalPanelData decal_panel_data )
+		private void set_decal_sprite_data( string control_id, TextureBuilder.TextureBuilder.DecalPanelData decal_panel_data )
 		{
 			PaintKitSpriteChooserData psc = m_sprite_picker_controls[control_id];
 			if( psc != null )
 			{
-				psc.sfd = new TextureBuilder.SpriteFinderData( decal_panel_data );
+				psc.sfd = new TextureBuilder.TextureBuilder.SpriteFinderData( decal_panel_data );
 				psc.panel_set = decal_panel_data.panel_set;
 				if( decal_panel_data != null && psc.sfd.set >= 0 )
 				{
@@ -1442,13 +1441,13 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 			}
 		}
 		
-		private void find_pinstripe_selector( string control_id, TextureBuilder.SpriteFinderData sprite_finder )
+		private void find_pinstripe_selector( string control_id, TextureBuilder.TextureBuilder.SpriteFinderData sprite_finder )
 		{
 			m_menu_controller.SetSubControlSelectedById( control_id,
 				TextureBuilder.TextureBuilder.Instance.FindPinstripeSpriteIdx( m_our_paint_kit_def, sprite_finder ).ToString() );
 		}
 		
-		private void find_pattern_selector( string control_id, TextureBuilder.SpriteFinderData sprite_finder )
+		private void find_pattern_selector( string control_id, TextureBuilder.TextureBuilder.SpriteFinderData sprite_finder )
 		{
 			m_menu_controller.SetSubControlSelectedById( control_id,
 				TextureBuilder.TextureBuilder.Instance.FindPatternSpriteIdx( m_our_paint_kit_def, sprite_finder ).ToString() );
@@ -1488,7 +1487,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 		/// </summary>
 		private IEnumerator load_car_paint_kit( CommonPaintKitParams paint_kit_params )
 		{
-			m_our_paint_kit_def = new TextureBuilder.PaintKitDefinition( paint_kit_params.manufacturer, paint_kit_params.chassis );
+			m_our_paint_kit_def = new TextureBuilder.TextureBuilder.PaintKitDefinition( paint_kit_params.manufacturer, paint_kit_params.chassis );
 			m_our_paint_kit_def.CopyPaintKitDefinition( paint_kit_params.pkd );
 			// Set again after the copy, so the manufacturer passed in the params always wins over
 			// whatever the copied definition carried.
@@ -1569,9 +1568,9 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 				// A kit may store fewer decals than there are slots. Each missing slot gets an
 				// empty DecalPanelData, so every sprite control is reset and none keeps data from
 				// a previously loaded kit.
-				TextureBuilder.DecalPanelData decal_panel_data = ( idx < m_our_paint_kit_def.decals.Count )
-					? new TextureBuilder.DecalPanelData( m_our_paint_kit_def.decals[idx] )
-					: new TextureBuilder.DecalPanelData();
+				TextureBuilder.TextureBuilder.DecalPanelData decal_panel_data = ( idx < m_our_paint_kit_def.decals.Count )
+					? new TextureBuilder.TextureBuilder.DecalPanelData( m_our_paint_kit_def.decals[idx] )
+					: new TextureBuilder.TextureBuilder.DecalPanelData();
 				set_decal_sprite_data( PK_Constants.DECAL_IDS[idx], decal_panel_data );
 			}
 

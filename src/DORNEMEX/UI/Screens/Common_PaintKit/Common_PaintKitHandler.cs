@@ -9,11 +9,9 @@ using DORNEMEX.UI.Screens.Popups;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 using DORNEMEX.UI.Screens.Common_LoadingAssets;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.MvvmViewDataLookup;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.Input;
-using DORNEMEX.UI.Fonts;
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX.Utility.MemCard;
@@ -165,7 +163,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
       yield return UICar.GetGarageScriptCoordinator().SetMode(UICarCameraMode.PAINTKIT);
 
       yield return BaseMonoSingleton<TextureBuilder, TextureBuilder>.Instance.EnablePaintKit(m_chassis_id, m_mfr_id,
-          m_sponsor_idxs[0] < 0 ? TextureBuilder.PaintkitMode.SANDBOX : TextureBuilder.PaintkitMode.CAREER);
+          m_sponsor_idxs[0] < 0 ? TextureBuilder.PaintkitMode.Singleplayer : TextureBuilder.PaintkitMode.CareerSinglePlayer);
 
       m_screen.DoImmediateAction("GetScreenReady", m_is_in_career_mode);
       yield return m_screen.DoAction("LoadPaintKit", new CommonPaintKitParams(m_chassis_id, m_mfr_id, m_sponsor_idxs, m_saved_paint_kit_def, m_saved_persona_id));
@@ -174,7 +172,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
       show_appropriate_options();
 
       // Rotate the car the correct way
-      UICar.GetMovement().SetCarRotation(143.0f, rotate_car_immediately: true); // 180.0f garage default
+      UICar.GetMovement().SetCarRotation(143.0f, immediate: true); // 180.0f garage default
 
       m_screen.DoImmediateAction("StartMenu");
 
@@ -357,7 +355,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
               {
                 var keyboard = PlatformProxy.platformUserFeatures.GetKeyboard();
                 yield return keyboard.ShowKeyboard("Car Number Entry", "Please enter car number", CAR_NUMBER_SIZE_LIMIT);
-                if (keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.ACCEPT)
+                if (keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.ACCEPTED)
                 {
                   result = keyboard.GetLastResult().text;
                   string number_limit_error = null;

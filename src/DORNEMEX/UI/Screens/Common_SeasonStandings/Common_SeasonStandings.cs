@@ -13,7 +13,6 @@ using DORNEMEX.Types;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.UI.CustomComponent;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.Utility;
 
@@ -112,7 +111,7 @@ namespace DORNEMEX.UI.Screens.Common_SeasonStandings {
         int m_current_screen_view_idx = 0;
         ScreenViews[] m_screen_views = new ScreenViews[3];
 
-        ParticipantId m_our_participant_id = ParticipantId.Invalid;
+        ParticipantId m_our_participant_id = ParticipantId.INVALID_ID;
         LeagueId m_league_type = LeagueId.Invalid;
         SeasonDisplayInfo m_season_display_info;
         /// <summary>

@@ -1,41 +1,21 @@
 using System.Collections;
 using System.Collections.Generic;
-using DORNEMEX.Core.Haptics;
-using DORNEMEXMachUI;
 using UnityEngine;
 using TMPro;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX;
-using DORNEMEX.Arcade;
-using DORNEMEX.Core.DORNEMEXDebug;
 using DORNEMEX.TrackData;
 using DORNEMEX.Types;
-using DORNEMEX.UI.AnimTypes;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.PreRace.PreRaceSettingsMenu;
-using DORNEMEX.UI.Screens.ScriptedDialog;
-using Constants = CommonGlobals.Constants;
-using QRSettings = DORNEMEX.UI.Screens.Q04.Q04_QuickRaceSettings_1080.Q04_QuickRaceSettings_1080;
-using PreRaceLoaderScreen = DORNEMEX.UI.Screens.LoadingSpinner.LoadingSpinner;
-using PreRaceLoaderReturn = DORNEMEX.UI.Screens.LoadingSpinner.LoadingSpinnerReturn;
-using PreRaceLoaderHandler = DORNEMEX.UI.Screens.LoadingSpinner.LoadingSpinnerHandler;
 using System;
-using DORNEMEX.Core;
-using DORNEMEX.Data.SplitScreen;
 using DORNEMEX.GameState;
 using DORNEMEX.Input;
-using DORNEMEX.Social.Leaderboards;
 using DORNEMEX.UI;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
-using DORNEMEX.UI.Screens.SplitScreen.SplitScreenPlayerEvent;
-using DORNEMEX.UI.Screens.SplitScreen.SplitScreenResults;
-using DORNEMEX.UI.Screens.SplitScreen.SplitScreenTrackSelect;
-using DORNEMEX.UI.Screens.Story.StoryModeTrackPresentation;
 using UnityEngine.Serialization;
-using Event = StockCarRules.Event;
 
 namespace DORNEMEX.UI.Screens.Common_TrackSelection
 {

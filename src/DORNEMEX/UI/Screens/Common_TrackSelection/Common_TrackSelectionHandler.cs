@@ -1,44 +1,18 @@
 using System.Collections;
 using System.Collections.Generic;
-using Cleanup;
-using DORNEMEX.Arcade;
-using DORNEMEX.Implementation;
 using DORNEMEX;
-using DORNEMEX.Core;
 using DORNEMEX.Debug;
 using DORNEMEX.Game;
 using DORNEMEX.GameState;
 using DORNEMEX.TrackData;
 using DORNEMEX.Types;
-using DORNEMEX.UI.AnimTypes;
 using DORNEMEX.UI.Attach;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.PreRace;
-using DORNEMEX.UI.Screens.Q04.Q04_QuickRaceSettings_1080;
-using STD.Logging;
-using DORNEMEX.UI.Screens.MainMenus;
-using DORNEMEX.UI.Screens.SplitScreen.SplitScreenOptions;
-using DORNEMEX.UI.Screens.Options;
-using DORNEMEX.UI.Screens.PreRace.PreRaceSettingsMenu;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
-using DORNEMEX.UI.Screens.QuickRace;
-using DORNEMEX.UI.Screens.ScriptedDialog;
-using DORNEMEX.UI.Screens.SplitScreen.RaceIntro;
-using DORNEMEX.UI.Screens.SplitScreen.SplitScreenTrackSelect;
-using DORNEMEXMachUI;
 using UnityEngine;
-using CoroutineTask = Cleanup.CoroutineTask;
 using DORNEMEX.Input;
-using DORNEMEX.Core.ComponentModel;
-using DORNEMEX.Outdated.Competitions;
-using DORNEMEX.Outdated.Events;
 using DORNEMEX.UI.Screens.Common_TrackSelection;
-using DORNEMEX.UI.Screens.PreRace.PreRaceSettings;
-using DORNEMEX.UI.Screens.Story.StoryModeChampionship;
-using DORNEMEX.UI.Screens.Story.StoryModeTrackPresentation;
-using QRSettings = DORNEMEX.UI.Screens.Q04.Q04_QuickRaceSettings_1080.Q04_QuickRaceSettings_1080;
-using PreRaceLoaderScreen = DORNEMEX.UI.Screens.LoadingSpinner.LoadingSpinner;
 
 namespace DORNEMEX.UI.Screens.Common_TrackSelection
 {

@@ -1,6 +1,4 @@
-using DORNEMEX.Common.Data;
 using DORNEMEX.EventData;
-using DORNEMEX.LeagueManager;
 using DORNEMEX.Types;
 using System;
 using System.Collections.Generic;

@@ -155,7 +155,7 @@ namespace DORNEMEX.UI.Screens.Common_TrackSelection
         /// force_allow_event_id, or can be bought when locked tracks are allowed. Tracks with no
         /// qualifying event are left out.
         /// </summary>
-        public static List<TrackSelectionInfo> ConstructTrackList(IEventList el, bool allow_locked_tracks, EventId force_allow_event_id)
+        public static List<TrackSelectionInfo> ConstructTrackList(IEventList el, bool allow_locked_tracks, EventId force_allow_event_id = null)
         {
             List<TrackSelectionInfo> tlist = new List<TrackSelectionInfo>();
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.UI.InputHandling.InputManagement;
 
 using TMPro;
 

@@ -1,12 +1,10 @@
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.NetGameModels;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.Utility;
 using DORNEMEX.Utility.Coroutines;
-using PlatformProxy_;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Common_TrackSelection;
-using DORNEMEX.Types.Generic;
 using DORNEMEX.GameState;
 using DORNEMEX.Utility;
 using DORNEMEX.NG;

@@ -266,7 +266,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home
             // blank.
             for(; (entry_info.entryList != null) && (i < 7) && (i < entry_info.entryList.Length); i += 1)
             {
-                if(entry_info.boardType == LeaderboardRequestType.TrackRecord)
+                if(entry_info.boardType == LeaderboardSearchParams.LeaderboardType.FASTESTLAP)
                 {
                     m_data_list.Add(make_lap_leaderboard_data_element(entry_info.entryList[i], i));
                 }
@@ -306,7 +306,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home
             {
                 if (i < 7)
                 {
-                    if(entry_info.boardType == LeaderboardRequestType.TrackRecord)
+                    if(entry_info.boardType == LeaderboardSearchParams.LeaderboardType.FASTESTLAP)
                     {
                         m_data_list[i].UpdateData(i, entry_info.entryList[i].display_name, entry_info.entryList[i].is_verified_user, VSUtil.FormatLapTime(entry_info.entryList[i].val));
                     }

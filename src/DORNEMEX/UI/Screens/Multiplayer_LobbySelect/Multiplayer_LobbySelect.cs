@@ -1,16 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DORNEMEX.Core.Logging;
-using DORNEMEX.Core.UI;
-using DORNEMEX.Core.Utility;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;
-using DORNEMEX.UI.Addons.MachUI;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.UI.Elements.Prefab_MachElements;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Multiplayer_LobbyViewer;
 using DORNEMEX.Utility;

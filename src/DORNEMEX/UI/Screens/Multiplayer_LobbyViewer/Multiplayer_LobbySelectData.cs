@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using static CryptoDLL;
-using DORNEMEX.Core.Logging;
 using DORNEMEX.GameState;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;

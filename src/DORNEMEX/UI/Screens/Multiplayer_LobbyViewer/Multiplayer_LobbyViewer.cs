@@ -738,7 +738,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
             IEventInfo info = EventListUtil.GetEventInfo( event_display.eventId );
 
             // Only two labels exist; any daytime other than Day shows "Night".
-            m_daytime_display.text = info.timeOfDay == Daytime.Day ? "Day" : "Night";
+            m_daytime_display.text = info.timeOfDay == EventData.TimeOfDay.DAY ? "Day" : "Night";
             
             var length_info = TrackSettingsConfig.GetRaceLengthInfo( event_display.raceLength );
             // The lap count comes from the race length config applied to this event.

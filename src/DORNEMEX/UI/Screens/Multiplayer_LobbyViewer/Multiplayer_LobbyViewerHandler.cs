@@ -11,19 +11,11 @@ using static CryptoDLL;
 using PhysType;
 using WebAPI.Responses;
 using DORNEMEX.Utility.Coroutines;
-using DORNEMEX.Audio;
 using DORNEMEX.UI.Screens.Popups.Multiplayer_AdjustSettings;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
-using DORNEMEX.UI.Fonts;
 using DORNEMEX.Utility;
-using DORNEMEX.UI.MachUI.Components;
 using DORNEMEX.UI.Screens.Popups;
-using DORNEMEX.UI.Screens.Popups.Multiplayer_ChatMessage;
-using DORNEMEX.UI.Screens.Popups.Multiplayer_Results;
-using DORNEMEX.UI.Screens.Popups.GenericNotificationWindow;
-using DORNEMEX.UI.Screens.Popups.LoadingPopup;
-using DORNEMEX.UI.Screens.Garage_Options;
 
 namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
 {
@@ -478,7 +470,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
                                         // Save what the host changed to Length and Wear, then set the current event to it (makes it so the settings screen updates, but allows us to revert if things go sour).
                                         m_pending_settings = new PendingSettings() { raceLength = menuReturn.lobbyLength, wearFactor = menuReturn.lobbyWear, flagSetting = menuReturn.lobbyFlag, damageMode = menuReturn.lobbyDamage, hasStages = menuReturn.lobbyStage };
                                         determine_event_display(false);
-                                        m_screen.DoImmediateAction<bool>( "SetCautionDisplay", m_pending_settings.flagSetting != TrackSettingsConfig.FlagSettingsType.NO_CAUTIONS);
+                                        m_screen.DoImmediateAction<bool>( "SetCautionDisplay", m_pending_settings.flagSetting != TrackSettingsConfig.FlagSettingsType.NO_FLAGS);
                                     }
                                 }
                             }
@@ -1348,7 +1340,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
             m_has_stages = lobby_info.stageCfg.stage_cnt > 1;
 
             // Track Settings
-            m_screen.DoImmediateAction<bool>( "SetCautionDisplay", lobby_info.flagSetting != TrackSettingsConfig.FlagSettingsType.NO_CAUTIONS);
+            m_screen.DoImmediateAction<bool>( "SetCautionDisplay", lobby_info.flagSetting != TrackSettingsConfig.FlagSettingsType.NO_FLAGS);
 
             m_last_known_flag_setting = lobby_info.flagSetting;
             m_last_known_stage_count = lobby_info.stageCfg.stage_cnt;

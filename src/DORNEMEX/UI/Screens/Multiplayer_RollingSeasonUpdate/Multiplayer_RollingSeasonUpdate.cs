@@ -2,10 +2,8 @@ using System.Collections;
 using UnityEngine;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.Achievement;
 using DORNEMEX.GameState;
 using DORNEMEX.Utility;
-using DORNEMEX.Sound;
 
 namespace DORNEMEX.UI.Screens.Multiplayer_RollingSeasonUpdate
 {
@@ -81,8 +79,8 @@ namespace DORNEMEX.UI.Screens.Multiplayer_RollingSeasonUpdate
                 }
             }
 
-            // Skipping is off at setup; Animate_Update is passed ALLOWS_SKIPPING separately.
-            m_season_displays.Initialize(rolling_season_data, can_skip: false);
+            // With one player there is no leader to show.
+            m_season_displays.Initialize(rolling_season_data, is_leader: false);
         }
 
         private void set_title(RollingSeason_User_Name user)

@@ -1,8 +1,6 @@
 using UnityEngine;
-using DORNEMEX.Common.Net.Error;
 using DORNEMEX;
 using WebAPI.Responses;
-using WebAPI.Requests;
 
 namespace DORNEMEX.UI.Screens.Multiplayer_RollingSeasonUpdate
 {

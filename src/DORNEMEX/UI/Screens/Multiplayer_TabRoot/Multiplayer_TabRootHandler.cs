@@ -4,7 +4,6 @@ using DORNEMEX.UI.MachUI;
 using DORNEMEX.GameState;
 using DORNEMEX;
 using DORNEMEX.UI.Screens.Multiplayer_Home;
-using DORNEMEX.UI.Screens.Multiplayer_Lobby;
 using DORNEMEX.UI.Screens.Multiplayer_Tournament;
 using DORNEMEX.UI.Screens.Multiplayer_Leaderboards;
 

@@ -1,32 +1,20 @@
 using System.Collections;
 using System.Collections.Generic;
-using Types;
 using TMPro;
 using UnityEngine;
-using DORNEMEX.Geo.Util;
 using UnityEngine.UI;
-using HTML;
 using DORNEMEX.Types;
-using Rule.HEAT;
 using DORNEMEX.UI.Elements;
-using DORNEMEX.UI.MachScreens;
 using DORNEMEX.UI.ElementControllers;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.Scripts.GameMode.MachAnimator;
-using DORNEMEX.UI.NewsFeed;
 using DORNEMEX.Utility;
-using Rule.Multiplayer;
 using Steamworks;
 using System;
-using DORNEMEX.Geo;
 using UnityEngine.EventSystems;
 using DORNEMEX.GameState;
-using DORNEMEX.Net.DORNEMEXNetErrors;
-using DORNEMEX.Net;
 using WebAPI.Responses;
-using DORNEMEXGlobalData;
 
 namespace DORNEMEX.UI.Screens.Multiplayer_Tournament
 {

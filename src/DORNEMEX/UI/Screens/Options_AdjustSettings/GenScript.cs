@@ -6,14 +6,6 @@ using System.Collections.Generic;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.Utility.MemCard;
 using DORNEMEX.GameState;
-using DORNEMEX.GameState.Comm;
-using DORNEMEX.GameState.Comm.Data;
-using FP = DORNEMEX.Utility.FixedPoint.FixedPoint;
-using FV2 = DORNEMEX.Utility.FixedPoint.FixedVec2;
-using FV3 = DORNEMEX.Utility.FixedPoint.FixedVec3;
-using Quat = DORNEMEX.Utility.FixedPoint.FixedQuatMirror;
-using Mat = DORNEMEX.Utility.FixedPoint.FixedMatMirror;
-using HMat = DORNEMEX.Utility.FixedPoint.FixedHomogenousMatMirror;
 
 namespace DORNEMEX.UI.Screens.Options_AdjustSettings
 {
@@ -261,7 +253,7 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
         {
             switch (ret_val)
             {
-                case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.EASY:
+                case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.CASUAL:
                     
                     return DORNEMEX.GameState.Settings.Experience.Casual;
                 case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.NORMAL:
@@ -273,7 +265,7 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
                 case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.EXPERT:
                     
                     return DORNEMEX.GameState.Settings.Experience.Expert;
-                case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.LEGEND:
+                case Options_DifficultySelection.Options_DifficultySelectionReturn.ReturnValue.ADVANCED:
                     
                     return DORNEMEX.GameState.Settings.Experience.Advanced;
             }

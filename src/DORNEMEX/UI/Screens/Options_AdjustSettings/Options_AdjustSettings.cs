@@ -11,11 +11,11 @@ using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.Utility;
 using TMPro;
-using DamageSettings = TrackSettingsConfig.DamageSettings;
-using RaceLengthType = TrackSettingsConfig.RaceLengthType;
-using WearFactorType = TrackSettingsConfig.WearFactorType;
-using FlagSettingsType = TrackSettingsConfig.FlagSettingsType;
-using EnableStagesType = TrackSettingsConfig.EnableStagesType;
+using DamageSettings = DORNEMEX.TrackSettingsConfig.DamageSettings;
+using RaceLengthType = DORNEMEX.TrackSettingsConfig.RaceLengthType;
+using WearFactorType = DORNEMEX.TrackSettingsConfig.WearFactorType;
+using FlagSettingsType = DORNEMEX.TrackSettingsConfig.FlagSettingsType;
+using EnableStagesType = DORNEMEX.TrackSettingsConfig.EnableStagesType;
 
 namespace DORNEMEX.UI.Screens.Options_AdjustSettings
 {
@@ -434,7 +434,7 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
             {
                 // Outside career every length is offered. In career only LENGTH_50 and longer are
                 // offered, compared by enum order.
-                if (!GSProxy.IsCareerMode() || (GSProxy.IsCareerMode() && available_race_lengths[i].t >= RaceLengthType.LENGTH_50))
+                if (!GSProxy.IsCareerMode() || (GSProxy.IsCareerMode() && available_race_lengths[i].t >= RaceLengthType.LENGTH_5))
                 {
                     race_length_data.Add(make_control_node(available_race_lengths[i]));
                 }
@@ -443,7 +443,7 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
 
             // A stored length below LENGTH_50 is not in the career list, so the selection is
             // replaced with the id built from LENGTH_2.
-            if (GSProxy.IsCareerMode() && track_settings.raceLength < RaceLengthType.LENGTH_50)
+            if (GSProxy.IsCareerMode() && track_settings.raceLength < RaceLengthType.LENGTH_5)
             {
                 vc = make_control_node(RaceLengthType.LENGTH_2);
             }
@@ -993,7 +993,7 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
 
             // Only these two sessions are offered. The other PQRSetting values are skipped but
             // still advance enum_index, so names and labels stay aligned with the enum.
-            if (s == DORNEMEX.GameState.Settings.PQRSetting.MULTIPLAYER_RACE ||
+            if (s == DORNEMEX.GameState.Settings.PQRSetting.RACE_ONLY ||
                 s == DORNEMEX.GameState.Settings.PQRSetting.PRACTICE_QUICK_QUALIFY)
             {
                 // The label is taken by position in Enum.GetNames, which lists names in value

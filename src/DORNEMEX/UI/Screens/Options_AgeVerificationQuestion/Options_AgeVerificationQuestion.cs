@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DORNEMEX.UI.MachUI;
 using UnityEngine;
 using DORNEMEX.GameState;
-using DORNEMEX.Utility.Animation;
 using DORNEMEX.Utility.MemCard;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
-using DORNEMEX.Utility.Animation;
 using DORNEMEX.Input;
 using System.Linq;
 using TMPro;
@@ -51,15 +50,15 @@ namespace DORNEMEX.UI.Screens.Options_ControllerMapping
         /// </summary>
         static ListElem heading( string title )
         {
-            return new ListElem(new ControlType((ControllerDigitalControlType)(-1), (ControllerAnalogControlType)(-1)), title);
+            return new ListElem(new ControlType(-1, -1), title);
         }
         static ListElem dig_ctl( IInputSystem iis, DORNEMEX.Input.ControllerDigitalControlType t )
         {
-            return new ListElem(new ControlType(t, (ControllerAnalogControlType)(-1)), iis.GetDigitalControlName(t));
+            return new ListElem(new ControlType(t, -1), iis.GetDigitalControlName(t));
         }
         static ListElem ana_ctl( IInputSystem iis, DORNEMEX.Input.ControllerAnalogControlType t )
         {
-            return new ListElem(new ControlType((ControllerDigitalControlType)(-1), t), iis.GetAnalogControlName(t));
+            return new ListElem(new ControlType(-1, t), iis.GetAnalogControlName(t));
         }
 
         /// <summary>

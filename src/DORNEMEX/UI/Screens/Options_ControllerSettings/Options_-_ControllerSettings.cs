@@ -328,7 +328,7 @@ namespace DORNEMEX.UI.Screens.Options_ControllerSettings
       {
         // Without a selection screen, the device type comes from whether this player's controls
         // report a wheel.
-        bool is_wheel = Input.InputSys.Global().GetPlayerControls(m_player_num).HasWheel();
+        bool is_wheel = InputSys.Global().GetPlayerControls(m_player_num).HasWheel();
         m_screen.DoImmediateAction("SetInputSelectionScreenChoice", is_wheel);
 
         m_screen.DoImmediateAction("InitScreenForWheelOrController");

@@ -3,16 +3,14 @@ using System.Collections;
 using System.Collections.Generic;
 using static DORNEMEX.GameState.Settings;
 using DORNEMEX.Input;
-using DORNEMEX.Input.TelemetryData;
+using static DORNEMEX.Input.TelemetryData;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DORNEMEX.Common.Text;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
-using DORNEMEX.UI.ElementLists;
 using DORNEMEX.Types;
 
 namespace DORNEMEX.UI.Screens.Options_ControllerSettings

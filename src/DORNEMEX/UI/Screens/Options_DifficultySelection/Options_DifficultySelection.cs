@@ -5,7 +5,6 @@ using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.GameState;
 using static DORNEMEX.GameState.Settings;
 using static DORNEMEX.GameState.TrackSettings;
-using DORNEMEX.GameState.Driver;
 using DORNEMEX.UI.Screens.Options_AdjustSettings;
 using System.Collections.Generic;
 
@@ -266,11 +265,11 @@ namespace DORNEMEX.UI.Screens.Options_DifficultySelection
 		private void disable_nonpresented_options()
 		{
 			//Driving Aids that are not user adjustable
-			if (!DORNEMEX.UI.Policy.IsTransmissionPresentedAsUserFacingOption() && m_transmission_obj != null)
+			if (!DORNEMEX.Policy.IsTransmissionPresentedAsUserFacingOption() && m_transmission_obj != null)
 				m_transmission_obj.SetActive(false);
-			if (!DORNEMEX.UI.Policy.IsBrakeSmoothingPresentedAsUserFacingOption() && m_brake_smoothing_obj != null)
+			if (!DORNEMEX.Policy.IsBrakeSmoothingPresentedAsUserFacingOption() && m_brake_smoothing_obj != null)
 				m_brake_smoothing_obj.SetActive(false);
-			if (!DORNEMEX.UI.Policy.IsImpactForcesPresentedAsUserFacingOption() && m_impact_forces_obj != null)
+			if (!DORNEMEX.Policy.IsImpactForcesPresentedAsUserFacingOption() && m_impact_forces_obj != null)
 				m_impact_forces_obj.SetActive(false);
 			
 			// Hides the parent row of each aid the asset marks as not user adjustable, undoing the
@@ -283,7 +282,7 @@ namespace DORNEMEX.UI.Screens.Options_DifficultySelection
                     m_driving_aid_label[lidx].transform.parent.gameObject.SetActive(false);
                 }
             );
-			if (!DORNEMEX.UI.Policy.IsMechanicalFailuresPresentedAsUserFacingOption() && m_mechanical_failures_obj != null)
+			if (!DORNEMEX.Policy.IsMechanicalFailuresPresentedAsUserFacingOption() && m_mechanical_failures_obj != null)
 				m_mechanical_failures_obj.SetActive(false);
 		}
 

@@ -1,9 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DORNEMEX.Common.Util;
-using DORNEMEX.Core.UI.Framework;
-using DORNEMEX.Core.UI.Framework.Actions;
-using DORNEMEX.Core.UI.MachUI;
 using DORNEMEX.GameState;
 using static DORNEMEX.GameState.Settings;
 using static DORNEMEX.GameState.SettingsAddenda;

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using GFx; // Scaleform
 
-using DORNEMEX.Core.UnitySystemConsolidated;
 
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;

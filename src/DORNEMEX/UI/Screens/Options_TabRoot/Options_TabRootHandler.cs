@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
-using Core.IPlatform;
 
-using DORNEMEX.Core.UL.State.Instance;
 
 using DORNEMEX.GameState;
 
@@ -16,7 +14,6 @@ using DORNEMEX.UI.Screens.Options_Legal;
 using DORNEMEX.UI.Screens.Options_SoundSettings;
 using DORNEMEX.UI.Screens.Options_VisualSettings;
 using DORNEMEX.UI.Screens.Options_VisualSettingsPC;
-using DORNEMEX.UI.Screens.Options_VisualSettingsPS;
 using DORNEMEX.UI.Screens.Popups.BasicPopup;
 
 
@@ -109,18 +106,18 @@ namespace DORNEMEX.UI.Screens.Options_TabRoot
             m_sub_screens.Add(new Options_DrivingSettingsHandler());
             if (!hide_harsh_words_of_warning)
             {
-                m_sub_screens.Add(new Options_ControllerSettingsHandler(Options_ControllerSettings.Options_ControllerSettingsContext.OPTIONS_1));
+                m_sub_screens.Add(new Options_ControllerSettingsHandler(0));
             }
             // OPTIONS always shows the second controller page. RACE is not a hidden source, so it
             // already has OPTIONS_1 and adds OPTIONS_2 only with more than one player.
             if (m_screen_source == Options_AdjustSettings.ScreenSource.OPTIONS)
             {
-                m_sub_screens.Add(new Options_ControllerSettingsHandler(Options_ControllerSettings.Options_ControllerSettingsContext.OPTIONS_2));
+                m_sub_screens.Add(new Options_ControllerSettingsHandler(1));
             }
             else if (m_screen_source == Options_AdjustSettings.ScreenSource.RACE &&
                 GSProxy.gameState.GetQuickRace().GetPlayerCount() > 1) // In Quick Race/Local Multiplayer, don't show P2 Controls unless there is a very good reason
             {
-                m_sub_screens.Add(new Options_ControllerSettingsHandler(Options_ControllerSettings.Options_ControllerSettingsContext.OPTIONS_2));
+                m_sub_screens.Add(new Options_ControllerSettingsHandler(1));
             }
             
             if (is_options)

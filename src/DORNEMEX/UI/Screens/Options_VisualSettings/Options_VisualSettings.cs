@@ -161,7 +161,7 @@ namespace DORNEMEX.UI.Screens.Options_VisualSettings
         list_elements.Add(
           DORNEMEX.UI.Elements.MachElements.MachDataElementUtil.MakeVListSubDataElement(
             OPTIMIZE_GFX,
-            DORNEMEX.UI.Elements.MachElements.MachDataElementUtil.CreateControlNodes(typeof(GfxOptimizationSetting), gfx_optimization_options)
+            DORNEMEX.UI.Elements.MachElements.MachDataElementUtil.CreateControlNodes(typeof(GfxOptimizationSetting), gfx_optimization_options), null
           )
         );
       }

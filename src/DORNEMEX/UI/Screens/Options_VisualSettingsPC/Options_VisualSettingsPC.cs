@@ -8,8 +8,6 @@ using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
 
-using DORNEMEX.Pipeline;
-using DORNEMEX.UI.Popups;
 
 namespace DORNEMEX.UI.Screens.Options_VisualSettingsPC
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using DORNEMEX.UI.Screens.Popups.Relay;
-using DORNEMEX.UI.Screens.Popups.Loading;
 using DORNEMEX.GameState;
 using DORNEMEX.Globals;
 using DORNEMEX.AudioSystem;
@@ -11,9 +9,6 @@ using DORNEMEX.CarManager;
 using DORNEMEX.Utility;
 using DORNEMEX.Utility.AssetBundles;
 using GSSettings = DORNEMEX.GameState.Settings;
-using APSetting = TrackSettingsConfig.AIPackSpreadSetting;
-using AFCSetting = TrackSettingsConfig.AIFuelConsumptionSetting;
-using ATWSetting = TrackSettingsConfig.AITireWearSetting;
 
 namespace DORNEMEX.UI.Screens.RaceLoader
 {
@@ -130,7 +125,7 @@ public class RaceLoaderConfigurator : MonoBehaviour
         TrackId track_id = ei.track.id;
         LeagueId league_id = LeagueManager.GetCurrentLeagueId();
            
-        TrackRecord tr = GSProxy.playerState.GetTrackRecord(league_id, track_id);
+        TrackRecord tr = GSProxy.playerState.GetTrackRecord(league_id, track_id, 0);
 
         DORNEMEX.Game.RaceResultsHandler h = new DORNEMEX.Game.RaceResultsHandler(track_id, ei.id, tr);
         return h;

@@ -7,7 +7,6 @@ using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.ElementControllers.MachElementControllers;
 using DORNEMEX.UI.Elements;
 using DORNEMEX.UI.Elements.MachElements;
-using DORNEMEX.UI.Popups;
 
 namespace DORNEMEX.UI.Screens.Popups.BasicPopup
 {

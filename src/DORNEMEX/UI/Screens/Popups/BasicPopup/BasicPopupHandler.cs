@@ -1,5 +1,4 @@
 using System.Collections;
-using DORNEMEX.UI.Popups;
 using UnityEngine;
 namespace DORNEMEX.UI.Screens.Popups.BasicPopup
 {
@@ -121,7 +120,7 @@ namespace DORNEMEX.UI.Screens.Popups.BasicPopup
 
         public BasicPopupHandler(MachUI.HandlerAction action_to_enter, string title, string message,
             string accept_text, string alternate_accept_text, string cancel_text,
-            bool _is_alert, bool _is_question, bool is_last_popup = true)
+            bool _is_alert, bool _is_question = false, bool is_last_popup = true)
             : base(typeof(DORNEMEX.UI.Screens.Popups.BasicPopup.BasicPopup).ToString(), action_to_enter)
         {
             constructor_helper(title, message, accept_text, alternate_accept_text, cancel_text, _is_alert, _is_question, is_last_popup);
@@ -316,7 +315,7 @@ namespace DORNEMEX.UI.Screens.Popups.BasicPopup
                 // makes sure we aren't wiping a fresh default primary
                 if (m_player_idx != 0)
                 {
-                    player_controls.ClearAssociatedDevices(clear_primary: true);
+                    player_controls.ClearAssociatedDevices(ignore_persistence: true);
                 }
             }
 

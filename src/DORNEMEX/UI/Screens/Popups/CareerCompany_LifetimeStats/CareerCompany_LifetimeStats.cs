@@ -1,6 +1,5 @@
 using DORNEMEX.GameState;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.Main_Menu_Screens;
 using UnityEngine;
 using TMPro;
 using DORNEMEX.Utility;

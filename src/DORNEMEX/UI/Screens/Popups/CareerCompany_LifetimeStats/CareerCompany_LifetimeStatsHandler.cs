@@ -1,6 +1,5 @@
 using DORNEMEX.GameState;
 using DORNEMEX.UI.MachUI;
-using DORNEMEX.UI.Screens.Main_Menu_Screens;
 using System.Collections;
 using System.Collections.Generic;
 

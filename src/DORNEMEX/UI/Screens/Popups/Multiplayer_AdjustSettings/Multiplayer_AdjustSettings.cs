@@ -110,7 +110,7 @@ namespace DORNEMEX.UI.Screens.Popups.Multiplayer_AdjustSettings
             sub_elements.Add(MachDataElementUtil.MakeVListSubDataElement("Tire Wear / Fuel Consumption", wear_nodes, idNode.id));
             
             //Flag-Mode
-            bool flag = (trackSettings.flag != TrackSettingsConfig.FlagSettingsType.OFF);
+            bool flag = (trackSettings.flag != TrackSettingsConfig.FlagSettingsType.NO_FLAGS);
             sub_elements.Add(MachDataElementUtil.MakeVListSubDataElement("Flags Enabled", MachDataElementUtil.CreateBoolControlNodes(YESNO_LABELS), flag.ToString()));
             sub_elements.Add(MachDataElementUtil.MakeVListSubDataElement("Stages Enabled", MachDataElementUtil.CreateBoolControlNodes(YESNO_LABELS), trackSettings.stage.ToString()));
 

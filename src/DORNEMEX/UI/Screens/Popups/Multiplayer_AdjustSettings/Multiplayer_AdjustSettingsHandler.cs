@@ -90,10 +90,10 @@ namespace DORNEMEX.UI.Screens.Popups.Multiplayer_AdjustSettings
                             // MP_DAMAGE_MODE/OFF, whatever finer mode the lobby started with.
                             settings.length = this.m_screen.GetValue<string, TrackSettingsConfig.RaceLengthType>("GetRacePayloadById", Multiplayer_AdjustSettingsConstants.RACE_LENGTH_ID);
                             settings.wear = this.m_screen.GetValue<string, TrackSettingsConfig.WearFactorType>("GetWearPayloadById", Multiplayer_AdjustSettingsConstants.TIRE_WEAR_ID);
-                            settings.flag = this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.FLAGS_ID) ? TrackSettingsConfig.FlagSettingsType.ON : TrackSettingsConfig.FlagSettingsType.OFF;
+                            settings.flag = this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.FLAGS_ID) ? TrackSettingsConfig.FlagSettingsType.ALL_FLAGS : TrackSettingsConfig.FlagSettingsType.NO_FLAGS;
                             settings.stage = this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.STAGES_ID);
                             bool is_damage = this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.DAMAGE_ID);
-                            settings.damage = is_damage ? DORNEMEX.Utility.MultiplayerUtil.MP_DAMAGE_MODE : TrackSettingsConfig.DamageSettings.OFF;
+                            settings.damage = is_damage ? DORNEMEX.Utility.MultiplayerUtil.MP_DAMAGE_MODE : TrackSettingsConfig.DamageSettings.NO_DAMAGE;
                             this.SetReturnValue(new Multiplayer_AdjustSettingsReturn(HandlerAction.HA_CONFIRM) 
                                 { 
                                     accept = true
@@ -211,7 +211,7 @@ namespace DORNEMEX.UI.Screens.Popups.Multiplayer_AdjustSettings
         {
             this.m_screen.DoImmediateAction<TrackSettingsConfig.RaceLengthType>("SetRaceLength", this.m_starting_settings.length);
             this.m_screen.DoImmediateAction<TrackSettingsConfig.WearFactorType>("SetTireWear", this.m_starting_settings.wear);
-            this.m_screen.DoImmediateAction<bool>("SetFlagOption", this.m_starting_settings.flag != TrackSettingsConfig.FlagSettingsType.OFF);
+            this.m_screen.DoImmediateAction<bool>("SetFlagOption", this.m_starting_settings.flag != TrackSettingsConfig.FlagSettingsType.NO_FLAGS);
             this.m_screen.DoImmediateAction<bool>("SetStageOption", this.m_starting_settings.stage);
             this.m_screen.DoImmediateAction<bool>("SetDamageOption", DORNEMEX.Utility.MultiplayerUtil.IsDamageEnabled(this.m_starting_settings.damage));
         }
@@ -225,7 +225,7 @@ namespace DORNEMEX.UI.Screens.Popups.Multiplayer_AdjustSettings
             bool result = false;
             result = (result || this.m_screen.GetValue<string, TrackSettingsConfig.RaceLengthType>("GetRacePayloadById", Multiplayer_AdjustSettingsConstants.RACE_LENGTH_ID) != m_starting_settings.length);
             result = (result || this.m_screen.GetValue<string, TrackSettingsConfig.WearFactorType>("GetWearPayloadById", Multiplayer_AdjustSettingsConstants.TIRE_WEAR_ID) != m_starting_settings.wear);
-            result = (result || this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.FLAGS_ID) != (this.m_starting_settings.flag != TrackSettingsConfig.FlagSettingsType.OFF));
+            result = (result || this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.FLAGS_ID) != (this.m_starting_settings.flag != TrackSettingsConfig.FlagSettingsType.NO_FLAGS));
             result = (result || this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.STAGES_ID) != m_starting_settings.stage);
             result = (result || this.m_screen.GetValue<string, bool>("GetBoolPayloadById", Multiplayer_AdjustSettingsConstants.DAMAGE_ID) != DORNEMEX.Utility.MultiplayerUtil.IsDamageEnabled(this.m_starting_settings.damage));
             return result;
