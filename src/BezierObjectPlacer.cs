@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using static DORNEMEX.QueueApplication;
 
 /// <summary>
 /// Edit-mode tool that samples a cubic or quintic Bezier in the object's local XZ plane. It drops

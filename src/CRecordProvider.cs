@@ -204,7 +204,7 @@ public class CRecordProvider : NHostData.IRecordProvider, DORNEMEX.Game.IRaceRec
   {
     DORNEMEXOptionsHub optionsHub = DORNEMEXOptionsHub.GetGlobal();
     LeagueId currentLeagueId = LeagueManager.GetCurrentLeagueId();
-    DORNEMEX.PlayerRecordGlobal.TrackRecord trackRecord = DORNEMEX.GameState.GSProxy.playerState.GetTrackRecord(currentLeagueId, optionsHub.GetEventInfo().track.id, player_id);
+    DORNEMEX.GameState.TrackRecord trackRecord = DORNEMEX.GameState.GSProxy.playerState.GetTrackRecord(currentLeagueId, optionsHub.GetEventInfo().track.id, player_id);
     // A stored fastest lap at or below Mathf.Epsilon counts as no record, and 999.999 is returned
     // instead.
     if (trackRecord.fastest_lap > Mathf.Epsilon)

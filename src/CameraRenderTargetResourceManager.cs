@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 
 [RequireComponent(typeof(Camera))]
 public class CameraRenderTargetResourceManager : MonoBehaviour

@@ -3,6 +3,7 @@ using UnityEngine;
 using TMPro;
 using DORNEMEX.Types;
 using UnityEngine.UI;
+using DORNEMEX;
 
 public class CareerPostSeasonProgressBar : MonoBehaviour
 {

@@ -1,9 +1,7 @@
 using DORNEMEX.GameState;
 using System;
 using UnityEngine;
-using CarType;
 using UnityEngine.UI;
-using DataCenter;
 using TMPro;
 
 public class CautionSummaryController : ACautionController

@@ -20,20 +20,20 @@ public class ChassisChanger : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Day uses the day texture, and Dawn and NightDark use the night one. Any other TimeOfDay
+	/// DAY uses the day texture, and SUNSET and NIGHT use the night one. Any other TimeOfDay
 	/// leaves the textures unchanged.
 	/// </summary>
 	public void ModifyChassis(MaterialManager<MeshRenderer> mat_manager, EventDataTimeOfDay tod)
     {
 	    switch ( tod )
 	    {
-		    case EventDataTimeOfDay.Day:
+		    case EventDataTimeOfDay.DAY:
 		    {
 			    swap_textures(mat_manager, m_day_chassis_maos);
 			    break;
 		    }
-		    case EventDataTimeOfDay.Dawn:
-		    case EventDataTimeOfDay.NightDark:
+		    case EventDataTimeOfDay.SUNSET:
+		    case EventDataTimeOfDay.NIGHT:
 		    {
 			    swap_textures(mat_manager, m_night_chassis_maos);
 			    break;

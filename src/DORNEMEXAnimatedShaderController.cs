@@ -1,3 +1,4 @@
+using DORNEMEX;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
 using UnityEngine;

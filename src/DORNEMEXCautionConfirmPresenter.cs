@@ -18,7 +18,8 @@ public class DORNEMEXCautionConfirmPresenter : MonoBehaviour
 		LeaveTrack = 7,
 		RestartEvent = 8,
 		OvertimeLineFinish = 9,
-		AbandonMultiplayerRace = 10
+		AbandonMultiplayerRace = 10,
+		GoToSeasonContenderSelect = 11
 	}
 
 	[SerializeField]

@@ -8,6 +8,10 @@ public class DORNEMEXDebug
     {
     }
 
+    public static void Log (string message)
+    {
+    }
+
     public static void Assert (bool v)
     {
 

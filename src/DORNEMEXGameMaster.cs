@@ -323,7 +323,7 @@ public class DORNEMEXGameMaster
       var connection = DORNEMEX.GameState.GSProxy.gameState.GetNetGameModel();
       if (connection != null && connection.Connection() != null)
       {
-         LeaderboardHelper.DrivingAidsMode drivingAids = DORNEMEX.DrivingAidHelper.AreDrivingAidsExpert(
+         LeaderboardHelper.DrivingAidsMode drivingAids = DrivingAidHelper.AreDrivingAidsExpert(
             DORNEMEX.GameState.GSProxy.playerState.GetSettingsData()
          ) ? LeaderboardHelper.DrivingAidsMode.EXPERT : LeaderboardHelper.DrivingAidsMode.NORMAL;
 
@@ -451,7 +451,7 @@ public class DORNEMEXGameMaster
       DORNEMEXTrackRatingController rating = hub.GetTrackRatingController();
       CRecordProvider record = DORNEMEXProviderManager.GetGlobal().GetRecordProvider();
 
-      DORNEMEX.DORNEMEXHeatRecords heats = new DORNEMEXHeatRecords();
+      DORNEMEXHeatRecords heats = new DORNEMEXHeatRecords();
       if (heats.CollectConsolidatedResults())
       {
          int player = GetPlayerCar(0);
@@ -730,7 +730,7 @@ public class DORNEMEXGameMaster
          m_player0_clean_driver_detector.Init(GetPlayerCar(0));
 
       // Apply the chassis and track default assists at the same time to avoid double-applying
-      DORNEMEX.DrivingAidManager.ApplyDrivingAids(InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset(), DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track.trackType);
+      DrivingAidManager.ApplyDrivingAids(InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset(), DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track.trackType);
 
       // abandoned practice should keep updating goal time
       set_goal_position(m_career_status_state);    

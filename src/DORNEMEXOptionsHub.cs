@@ -18,6 +18,7 @@ public class DORNEMEXOptionsHub
         QT_CLASSIC  = 0,
         QT_MODERN   ,
         QT_DISABLED ,
+        QT_POINTS   ,
     }
 
 
@@ -80,9 +81,9 @@ public class DORNEMEXOptionsHub
     {
         // An event's pack-size override applies only to qualifying. Every other event type, and
         // qualifying without an override, uses the league default.
-        if (t == DORNEMEX.PackSizeRules.EventType.QUALIFY)
+        if (t == PackSizeRules.EventType.QUALIFY)
         {
-            DORNEMEX.PackSizeRulesOverride pro = ei.rulesOverrides.GetPackSizeRulesOverride();
+            PackSizeRulesOverride pro = ei.rulesOverrides.GetPackSizeRulesOverride();
 
             if (pro != null)
                 return pro.GetCarCount();

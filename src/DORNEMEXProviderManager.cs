@@ -5,8 +5,6 @@ using DORNEMEX.Globals;
 using DORNEMEX.Pitboxes;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
-using DORNEMEXRenderPipeline;
-using NextChassis.PhysicsObjects;
 using NHostData;
 using System.Collections;
 using UnityEngine;
@@ -284,7 +282,7 @@ public class DORNEMEXProviderManager : MonoBehaviour
 		m_phys_subsys.AddItem(m_terrain_provider);
 
 		COptionsProvider options_p = new COptionsProvider();
-		DORNEMEX.D2DOptionsBridge.AddInitialOptions(options_p);
+		D2DOptionsBridge.AddInitialOptions(options_p);
 		m_phys_subsys.AddItem(options_p);
 
 		m_phys_subsys.AddItem(new CarDataProvider());

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using IxvatecDLL;
 using System;
 using UnityEngine;
 using DORNEMEX;

@@ -137,7 +137,7 @@ public class DORNEMEXScenario
 		var conds=DORNEMEXUtil.GetChildComponents<DORNEMEXScenarioCondition>(transform);
 		for(int i=0;i<conds.Count;++i)
 		{
-			if(conds[i].m_condition==ScenarioCondition.can_win_championship)
+			if(conds[i].m_condition==DORNEMEXScenarioCondition.Condition.FinishPositionEqualToOrBetterThan)
 			{
 				// The first matching condition wins; -1 means there is none.
 				return conds[i].m_val;

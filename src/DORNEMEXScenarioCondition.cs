@@ -26,7 +26,7 @@ public class DORNEMEXScenarioCondition :
         {
             case Condition.FinishPositionEqualToOrBetterThan:
                 var provider = DORNEMEXProviderManager.GetGlobal().GetRecordProvider();
-                var car = DORNEMEXGameMaster.GetGlobal().GetPlayerCar();
+                var car = DORNEMEXGameMaster.GetGlobal().GetPlayerCar(0);
                 // The +1 gives a 1-based finishing place, so m_val 3 accepts first to third.
                 var place = provider.GetPlaceByCar(car) + 1;
                 return place <= m_val;

@@ -32,7 +32,7 @@ public class DORNEMEXShadowQualitySettings : MonoPersistentLazySingleton<DORNEME
 
         var mode                  = BaseMonoSingleton<RaceCameras.RaceCameraPackage, RaceCameras.RaceCameraPackage>.Instance.GetMode();
         var camera_props          = DORNEMEXGameMaster.GetGlobal().GetCameraProperties(0);
-        bool isDaytime            = TimeOfDayToggle.GetGlobal().GetCurrentTimeOfDay() == EventData.TimeOfDay.DAY;
+        bool isDaytime            = TimeOfDayToggle.GetGlobal().GetCurrentTimeOfDay() == DORNEMEX.EventData.TimeOfDay.DAY;
         var setting               = get_shadow_settings(mode, camera_props, isDaytime, m_raceday);
 
         apply_shadow_settings(setting);
@@ -104,7 +104,7 @@ public class DORNEMEXShadowQualitySettings : MonoPersistentLazySingleton<DORNEME
         var platform = PlatformProxy.platformFeatures.GetPlatformType();
 
         if (!platform.isPC) { return m_high; }
-        if (!Globals.AppManager.AppRunModeIsGameProject()) { return m_high; }
+        if (!DORNEMEX.Globals.AppManager.AppRunModeIsGameProject()) { return m_high; }
 
         var sq = GSProxy.playerState.GetSettingsData().shadowQuality;
         return get_quality_settings(sq);

@@ -1,4 +1,3 @@
-using IxvatecDLL;
 using UnityEngine;
 
 public class DORNEMEXTerrainProvider : NHostData.ITerrainProvider

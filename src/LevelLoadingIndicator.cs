@@ -1,5 +1,4 @@
 using DORNEMEX.Globals;
-using DORNEMEX.GameState.TrackNetLobbyData;
 using DORNEMEX.Input;
 using System.Text;
 using UnityEngine;

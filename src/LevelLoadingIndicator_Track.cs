@@ -1,5 +1,4 @@
 using DORNEMEX.Globals;
-using DORNEMEX.GameState.TrackNetLobbyData;
 using DORNEMEX.Input;
 using DORNEMEX.UI.Elements.MachElements;
 using System.Collections;

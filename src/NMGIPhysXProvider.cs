@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using NHostData;
-using TerrainPackager;
 using UnityEngine.Rendering;
 using DORNEMEX.GameState;
 using DORNEMEX.Types;

@@ -1027,7 +1027,7 @@ public class OverlayFactory {
 		string first_screen, string completed_screen)
 		where PresenterT : UnityEngine.Component {
 		PresenterT first_comp = Overlay.OverlayHelper.GetComponentFromVisualPackage<PresenterT>(vl[first_screen]);
-		ISeasonStandingsVisualElement ve = first_comp as ISeasonStandingsVisualElement;
+		DORNEMEX.UI.ISeasonStandingsVisualElement ve = first_comp as DORNEMEX.UI.ISeasonStandingsVisualElement;
 		DORNEMEXDebug.Assert(ve != null);
 		l += new Overlay.GenericOverlay(vl[first_screen],
 				k => {

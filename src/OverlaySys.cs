@@ -97,7 +97,7 @@ public class OverlaySys : DORNEMEX.Types.MonoSingleton<OverlaySys> {
     private static void init_ingame_scaler()
     {
         GameObject go = OverlayHelper.FindOverlayObject();
-        DORNEMEX.InGameScreenScaler sizer = go.GetComponent<DORNEMEX.InGameScreenScaler>();
+        InGameScreenScaler sizer = go.GetComponent<InGameScreenScaler>();
         if (sizer != null)
         {
             sizer.Initialize();

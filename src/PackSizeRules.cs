@@ -13,6 +13,9 @@ public class PackSizeRules : ScriptableObject
 		Singleplayer,
 		Multiplayer,
 		Profiling,
+		QUALIFY,
+		NO_HEATS,
+		WITH_HEATS,
 	};
 
 	/// <summary>
@@ -24,8 +27,8 @@ public class PackSizeRules : ScriptableObject
 	private int defaultCarCount;
 
 	/// <summary>
-	/// Only Singleplayer gets defaultCarCount. Multiplayer and Profiling both take the default
-	/// branch and get maxMultiplayerCars.
+	/// Only Singleplayer gets defaultCarCount. Every other type takes the default branch and gets
+	/// maxMultiplayerCars.
 	/// </summary>
 	public int GetDefaultCarCount(EventType t)
 	{

@@ -6,8 +6,6 @@ using static DORNEMEX.GameState.Settings;
 using Overlay;
 using RaceCameras;
 using UnityEngine;
-using UnityEngine.LowLevel;
-using UnityEngine.PlayerLoop;
 
 /// <summary>
 /// Renders a rear-facing camera into an on-screen frame, for viewport 0 only. The last instance to

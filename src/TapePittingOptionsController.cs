@@ -1,6 +1,7 @@
 using UnityEngine;
 using DORNEMEX;
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 /// <summary>
 /// Percentage selector that steps by 5 points between minValue and maxValue and is clamped at both

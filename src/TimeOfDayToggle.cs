@@ -80,6 +80,11 @@ public partial class TimeOfDayToggle : MonoBehaviour
 
 	public event Action<TimeOfDay> TimeOfDayUpdateEvent;
 
+	private static bool array_contains(GameObject[] arr, GameObject go)
+	{
+		return Array.IndexOf(arr, go) >= 0;
+	}
+
 	private static void set_all_lights_active(GameObject[] lights, bool on)
 	{
 		if (lights == null)
@@ -99,7 +104,7 @@ public partial class TimeOfDayToggle : MonoBehaviour
 
 	private void configure_racecamerapackage(bool is_day, int sky_idx, FogInfo fog_info)
 	{
-		int track = DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track;
+		var track = DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track;
 
 		var configuration = new RaceCameras.RaceCameraPackage.Configuration();
 		configuration.fog_settings = fog_info.fogSettings;

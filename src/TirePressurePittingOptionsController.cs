@@ -1,5 +1,6 @@
 using UnityEngine;
 using DORNEMEX;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 /// <summary>
 /// Pressure selector that steps by 0.25 between 10 and 60 and shows two decimals, e.g. 30 shows as

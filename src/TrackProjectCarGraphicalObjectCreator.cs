@@ -8,7 +8,7 @@ class TrackProjectCarGraphicalObjectCreator : ICarGraphicalObjectCreator
   {
     // The chassis is read from the league current at call time, not from car_idx. Shell and wheels
     // follow whichever league is active when each is made.
-    ChassisId chassisid = DORNEMEX.Types.InterfaceSingleton<DORNEMEX.LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.id;
+    ChassisId chassisid = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.id;
     GameObject shell = DORNEMEXPhysicsPrefabWarehouse.GetGlobal().InstantiateCarShellForTrackProject(chassisid);
 
     return shell;
@@ -16,8 +16,8 @@ class TrackProjectCarGraphicalObjectCreator : ICarGraphicalObjectCreator
 
   IGfxWheel ICarGraphicalObjectCreator.MakeCarWheel(int car_idx, int wheel_idx)
   {
-    ChassisId chassisid = DORNEMEX.Types.InterfaceSingleton<DORNEMEX.LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.id;
-    DORNEMEX.GfxWheelBehaviour wheelgfx = DORNEMEXPhysicsPrefabWarehouse.GetGlobal().InstantiateCarWheelForTrackProject(chassisid);
+    ChassisId chassisid = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.id;
+    GfxWheelBehaviour wheelgfx = DORNEMEXPhysicsPrefabWarehouse.GetGlobal().InstantiateCarWheelForTrackProject(chassisid);
 
     // We hate this fact, but we must make this extra transform heirarchical level
     // also, given there are DORNEMEXCarGfxAccess*.cpp files that in legacy physics REQUIRE that heirarchical

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.Utility;
-using PhysDLL_Types;
+using DORNEMEX;
+using DORNEMEX.GameState;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,8 +9,8 @@ public class VSChangeSetup : MonoBehaviour
 	private GameObject m_root;
 
 	/// <summary>
-	/// Competition mode always shows the button. Otherwise it relies on DrivingAidsPreset ordering,
-	/// with Normal and above showing it.
+	/// Competition mode always shows the button. Otherwise it relies on DrivingAidPreset ordering,
+	/// with NORMAL and above showing it.
 	/// </summary>
 	public static bool IsGarageButtonActive()
 	{
@@ -18,7 +18,7 @@ public class VSChangeSetup : MonoBehaviour
 		{
 			return true;
 		}
-		if (GSProxy.playerState.GetSettingsData().drivingAidsPreset >= DrivingAidsPreset.Normal)
+		if (GSProxy.playerState.GetSettingsData().drivingAidsPreset >= DrivingAidPreset.NORMAL)
 		{
 			return true;
 		}

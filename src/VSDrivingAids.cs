@@ -25,7 +25,7 @@ public class VSDrivingAids : MonoBehaviour
             DORNEMEX.AudioSystem.DORNEMEXAudio.PlayUISound(DORNEMEX.AudioSystem.UISound.Back);
 
             m_options_box.SetSelectable();
-            DORNEMEX.DrivingAidManager.ApplyDrivingAids( DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset(), DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track.trackType );
+            DrivingAidManager.ApplyDrivingAids( DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset(), DORNEMEXOptionsHub.GetGlobal().GetEventInfo().track.trackType );
             break;
         case Overlay.Message.Left:
         case Overlay.Message.AnalogLeft:
@@ -71,7 +71,7 @@ public class VSDrivingAids : MonoBehaviour
     {
         var driving_aids_asset = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset();
         var settings = DORNEMEX.GameState.GSProxy.playerState.GetSettingsData();
-        DORNEMEX.DrivingAidConfiguration preset_data = DORNEMEX.DrivingAidManager.GetPresetData( driving_aids_asset, settings );
+        DORNEMEX.DrivingAidConfiguration preset_data = DrivingAidManager.GetPresetData( driving_aids_asset, settings );
 
         m_options_box.Init
         (
@@ -89,7 +89,7 @@ public class VSDrivingAids : MonoBehaviour
                         initialIndex        =   (int)settings.drivingAidsPreset,
                         defaultIndex        =   1,
                         titleName           =   "Preset",
-                        displayFunction     =   ( int x ) => { return DORNEMEX.DrivingAidHelper.GetPresetFriendlyName((DORNEMEX.DrivingAidPreset)x); },
+                        displayFunction     =   ( int x ) => { return DrivingAidHelper.GetPresetFriendlyName((DORNEMEX.DrivingAidPreset)x); },
                         valueChangedAction  =   ( int x ) => { settings.drivingAidsPreset = (DORNEMEX.DrivingAidPreset)x; reset_options_box(); }
                     };
                 }
@@ -105,7 +105,7 @@ public class VSDrivingAids : MonoBehaviour
                         maxIndex            =   STEPS,
                         initialIndex        =   index,
                         defaultIndex        =   index,
-                        titleName           =   DORNEMEX.DrivingAidHelper.GetDrivingAidFriendlyName( da ),
+                        titleName           =   DrivingAidHelper.GetDrivingAidFriendlyName( da ),
                         displayFunction     =   ( int x ) => { return can_be_selected_at_this_track(da) ? ( normalized(x) * 100.0f ) + "%" : "---"; },
                         valueChangedAction  =   ( int x ) => { settings.customDrivingAids.Set( da, normalized(x) ); },
                         canBeSelectedPredicate= () => { return settings.drivingAidsPreset == DORNEMEX.DrivingAidPreset.CUSTOM && can_be_selected_at_this_track( da ); }
@@ -123,7 +123,7 @@ public class VSDrivingAids : MonoBehaviour
     {
         var driving_aids_asset = DORNEMEX.Types.InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().chassisInfo.GetUIDrivingAidsAsset();
         var settings = DORNEMEX.GameState.GSProxy.playerState.GetSettingsData();
-        DORNEMEX.DrivingAidConfiguration preset_data = DORNEMEX.DrivingAidManager.GetPresetData( driving_aids_asset, settings );
+        DORNEMEX.DrivingAidConfiguration preset_data = DrivingAidManager.GetPresetData( driving_aids_asset, settings );
 
         m_options_box.Reset( ( OverlayValueSelector ovs ) =>
         {

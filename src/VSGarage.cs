@@ -3,6 +3,7 @@ using DORNEMEX;
 using NHostData;
 using UnityEngine;
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 /// <summary>
 /// Two-row grid of setup option lists. m_selected_list is a column index shared by both rows, and
 /// m_current_option_lists points at whichever row is active.

@@ -2,6 +2,7 @@ using UnityEngine;
 using Overlay;
 using DORNEMEX;
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 /// <summary>
 /// Chooses one of the default setups, indexed 0 to 8.
@@ -42,13 +43,13 @@ public class VSGarageDefaultSetupResetChooser : MonoBehaviour
         {
             m_default_selected--;
             select_button();
-            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction, false);
+            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction);
         }
         else if (joy_dir == JOYSTICK_DIR.RIGHT && m_default_selected < 8)
         {
             m_default_selected++;
             select_button();
-            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction, false);
+            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction);
         }
 
         // Pushes the player's current setup to physics on every press, not the highlighted

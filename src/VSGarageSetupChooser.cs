@@ -3,6 +3,7 @@ using Overlay;
 using DORNEMEX;
 
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 /// <summary>
 /// Setup indices: presets fill 0 to num_garages-1, Custom is num_garages, and Recommended is
@@ -116,7 +117,7 @@ public class VSGarageSetupChooser : MonoBehaviour
 
         if (bSomethingChanged)
         {
-            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction, false);
+            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction);
         }
 
         // Runs even when nothing changed, so a NONE call from Init refreshes the display and

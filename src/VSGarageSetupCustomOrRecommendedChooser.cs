@@ -3,6 +3,7 @@ using Overlay;
 using DORNEMEX;
 
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 public class VSGarageSetupCustomOrRecommendedChooser : MonoBehaviour
 {
@@ -75,7 +76,7 @@ public class VSGarageSetupCustomOrRecommendedChooser : MonoBehaviour
 
         if (bSomethingChanged)
         {
-            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction, false);
+            OverlayHelper.PlaySound(AudioSystem.UISound.AltAction);
         }
 
         GarageSetupManager.EditorInfo curr = gsm_local.GetCurrentSetupInfo(player_idx);

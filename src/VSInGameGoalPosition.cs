@@ -1,5 +1,6 @@
 using UnityEngine;
 using DORNEMEX;
+using DORNEMEX.GameState;
 using TMPro;
 
 public class VSInGameGoalPosition : MonoBehaviour

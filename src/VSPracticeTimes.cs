@@ -1,6 +1,7 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
+using DORNEMEX.GameState;
 
 /// <summary>
 /// Results list of practice laps with rank, goal checkmarks and career bonus, shown through a

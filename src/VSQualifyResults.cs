@@ -79,7 +79,7 @@ public class VSQualifyResults : MonoBehaviour {
 		var policy = GSProxy.gameState.GetGameStatePolicy().pqrSetting;
 
 		var is_splitscreen = Overlay.OverlayHelper.IsSplitscreen();
-		var is_qualify = policy == PQRSetting.PRACTICE || policy == PQRSetting.QUALIFY;
+		var is_qualify = policy == PQRSetting.PRACTICE_QUALIFY || policy == PQRSetting.QUALIFY;
 		m_list_scroller = new VSResultsPagingHelper.ListScroller(
 			m_results, m_window_size, VSUtil.GetLeadmostPlayerCar(m_results));
 		update_results(VSResultsPagingHelper.GetResultWindowByTopIdx(

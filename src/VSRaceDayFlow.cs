@@ -1,7 +1,6 @@
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX;
-using DORNEMEXRenderPipelineGlobals;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

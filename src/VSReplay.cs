@@ -209,7 +209,7 @@ public class VSReplay : MachVisualComponent
         {
             // m_gm is assigned in OnEnable, so this must not run before the object has been
             // enabled once.
-            int curLap = m_gm.GetFocusCarStats().cur_lap;
+            int curLap = m_gm.GetFocusCarStats(0).cur_lap;
             if (curLap > 0)
             {
                 lapText = LAP_SPLASH_STR + curLap.ToString();

@@ -1,4 +1,5 @@
 using UnityEngine;
+using DORNEMEX;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
@@ -81,7 +82,7 @@ public class VSTrackMap: MonoBehaviour, IVisualRequiringViewport
 		switch (rm)
 		{
 			case PhysType.RaceMode.RM_QUALIFY:
-			if (DORNEMEXOptionsHub.GetGlobal().GetQualifyType() == QualifyType.QT_POINTS)
+			if (DORNEMEXOptionsHub.GetGlobal().GetQualifyType() == DORNEMEXOptionsHub.QualifyType.QT_POINTS)
 				return true;
 			return false;
 		}

@@ -84,7 +84,7 @@ public class VSTrophy : MonoBehaviour
 		CarList l = CarList.GetGlobal();
 		for (int i = 0; i < m.GetPlayerCount(); i++)
 		{
-			DORNEMEX.ResultsDisplay.ContestResult cr = rrh.GetResultByParticipantId(l[m.GetPlayerCar(i)].passport.participant_id);
+			DORNEMEX.Game.RaceResultsHandler.RaceFinishResult cr = rrh.GetResultByParticipantId(l[m.GetPlayerCar(i)].passport.participant_id);
 			if (cr.pos == 0)
 				return i;
 		}
@@ -151,7 +151,7 @@ public class VSTrophy : MonoBehaviour
 		m_trophy = TrophyManager.GetTrophy(trophy_type, false);
 
 		ITrophyInfo ti = DORNEMEXOptionsHub.GetGlobal().GetEventInfo().trophy;
-		VictorySequenceManager.VSLocatorType loc = ti.hideStand ? VictorySequenceManager.VSLocatorType.VSL_TROPHY_NO_STAND : VictorySequenceManager.VSLocatorType.VSL_TROPHY_STAND;
+		VictorySequenceManager.VSLocatorType loc = ti.hideStand ? VictorySequenceManager.VSLocatorType.VSL_TROPHY_ON_GROUND : VictorySequenceManager.VSLocatorType.VSL_TROPHY_ON_STAND;
 		if( ti.hideStand )
 			VictorySequenceManager.SetStandActive( false );
 		VictorySequenceManager.SnapToLocator(loc, m_trophy);

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DORNEMEX.ResultsDisplay;
 
-public class VSUtil
+public static class VSUtil
 {
 	public const string EMPTY_TIME_STRING = "---";
 	public const float AHEAD_BEHIND_LAP_THRESHOLD = -0.5f;
@@ -81,7 +81,7 @@ public class VSUtil
 	/// <summary>
 	/// Times under one second also count as empty.
 	/// </summary>
-	public static string FormatLapTime(float time, string empty_string)
+	public static string FormatLapTime(this float time, string empty_string)
 	{return time < 1f ? empty_string : format_lap_time(time, empty_string);}
 	
 	public static string FormatLapTime(float time)
@@ -140,7 +140,7 @@ public class VSUtil
 	public static string GetOrdinalSuffix(int q)
 	{return get_ordinal_suffix(q);}
 	
-	public static string FormatOrdinal(int q)
+	public static string FormatOrdinal(this int q)
 	// CALLCHECK: OK. Callers use absolute place, not relative/focused place.
 	{return $"{q}<sup>{get_ordinal_suffix(q)}</sup>";}
 	

@@ -7,7 +7,6 @@ using DORNEMEX.Types;
 using CalmeNo;
 using PhysType;
 using RaceCameras;
-using TerrainPackager;
 using UnityEngine;
 using UnityEngine.Rendering;
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using DORNEMEX;
 using TMPro;
+using AudioSystem = DORNEMEX.AudioSystem;
 
 /// <summary>
 /// Percentage selector between 45% and 55% in 0.1-point steps, shown with one decimal, e.g. 0.501

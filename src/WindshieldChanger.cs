@@ -19,15 +19,15 @@ public class WindshieldChanger : MonoBehaviour {
   private void maybe_update_windshield(TimeOfDay tod) {
     if(m_windshield_mat != null) {
       switch (tod) {
-        case TimeOfDay.ALL_DAY: {
+        case TimeOfDay.DAY: {
             m_windshield_mat.SetTexture("_MainTex", m_day_texture);
             m_windshield_mat.SetColor("_Color", m_day_tint);
             break;
           }
 
-        // Self-illuminated mode shares the night look.
-        case TimeOfDay.SELF_ILLUM: // fall
-        case TimeOfDay.NIGHTTIME: {
+        // Sunset shares the night look.
+        case TimeOfDay.SUNSET: // fall
+        case TimeOfDay.NIGHT: {
             m_windshield_mat.SetTexture("_MainTex", m_night_texture);
             m_windshield_mat.SetColor("_Color", m_night_tint);
             break;

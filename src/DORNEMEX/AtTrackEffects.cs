@@ -466,7 +466,7 @@ namespace DORNEMEX
             }
 
             var csoverlay = CutSceneOverlay.TryGlobal();
-            return csoverlay == null || csoverlay.GetCutSceneType() != CutSceneData.CutSceneType.Mid;
+            return csoverlay == null || csoverlay.GetCutSceneType() != CutSceneOverlay.CutSceneType.MID;
         }
 
         public void ResetTemporalEffects(int viewport) {

@@ -92,6 +92,7 @@ namespace DORNEMEX
         FIRST_EMPLOYEE_TRAINED,
         EMPLOYEE_STAT_MAXED,
         CAREER_SINGLE_DEPARTMENT_MAXED,
+        FASTEST_LAP_TIME_0,
 
         /// <summary>
         /// Explicit -1 sits outside every counted range, so it cannot collide with a real kind.

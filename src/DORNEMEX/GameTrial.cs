@@ -102,7 +102,7 @@ namespace DORNEMEX
                 return false;
             }
             EntitlementLicenseType license = ent.GetTitleLicenseType();
-            if (license == EntitlementLicenseType.None)
+            if (license == EntitlementLicenseType.NONE)
             {
                 license = get_lic_for_none();
             }

@@ -10,6 +10,8 @@ namespace DORNEMEX
         /// </summary>
         public const int MAX_CONTROLLERS = 4;
 
+        public const int MAX_PLAYERS = Consts.MAX_PLAYERS;
+
         /// <summary>
         /// Every call returns the one input system held by the singleton.
         /// </summary>

@@ -134,13 +134,13 @@ namespace DORNEMEX
 		[SerializeField] bool m_overrideDriverShadowPos = false;
 
 		/// <summary>
-		/// The shake factor defaults to 1.0. The cosmetic roll reference stays null unless
-		/// assigned, and its getter returns it as is.
+		/// The shake factor defaults to 1.0. The cosmetic roll stays zero unless assigned,
+		/// and its getter returns it as is.
 		/// </summary>
 		[Header("Misc")]
 
 		[SerializeField] float m_carShakeFactor = 1.0f;
-		[SerializeField] CosmeticRollSettings m_cosmeticRoll = null;
+		[SerializeField] CosmeticRollSettings m_cosmeticRoll;
 
 		/// <summary>
 		/// The field takes its initial value from CreateDefault, because a plain default struct

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using DORNEMEXRenderPipeline;
 using UnityEngine.UI;
 using TMPro;
 using DORNEMEX.GameState;

@@ -384,8 +384,8 @@ namespace DORNEMEX
 				create_objects_from_loaded_prerace_objects(locator_root, m_garage_layer, uniform, helmet);
 
 				DORNEMEXProviderManager global = DORNEMEXProviderManager.GetGlobal();
-				var pit_stall_provider = global.GetPitStallProvider();
-				var terrain_provider = global.GetTerrainProvider();
+				NHostData.IPitStallProvider pit_stall_provider = global.GetPitStallProvider();
+				NHostData.ITerrainProvider terrain_provider = global.GetTerrainProvider();
 				CarList carList = CarList.GetGlobal();
 				int view = OverlayHelper.GetDefaultPlayerForViewport(0);
 				int player = DORNEMEXGameMaster.GetGlobal().GetPlayerCar(view);

@@ -18,9 +18,9 @@ public class RenderPipelineInterface
         {
             switch(_level)
             {
-                case DORNEMEXRenderPipeline.LogLevel.ERROR: Debug.LogError(msg); break;
-                case DORNEMEXRenderPipeline.LogLevel.WARNING: Debug.LogWarning(msg); break;
-                case DORNEMEXRenderPipeline.LogLevel.INFO: Debug.Log(msg); break;
+                case DORNEMEXRenderPipeline.LogLevel.ERROR: UnityEngine.Debug.LogError(msg); break;
+                case DORNEMEXRenderPipeline.LogLevel.WARNING: UnityEngine.Debug.LogWarning(msg); break;
+                case DORNEMEXRenderPipeline.LogLevel.INFO: UnityEngine.Debug.Log(msg); break;
             }
         }
     }
@@ -57,7 +57,7 @@ public class RenderPipelineInterface
 
         // A missing time-of-day toggle counts as day.
         TimeOfDayToggle timeOfDay = TimeOfDayToggle.GetGlobal();
-        if (timeOfDay != null && timeOfDay.GetCurrentTimeOfDay() != TimeOfDayType.Day)
+        if (timeOfDay != null && timeOfDay.GetCurrentTimeOfDay() != EventData.TimeOfDay.DAY)
         {
             sgi.isNight = 1.0f;
         }

@@ -47,7 +47,7 @@ public class ReplayCameraEffects
 
 	private void cb_replay_status(DORNEMEXReplayController.Mode mode)
 	{
-		if (mode == DORNEMEXReplayController.Mode.PLAYBACK) {
+		if (mode == DORNEMEXReplayController.Mode.Playback) {
 			enable();
 		} else {
 			disable();

@@ -15,7 +15,7 @@ namespace DORNEMEX
 		private string m_overlay_name = NONE;
 
 		[SerializeField]
-		private VSSelectDriver.FocusType m_focus = VSSelectDriver.FocusType.DEFAULT;
+		private VSSelectDriver.FocusType m_focus = VSSelectDriver.FocusType.PLAYER_0;
 
 		[HideInInspector][SerializeField]
 		private string m_base_name = "";

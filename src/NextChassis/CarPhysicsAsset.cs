@@ -18,7 +18,7 @@ namespace NextChassis
 		/// </summary>
 		public NHostData.IValueFileObjectCollection MakePhysicsVAL( TrackPhysicsAsset track_phys )
 		{
-			var result = new NHostData.CValueFileObjectCollection( "stock.car/physics.val" );
+			var result = new global::CValueFileObjectCollection( "stock.car/physics.val" );
 			result.AddObject( "Chassis", chassis.Export() );
 			result.AddObject( "Transmission", transmission.Export() );
 			result.AddObject( "Front", front_axle.Export() );

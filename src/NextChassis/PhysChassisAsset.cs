@@ -1,6 +1,4 @@
 using UnityEngine;
-using NSMath;
-using NSHandling;
 using static NextChassis.NSExport;
 
 namespace NextChassis

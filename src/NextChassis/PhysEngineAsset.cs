@@ -1,6 +1,4 @@
 using UnityEngine;
-using NSHandling;
-using NSMath;
 using static NextChassis.NSExport;
 
 namespace NextChassis

@@ -1,5 +1,4 @@
 using UnityEngine;
-using NSMath;
 using static NextChassis.NSExport;
 
 namespace NextChassis

@@ -1,6 +1,5 @@
 using UnityEngine;
 using static NextChassis.NSExport;
-using NSMath;
 
 namespace NextChassis
 {

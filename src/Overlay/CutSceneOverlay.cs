@@ -14,7 +14,8 @@ namespace Overlay
         public enum CutSceneType
         {
             LANDING,
-            RACE_INTRO
+            RACE_INTRO,
+            MID
         }
 
         private static CutSceneOverlay g_global;
@@ -139,7 +140,7 @@ namespace Overlay
         /// </summary>
         public void OV_Activate()
         {
-            OverlayHelper.GetComponentFromVisualPackage<global::Overlay.VSFade>(m_vl["fade"]).MomentaryPause();
+            OverlayHelper.GetComponentFromVisualPackage<global::VSFade>(m_vl["fade"]).MomentaryPause();
             set_global(this);
             force_visuals_off(m_vis);
             get_cutsceneactivator_for_type(m_type).Activate();
@@ -240,7 +241,7 @@ namespace Overlay
                 yield break;
             }
             IVisualPackage vp = m_vl["CutSceneOverlayFade"];
-            global::Overlay.VSFade f = OverlayHelper.GetComponentFromVisualPackage<global::Overlay.VSFade>(vp);
+            global::VSFade f = OverlayHelper.GetComponentFromVisualPackage<global::VSFade>(vp);
             f.SetFadeDuration(duration);
             f.SetMinAudioLevel(0.3f);
             IEnumerable<IVisual> fade_ve = vp.GetVisuals();

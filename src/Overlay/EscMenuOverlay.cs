@@ -115,7 +115,7 @@ namespace Overlay
                 DORNEMEXPauseController.GetGlobal().Pause();
                 update_title();
             }
-            if(k.msg == Message.Select || k.msg == Message.Start)
+            if(k.msg == Message.PrimarySelect || k.msg == Message.Start)
             {
                 OverlayHelper.PlaySound(global::DORNEMEX.AudioSystem.UISound.Unpause);
                 DORNEMEXPauseController.GetGlobal().Unpause();

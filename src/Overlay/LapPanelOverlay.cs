@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DORNEMEXRaceView; 
 
 namespace Overlay {
     /// <summary>

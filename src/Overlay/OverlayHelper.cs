@@ -6,8 +6,6 @@ using DORNEMEX;
 using DORNEMEX.Types;
 using DORNEMEX.GameState;
 using DORNEMEX.Globals;
-using DORNEMEXRaceView;
-using DORNEMEXRaceView.GameView.TimeOfDayControl;
 using DORNEMEX.AudioSystem;
 using RaceCameras;
 
@@ -96,7 +94,7 @@ namespace Overlay {
                 // Every check below sees the message as filtered for focus_player.
                 k = OverlayMessage.FilterForPlayer(k, focus_player);
 
-                if (k.msg == Message.Accept) {
+                if (k.msg == Message.PrimarySelect) {
                     PlaySound(UISound.Action);
                     // The practice payout is cancelled only when career progress exists, and
                     // before switching to affirm_to.
@@ -136,7 +134,7 @@ namespace Overlay {
             this_ov = new GenericOverlay(vl[vi_name], (OverlayMessage k) => {
                 k = OverlayMessage.FilterForPlayer(k, focus_player);
 
-                if (k.msg == Message.Accept) {
+                if (k.msg == Message.PrimarySelect) {
                     PlaySound(UISound.Action);
                     // Runs on each Accept, before the fade is created.
                     if (affirm_extra_actions != null) affirm_extra_actions();
@@ -199,7 +197,7 @@ namespace Overlay {
                 k = OverlayMessage.FilterForPlayer(k, focus_player);
                 IOverlay room = null;
 
-                if (k.msg == Message.Accept) {
+                if (k.msg == Message.PrimarySelect) {
                     garage.SaveGarageSetup();
                     PlaySound(UISound.Action);
                     room = next_screen;

@@ -1,8 +1,6 @@
 using DORNEMEX;
 using DORNEMEX.Globals;
 using DORNEMEX.Types;
-using DORNEMEXRaceView;
-using DORNEMEXRaceView.GameView.TimeOfDayControl;
 using UnityEngine;
 
 namespace Overlay {

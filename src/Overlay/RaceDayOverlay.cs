@@ -96,7 +96,7 @@ namespace Overlay
             // A lap counter exists only in practice, and every use of m_lc is guarded by a
             // practice check.
             if (rm == PhysType.RaceMode.RM_PRACTICE)
-                m_lc = new DORNEMEX.LapCounter(DORNEMEXGameMaster.GetGlobal().GetDefaultFocusCar(0));
+                m_lc = new LapCounter(DORNEMEXGameMaster.GetGlobal().GetDefaultFocusCar(0));
         }
 
         /// <summary>

@@ -290,7 +290,7 @@ namespace DORNEMEX.AudioSystem
                 {
                 if (m_audio_event.isPlaying)
                     {
-                    m_audio_event.Stop(immediate:false);
+                    m_audio_event.Stop(fade_out:true);
                     }
                 m_audio_event.DestroyInstance();
                 }
@@ -338,7 +338,7 @@ namespace DORNEMEX.AudioSystem
             // stop snapshot
             if (m_jingle_snapshot != null)
                 {
-                m_jingle_snapshot.Stop(immediate:false);
+                m_jingle_snapshot.Stop(fade_out:true);
                 }
 
 
@@ -346,7 +346,7 @@ namespace DORNEMEX.AudioSystem
                 {
                 if (m_audio_event.isPlaying)
                     {
-                    m_audio_event.Stop(immediate:false);
+                    m_audio_event.Stop(fade_out:true);
                     }
                 m_audio_event.DestroyInstance();
                 }
@@ -495,7 +495,7 @@ namespace DORNEMEX.AudioSystem
                 {
                 if (IsPlaying())
                     {
-                    m_audio_event.Stop(immediate:false);
+                    m_audio_event.Stop(fade_out:true);
                     }
                 return;
                 }
@@ -946,7 +946,7 @@ namespace DORNEMEX.AudioSystem
             // sanity stop
             if (m_music_event.HasInstance)
                 {
-                m_music_event.Stop(immediate:false);
+                m_music_event.Stop(fade_out:true);
                 m_music_event.DestroyInstance();
                 }
 
@@ -977,7 +977,7 @@ namespace DORNEMEX.AudioSystem
                 ramp_time,
                 delegate
                     {
-                    m_music_event.Stop(immediate:false);
+                    m_music_event.Stop(fade_out:true);
                     set_playback_state(PlaybackState.STOPPED);
 
                     if (callback != null)
@@ -1139,7 +1139,7 @@ namespace DORNEMEX.AudioSystem
                         case PlaybackState.PAUSING:
                         case PlaybackState.PAUSED:
                             queue_up_next_song();
-                            m_music_event.Pause(immediate:true);
+                            m_music_event.Pause(true);
                             set_playback_state(PlaybackState.PAUSED);
                             break;
                         case PlaybackState.PLAYING:

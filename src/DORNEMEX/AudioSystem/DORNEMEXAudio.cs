@@ -28,7 +28,7 @@ namespace DORNEMEX.AudioSystem
         private MixerInfo[] Mixers = new MixerInfo[ (int)Mixer.MAX ];
         [SerializeField]
         [NamedArray(typeof(UILoop))]
-        private FMOD_EventWrapper[] UILoops = new FMOD_EventWrapper[ (int)UILoop.COUNT ];
+        private FMOD_EventWrapper[] UILoops = new FMOD_EventWrapper[ (int)UILoop.MAX ];
 
         [Header("Music")]
         [SerializeField]
@@ -209,7 +209,7 @@ namespace DORNEMEX.AudioSystem
 
             // JINGLES
             var jingles = new List<JingleInfo>();
-            for ( int i = 0; i < (int)JingleCategory.COUNT; ++i )
+            for ( int i = 0; i < (int)JingleCategory.MAX; ++i )
             {
                 var jc  = (JingleCategory)i;
 
@@ -231,7 +231,7 @@ namespace DORNEMEX.AudioSystem
                 else
                 {
                     // JingleCategories is indexed by category value and needs an entry for each
-                    // category up to COUNT. The serialized JingleInfo objects are modified in
+                    // category up to MAX. The serialized JingleInfo objects are modified in
                     // place.
                     foreach ( var j in Jingles.JingleCategories[ i ].JingleInfos )
                     {

@@ -8,6 +8,7 @@ using DORNEMEX.Utility.Coroutines;
 using DORNEMEX.TrackSupport;
 using DORNEMEX.Types;
 using DORNEMEX.TrackData;
+using DORNEMEX.GameState;
 
 namespace DORNEMEX.AudioSystem {
     /// <summary>

@@ -305,7 +305,7 @@ namespace DORNEMEX.CharacterManager
 
 		MatCategories main_and_sub_to_mat_cat(MatMainAndSubCategory category)
 		{
-			if ( category == MatMainAndSubCategory.HAT_CAP )
+			if ( category == MatMainAndSubCategory.MSC_HAT_STYLE )
 			{
 				return MatCategories.Hat;
 			}

@@ -452,7 +452,7 @@ namespace DORNEMEX.Debug
         /// </summary>
         public static ILogHandler CreateLog(string fullpath, bool keep_open)
         {
-            return run_exclusive_func( () => 
+            return run_exclusive_func<ILogHandler>( () => 
             {
                 if (!move_old_log_file_to_backup_location(fullpath) )
                 {

@@ -295,7 +295,7 @@ namespace DORNEMEX.Game
         //-------------------------------------------------------------------
         bool league_chassis_has_wings(LeagueId league_id)
         {
-            ILeagueChassisInfo lci = LeagueManager.GetChassisForLeague(league_id);
+            IChassisInfo lci = LeagueManager.GetChassisForLeague(league_id);
             return lci.GetCareerData().HasWing();
         }
 

@@ -283,7 +283,7 @@ namespace DORNEMEX.Game
 
 		void validate_teams(ITeamList team_list) 
 		{
-            GameDataProvider gdp = GameState.GSProxy.gameState.GetGameDataProvider();
+            IGameDataProvider gdp = GameState.GSProxy.gameState.GetGameDataProvider();
 
 			for (int team = 0; team < team_list.Count; ++team)
 			{

@@ -1,4 +1,3 @@
-using CareerCalendar;
 using DORNEMEX.GameState;
 
 namespace DORNEMEX.GameState

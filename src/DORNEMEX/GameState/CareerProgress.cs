@@ -1,4 +1,3 @@
-using AICar;
 using DORNEMEX.Game;
 using DORNEMEX.Types;
 using DORNEMEX.Utility;

@@ -1,4 +1,3 @@
-using CareerCalendar;
 using DORNEMEX.Game;
 
 namespace DORNEMEX.GameState

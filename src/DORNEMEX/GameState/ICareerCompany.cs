@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CareerCalendar;
 using DORNEMEX.Game;
 using UnityEngine;
 

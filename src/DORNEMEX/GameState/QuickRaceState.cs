@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using DORNEMEX.AudioSystem;
-using static DORNEMEX.GlobalAssets.GlobalAsset;
 using DORNEMEX.Utility.MemCard;
 
 using DORNEMEX.Input;

@@ -129,7 +129,7 @@ namespace DORNEMEX.GameState
 
         public void AddUpgrade(UpgradeId upgrade, UpgradeModAmount upgrade_mod_amount)
         {
-            GameManager.GameDataProvider gdp = GSProxy.gameState.GetGameDataProvider();
+            IGameDataProvider gdp = GSProxy.gameState.GetGameDataProvider();
             bool has_pre = gdp.upgradeList.GetById(upgrade).hasPrerequisite;
 
             m_data.upgrades.Add(new ScaledUpgrade(upgrade, upgrade_mod_amount));

@@ -1,5 +1,4 @@
 using System;
-using LeagueData;
 using DORNEMEX.Types;
 using DORNEMEX.Debug;
 using PhysType;

@@ -9,8 +9,6 @@ using DORNEMEX.GameState;
 using UnityEngine;
 using WebAPI.Responses;
 using PhysType;
-using DriverPersona;
-using LeagueData;
 
 namespace DORNEMEX.NG
 {

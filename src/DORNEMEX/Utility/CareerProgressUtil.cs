@@ -333,7 +333,7 @@ namespace DORNEMEX.Utility
 			NewStarAwardedDisplay new_team_rating_award = get_career_progress().GetNewStarAwardedDisplay();
 			if (new_team_rating_award != null)
 			{
-				var awardHandler = new CareerCompany_TeamRatingAward.CareerCompany_TeamRatingAwardHandler(new_team_rating_award);
+				var awardHandler = new UI.Screens.CareerCompany_TeamRatingAward.CareerCompany_TeamRatingAwardHandler(new_team_rating_award);
 				yield return MachUIWindowManager.DoScreen(awardHandler);
 			}
 			else

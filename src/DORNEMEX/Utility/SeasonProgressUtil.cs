@@ -170,7 +170,7 @@ namespace DORNEMEX.Utility
 		/// <summary>
 		/// Linear search by id. Returns null when no season matches.
 		/// </summary>
-		static public ISeasonInfo GetSeasonInfoBeforeSeasonProgressCreation(SeasonId season_id)
+		static public ISeasonInfo GetSeasonInfoBeforeSeasonProgressCreation(this SeasonId season_id)
 		{
            foreach (ISeasonInfo season_info in GSProxy.gameState.GetGameDataProvider().championshipSeasonList)
            {

@@ -69,9 +69,11 @@ namespace UnityEngine
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => m_triggers.Remove(id);
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            m_stateByLayer[layer < 0 ? 0 : layer] = StringToHash(stateName);
+            m_stateByLayer[layer < 0 ? 0 : layer] = stateNameHash;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -1,6 +1,5 @@
 using System;
 
-using Platform = DORNEMEX.Core.Machine.GamingPlatform;
 
 namespace DORNEMEX.Platform.PC {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using Machine = DORNEMEX.Core.Machine.GamingPlatform;
 
 namespace DORNEMEX.Platform.PC {
 

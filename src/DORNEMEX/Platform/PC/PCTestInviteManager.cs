@@ -1,6 +1,5 @@
 using UnityEngine;
 using DORNEMEX.Utility.Coroutines;
-using Platform = DORNEMEX.Core.Machine.GamingPlatform;
 
 /* This is a fake implementation of invites that is basically a no-op for release builds. */
 
@@ -34,7 +33,7 @@ namespace DORNEMEX.Platform.PC
             m_session_id = "TestSessionId";
 
             var err = CommonPlatformUtils.CanAcceptInvitation();
-            if (err != CommonPlatformUtils.InvitationAcceptanceErrorType.None)
+            if (err != CommonPlatformUtils.InvitationAcceptanceErrorType.NONE)
             {
                 DORNEMEXCoroutine.StartCoroutine(CommonPlatformUtils.DisplayInvitationAcceptanceError(err));
                 return;

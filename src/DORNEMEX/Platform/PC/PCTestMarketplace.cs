@@ -1,6 +1,4 @@
 using System.Collections;
-using Platform = DORNEMEX.Core.Machine.GamingPlatform;
-using Logger = DORNEMEX.Core.Logger;
 using UnityEngine;
 
 namespace DORNEMEX.Platform.PC {

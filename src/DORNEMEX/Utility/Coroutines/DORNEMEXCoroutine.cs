@@ -12,6 +12,11 @@ namespace DORNEMEX.Utility.Coroutines
 {
     public static class DORNEMEXCoroutine
     {
+        public static DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal> Start(string name, IEnumerator e)
+        {
+            return DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start(name, e);
+        }
+
         public static Coroutine StartCoroutine(IEnumerator e)
         {
             return DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start("DORNEMEXCoroutine.StartCoroutine", e).theCoroutine;

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Runtime.Serialization.Formatters.Binary;
 using DORNEMEX.Debug;
 
+#pragma warning disable SYSLIB0011
+
 namespace DORNEMEX.Utility.FileIO
 {
     public class BinaryStreamSerializer : IStreamSerializer

@@ -941,7 +941,7 @@ namespace DORNEMEX.Utility.MemCard
 
 		static IEnumerator do_screen(string msg, UserControllerPromptType msg_type, Input.GameDigitalControlType accept_btn, Input.GameDigitalControlType back_btn)
 		{
-			var inputSys = Input.InputSys.Global();
+			var inputSys = InputSys.Global();
 			var pc = inputSys.GetPlayerControls(0);
 
 			bool ret = false;

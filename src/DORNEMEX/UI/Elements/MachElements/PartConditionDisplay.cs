@@ -42,9 +42,8 @@ public class PartConditionDisplay : MonoBehaviour
          m_status.text = CareerProgressUtil.GetPartConditionThresholdName(cp_display_info.conditionStatus);
          m_current_performance.text = "+"+cp_display_info.performanceSkill;
          m_max_performance.text = " / " + cp_display_info.performanceSkillMax;
-         // The warning shows for every status ranked at or above NORMAL in ConditionThreshold, not
-         // only the worst.
-         m_warning.SetActive(cp_display_info.conditionStatus >= ConditionThreshold.NORMAL);
+         // The warning shows for POOR and WORN_OUT, not only the worst.
+         m_warning.SetActive(cp_display_info.conditionStatus >= DORNEMEX.Game.CarPartConditionStatus.CPCS_POOR);
 
          Color color = CareerProgressUtil.GetPartConditionThresholdColor(cp_display_info.conditionStatus);
          m_status.color = color;

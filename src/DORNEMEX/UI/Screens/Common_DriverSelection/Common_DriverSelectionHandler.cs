@@ -42,8 +42,8 @@ namespace DORNEMEX.UI.Screens.Common_DriverSelection
 			// league apply relative to the car's attach point. Scale is reset to one.
 			driver_trans.SetParent(attach_transform, false);
 			LeagueId cur_league = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetCurrentLeagueInfo().id;
-			UnityLeagueInfo cur_league_info = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetLeagueInfo(cur_league);
-			ChassisInfo chassis = ChassisManager.GetChassisInfo(cur_league_info.chassisInfo.id);
+			ILeagueInfo cur_league_info = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetLeagueInfo(cur_league);
+			IChassisInfo chassis = ChassisManager.GetChassisInfo(cur_league_info.chassisInfo.id);
 			MiscChassisData misc = chassis.GetMiscData();
 			driver_trans.localPosition = misc.GetDriverSelectPos();
 			driver_trans.localEulerAngles = misc.GetDriverSelectRot();

@@ -856,13 +856,14 @@ namespace DORNEMEX.UI.Screens.Multiplayer_CreateLobby
             // its underlying type; any other type throws InvalidCastException here.
             foreach (int vt in session_types)
             {
-                // INVALID_SESSION, NORULES_TOURNAMENT and QUALIFY are never offered as lobby
+                // INVALID_SESSION, NORULES_TOURNAMENT, QUALIFY and UNKNOWN are never offered as lobby
                 // types.
                 switch(vt)
                 {
                     case (int)NetGameSessionType.INVALID_SESSION: break;
                     case (int)NetGameSessionType.NORULES_TOURNAMENT: break;
                     case (int)NetGameSessionType.QUALIFY: break;
+                    case (int)NetGameSessionType.UNKNOWN: break;
                     default:
                         session_type_nodes.Add( 
                                   new MachVListBasicControlNode(
