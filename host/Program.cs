@@ -19,6 +19,9 @@ static class Program
 		string data = args.Length > 1 ? args[1] : Path.Combine(Path.GetTempPath(), "game-data");
 		Directory.CreateDirectory(data);
 		Application.persistentDataPath = data;
+		// The PC build keeps its saves under the Windows user folder.
+		if (Environment.GetEnvironmentVariable("USERPROFILE") == null)
+			Environment.SetEnvironmentVariable("USERPROFILE", data);
 
 		Assembly game = Assembly.Load("Assembly-CSharp");
 		StandInPlayer.PopulateScene = scene =>

@@ -12,6 +12,21 @@ public class RaceTests
 	}
 
 	[Fact]
+	public void StageWinnerTakesTenPointsAndEachPlaceOneLess()
+	{
+		Assert.Equal(10, StagePointsHelper.GetPointsForPlace(0));
+		Assert.Equal(9, StagePointsHelper.GetPointsForPlace(1));
+		Assert.Equal(1, StagePointsHelper.GetPointsForPlace(9));
+	}
+
+	[Fact]
+	public void StagePointsStopAtZeroPastTheTopTen()
+	{
+		Assert.Equal(0, StagePointsHelper.GetPointsForPlace(10));
+		Assert.Equal(0, StagePointsHelper.GetPointsForPlace(25));
+	}
+
+	[Fact]
 	public void SinglePlayerRacesFillTheDefaultPack()
 	{
 		Assert.Equal(40, make_rules(40, 16).GetDefaultCarCount(PackSizeRules.EventType.Singleplayer));

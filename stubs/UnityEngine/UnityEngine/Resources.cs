@@ -1,5 +1,5 @@
 // Stand-in for the engine's Resources, TextAsset and AssetBundle. There are no assets here: a load
-// finds nothing (null) and an asynchronous load is done at once with no asset; no bundle file opens.
+// finds nothing (null) and an asynchronous load is done at once with no asset.
 using System;
 
 namespace UnityEngine
@@ -69,9 +69,12 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        // No bundle file is read: the bundle comes back empty (a blank placeholder, since its
+        // callers go on to load from it).
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
         {
             AssetBundleCreateRequest request = new AssetBundleCreateRequest();
+            request.m_bundle = new AssetBundle { name = System.IO.Path.GetFileNameWithoutExtension(path) };
             request.Finish();
             return request;
         }
@@ -86,9 +89,16 @@ namespace UnityEngine
             return LoadAssetAsync(name, typeof(T));
         }
 
+        // A bundle holds no assets. A data asset (a ScriptableObject type) comes back blank, as
+        // its callers read it at once; anything else is not found.
         public AssetBundleRequest LoadAssetAsync(string name, Type type)
         {
             AssetBundleRequest request = new AssetBundleRequest();
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                request.m_asset = ScriptableObject.CreateInstance(type);
+                request.m_asset.name = name;
+            }
             request.Finish();
             return request;
         }
@@ -113,7 +123,9 @@ namespace UnityEngine
 
     public class AssetBundleCreateRequest : AsyncOperation
     {
-        public AssetBundle assetBundle => null;
+        internal AssetBundle m_bundle;
+
+        public AssetBundle assetBundle => m_bundle;
     }
 
     public class AssetBundleRequest : ResourceRequest
