@@ -1,13 +1,9 @@
 using UnityEngine;
 using System;
-using static DORNEMEXFenceRenderer;
 using UnityEngine.UI;
 using TMPro;
-using static DORNEMEXBuildCommandSet;
 using DORNEMEX.Types;
 using DORNEMEX;
-using static RaceManagement.RaceManager;
-using AccidentID = DORNEMEXFenceRenderer.AccidentID;
 using EventData = DORNEMEX.EventData;
 using Rect = UnityEngine.Rect;
 using Random = UnityEngine.Random;
