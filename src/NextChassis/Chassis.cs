@@ -1,5 +1,4 @@
 using UnityEngine;
-using static NextChassis.NSExport;
 
 namespace NextChassis
 {

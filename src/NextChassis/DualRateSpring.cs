@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static NextChassis.NSExport;
 using CalmeNo;
 
 namespace NextChassis
