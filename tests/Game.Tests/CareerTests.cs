@@ -1,4 +1,7 @@
+using DORNEMEX;
+using DORNEMEX.GameData;
 using DORNEMEX.GameState;
+using UnityEngine;
 using Xunit;
 
 public class CareerTests
@@ -15,5 +18,25 @@ public class CareerTests
 		Assert.True(loaded.NotifyLoad(fans.GetSaveData()));
 		Assert.Equal(999999999, loaded.GetFanCount());
 		Assert.False(loaded.NotifyLoad(null));
+	}
+
+	[Fact]
+	public void ACompanyTeamHoldsOneManagerPerTypeAndNoneForOtherTypes()
+	{
+		ICompanyManagerTeam team = new CompanyManagerTeam();
+		var business = ScriptableObject.CreateInstance<BusinessManagerInfo>();
+		business.SetId(7);
+		var facility = ScriptableObject.CreateInstance<FacilityManagerInfo>();
+
+		team.AssignManager(DORNEMEX.CompanyManagerType.BUSINESS, business);
+		team.AssignManager(DORNEMEX.CompanyManagerType.FACILITY, facility);
+		team.AssignManager(DORNEMEX.CompanyManagerType.SPONSORSHIP, business);
+
+		Assert.Equal(7, team.GetManager(DORNEMEX.CompanyManagerType.BUSINESS).GetId());
+		Assert.Equal(DORNEMEX.CompanyManagerType.FACILITY, team.GetManager(DORNEMEX.CompanyManagerType.FACILITY).GetManagerType());
+		Assert.Null(team.GetManager(DORNEMEX.CompanyManagerType.SPONSORSHIP));
+
+		team.RemoveManager(DORNEMEX.CompanyManagerType.BUSINESS);
+		Assert.Null(team.GetManager(DORNEMEX.CompanyManagerType.BUSINESS));
 	}
 }
