@@ -65,11 +65,11 @@ public class AICarEntry : CarEntry
 }
 
 /// <summary>
-/// The pace car: it has no driver and does not race.
+/// The pace car: it has no driver and does not race, so its passport names no participant.
 /// </summary>
 public class PaceCarEntry : CarEntry
 {
-    public PaceCarEntry() : base(null)
+    public PaceCarEntry() : base(new CarPassport(null, ParticipantId.INVALID_ID, null))
     {
         car_type = PhysType.CarType.PACE_CAR;
     }

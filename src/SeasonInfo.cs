@@ -5,6 +5,8 @@ using DORNEMEX;
 [System.Serializable]
 public class SeasonId : BaseIdType<string, SeasonId>
 {
+    // needed for serialization
+    public SeasonId() {}
     private SeasonId(string val) : base(val) {}
 }
 

@@ -6,6 +6,8 @@ using DORNEMEX;
 [Serializable]
 public class SponsorId : BaseIdType<string, SponsorId>
 {
+    // needed for serialization
+    public SponsorId() {}
     private SponsorId(string val) : base(val) {}
 }
 

@@ -4,6 +4,8 @@ using UnityEngine;
 [Serializable]
 public class TeamId : BaseIdType<string, TeamId>
 {
+	// needed for serialization
+	public TeamId() {}
 	private TeamId(string val) : base(val) {}
 	/// <summary>
 	/// One id per league; a league printing as "L1" yields "L1_CUSTOM_TEAM_ID".

@@ -4,8 +4,8 @@ namespace DORNEMEX
 {
     /// <summary>
     /// Merchandise money after a race: every fan pays an amount that rises from the league's
-    /// minimum (last place) to its maximum (a win), and the total is capped at the league's
-    /// maximum payout.
+    /// minimum (last place) to its maximum (a win), the total is capped at the league's maximum
+    /// payout, and a business manager scales it by the manager's merch factor.
     /// </summary>
     public static class MerchandiseCalculator
     {
@@ -18,7 +18,9 @@ namespace DORNEMEX
 
             float t = total_racers > 1 ? 1f - (float)finish_pos / (total_racers - 1) : 1f;
             float per_fan = Mathf.Lerp(data.GetMerchandiseMinPerFanPayout(), data.GetMerchandiseMaxPerFanPayout(), Mathf.Clamp01(t));
-            return Mathf.Min(Mathf.RoundToInt(fans * per_fan), data.GetMerchandiseMaxPayout());
+            ICompanyManager manager = GameState.GSProxy.gameState.GetCareerProgress().GetCompanyManagerTeam().GetManager(CompanyManagerType.BUSINESS);
+            float factor = manager != null ? manager.GetMerchPayoutFactor() : 1f;
+            return Mathf.RoundToInt(Mathf.Min(Mathf.RoundToInt(fans * per_fan), data.GetMerchandiseMaxPayout()) * factor);
         }
     }
 }

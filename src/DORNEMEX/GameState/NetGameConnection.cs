@@ -1032,7 +1032,7 @@ namespace DORNEMEX.GameState
 
 		void INetGameConnection.PauseLobbyTimer()
 		{
-			if(get_lobby_timer_permission() != LobbyTimerPermission.None)
+			if(get_lobby_timer_permission() != LobbyTimerPermission.CanPause)
 			{
 				return;
 			}

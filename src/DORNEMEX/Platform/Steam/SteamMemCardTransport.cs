@@ -195,7 +195,7 @@ namespace DORNEMEX.Platform.Steam
 
 					if ( success )
 					{
-						if ( m_read_bytes == null )
+						if ( !m_read_success || m_read_bytes == null )
 						{
 							success = false;
 						}

@@ -58,7 +58,7 @@ public class MachUIScreenLibrary
 	,	{"DORNEMEX.UI.Screens.Common_LoadingAssets.Common_LoadingAssets" , "Common_LoadingAssets" }
 	,	{"DORNEMEX.UI.Screens.Common_GridMainMenu.Common_GridMainMenu" , "Common_GridMainMenu" }
 	,	{"DORNEMEX.UI.Screens.Common_BasicScreen.Common_BasicScreen" , "Common_BasicScreen" }
-	,	{"DORNEMEX.UI.Screens.Common_MachDemo.Common_Demo" , "Common_Demo" }
+	,	{"DORNEMEX.UI.Screens.Common_Demo.Common_Demo" , "Common_Demo" }
 	,	{"DORNEMEX.UI.Screens.Common_DriverSelection.Common_DriverSelection" , "Common_DriverSelection" }
 	,	{"DORNEMEX.UI.Screens.Common_LeagueSelection.Common_LeagueSelection" , "Common_LeagueSelection" }
 	,	{"DORNEMEX.UI.Screens.Common_Title.Common_Title" , "Common_Title" }

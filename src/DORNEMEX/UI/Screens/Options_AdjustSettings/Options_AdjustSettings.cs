@@ -432,18 +432,18 @@ namespace DORNEMEX.UI.Screens.Options_AdjustSettings
             List<MachVListBasicControlNode> race_length_data = new List<MachVListBasicControlNode>();
             for (int i=0; i < available_race_lengths.Count; i++)
             {
-                // Outside career every length is offered. In career only LENGTH_50 and longer are
+                // Outside career every length is offered. In career only LENGTH_2 and longer are
                 // offered, compared by enum order.
-                if (!GSProxy.IsCareerMode() || (GSProxy.IsCareerMode() && available_race_lengths[i].t >= RaceLengthType.LENGTH_5))
+                if (!GSProxy.IsCareerMode() || (GSProxy.IsCareerMode() && available_race_lengths[i].t >= RaceLengthType.LENGTH_2))
                 {
                     race_length_data.Add(make_control_node(available_race_lengths[i]));
                 }
             }
             vc = make_control_node(track_settings.raceLength);
 
-            // A stored length below LENGTH_50 is not in the career list, so the selection is
+            // A stored length below LENGTH_2 is not in the career list, so the selection is
             // replaced with the id built from LENGTH_2.
-            if (GSProxy.IsCareerMode() && track_settings.raceLength < RaceLengthType.LENGTH_5)
+            if (GSProxy.IsCareerMode() && track_settings.raceLength < RaceLengthType.LENGTH_2)
             {
                 vc = make_control_node(RaceLengthType.LENGTH_2);
             }

@@ -90,7 +90,7 @@ namespace DORNEMEX.UI.Screens.Popups.BasicPopup
             m_message_text.text = displayParam.messageText;
 
             m_accept_button.gameObject.SetActive(displayParam.option1State != PopupButtonState.HIDE);
-            m_cancel_button.gameObject.SetActive(displayParam.option2State != PopupButtonState.HIDE);
+            m_cancel_button.gameObject.SetActive(displayParam.option3State != PopupButtonState.HIDE);
 
             if (displayParam.option1State != PopupButtonState.HIDE) {
                 buttons.Add(instantiate_vertical_button());
