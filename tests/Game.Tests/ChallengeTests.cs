@@ -11,36 +11,9 @@ using Xunit;
 
 public class ChallengeTests
 {
-	// A challenge screen as its handler sees it: `payload` is the highlighted card.
-	class ChallengeScreen : IMachScreen
-	{
-		public object payload;
-
-		public void Init() { }
-		public bool HasImmediateAction(string name) { return true; }
-		public bool HasImmediateAction<T>(string name, T t) { return true; }
-		public bool HasAction(string name) { return true; }
-		public bool HasAction<T>(string name, T t) { return true; }
-		public void DoImmediateAction(string name) { }
-		public void DoImmediateAction<T>(string name, T t) { }
-		public IEnumerator DoAction(string name) { yield break; }
-		public IEnumerator DoAction<T>(string name, T t) { yield break; }
-		public TResult GetValue<TResult>(string name) { return (TResult)payload; }
-		public TResult GetValue<T, TResult>(string name, T t) { return default(TResult); }
-		public bool SkipAnimation() { return false; }
-		public void SetSkipTransitionOff(bool skip_transition_off) { }
-		public GameObject GetGameObject() { return null; }
-		public void OverridePopup(bool is_popup) { }
-		public bool IsPopup() { return false; }
-		public bool IsSilent() { return true; }
-	}
-
 	static void run(IMachScreenHandler handler, object payload, MachUIInputState input)
 	{
-		handler.Init(new ChallengeScreen { payload = payload });
-		handler.NotifyInput(input);
-		var update = new NestedCoroutineIterator(handler.Update());
-		for (int frame = 0; frame < 20 && update.Update(); ++frame) { }
+		TestScreen.Run(handler, new TestScreen { payload = payload }, input);
 	}
 
 	static Challenge_SourceSelectionReturn pick_source(IScenarioPack pack, bool is_store, MachUIInputState input)

@@ -12,37 +12,12 @@ using Xunit;
 
 public class ChampionshipTests
 {
-	// A championship popup as its handler sees it: `payload` is the highlighted card, `enabled` its state.
-	class PopupScreen : IMachScreen
-	{
-		public object payload;
-		public bool enabled = true;
-
-		public void Init() { }
-		public bool HasImmediateAction(string name) { return true; }
-		public bool HasImmediateAction<T>(string name, T t) { return true; }
-		public bool HasAction(string name) { return true; }
-		public bool HasAction<T>(string name, T t) { return true; }
-		public void DoImmediateAction(string name) { }
-		public void DoImmediateAction<T>(string name, T t) { }
-		public IEnumerator DoAction(string name) { yield break; }
-		public IEnumerator DoAction<T>(string name, T t) { yield break; }
-		public TResult GetValue<TResult>(string name) { return (TResult)(name == "IsSelectedEnabled" ? enabled : payload); }
-		public TResult GetValue<T, TResult>(string name, T t) { return default(TResult); }
-		public bool SkipAnimation() { return false; }
-		public void SetSkipTransitionOff(bool skip_transition_off) { }
-		public GameObject GetGameObject() { return null; }
-		public void OverridePopup(bool is_popup) { }
-		public bool IsPopup() { return true; }
-		public bool IsSilent() { return true; }
-	}
-
+	// A championship popup: `payload` is the highlighted card, which is enabled.
 	static void run(IMachScreenHandler handler, object payload, MachUIInputState input)
 	{
-		handler.Init(new PopupScreen { payload = payload });
-		handler.NotifyInput(input);
-		var update = new NestedCoroutineIterator(handler.Update());
-		for (int frame = 0; frame < 20 && update.Update(); ++frame) { }
+		var screen = new TestScreen { payload = payload, is_popup = true };
+		screen.values["IsSelectedEnabled"] = true;
+		TestScreen.Run(handler, screen, input);
 	}
 
 	[Fact]

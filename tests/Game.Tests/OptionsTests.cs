@@ -14,52 +14,20 @@ using Xunit;
 
 public class OptionsTests
 {
-	// An options screen as its handler sees it: it answers each request from `values`.
-	class Screen : IMachScreen
-	{
-		public Dictionary<string, object> values = new Dictionary<string, object>();
-
-		public void Init() { }
-		public bool HasImmediateAction(string name) { return true; }
-		public bool HasImmediateAction<T>(string name, T t) { return true; }
-		public bool HasAction(string name) { return true; }
-		public bool HasAction<T>(string name, T t) { return true; }
-		public void DoImmediateAction(string name) { }
-		public void DoImmediateAction<T>(string name, T t) { }
-		public IEnumerator DoAction(string name) { yield break; }
-		public IEnumerator DoAction<T>(string name, T t) { yield break; }
-		public TResult GetValue<TResult>(string name) { return values.TryGetValue(name, out object v) ? (TResult)v : default(TResult); }
-		public TResult GetValue<T, TResult>(string name, T t) { return default(TResult); }
-		public bool SkipAnimation() { return false; }
-		public void SetSkipTransitionOff(bool skip_transition_off) { }
-		public GameObject GetGameObject() { return null; }
-		public void OverridePopup(bool is_popup) { }
-		public bool IsPopup() { return false; }
-		public bool IsSilent() { return true; }
-	}
-
-	// Shows the screen, presses the buttons of `input` and runs its update for at most 20 frames.
-	static void run(IMachScreenHandler handler, Screen screen, MachUIInputState input)
-	{
-		handler.Init(screen);
-		handler.NotifyInput(input);
-		var update = new NestedCoroutineIterator(handler.Update());
-		for (int frame = 0; frame < 20 && update.Update(); ++frame) { }
-	}
 
 	[Fact]
 	public void TheOptionsRootBacksOutOnCancelAndTakesAcceptOnlyOnReducedScreens()
 	{
 		var options = new Options_TabRootHandler(ScreenSource.OPTIONS);
-		run(options, new Screen(), new MachUIInputState { CANCEL_BTN = true });
+		TestScreen.Run(options, new TestScreen(), new MachUIInputState { CANCEL_BTN = true });
 		Assert.Equal(HandlerAction.HA_BACK_OUT, options.GetReturnValue().actionToExit);
 
 		options = new Options_TabRootHandler(ScreenSource.OPTIONS);
-		run(options, new Screen(), new MachUIInputState { ACCEPT_BTN = true });
+		TestScreen.Run(options, new TestScreen(), new MachUIInputState { ACCEPT_BTN = true });
 		Assert.Null(options.GetReturnValue());
 
 		var intro = new Options_TabRootHandler(ScreenSource.CAREER_INTRO);
-		run(intro, new Screen(), new MachUIInputState { ACCEPT_BTN = true });
+		TestScreen.Run(intro, new TestScreen(), new MachUIInputState { ACCEPT_BTN = true });
 		Assert.Equal(HandlerAction.HA_EXIT, intro.GetReturnValue().actionToExit);
 		Assert.Equal(Options_TabRootReturn.ReturnValue.EXIT, intro.GetReturnValue().selection);
 	}
@@ -67,15 +35,15 @@ public class OptionsTests
 	[Fact]
 	public void TheDifficultyScreenReturnsTheChosenLevelOrExit()
 	{
-		var screen = new Screen();
+		var screen = new TestScreen();
 		screen.values["GetSelection"] = Settings.Experience.Skilled;
 		var handler = new Options_DifficultySelectionHandler(HandlerAction.HA_ACCEPT, Settings.Experience.Normal);
-		run(handler, screen, new MachUIInputState { ACCEPT_BTN = true });
+		TestScreen.Run(handler, screen, new MachUIInputState { ACCEPT_BTN = true });
 		Assert.Equal(HandlerAction.HA_ACCEPT, handler.GetReturnValue().actionToExit);
 		Assert.Equal(Options_DifficultySelectionReturn.ReturnValue.HARD, handler.GetReturnValue().selection);
 
 		handler = new Options_DifficultySelectionHandler(HandlerAction.HA_ACCEPT, Settings.Experience.Normal);
-		run(handler, screen, new MachUIInputState { CANCEL_BTN = true });
+		TestScreen.Run(handler, screen, new MachUIInputState { CANCEL_BTN = true });
 		Assert.Equal(Options_DifficultySelectionReturn.ReturnValue.EXIT, handler.GetReturnValue().selection);
 	}
 
@@ -124,18 +92,18 @@ public class OptionsTests
 	[Fact]
 	public void TheAgeScreenHandsBackTheDateAndTheGateNeedsThirteenYears()
 	{
-		var screen = new Screen();
+		var screen = new TestScreen();
 		screen.values["GetYear"] = 2000;
 		screen.values["GetMonth"] = 2;
 		screen.values["GetDay"] = 29;
 		var handler = new Options_AgeVerificationHandler();
-		run(handler, screen, new MachUIInputState { ACCEPT_BTN = true });
+		TestScreen.Run(handler, screen, new MachUIInputState { ACCEPT_BTN = true });
 		var ret = handler.GetReturnValue();
 		Assert.Equal(Options_AgeVerificationReturn.ReturnValue.ACCEPT, ret.selection);
 		Assert.True(AgeGate.IsValidAge(new DateTime(ret.year, ret.month, ret.day)));
 
 		handler = new Options_AgeVerificationHandler();
-		run(handler, screen, new MachUIInputState { CANCEL_BTN = true });
+		TestScreen.Run(handler, screen, new MachUIInputState { CANCEL_BTN = true });
 		Assert.Equal(Options_AgeVerificationReturn.ReturnValue.CANCEL, handler.GetReturnValue().selection);
 		Assert.Equal(0, handler.GetReturnValue().year);
 
