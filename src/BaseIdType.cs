@@ -13,7 +13,6 @@ public class BaseIdAsset<TVal, TId> : ReadOnlyScriptableObject where TVal : IEqu
 public abstract class BaseIdType<TVal, TId> : System.IEquatable<TId>   where TId : BaseIdType<TVal, TId> where TVal : IEquatable<TVal>
 {
     [JsonProperty][SerializeField] TVal m_val;
-    protected TVal Id { get { return m_val; } }
 
     private bool eq(object obj)
     {
@@ -31,7 +30,7 @@ public abstract class BaseIdType<TVal, TId> : System.IEquatable<TId>   where TId
     protected BaseIdType(TVal val) { m_val = val; }
     protected BaseIdType() { }
     // Satisfying IEquatable<TId>
-    public bool Equals(TId other) { if (((object)other) == null) { return false; } return eq(other); }
+    public bool Equals(TId other) { if (((object)other) == null) { return false; } return eq((object)other); }
 
     // Followed Recommended Pattern For Equality and Mono
     public override bool Equals(object obj) { if (obj == null) { return false; } return eq(obj); }

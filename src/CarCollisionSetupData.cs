@@ -14,6 +14,7 @@ public class CarCollisionSetupData
         ChassisId chassis = LeagueManager.GetCurrentLeagueChassisInfo().id;
         GameObject volumes = DORNEMEXPhysicsPrefabWarehouse.GetGlobal().InstantiateCarCollisionAssembly(chassis);
         volumes.transform.SetParent(car_go.transform, false);
+        px.SetCollisionObjects(volumes, volumes.GetComponentInChildren<MeshCollider>());
         m_volumes.Add(volumes);
     }
 

@@ -69,7 +69,7 @@ public class AICarEntry : CarEntry
 /// </summary>
 public class PaceCarEntry : CarEntry
 {
-    public PaceCarEntry() : base(new CarPassport(null, ParticipantId.INVALID_ID, null))
+    public PaceCarEntry() : base(new CarPassport(null, ParticipantId.INVALID_ID, CarAppearanceId.PACE_CAR_ID))
     {
         car_type = PhysType.CarType.PACE_CAR;
     }

@@ -52,7 +52,15 @@ public class LeagueInfo : ScriptableObject, ILeagueInfo, IDLCUnlockable, IDLCUnl
     public MiscLeagueData miscData { get { return _misc_data; } }
     public CareerLeagueData careerData { get { return _career_data; } }
     public LeagueRules rules { get { return _rules; } }
-    public string unlockKey { get { return _unlock_key; } }
+    public string unlockKey
+    {
+        get
+        {
+            if (_debug_availability == DebugLeagueAvailability.FORCE_AVAILABLE && !string.IsNullOrEmpty(_unlock_key)) return DLCUnlockManager.FORCE_LOCKED_ID;
+            if (_debug_availability == DebugLeagueAvailability.FORCE_UNAVAILABLE) return DLCUnlockManager.FORCE_UNAVAILABLE_ID;
+            return _unlock_key;
+        }
+    }
 
     /// <summary>
     /// Position of the league in the warehouse's ordered id list; lower comes first.

@@ -7,7 +7,6 @@ namespace DORNEMEX
     public static class PlatformCriticalMessage
     {
         private static UserControllerPromptType s_type = UserControllerPromptType.NONE;
-        private static string s_text;
 
         public static bool IsActive()
         {
@@ -22,14 +21,12 @@ namespace DORNEMEX
         public static void EnableWithCustomText(UserControllerPromptType type, string text)
         {
             s_type = type;
-            s_text = text;
             DORNEMEX.Debug.Log.LogWarning("Critical message {0}: {1}", type, text);
         }
 
         public static void Disable()
         {
             s_type = UserControllerPromptType.NONE;
-            s_text = null;
         }
     }
 }

@@ -38,7 +38,7 @@ namespace PitAnim
 				return;
 			}
 			m_instance.Init( player_idx );
-			m_instance.RegisterAnimOverCallback( () => { m_finished = true; } );
+			m_instance.RegisterAnimOverCallback( Terminate );
 			DORNEMEX.TrackSupport.DORNEMEXRaceMessageRelayer.Instance.e_OnUpdate += update;
 		}
 

@@ -22,6 +22,8 @@ public class CoreTypesTests
 
 		Assert.True(new CarPartId(2) == new CarPartId(2));
 		Assert.False(new CarPartId(2) == new CarPartId(3));
+		// Ids the save serializer builds start with no value.
+		Assert.True(new TrackId().Equals(new TrackId()));
 	}
 
 	[Fact]

@@ -164,8 +164,9 @@ public class RaceTests
 		var p = rr.GetPlayerResult();
 		Assert.Equal(new[] { 2, 0, 1 }, new[] { rr.GetResult(0).car, rr.GetResult(1).car, rr.GetResult(2).car });
 		Assert.Equal(new ParticipantId(2), rr.GetResult(0).passport.participant_id);
-		// The game walks every car's passport, the pace car's included.
+		// The game walks every car's passport, the pace car's included; its look picks the pace car.
 		Assert.False(((ICarPassportListSupplier)field).GetPassport(3).participant_id.IsValid());
+		Assert.True(((ICarPassportListSupplier)field).GetPassport(3).appearance_id == CarAppearanceId.PACE_CAR_ID);
 		Assert.True(rr.GetResult(0).led_the_most_laps && rr.GetResult(2).led_the_most_laps);
 		Assert.Equal(0, p.GetWinsIncrease());
 		Assert.Equal(1.5f, p.PosUpRaceTimeDelta);

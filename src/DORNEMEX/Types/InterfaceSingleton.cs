@@ -15,16 +15,6 @@ namespace DORNEMEX.Types
             s_instance = this as T;
         }
 
-        public void Destroy()
-        {
-            if (s_instance != this)
-            {
-                return;
-            }
-            DestroyImpl();
-            s_instance = null;
-        }
-
         protected virtual void DestroyImpl()
         {
         }

@@ -28,7 +28,6 @@ namespace DORNEMEX.UI.Elements.MachElements
         string GetLabel3();
         string GetLabel4();
         string GetLabel5();
-        string GetLabel6();
         float GetFloat();
         float GetFloat2();
         float GetFloat3();

@@ -65,41 +65,11 @@ namespace DORNEMEX.UI.Elements.MachElements
     }
 
     /// <summary>
-    /// A stepped row whose choices wrap around, so stepping past either end toggles back.
+    /// A stepped row of a toggle list.
     /// </summary>
     public class MachVListSubToggleDataElement : MachVListSubDataElement
     {
         public MachVListSubToggleDataElement(string id, string title, List<MachVListBasicControlNode> values, string selected_id)
             : base(id, title, values, selected_id) { }
-
-        public override bool Increment()
-        {
-            if (m_max_count < 2)
-            {
-                return false;
-            }
-            m_selected_idx = (m_selected_idx + 1) % m_max_count;
-            return true;
-        }
-
-        public override bool Decrement()
-        {
-            if (m_max_count < 2)
-            {
-                return false;
-            }
-            m_selected_idx = (m_selected_idx + m_max_count - 1) % m_max_count;
-            return true;
-        }
-
-        public override bool IsAtHighEdge()
-        {
-            return false;
-        }
-
-        public override bool IsAtLowEdge()
-        {
-            return false;
-        }
     }
 }

@@ -163,6 +163,11 @@ namespace DORNEMEX.UI.Elements.MachElements
             return m_start_position;
         }
 
+        public override int GetInt4()
+        {
+            return m_mp_idx;
+        }
+
         public override bool GetBool()
         {
             return m_is_verified;
