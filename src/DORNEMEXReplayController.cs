@@ -335,7 +335,7 @@ public class DORNEMEXReplayController
   {
     DORNEMEXPauseController pc = DORNEMEXPauseController.GetGlobal();
     pc.Pause();
-    if (!PhysDLL.PhysReplayShuttle(amt))
+    if (PhysDLL.PhysReplayShuttle(amt))
       ShuttleListener(amt);
 
     PhysDLL.PhysReplayResume();

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using DORNEMEX;
 using DORNEMEX.GameState;
 
@@ -19,8 +18,6 @@ public class GarageSetupManager
 
     private const int RECOMMENDED_SETUP_COUNT = 9;
 
-    private static Dictionary<string, int> g_saved_setup_idx = new Dictionary<string, int>();
-
     private TrackId m_track;
     private LeagueId m_league;
     private int[] m_selected;
@@ -31,7 +28,7 @@ public class GarageSetupManager
         m_league = league;
         m_selected = new int[num_players];
         for (int i = 0; i < num_players; ++i) {
-            m_selected[i] = GetSavedSetupIndex(i, track, league);
+            m_selected[i] = GarageSetupForcer.IsForced() ? GarageSetupForcer.GetForcedSetup() : GetSavedSetupIndex(i, track, league);
         }
     }
 
@@ -73,20 +70,13 @@ public class GarageSetupManager
         return get_slot(idx) == GarageSetupWarehouse.Slot.Race ? "Custom Race" : "Custom Qualify";
     }
 
-    private static string saved_key(int player_idx, TrackId track, LeagueId league)
-    {
-        return string.Format("{0}|{1}|{2}", player_idx, track, league);
-    }
-
     /// <summary>
-    /// The setup forced by a lobby, else the one the player last chose for this track and
-    /// league, else the default preset.
+    /// The setup the player last chose for this track and league, kept in the player state, else
+    /// the default preset.
     /// </summary>
     public static int GetSavedSetupIndex(int player_idx, TrackId track, LeagueId league)
     {
-        if (GarageSetupForcer.IsForced()) return GarageSetupForcer.GetForcedSetup();
-        int idx;
-        return g_saved_setup_idx.TryGetValue(saved_key(player_idx, track, league), out idx) ? idx : GetDefaultSetupIndex();
+        return GSProxy.playerState.GetTrackSetupSelection(league, track, player_idx);
     }
 
     public int GetRecommendedSetupCount()
@@ -113,7 +103,7 @@ public class GarageSetupManager
     {
         if (idx < 0 || idx >= GetNumberOfSetups()) return;
         m_selected[player_idx] = idx;
-        g_saved_setup_idx[saved_key(player_idx, m_track, m_league)] = idx;
+        GSProxy.playerState.SetTrackSetupSelection(m_league, m_track, player_idx, idx);
     }
 
     private GarageSetupWarehouse.Key make_key(int player_idx, GarageSetupWarehouse.Slot slot)

@@ -40,26 +40,7 @@ public class DLCTests
 	// UI start makes it. Without league data the game state stops after making the player state.
 	static DLCUnlockManager start()
 	{
-		AppManager.IsInited();
-		// The start (begun anew once a quit has ended the last one) runs its frames until it is
-		// inited or, without league data, stops.
-		for (int frame = 0; frame < 30 && !AppManager.IsInited(); ++frame)
-		{
-			StandInPlayer.Step();
-		}
-		// A game state made earlier whose start failed (its save names were taken in the save
-		// system it found) is replaced by one with a save system of its own.
-		if (!GSProxy.isInstantiated || GSProxy.playerState == null)
-		{
-			if (GSProxy.isInstantiated)
-				Object.DestroyImmediate(Object.FindObjectOfType<GSProxy>().gameObject);
-			new MemCardSystem();
-			GSProxy.IsInited();
-		}
-		for (int frame = 0; frame < 10 && GSProxy.playerState == null; ++frame)
-		{
-			StandInPlayer.Step();
-		}
+		TestGame.Start();
 		return new DLCUnlockManager();
 	}
 

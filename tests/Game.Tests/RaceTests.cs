@@ -191,30 +191,10 @@ public class RaceTests
 		Assert.Equal(32.5f, eight.CalcRollingStartTime(true));
 	}
 
-	// Sets public and [SerializeField] fields, as the engine loads an asset.
-	class AssetFields : Newtonsoft.Json.Serialization.DefaultContractResolver
-	{
-		protected override List<MemberInfo> GetSerializableMembers(System.Type t)
-		{
-			var members = new List<MemberInfo>();
-			for (var x = t; x != null && x != typeof(object); x = x.BaseType)
-				foreach (var f in x.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) members.Add(f);
-			return members;
-		}
-
-		protected override Newtonsoft.Json.Serialization.JsonProperty CreateProperty(MemberInfo m, MemberSerialization ms)
-		{
-			var p = base.CreateProperty(m, ms);
-			p.Readable = p.Writable = true;
-			return p;
-		}
-	}
-
 	static EventInfo make_event(string json)
 	{
 		var ev = ScriptableObject.CreateInstance<EventInfo>();
-		JsonConvert.PopulateObject(json, ev, new JsonSerializerSettings { ContractResolver = new AssetFields() });
+		TestGame.Populate(json, ev);
 		return ev;
 	}
 

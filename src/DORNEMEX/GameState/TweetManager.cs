@@ -73,7 +73,7 @@ namespace DORNEMEX.GameState
             {
                 return false;
             }
-            if (t.league != null && t.league != league)
+            if (t.league != null && t.league != LeagueId.Invalid && t.league != league)
             {
                 return false;
             }

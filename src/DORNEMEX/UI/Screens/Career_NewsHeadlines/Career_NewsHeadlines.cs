@@ -222,14 +222,15 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
         }
 
         /// <summary>
-        /// m_event_id is not assigned here. The headline fallback in set_headline reads it when the
-        /// display info's headline is empty.
+        /// The headline fallback in set_headline reads the display info's event when its headline
+        /// is empty.
         /// </summary>
         public Career_NewsHeadlinesHandler(CareerNewsDisplayInfo newsDisplayInfo) : base(typeof(Career_NewsHeadlines).ToString(), HandlerAction.HA_PRESENT)
         {
             m_desired_series = newsDisplayInfo.league;
             m_is_popup = true;
             m_news_display_info = newsDisplayInfo;
+            m_event_id = newsDisplayInfo.eventId;
         }
 
         protected override void mach_init()

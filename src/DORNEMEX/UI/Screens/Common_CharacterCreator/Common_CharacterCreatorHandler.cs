@@ -459,7 +459,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
 
 
 
-            if (selection_value > preset_files.Length)
+            if (selection_value >= preset_files.Length)
             {
                 selection_value = 0;
             }
@@ -731,7 +731,7 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
                                 determine_button_prompts(m_state);
 
                             }
-                            if (m_screen.GetValue<bool>("DoesCurrentSelectionHaveSpriteSelector") == true)
+                            else if (m_screen.GetValue<bool>("DoesCurrentSelectionHaveSpriteSelector") == true)
                             {
                                 m_state = CCHState.DECAL_PICKER;
                                 yield return m_screen.DoAction("ModifyDecal");
