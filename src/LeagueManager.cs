@@ -494,9 +494,9 @@ public class LeagueManager : InterfaceSingleton<LeagueManager, ILeagueManager>, 
 	{
 		List<LeagueId> leagues = GetOrderedLeagues();
 		int si = leagues.FindIndex(x => x == starting_league);
-		si = leagues.Count - 1 - si;
 
 		if(si >= 0) {
+			si = leagues.Count - 1 - si;
 			int iter = 0;
 			int index = si;
 			int limit = leagues.Count;
@@ -538,7 +538,7 @@ public class LeagueManager : InterfaceSingleton<LeagueManager, ILeagueManager>, 
 		int si = leagues.FindIndex(x => x == starting_league);
 
 		if(si >= 0) {
-			si = (si + leagues.Count + offset) % leagues.Count;
+			si = (leagues.Count - 1 - si + leagues.Count + offset) % leagues.Count;
 
 			int iter = 0;
 			int index = si;

@@ -143,7 +143,7 @@ namespace DORNEMEX.UI {
 
 						ModeTopBar.Instance.SetMode(ModeTopBar.BarMode.OFF);
 
-						if (intro_adjust_settings.GetReturnValue().actionToExit == HandlerAction.HA_BACK) {
+						if (intro_adjust_settings.GetReturnValue().actionToExit == HandlerAction.HA_BACK_OUT) {
 							// Going back keeps the Advanced defaults already written; picking
 							// another level overwrites them.
 							state = STATE.CHOOSE_EXPERIENCE_FROM_END;
