@@ -73,7 +73,7 @@ namespace DORNEMEX.UI.Screens.Career_LogoSelection
                             "Company Name Entry",
                           "Please enter a name for your company", NAME_SIZE_LIMIT );
 
-                        // Exit states other than SUCCEEDED and CANCELED fall through both
+                        // Exit states other than ACCEPTED and CANCELED fall through both
                         // branches, so the keyboard is shown again.
                         if (custom_team_name_keyboard.GetLastResult().exit_state == PlatformKeyboardExitState.ACCEPTED)
                         {
