@@ -107,7 +107,6 @@ namespace FMOD.Studio
     [StructLayout(LayoutKind.Sequential)]
     public struct PROGRAMMER_SOUND_PROPERTIES
     {
-        public IntPtr name;
         public IntPtr sound;
         public int subsoundIndex;
     }

@@ -59,16 +59,6 @@ namespace Steamworks
         {
             return m_HAuthTicket == other.m_HAuthTicket;
         }
-
-        public override bool Equals(object other)
-        {
-            return other is HAuthTicket && Equals((HAuthTicket)other);
-        }
-
-        public override int GetHashCode()
-        {
-            return m_HAuthTicket.GetHashCode();
-        }
     }
 
     public struct CSteamID
@@ -78,11 +68,6 @@ namespace Steamworks
         public CSteamID(ulong id)
         {
             m_SteamID = id;
-        }
-
-        public override string ToString()
-        {
-            return m_SteamID.ToString();
         }
     }
 

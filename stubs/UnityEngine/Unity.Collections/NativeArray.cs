@@ -21,8 +21,6 @@ namespace Unity.Collections
             m_items = new T[length];
         }
 
-        public int Length => m_items?.Length ?? 0;
-
         public T this[int index]
         {
             get { return m_items[index]; }

@@ -1,4 +1,5 @@
-// Stand-in for the engine's UnityEvent: a list of listeners called in the order they were added.
+// Stand-in for the engine's UnityEvent: it calls its listeners in order. Listeners are wired in scenes, which are
+// not here, so the list stays empty.
 using System;
 using System.Collections.Generic;
 
@@ -15,8 +16,6 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase
     {
-        public void AddListener(UnityAction<T0, T1> call) => m_listeners.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => m_listeners.Remove(call);
 
         public void Invoke(T0 arg0, T1 arg1)
         {

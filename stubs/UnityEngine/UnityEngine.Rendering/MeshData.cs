@@ -34,13 +34,9 @@ namespace UnityEngine.Rendering
     {
         public VertexAttributeDescriptor(VertexAttribute attribute, VertexAttributeFormat format, int dimension)
         {
-            this.attribute = attribute;
-            this.format = format;
             this.dimension = dimension;
         }
 
-        public VertexAttribute attribute { get; set; }
-        public VertexAttributeFormat format { get; set; }
         public int dimension { get; set; }
     }
 
@@ -48,12 +44,8 @@ namespace UnityEngine.Rendering
     {
         public SubMeshDescriptor(int indexStart, int indexCount) : this()
         {
-            this.indexStart = indexStart;
-            this.indexCount = indexCount;
         }
 
-        public int indexStart { get; set; }
-        public int indexCount { get; set; }
         public int firstVertex { get; set; }
         public int vertexCount { get; set; }
     }

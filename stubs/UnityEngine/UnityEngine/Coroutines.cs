@@ -70,18 +70,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            m_predicate = predicate;
-        }
-
-        public override bool keepWaiting => !m_predicate();
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_owner;
@@ -220,13 +208,6 @@ namespace UnityEngine
                     Advance(co);
             }
             s_running.RemoveAll(c => c.m_done);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_running)
-                if (co.m_owner == owner && co.m_root == routine)
-                    Finish(co);
         }
 
         internal static void StopAll(MonoBehaviour owner)

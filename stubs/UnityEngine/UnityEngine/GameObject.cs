@@ -130,10 +130,9 @@ namespace UnityEngine
                 throw new ArgumentException($"Cannot add component of type {componentType}");
             foreach (object attr in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                RequireComponent req = (RequireComponent)attr;
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && t != componentType && !t.IsAbstract && GetComponent(t) == null)
-                        AddComponent(t);
+                Type t = ((RequireComponent)attr).m_Type0;
+                if (t != null && t != componentType && !t.IsAbstract && GetComponent(t) == null)
+                    AddComponent(t);
             }
             Component c = Lifecycle.Construct(componentType);
             ObjectCloner.FillDefaults(c);
@@ -176,15 +175,6 @@ namespace UnityEngine
                     results.Add(t);
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_components)
-                if (!c.m_destroyed && type.IsInstanceOfType(c))
-                    list.Add(c);
-            return list.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -193,11 +183,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentInChildren(type, false);
         }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
@@ -228,11 +213,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void GetComponentsInChildren<T>(List<T> results)
-        {
-            GetComponentsInChildren(false, results);
-        }
-
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
             results.Clear();
@@ -250,14 +230,6 @@ namespace UnityEngine
                 child.gameObject.CollectInChildren(includeInactive, results);
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> list = new List<Component>();
-            CollectInChildren(includeInactive, list);
-            list.RemoveAll(c => !type.IsInstanceOfType(c));
-            return list.ToArray();
-        }
-
         public T GetComponentInParent<T>()
         {
             return GetComponentInParent<T>(false);
@@ -266,11 +238,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>(bool includeInactive)
         {
             return (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInParent(Type type)
-        {
-            return GetComponentInParent(type, false);
         }
 
         public Component GetComponentInParent(Type type, bool includeInactive)

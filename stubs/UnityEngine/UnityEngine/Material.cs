@@ -81,12 +81,10 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public float GetFloat(int nameID) => Get<float>(nameID);
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
         public void SetInt(string name, int value) => SetFloat(name, value);
         public void SetColor(int nameID, Color value) => m_values[nameID] = value;
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public Color GetColor(int nameID) => m_values.TryGetValue(nameID, out object v) && v is Vector4 vec ? (Color)vec : Get<Color>(nameID);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public Vector4 GetVector(int nameID) => m_values.TryGetValue(nameID, out object v) && v is Color c ? (Vector4)c : Get<Vector4>(nameID);
         public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
         public void SetTexture(int nameID, Texture value) => m_values[nameID] = value;
@@ -99,9 +97,7 @@ namespace UnityEngine
         public bool HasProperty(string name) => m_values.ContainsKey(Shader.PropertyToID(name));
 
         public Vector2 GetTextureOffset(int nameID) => m_offsets.TryGetValue(nameID, out Vector2 v) ? v : new Vector2(0f, 0f);
-        public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
         public Vector2 GetTextureScale(int nameID) => m_scales.TryGetValue(nameID, out Vector2 v) ? v : new Vector2(1f, 1f);
-        public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
 
         public void EnableKeyword(string keyword) => m_keywords.Add(keyword);
     }

@@ -14,18 +14,13 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) => m_values[nameID] = value;
         public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) => m_values[nameID] = value;
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetMatrix(int nameID, Matrix4x4 value) => m_values[nameID] = value;
         public void SetMatrix(string name, Matrix4x4 value) => SetMatrix(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => m_values[nameID] = value;
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetBuffer(int nameID, ComputeBuffer value) => m_values[nameID] = value;
-        public void SetBuffer(string name, ComputeBuffer value) => SetBuffer(Shader.PropertyToID(name), value);
         public void SetFloatArray(int nameID, float[] values) => m_values[nameID] = (float[])values.Clone();
-        public void SetFloatArray(string name, float[] values) => SetFloatArray(Shader.PropertyToID(name), values);
         public void SetVectorArray(int nameID, Vector4[] values) => m_values[nameID] = (Vector4[])values.Clone();
-        public void SetVectorArray(string name, Vector4[] values) => SetVectorArray(Shader.PropertyToID(name), values);
         public void SetMatrixArray(int nameID, Matrix4x4[] values) => m_values[nameID] = (Matrix4x4[])values.Clone();
-        public void SetMatrixArray(string name, Matrix4x4[] values) => SetMatrixArray(Shader.PropertyToID(name), values);
     }
 }

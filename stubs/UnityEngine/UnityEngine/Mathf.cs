@@ -19,39 +19,6 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
 
-        public static float Min(params float[] values)
-        {
-            if (values.Length == 0)
-                return 0f;
-            float m = values[0];
-            foreach (float v in values)
-                if (v < m)
-                    m = v;
-            return m;
-        }
-
-        public static int Min(params int[] values)
-        {
-            if (values.Length == 0)
-                return 0;
-            int m = values[0];
-            foreach (int v in values)
-                if (v < m)
-                    m = v;
-            return m;
-        }
-
-        public static float Max(params float[] values)
-        {
-            if (values.Length == 0)
-                return 0f;
-            float m = values[0];
-            foreach (float v in values)
-                if (v > m)
-                    m = v;
-            return m;
-        }
-
         public static int Max(params int[] values)
         {
             if (values.Length == 0)

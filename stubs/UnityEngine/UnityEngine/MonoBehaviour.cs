@@ -18,19 +18,9 @@ namespace UnityEngine
             return CoroutineRunner.Start(this, routine);
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            CoroutineRunner.Stop(this, routine);
-        }
-
         public void StopAllCoroutines()
         {
             CoroutineRunner.StopAll(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

@@ -6,11 +6,6 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
-        }
-
         public static T Load<T>(string path) where T : Object
         {
             return (T)Load(path, typeof(T));
@@ -61,8 +56,6 @@ namespace UnityEngine
         }
 
         public string text => System.Text.Encoding.UTF8.GetString(m_bytes);
-
-        public byte[] bytes => m_bytes;
 
         public override string ToString() => text;
     }

@@ -29,17 +29,6 @@ namespace UnityEngine
             return so;
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (System.Reflection.Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type t = asm.GetType(className);
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t))
-                    return CreateInstance(t);
-            }
-            return null;
-        }
-
         internal override void DestroyNow()
         {
             if (m_destroyed)

@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public static void SetGlobalFloat(int nameID, float value) => s_globals[nameID] = value;
-        public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
         public static void SetGlobalTexture(int nameID, Texture value) => s_globals[nameID] = value;
         public static void SetGlobalTexture(string name, Texture value) => SetGlobalTexture(PropertyToID(name), value);
         public static void SetGlobalBuffer(int nameID, ComputeBuffer value) => s_globals[nameID] = value;
