@@ -40,14 +40,14 @@ public class EventTests
 		return a;
 	}
 
-	static ITrackInfo track(string id, string name)
+	internal static ITrackInfo track(string id, string name)
 	{
 		var t = asset<TrackInfo, TrackIdAsset>(id);
 		set(t, "_fullName", name);
 		return t;
 	}
 
-	static EventInfo ev(string id, ITrackInfo t, int sort, bool hidden = false, string unlock_key = null)
+	internal static EventInfo ev(string id, ITrackInfo t, int sort, bool hidden = false, string unlock_key = null)
 	{
 		var e = asset<EventInfo, EventIdAsset>(id);
 		TestGame.Populate("{'_sort_value':" + sort + ",'_is_hidden_from_event_choosers':" + (hidden ? "true" : "false") + ",'_unlock_key':'" + unlock_key + "'}", e);
@@ -64,7 +64,7 @@ public class EventTests
 
 	// Runs `job` in quick race, with the current league "Cup" holding `events` and `personas` as
 	// the start would have loaded them, then puts back what was.
-	static void in_quick_race(EventInfo[] events, Persona[] personas, Action<LeagueId> job)
+	internal static void in_quick_race(EventInfo[] events, Persona[] personas, Action<LeagueId> job)
 	{
 		TestGame.Start();
 		var info = asset<LeagueInfo, LeagueIdAsset>("Cup");

@@ -24,11 +24,22 @@ public class OnlineTests
 	{
 		readonly HttpListener m_listener = new HttpListener();
 		readonly Queue<object> m_answers;
+		readonly Func<string, string> m_answer;
 		readonly string m_old_url = Environment.GetEnvironmentVariable("DORNEMEX_WEB_SERVICE_URL");
 		public readonly List<string> requests = new List<string>();
 
-		public Service(params object[] status_and_body)
+		public Service(params object[] status_and_body) : this(null, status_and_body)
 		{
+		}
+
+		// Answers every request with 200 and the body that `answer` gives for its method and path.
+		public Service(Func<string, string> answer) : this(answer, new object[0])
+		{
+		}
+
+		Service(Func<string, string> answer, object[] status_and_body)
+		{
+			m_answer = answer;
 			m_answers = new Queue<object>(status_and_body);
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -42,14 +53,15 @@ public class OnlineTests
 
 		void serve()
 		{
-			while (m_answers.Count > 0) {
+			while (m_answer != null || m_answers.Count > 0) {
 				HttpListenerContext c;
 				try { c = m_listener.GetContext(); } catch (Exception) { return; }
 				string body = new StreamReader(c.Request.InputStream).ReadToEnd();
 				lock (requests)
 					requests.Add(c.Request.HttpMethod + " " + c.Request.RawUrl.Substring(1) + " " + c.Request.Headers["DORNEMEX-Bearer-Token"] + " " + body);
-				c.Response.AddHeader("ACTUAL-STATUS-CODE", m_answers.Dequeue().ToString());
-				byte[] bytes = System.Text.Encoding.UTF8.GetBytes((string)m_answers.Dequeue());
+				c.Response.AddHeader("ACTUAL-STATUS-CODE", m_answer != null ? "200" : m_answers.Dequeue().ToString());
+				string text = m_answer != null ? m_answer(c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath.Substring(1)) : (string)m_answers.Dequeue();
+				byte[] bytes = System.Text.Encoding.UTF8.GetBytes(text);
 				c.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				c.Response.Close();
 			}
@@ -245,6 +257,99 @@ public class OnlineTests
 		Assert.Equal(new[] { "PauseTimer" }, bridge.ops);
 		Assert.Equal(LobbyTimerPermission.None, c.GetLobbyTimerPermission());
 		conn.Destroy();
+	}
+
+	// The service of a session whose first round is loading, with this player in it. Without a
+	// sign-in the game knows itself by the placeholder session id "invalid", so the player is
+	// listed under that id.
+	static string session_loading_round(string request)
+	{
+		string user = "{\"users\":[{\"user\":{\"user\":\"invalid\",\"idx\":0},\"fields\":[\"Me\",\"\",\"1.5\",\"false\",\"P1\",\"A1\",\"\",\"0\",\"null\"]}]}";
+		string game = "{\"games\":[{\"id\":\"s42\",\"srv\":{\"users\":1,\"cap\":8},\"fields\":[\"invalid\",\"Me\",\"false\",\"load_and_sync\",\"Loading\",\"r1\",\"-1\","
+			+ "\"LENGTH_0\",\"5\",\"WEAR_1X\",\"NO_FLAGS\",\"E1\",\"set1\",\"NORMAL\",\"\",\"\",\"\",\"false\",\"false\",\"false\",\"NO_DAMAGE\",\"Cup\",\"\",\"false\",\"false\",\"\",\"Oval\",\"PRESENT\",\"\",\"0\",\"false\"]}]}";
+		switch (request) {
+		case "POST game": return "{\"id\":\"s42\"}";
+		case "POST game/s42/add_user": return "{\"game_id\":\"s42\",\"host\":\"localhost\",\"port\":4555,\"token\":\"t1\",\"idx\":0}";
+		case "GET game/s42/users": case "GET game/s42/round/r1/participants": return user;
+		case "GET game/s42": case "GET game/s42/round/r1": return game;
+		default: return "{}";
+		}
+	}
+
+	// The bridge as the race sees it: the race's sync points come from the physics library, which
+	// is not here, so they are only recorded.
+	public class RaceBridge : DispatchProxy, ISyncPointHandler
+	{
+		public INetBridge bridge;
+		public readonly List<SyncPointType> points = new List<SyncPointType>();
+
+		protected override object Invoke(MethodInfo m, object[] a)
+		{
+			return m.Name == "GetSyncPointHandler" ? this : m.Invoke(bridge, a);
+		}
+
+		void ISyncPointHandler.ResetSyncPoints() { points.Clear(); }
+		void ISyncPointHandler.RequestSyncPoint(SyncPointType t) { points.Add(t); }
+		uint ISyncPointHandler.GetMillisecondsUntilPoint(SyncPointType t, WebAPI.Net.ISynchronizer s, bool is_spectator) { return 0; }
+		void ISyncPointHandler.NotifySyncPointComplete(SyncPointType t, bool is_spectator) { }
+	}
+
+	[Fact]
+	public void AJoinedPlayerConnectsToTheRaceServerSynchronisesReportsItsStateAndLeaves()
+	{
+		EventTests.in_quick_race(new[] { EventTests.ev("E1", EventTests.track("OVAL", "Oval"), 1) }, new Persona[0], league => {
+			using (var service = new Service(session_loading_round)) {
+				INetGameModel errors = new NetGameModel();
+				var nb = new NetBridge();
+				run<object>(nb.Init());
+				var p = new NetGameCreateGameSessionParams { lobbyType = NetGameSessionType.NORMAL, maxPlayers = 8, eventSetResourceId = "set1", league = league };
+				INetBridgeOp<NetGameCreateGameSessionResult> create = nb.CreateGameSession(p);
+				run<object>(create);
+				run<object>(nb.JoinGameSession(create.GetResult().id, false, NetGameModel.GetTournamentUserSubgroup()));
+				Assert.True(nb.IsInGameSession());
+				Assert.NotNull(nb.GetTConn());
+
+				INetBridge race = DispatchProxy.Create<INetBridge, RaceBridge>();
+				((RaceBridge)(object)race).bridge = nb;
+				var conn = new NetGameConnection(race, null);
+				INetGameConnection c = conn;
+				// The net game model's frames. In the race the connection's own fixed update asks
+				// the physics library, which is not here, so there the bridge runs them alone.
+				void frames(Func<bool> done, bool racing)
+				{
+					for (int frame = 0; frame < 3000 && !done(); ++frame) {
+						nb.Update();
+						conn.Update();
+						nb.FixedUpdate();
+						if (!racing) conn.FixedUpdate();
+						UnityEngine.StandInPlayer.Step();
+						Thread.Sleep(1);
+					}
+				}
+				bool sent(string request) { lock (service.requests) return service.requests.Exists(r => r.StartsWith(request)); }
+
+				frames(c.IsTimeToGoToTrack, false);
+				Assert.True(c.IsTimeToGoToTrack());
+				c.NotifyLoadingIsComplete(0f);
+				conn.FixedUpdate();
+				Assert.Equal(new[] { SyncPointType.RaceStart }, ((RaceBridge)(object)race).points);
+				Assert.Equal(0, c.GetLat2Way());
+
+				frames(() => sent("POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}") && sent("POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0"), true);
+				Assert.True(sent("POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}"));
+				Assert.True(sent("POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0"));
+				Assert.NotNull(nb.GetTConn());
+				Assert.False(errors.HasError());
+
+				DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start("multiplayer-disconnect", nb.LeaveGameSession(DisconnectReason.UserRequest.ToString()));
+				frames(() => sent("POST game/s42/del_user"), true);
+				Assert.False(conn.IsConnected());
+				Assert.Null(nb.GetTConn());
+				Assert.True(sent("POST game/s42/del_user invalid {\"reason\":\"UserRequest\"}"));
+				Assert.False(errors.HasError());
+				nb.Dispose();
+			}
+		});
 	}
 
 	[Fact]
