@@ -335,9 +335,11 @@ public class OnlineTests
 				Assert.Equal(new[] { SyncPointType.RaceStart }, ((RaceBridge)(object)race).points);
 				Assert.Equal(0, c.GetLat2Way());
 
-				frames(() => sent("POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}") && sent("POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0"), true);
-				Assert.True(sent("POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}"));
-				Assert.True(sent("POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0"));
+				string state = "POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}";
+				string latency = "POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0}";
+				frames(() => sent(state) && sent(latency), true);
+				Assert.True(sent(state));
+				Assert.True(sent(latency));
 				Assert.NotNull(nb.GetTConn());
 				Assert.False(errors.HasError());
 
