@@ -22,6 +22,9 @@ static class Program
 		// The PC build keeps its saves under the Windows user folder.
 		if (Environment.GetEnvironmentVariable("USERPROFILE") == null)
 			Environment.SetEnvironmentVariable("USERPROFILE", data);
+		// The Steam cloud stand-in keeps its files there too, unless its setting names a folder.
+		if (Environment.GetEnvironmentVariable("STEAM_REMOTE_STORAGE_DIR") == null)
+			Steamworks.SteamRemoteStorage.StorageFolder = Path.Combine(data, "steam-remote-storage");
 
 		Assembly game = Assembly.Load("Assembly-CSharp");
 		StandInPlayer.PopulateScene = scene =>

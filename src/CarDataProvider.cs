@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using DORNEMEX;
 using DORNEMEX.GameState;
 using UnityEngine;
@@ -101,12 +100,16 @@ public class CarDataProvider : NHostData.ICarDataProvider
     }
 
     /// <summary>
-    /// Writes the setup as text beside the save data, so it can be looked at or shared.
+    /// Writes the setup as a garage setup asset "Assets/NAME.asset", where the provider manager
+    /// gives an export name (the editor only); elsewhere nothing is written.
     /// </summary>
     public static void ExportSetup(NHostData.GarageSetup setup)
     {
-        string path = Path.Combine(Application.persistentDataPath, "garage_setup.json");
-        File.WriteAllText(path, Newtonsoft.Json.JsonConvert.SerializeObject(setup, Newtonsoft.Json.Formatting.Indented));
+        string name = DORNEMEXProviderManager.GetGlobal().GetExportSetupName();
+        if (string.IsNullOrEmpty(name)) return;
+        var asset = ScriptableObject.CreateInstance<GarageSetupAsset>();
+        asset.setup = setup;
+        CreateOrReplaceAsset(asset, string.Format("Assets/{0}.asset", name));
     }
 
     /// <summary>

@@ -965,7 +965,7 @@ public class DORNEMEXReplayHighlightsController : IReplayableElement, ICarCollis
 						int place_start = is_moving_backwards ? evt_pkt.focusInitPlace : evt_pkt.focusEndPlace;
 						int place_end = is_moving_backwards ? evt_pkt.focusEndPlace : evt_pkt.focusInitPlace;
 						
-						for(int place = place_end; place >= place_start; place--) {
+						for(int place = place_start; place >= place_end; place--) {
 							int other_car_idx = car_idxs_by_place[ place - 1 ];
 							
 							// focus driver is added later

@@ -6,7 +6,6 @@ using DORNEMEX.GameState;
 using DORNEMEX.Globals;
 using DORNEMEX.Utility.FileIO;
 using DORNEMEX.Utility.MemCard;
-using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -228,17 +227,5 @@ public class GarageTests
 	static string get_field_text(ListGarageOptionController o)
 	{
 		return typeof(APittingOptionController<float>).GetField("m_option_field", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o) is TMPro.TextMeshProUGUI t ? t.text : null;
-	}
-
-	[Fact]
-	public void AnExportedSetupReadsBackAsTheSameSetup()
-	{
-		var s = new NHostData.GarageSetup { rear_end_ratio = 4.11f, gearbox_3 = 1.02f };
-		s.front.spoiler = 12f;
-		s.wheel_rr.tire_pressure = 31.5f;
-		CarDataProvider.ExportSetup(s);
-
-		string json = File.ReadAllText(Path.Combine(Application.persistentDataPath, "garage_setup.json"));
-		Assert.True(NHostData.GarageSetup.AreEqual(s, JsonConvert.DeserializeObject<NHostData.GarageSetup>(json)));
 	}
 }

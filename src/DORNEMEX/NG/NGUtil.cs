@@ -463,13 +463,21 @@ namespace DORNEMEX.NG
 		}
 
 		/// <summary>
-		/// The web service address comes from the DORNEMEX_WEB_SERVICE_URL setting; unset, it is
-		/// this machine. It must end with '/'.
+		/// The DORNEMEX_WEB_SERVICE_URL setting, where set, points the game at another service (it
+		/// must end with '/').
 		/// </summary>
 		public static string GetBaseURL()
 		{
 			string url = Environment.GetEnvironmentVariable("DORNEMEX_WEB_SERVICE_URL");
-			return StringIsValid(url) ? url : "http://127.0.0.1:8000/";
+			if (StringIsValid(url)) {
+				return url;
+			}
+			if (InputSys.Global().Debug_GetKeyDown(DORNEMEXKeyCode.LEFT_SHIFT)) {
+				return "http://192.168.2.106:8000/";
+			}
+			else {
+				return "https://racing-service.example/";
+			}
 		}
 	}
 }
