@@ -234,4 +234,20 @@ public class FlowTests
 		Assert.Null(tournament.GetReturnValue());
 		Assert.Equal(0, tournament.TournamentCount());
 	}
+
+	[Fact]
+	public void TheCompanyNameEntryIsLeftWithThePadsAcceptOrCancel()
+	{
+		TestGame.Start();
+		IPlatformKeyboard keyboard = PlatformProxy.platformUserFeatures.GetKeyboard();
+		foreach (var (input, exit, text) in new[] { (ACCEPT, PlatformKeyboardExitState.ACCEPTED, "Hawk Racing"), (CANCEL, PlatformKeyboardExitState.CANCELED, "") })
+		{
+			run_flow(keyboard.ShowKeyboard("Company Name Entry", "Please enter a name for your company", 26), new Dictionary<string, Queue<MachUIInputState>>
+			{
+				{ "PCTextInputPopup", press(input) },
+			}, "Hawk Racing");
+			Assert.Equal(exit, keyboard.GetLastResult().exit_state);
+			Assert.Equal(text, keyboard.GetLastResult().text);
+		}
+	}
 }

@@ -87,7 +87,7 @@ public class InputTests
 				Assert.False(input.GetPlayerControls(p).HasAssociatedDevice(vc));
 			}
 			Assert.Null(manager.GetVirtualController(2));
-			Assert.Null(manager.GetKeyboard());
+			Assert.NotNull(manager.GetKeyboard());
 			manager.End();
 		});
 	}
