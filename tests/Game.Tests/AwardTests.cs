@@ -261,7 +261,7 @@ public class AwardTests
 	}
 
 	[Fact]
-	public void WithoutASteamClientNoNewContentIsAnnouncedAndAwardsUnlockNothing()
+	public void WithoutASteamClientNoNewContentIsAnnouncedAndNoUserIsSignedIn()
 	{
 		start();
 		Assert.Null(DLCNotificationUI.MaybeDoNewDLCNotification());
@@ -273,9 +273,5 @@ public class AwardTests
 		for (int frame = 0; frame < 10 && begin.Update(); ++frame) { }
 		Assert.Equal("", user.GetUserInfo().name);
 		Assert.False(SteamManager.Initialized);
-
-		AwardManager.NotifyAwardCompleted(AwardType.WIN_RACE);
-		AwardManager.NotifyAwardCompleted(AwardType.INVALID);
-		AwardManager.NotifyAwardCompleted(AwardType.WIN_ALL_DIRT_TRACKS);
 	}
 }

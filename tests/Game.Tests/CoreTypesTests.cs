@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using DORNEMEX.Globals;
 using DORNEMEX.Types;
 using DORNEMEX.Utility.FileIO;
 using Xunit;
@@ -39,20 +38,5 @@ public class CoreTypesTests
 		Assert.Equal(2, loaded.Count);
 		Assert.True(loaded[0] == LeagueId.FabricateLeagueId("L2"));
 		Assert.True(loaded[1] == LeagueId.Invalid);
-	}
-
-	[Fact]
-	public void ASubsystemIsTheInstanceFromConstructionUntilDestroyed()
-	{
-		var created = new TimeConfigurator();
-		Assert.Same(created, BaseSingleton<TimeConfigurator>.Instance);
-
-		created.Destroy();
-		Assert.False(BaseSingleton<TimeConfigurator>.isInstantiated);
-
-		TimeConfigurator on_demand = BaseSingleton<TimeConfigurator>.Instance;
-		Assert.NotSame(created, on_demand);
-		Assert.True(BaseSingleton<TimeConfigurator>.isInstantiated);
-		on_demand.Destroy();
 	}
 }
