@@ -80,7 +80,7 @@ namespace DORNEMEX
             {
                 m_history[race_idx] = achieved;
             }
-            if (achieved)
+            if (achieved && !IsMet())
             {
                 m_successes++;
             }

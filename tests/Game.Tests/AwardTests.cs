@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using DORNEMEX;
+using DORNEMEX.Game;
 using DORNEMEX.GameState;
 using DORNEMEX.Globals;
 using DORNEMEX.Types;
@@ -121,11 +123,9 @@ public class AwardTests
 		set(after_race, "_postRaceOnly", true);
 		var follow_up = tweet(ConditionalMessageType.TWEET, 5, "follow up");
 		set(follow_up, "_prerequisite", open);
-		var fans = tweet(ConditionalMessageType.TWEET, 8, "fans");
-		set(fans, "_fansRequired", 100);
 		var mentor = tweet(ConditionalMessageType.MENTOR, 1, "mentor");
 
-		in_league(new EventInfo[0], new[] { open, other_league, after_race, follow_up, fans, mentor }, league =>
+		in_league(new EventInfo[0], new[] { open, other_league, after_race, follow_up, mentor }, league =>
 		{
 			ITweetManager tm = new TweetManager();
 			Assert.Equal(new[] { "open" }, texts(tm.GetTweets()));
@@ -144,6 +144,102 @@ public class AwardTests
 			Assert.True(loaded.NotifyLoad(((TweetManager)tm).GetSaveData()));
 			Assert.Empty(((ITweetManager)loaded).GetTweets());
 			Assert.False(loaded.NotifyLoad(null));
+		});
+	}
+
+	// Each message offered in turn, as the career's message runner shows and marks them.
+	static string[] all_offered(ITweetManager tm)
+	{
+		var l = new List<string>();
+		for (List<TweetDisplayInfo> t = tm.GetTweets(); t.Count > 0; t = tm.GetTweets())
+		{
+			l.Add(t[0].message);
+			tm.NotifyTweetViewed(t[0]);
+		}
+		return l.ToArray();
+	}
+
+	[Fact]
+	public void ACareerMessageIsOfferedOnlyWhileTheCareerStateMeetsEachConditionItSets()
+	{
+		var team_asset = asset<TeamIdAsset>("Blue");
+		var season_end = tweet(ConditionalMessageType.TWEET, 5, "season end");
+		foreach (var (f, v) in new (string, object)[] { ("_racingInLeague", true), ("_isHotSeat", HotSeatMessageRequirement.IS_A_HOT_SEAT),
+			("_seasonCount", 2), ("_isSeasonFinished", true), ("_isPostSeason", true), ("_seasonStandings", 2), ("_maxSeasonStanding", 5) })
+			set(season_end, f, v);
+		var results = tweet(ConditionalMessageType.TWEET, 4, "results");
+		foreach (var (f, v) in new (string, object)[] { ("_didWin", WinMessageRequirement.DID_WIN), ("_gotTop5", true), ("_numberOfWins", 2),
+			("_lifetimeWins", 7), ("_numberOfRaces", 4), ("_winsInARow", 2), ("_fansRequired", 500), ("_careerEarnings", 20000) })
+			set(results, f, v);
+		var relations = tweet(ConditionalMessageType.TWEET, 3, "relations");
+		foreach (var (f, v) in new (string, object)[] { ("_incidentCount", 2), ("_incidentSeverity", PhysType.AIIncidentType.Moderate),
+			("_incidentComparison", IncidentComparison.EQUAL_OR_WORSE), ("_recentRival", true), ("_recentFriend", true),
+			("_rivalLevel", 1), ("_rivalCount", 2), ("_friendLevel", 1), ("_friendCount", 1) })
+			set(relations, f, v);
+		var team = tweet(ConditionalMessageType.TWEET, 2, "team");
+		foreach (var (f, v) in new (string, object)[] { ("_gainedMomentum", true), ("_isInChase", true), ("_teamIdAsset", team_asset), ("_teamRanking", 2) })
+			set(team, f, v);
+		var close_win = tweet(ConditionalMessageType.TWEET, 9, "close win");
+		set(close_win, "_closeWinFactor", 0.5f);
+		var open = tweet(ConditionalMessageType.TWEET, 1, "open");
+		var schedule = new List<SeasonEvent>();
+		foreach (string id in new[] { "Cup#1", "Cup#2" })
+		{
+			var ev = race("Oval", "Oval", "", false);
+			set(ev, "_id_asset", asset<EventIdAsset>(id));
+			schedule.Add(new SeasonEvent());
+			set(schedule[schedule.Count - 1], "_eventInfo", ev);
+		}
+		var fake_team = CareerScreenTests.Fake<ITeamDisplay>.Make(("get_id", team_asset.id), ("get_ranking", 2));
+		var severe = new IncidentPacket(null, PhysType.AIIncidentType.Severe);
+		var met = new Dictionary<string, object> {
+			["PlayerIsInLeague"] = true, ["GetActiveHotSeat"] = new HotSeatDisplay(), ["GetSeasonCount"] = 2, ["IsSeasonFinished"] = true,
+			["GetCurrentState"] = CareerProgressState.POST_SEASON, ["GetPointsPos"] = 4,
+			["GetSeasonSchedule"] = schedule, ["GetFinishPos"] = 0, ["GetTotalSeasonWins"] = 2,
+			["CalcTotalWins"] = 7, ["GetRacesRaced"] = 4, ["GetWinStreak"] = 2, ["GetFans"] = 500, ["GetLifetimeEarnings"] = 20000,
+			["GetRecentIncidentPacketList"] = new List<IncidentPacket> { severe, new IncidentPacket(null, PhysType.AIIncidentType.Moderate) },
+			["GetRecentRivalsList"] = new List<ResponseDisplay> { new ResponseDisplay() }, ["GetRecentFriendsList"] = new List<ResponseDisplay> { new ResponseDisplay() },
+			["GetRivalCountByAngerLevel"] = 2, ["GetFriendCountByFriendLevel"] = 1,
+			["JustGainedMomentum"] = true, ["IsInChase"] = true, ["GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague"] = fake_team,
+		};
+
+		in_league(new EventInfo[0], new[] { season_end, results, relations, team, close_win, open }, league =>
+		{
+			var proxy = Object.FindObjectOfType<GSProxy>();
+			var data = ((IGameState)get(proxy, "m_game_state")).GetGameDataProvider();
+			// The offered messages, with the career state meeting all conditions but the changed ones.
+			string[] offered(EventId last_event, params (string name, object value)[] changed)
+			{
+				var a = new Dictionary<string, object>(met);
+				foreach (var (n, v) in changed) a[n] = v;
+				var all = a.Select(kv => (kv.Key, kv.Value)).ToArray();
+				var progress = CareerScreenTests.Fake<ICareerProgress>.Make(all.Concat(new (string, object)[] {
+					("GetCareerPlayerState", CareerScreenTests.Fake<ICareerPlayerState>.Make(all)),
+					("GetCurrentSeasonProgress", CareerScreenTests.Fake<ISeasonProgress>.Make(all)),
+					("GetCurrentSeasonProgressPlayerViewModel", CareerScreenTests.Fake<ISeasonProgressPlayerViewModel>.Make(all)) }).ToArray());
+				set(proxy, "m_game_state", CareerScreenTests.Fake<IGameState>.Make(("GetGameDataProvider", data),
+					("GetCareerProgress", progress), ("GetCareerCompany", CareerScreenTests.Fake<ICareerCompany>.Make(all))));
+				var tm = new TweetManager();
+				tm.SetLastEvent(last_event);
+				return all_offered(tm);
+			}
+
+			EventId cup2 = EventId.FabricateEventId("Cup#2");
+			Assert.Equal(new[] { "season end", "results", "relations", "team", "open" }, offered(cup2));
+			// One condition of a message fails: that message alone is held back.
+			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(cup2, ("GetFans", 499)));
+			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(cup2, ("GetFinishPos", 1)));
+			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(null));
+			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(EventId.FabricateEventId("Cup#9")));
+			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetPointsPos", 5)));
+			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetActiveHotSeat", null)));
+			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetCurrentState", CareerProgressState.END_OF_SEASON)));
+			Assert.Equal(new[] { "season end", "results", "team", "open" },
+				offered(cup2, ("GetRecentIncidentPacketList", new List<IncidentPacket> { severe, new IncidentPacket(null, PhysType.AIIncidentType.Mild) })));
+			Assert.Equal(new[] { "season end", "results", "team", "open" }, offered(cup2, ("GetRivalCountByAngerLevel", 1)));
+			Assert.Equal(new[] { "season end", "results", "relations", "open" }, offered(cup2, ("JustGainedMomentum", false)));
+			Assert.Equal(new[] { "season end", "results", "relations", "open" },
+				offered(cup2, ("GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague", CareerScreenTests.Fake<ITeamDisplay>.Make(("get_id", team_asset.id), ("get_ranking", 3)))));
 		});
 	}
 

@@ -116,21 +116,40 @@ public class CareerTests
 		JsonConvert.PopulateObject("{\"m_id\":{\"m_val\":\"top5\"}}", id);
 		var info = ScriptableObject.CreateInstance<IncentiveInfo>();
 		set(info, "m_id_asset", id);
-		set(info, "m_races", 3);
+		set(info, "m_races", 4);
 		set(info, "m_goals", new List<IncentiveGoal> { goal(GoalType.GT_FINISH_POS, 4, 2), goal(GoalType.GT_LED_A_LAP, 0, 0) });
 
-		var incentive = new Incentive(info, 5000);
+		// Signed through the player state, counted as the career counts each race, and read back as
+		// the race's goal position.
+		// The player state's wallet keeps a ledger for each valid league; none are needed here.
+		TestGame.Start();
+		LeagueManager lm = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance as LeagueManager ?? new LeagueManager();
+		FieldInfo valid = typeof(LeagueManager).GetField("m_valid_ids", BindingFlags.Instance | BindingFlags.NonPublic);
+		object was = valid.GetValue(lm);
+		valid.SetValue(lm, new List<LeagueId>());
+		var state = new CareerPlayerState();
+		valid.SetValue(lm, was);
+		ICareerPlayerStateController cps = state;
+		cps.SetIncentiveOffer(new IncentiveOffer(null, 0, new Incentive(info, 5000), null, null), null);
+		((ICareerPlayerState)state).AcceptIncentiveContract(info.id, null);
+		Incentive incentive = cps.GetIncentive(null);
 		var race = new PlayerRaceResult(new TrackRecord());
 		incentive.UpdateIncentive(race, 4);
 		Assert.False(incentive.success);
-		incentive.UpdateIncentive(race, 5);
+		Assert.Equal(4, ((ICareerPlayerState)state).GetGoalPos(null));
 		incentive.UpdateIncentive(race, 0);
+		Assert.True(incentive.success);
+		Assert.Equal(-1, ((ICareerPlayerState)state).GetGoalPos(null));
+		// A met goal stays met: a further top-5 finish shows no target again.
+		incentive.UpdateIncentive(race, 0);
+		Assert.Equal(-1, ((ICareerPlayerState)state).GetGoalPos(null));
+		incentive.UpdateIncentive(race, 5);
 		Assert.True(incentive.complete);
 		Assert.True(incentive.success);
-		Assert.Equal(new[] { true, false, true }, incentive.goals[0].performanceHistory);
+		Assert.Equal(new[] { true, true, true, false }, incentive.goals[0].performanceHistory);
 
 		incentive.UpdateIncentive(race, 0);
-		Assert.Equal(3, incentive.racesCompleted);
+		Assert.Equal(4, incentive.racesCompleted);
 		Assert.Equal(2, incentive.goals[0].successes);
 		Assert.Equal("top5", incentive.id.ToString());
 	}

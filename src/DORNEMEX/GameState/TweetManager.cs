@@ -7,10 +7,10 @@ namespace DORNEMEX.GameState
     /// Picks the career messages (tweets, mentor and agent messages, news) to show from the game's
     /// message list, and remembers which the player has seen (saved). A message is offered when:
     /// it is of the asked kind; it was not seen yet, or may repeat; its prerequisite was seen; its
-    /// league, if any, is the current one; and, if it is post-race only, a race has just been run.
-    /// Messages that set any further career condition (standings, wins, fans, rivals and so on)
-    /// are not offered, since those conditions are not checked here. Of the messages left, the one
-    /// of highest priority is offered.
+    /// league, if any, is the current one; if it is post-race only, a race has just been run; and
+    /// each further career condition it sets holds in the current career progress. Conditions that
+    /// no class of the game keeps (the finish and streak factors, the finishing margins, a newly
+    /// joined team) are never met. Of the messages left, the one of highest priority is offered.
     /// </summary>
     public class TweetManager : ITweetManager
     {
@@ -56,7 +56,82 @@ namespace DORNEMEX.GameState
                 && t.incidentCount == 0 && !t.recentRival && !t.recentFriend && t.rivalLevel == 0 && t.rivalCount == 0
                 && t.friendLevel == -1 && t.friendCount == -1 && t.badFinishFactor == -1 && t.goodFinishFactor == -1
                 && t.slumpFactor == -1 && t.streakFactor == -1 && t.closeWinFactor == -1 && t.closeLossFactor == -1
-                && !t.gainedMomentum && !t.isInChase && !t.joinedNewTeam && t.teamId == null && t.teamRanking == -1;
+                && !t.gainedMomentum && !t.isInChase && !t.joinedNewTeam && t.teamId == null && t.teamRanking == -1
+                && t.isHotSeat != HotSeatMessageRequirement.IS_A_HOT_SEAT;
+        }
+
+        private static bool sets_unkept_condition(ITweetInfo t)
+        {
+            // No class of the game keeps these; the finishing margins are kept for analytics only.
+            return t.badFinishFactor != -1 || t.goodFinishFactor != -1 || t.slumpFactor != -1 || t.streakFactor != -1
+                || t.closeWinFactor != -1 || t.closeLossFactor != -1 || t.joinedNewTeam;
+        }
+
+        private static bool incident_matches(PhysType.AIIncidentType recorded, ITweetInfo t)
+        {
+            // Where the message names no severity, an incident of any severity counts.
+            if (t.incidentSeverity == PhysType.AIIncidentType.None)
+            {
+                return true;
+            }
+            switch (t.incidentComparison)
+            {
+                case IncidentComparison.EQUAL_OR_WORSE: return recorded >= t.incidentSeverity;
+                case IncidentComparison.EQUAL_OR_BETTER: return recorded <= t.incidentSeverity;
+            }
+            return recorded == t.incidentSeverity;
+        }
+
+        // The player's 0-based place in the event that the career progress handed in, or -1.
+        private int last_event_place(ICareerProgress cp)
+        {
+            if (m_last_event == null)
+            {
+                return -1;
+            }
+            ISeasonProgressPlayerViewModel vm = cp.GetCurrentSeasonProgressPlayerViewModel();
+            int idx = cp.GetCurrentSeasonProgress().GetSeasonSchedule().FindIndex(e => e.eventInfo.id == m_last_event);
+            return idx >= 0 && idx < vm.GetRacesRaced() ? vm.GetFinishPos(idx) : -1;
+        }
+
+        private bool meets_career_conditions(ITweetInfo t, LeagueId league)
+        {
+            ICareerProgress cp = GSProxy.gameState.GetCareerProgress();
+            if (cp == null || sets_unkept_condition(t))
+            {
+                return false;
+            }
+            ICareerPlayerState ps = cp.GetCareerPlayerState();
+            ITeamDisplay team = ps.GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague(league);
+            bool race_set = t.didWin != WinMessageRequirement.DOESNT_MATTER || t.gotTop5 || t.gotTop10 || t.gotTop20;
+            int place = race_set ? last_event_place(cp) : 0;
+            // 1-based: seasonStanding alone asks that place; maxSeasonStanding makes it a range.
+            int standing = (t.seasonStanding != 0 || t.maxSeasonStanding != -1) ? cp.GetCurrentSeasonProgressPlayerViewModel().GetPointsPos() + 1 : 0;
+            return (!t.racingInLeague || ps.PlayerIsInLeague(league))
+                && (t.isHotSeat != HotSeatMessageRequirement.IS_A_HOT_SEAT || ps.GetActiveHotSeat() != null)
+                && (t.seasonCount == 0 || GSProxy.gameState.GetCareerCompany().GetSeasonCount() >= t.seasonCount)
+                && (!t.isSeasonFinished || cp.GetCurrentSeasonProgress().IsSeasonFinished())
+                && (!t.isPostSeason || cp.GetCurrentState() == CareerProgressState.POST_SEASON)
+                && standing >= t.seasonStanding && standing <= (t.maxSeasonStanding != -1 ? t.maxSeasonStanding : t.seasonStanding)
+                && (t.fansRequired == 0 || ps.GetFans() >= t.fansRequired)
+                && (t.careerEarnings == 0 || ps.GetLifetimeEarnings() >= t.careerEarnings)
+                && place >= 0 && (t.didWin != WinMessageRequirement.DID_WIN || place == 0)
+                && (t.didWin != WinMessageRequirement.DID_NOT_WIN || place > 0)
+                && (!t.gotTop5 || place < 5) && (!t.gotTop10 || place < 10) && (!t.gotTop20 || place < 20)
+                && (t.numberOfWins == 0 || cp.GetCurrentSeasonProgressPlayerViewModel().GetTotalSeasonWins() >= t.numberOfWins)
+                && (t.lifetimeWins == -1 || GSProxy.gameState.GetCareerCompany().CalcTotalWins() >= t.lifetimeWins)
+                && (t.numberOfRaces == 0 || cp.GetCurrentSeasonProgressPlayerViewModel().GetRacesRaced() >= t.numberOfRaces)
+                && (t.winsInARow == 0 || cp.GetCurrentSeasonProgressPlayerViewModel().GetWinStreak() >= t.winsInARow)
+                && (t.incidentCount == 0
+                    || cp.GetRecentIncidentPacketList().FindAll(p => incident_matches(p.incidentType, t)).Count >= t.incidentCount)
+                && (!t.recentRival || cp.GetRecentRivalsList().Count > 0) && (!t.recentFriend || cp.GetRecentFriendsList().Count > 0)
+                && (t.rivalLevel == 0 && t.rivalCount == 0 || cp.GetRivalCountByAngerLevel(t.rivalLevel, league) >= Math.Max(t.rivalCount, 1))
+                && (t.friendLevel == -1 && t.friendCount == -1
+                    || cp.GetFriendCountByFriendLevel(Math.Max(t.friendLevel, 0), league) >= Math.Max(t.friendCount, 1))
+                && (!t.gainedMomentum || ps.JustGainedMomentum())
+                && (!t.isInChase || cp.GetCurrentSeasonProgressPlayerViewModel().IsInChase())
+                && (t.teamId == null || (team != null && team.id == t.teamId))
+                && (t.teamRanking == -1 || (team != null && team.ranking == t.teamRanking));
         }
 
         private bool is_offered(ITweetInfo t, ConditionalMessageType type, LeagueId league)
@@ -81,7 +156,7 @@ namespace DORNEMEX.GameState
             {
                 return false;
             }
-            return sets_no_other_condition(t);
+            return sets_no_other_condition(t) || meets_career_conditions(t, league);
         }
 
         private ITweetInfo pick(ConditionalMessageType type)
