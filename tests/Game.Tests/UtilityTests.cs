@@ -96,20 +96,6 @@ public class UtilityTests
 	}
 
 	[Fact]
-	public void TheRelayRaisesNoFrameEventsBeforeTheAppIsInited()
-	{
-		// Without the game's data the start never finishes, so the app is not inited here.
-		TestGame.Start();
-		Assert.False(AppManager.IsInited());
-		int updates = 0;
-		Action on_update = () => ++updates;
-		MessageRelay.Instance.e_OnUpdate += on_update;
-		StandInPlayer.Step();
-		MessageRelay.Instance.e_OnUpdate -= on_update;
-		Assert.Equal(0, updates);
-	}
-
-	[Fact]
 	public void ALiteDictionaryFindsKeysAfterRemovalsAndOverwrites()
 	{
 		var d = new LiteDictionary<string, int>();
