@@ -1,0 +1,393 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using DORNEMEX;
+using DORNEMEX.AudioSystem;
+using DORNEMEX.GameState;
+using DORNEMEX.Globals;
+using DORNEMEX.Types;
+using DORNEMEX.Utility.MemCard;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class RaceStartTests
+{
+	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	// Sets a serialized field as the engine would when it loads the asset or scene.
+	static void set(object target, string field, object value)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(field, ALL) is FieldInfo f) { f.SetValue(target, value); return; }
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	static object get(object target, string field)
+	{
+		for (var t = target.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(field, ALL) is FieldInfo f) return f.GetValue(target);
+		throw new MissingFieldException(target.GetType().Name, field);
+	}
+
+	static TIdAsset id<TIdAsset>(string id) where TIdAsset : ScriptableObject
+	{
+		var ida = ScriptableObject.CreateInstance<TIdAsset>();
+		TestGame.Populate("{\"m_id\":{\"m_val\":\"" + id + "\"}}", ida);
+		return ida;
+	}
+
+	static T asset<T, TIdAsset>(string id) where T : ScriptableObject where TIdAsset : ScriptableObject
+	{
+		var a = ScriptableObject.CreateInstance<T>();
+		set(a, "_id_asset", id<TIdAsset>(id));
+		return a;
+	}
+
+	static R enabled_list<R, T>(params T[] items) where R : ScriptableObject
+	{
+		var l = ScriptableObject.CreateInstance<R>();
+		set(l, "m_list", new List<T>(items));
+		return Object.Instantiate(l);
+	}
+
+	// The fields an asset or prefab leaves unset, as the engine loads them: serialized classes,
+	// lists, arrays and strings made empty; data assets it refers to, blank.
+	static T fill<T>(T target, int depth = 3) where T : class
+	{
+		for (var t = target.GetType(); t != null && t != typeof(ScriptableObject) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+			foreach (var f in t.GetFields(ALL))
+			{
+				if (f.IsStatic || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(target) != null)
+					continue;
+				var ft = f.FieldType;
+				object v = null;
+				if (ft == typeof(string))
+					v = "";
+				else if (ft.IsArray)
+					v = Array.CreateInstance(ft.GetElementType(), 0);
+				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+					v = Activator.CreateInstance(ft);
+				else if (ft == typeof(ParticleSystem) && target is Component c)
+				{
+					v = part<ParticleSystem>(c.transform, f.Name);
+					((Component)v).gameObject.AddComponent<ParticleSystemRenderer>();
+				}
+				else if (ft == typeof(Material))
+					v = material(f.Name);
+				else if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract && depth > 0)
+					v = fill(ScriptableObject.CreateInstance(ft), depth - 1);
+				else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null && depth > 0)
+					v = fill(Activator.CreateInstance(ft), depth - 1);
+				if (v != null)
+					f.SetValue(target, v);
+			}
+		return target;
+	}
+
+	// A prefab as the game's resources hold it: kept out of the running scene, cloned when used.
+	static T prefab<T>(Transform holder, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(holder, false);
+		return go.GetComponent<T>() ?? go.AddComponent<T>();
+	}
+
+	// The physics prefabs that the warehouse loads from the game's resources.
+	static PhysicsPrefabResources physics_prefabs(Transform holder, ChassisIdAsset chassis)
+	{
+		var r = prefab<PhysicsPrefabResources>(holder, "PhysicsPrefabResources");
+		var car = prefab<Rigidbody>(holder, "CarRigidBody");
+		car.gameObject.AddComponent<DORNEMEXEngineSoundController>();
+		car.gameObject.AddComponent<DORNEMEXTransmissionSoundController>();
+		car.gameObject.AddComponent<DORNEMEXMiscSoundController>();
+		fill(car.gameObject.AddComponent<DORNEMEXEngineSmokeController>());
+		car.gameObject.AddComponent<DORNEMEXCarAudioLocator>();
+		r.m_car_rigid_body = car;
+		r.m_in_game_overlays = prefab<Transform>(holder, "InGameOverlays");
+		r.m_black_screen = prefab<Transform>(holder, "BlackScreen");
+		r.m_wall_scrape_controller = prefab<DORNEMEXWallScrapeController>(holder, "WallScrape");
+		r.m_pitbox_controller = prefab<DORNEMEXPitboxController>(holder, "Pitbox");
+		r.m_collision_spark_controller = fill(prefab<DORNEMEXCollisionSparkController>(holder, "Sparks"));
+		r.m_collision_debris_controller = fill(prefab<DORNEMEXCollisionDebrisController>(holder, "Debris"));
+		r.m_crowd_noise = prefab<DORNEMEXCrowdNoise>(holder, "CrowdNoise");
+		r.m_training_line = fill(prefab<DORNEMEXTrainingLine>(holder, "TrainingLine"));
+		r.m_default_skid_settings = ScriptableObject.CreateInstance<DORNEMEX.TireSkidSettings>();
+		r.m_tire_smoke = r.m_lite_tire_smoke = fill(prefab<DORNEMEXTireSmokeController>(holder, "TireSmoke"));
+		r.m_grass_thrower = r.m_lite_grass_thrower = fill(prefab<DORNEMEXGrassThrowerController>(holder, "GrassThrower"));
+		var collision = prefab<Transform>(holder, "CollisionAssembly");
+		part<MeshCollider>(collision, "Body");
+		r.m_chassisdata = new[] { new PhysicsPrefabChassisData { chassis_id = chassis, car_collision_assembly = collision } };
+		return r;
+	}
+
+	static T part<T>(Transform parent, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	// A corner of the chassis prefab's suspension: two wishbones mounting one wheel, a spring
+	// on the lower one and a bump shock.
+	static NextChassis.QuarterCar corner(Transform parent, string name)
+	{
+		var qc = part<NextChassis.DoubleWishboneIndependentSuspension>(parent, name);
+		var wheel = part<NextChassis.Wheel>(qc.transform, "wheel");
+		wheel.radius = 0.33f;
+		qc.m_upper = part<NextChassis.Wishbone>(qc.transform, "upper");
+		qc.m_lower = part<NextChassis.Wishbone>(qc.transform, "lower");
+		foreach (var arm in new[] { qc.m_upper, qc.m_lower })
+		{
+			arm.chassis_a = part<NextChassis.ChassisPoint>(arm.transform, "a");
+			arm.chassis_b = part<NextChassis.ChassisPoint>(arm.transform, "b");
+			arm.wheel_mount = part<NextChassis.WheelMount>(arm.transform, "mount");
+			arm.wheel_mount.wheel = wheel;
+		}
+		qc.m_upper.wheel_mount.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		qc.m_lower.spring_chassis = part<NextChassis.ChassisPoint>(qc.m_lower.transform, "spring");
+		qc.m_lower.spring_arm = part<NextChassis.ArmPoint>(qc.m_lower.transform, "spring arm");
+		qc.m_lower.spring_max_length = 0.3f;
+		qc.m_bump_shock = part<NextChassis.ThreeStageShockConfig>(qc.transform, "shock");
+		return qc;
+	}
+
+	static Material material(string name)
+	{
+		return new Material(Shader.Find("Standard")) { name = name };
+	}
+
+	// A tire model as the tire bundle holds it: a normal and a speed mesh, each with a tire and a
+	// rim material.
+	static GameObject tire(Transform holder)
+	{
+		var t = prefab<Transform>(holder, "Tire");
+		foreach (var name in new[] { DORNEMEX.CarManager.TireLoader.MESH_NORMAL_NAME, DORNEMEX.CarManager.TireLoader.MESH_SPEED_NAME })
+		{
+			part<MeshFilter>(t, name).sharedMesh = new Mesh();
+			t.Find(name).gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { material("Tire"), material("Rim") };
+		}
+		return t.gameObject;
+	}
+
+	// A line of the track scene: pairs of edge points around a circle.
+	static DORNEMEXCenterline line(string name, float radius, float width)
+	{
+		var cl = new GameObject(name).AddComponent<DORNEMEXCenterline>();
+		for (int i = 0; i < 16; ++i)
+		{
+			var dir = Quaternion.Euler(0f, i * 22.5f, 0f) * Vector3.forward;
+			cl.AddPoint(dir * (radius - width / 2));
+			cl.AddPoint(dir * (radius + width / 2));
+		}
+		return cl;
+	}
+
+	[Fact]
+	public void ARaceStartsOnThePhysicsLibraryWithEveryCarOfTheField()
+	{
+		TestGame.Start();
+		AppManager.SetAppRunMode(AppManager.AppRunModeType.GAME_PROJECT);
+		// The boot scene's audio object.
+		if (DORNEMEXAudio.isInstantiated)
+			Object.DestroyImmediate(DORNEMEXAudio.Instance.gameObject);
+		new MemCardSystem();
+		var audio = new GameObject("Audio");
+		audio.SetActive(false);
+		TestGame.Populate("{'Mixers':[{},{},{},{}],'Jingles':{'JingleCategories':[{},{},{},{},{},{},{},{}]},'EngineSounds':[],'TransmissionSounds':[],'MiscSounds':{},'MainBanks':[],'RacedayBanks':[],'SpotterBanks':[]}", audio.AddComponent<DORNEMEXAudio>());
+		audio.SetActive(true);
+
+		var holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		Object.DontDestroyOnLoad(holder);
+
+		var track = asset<TrackInfo, TrackIdAsset>("OVAL");
+		set(track, "_resourceId", "OVAL_TRACK");
+		// The track's data: one entry for every chassis in each per-chassis list.
+		var rtd = fill(ScriptableObject.CreateInstance<RaceTrackData>());
+		foreach (var f in typeof(RaceTrackData).GetFields())
+			if (f.GetValue(rtd) is System.Collections.IList l && typeof(RaceTrackData.IPerChassisData).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+			{
+				var entry = (RaceTrackData.PerChassisData)fill(Activator.CreateInstance(f.FieldType.GetGenericArguments()[0]));
+				entry.chassis_id = null;
+				l.Add(entry);
+			}
+		set(track, "_raceTrackData", rtd);
+		fill(track);
+		var ev = asset<EventInfo, EventIdAsset>("DAY");
+		TestGame.Populate("{'_event_laps':{'heat':2,'bMain':2,'mainEvent':10}}", ev);
+		set(ev, "_track", track);
+		fill(ev);
+
+		var info = asset<LeagueInfo, LeagueIdAsset>("Cup");
+		var chassis = ScriptableObject.CreateInstance<ChassisInfo>();
+		var chassis_id = id<ChassisIdAsset>("CUP");
+		set(chassis, "id_asset", chassis_id);
+		set(chassis, "_resourceId", "CUP_CAR");
+		var maker = ScriptableObject.CreateInstance<ManufacturerInfo>();
+		maker.id_asset = id<ManufacturerIdAsset>("MAKER");
+		maker.resourceId = "ford";
+		set(chassis, "_manufacturers", new List<ManufacturerInfo> { maker });
+		var car = prefab<NextChassis.Chassis>(holder.transform, "Chassis");
+		car.m_car_physics = fill(ScriptableObject.CreateInstance<NextChassis.CarPhysicsAsset>());
+		car.m_cameras = car.gameObject.AddComponent<NextChassis.PhysCamera>();
+		car.m_model = car.gameObject.AddComponent<MeshFilter>();
+		car.m_model_extents = new Bounds(Vector3.zero, new Vector3(2f, 1.2f, 5f));
+		car.m_suspension = car.gameObject.AddComponent<NextChassis.Suspension>();
+		car.m_suspension.wheel_lf = corner(car.transform, "lf");
+		car.m_suspension.wheel_rf = corner(car.transform, "rf");
+		car.m_suspension.wheel_lr = corner(car.transform, "lr");
+		car.m_suspension.wheel_rr = corner(car.transform, "rr");
+		fill(car.m_cameras);
+		set(chassis, "_chassis", car);
+		set(chassis, "_shadow_imposter_scales", new[] { Vector3.one, Vector3.one, Vector3.one, Vector3.one });
+		fill(chassis);
+		set(((IChassisInfo)chassis).GetMiscData(), "m_cockpit", prefab<Transform>(holder.transform, "Cockpit").gameObject);
+		set(info, "_chassis_info", chassis);
+		var league = new GameObject("League");
+		league.SetActive(false);
+		Object.DontDestroyOnLoad(league);
+		var store = league.AddComponent<LeagueDataStore>();
+		set(store, "m_event_res_list", enabled_list<EventResourceList, EventInfo>(ev));
+		var rivals = new[] { asset<Persona, PersonaIdAsset>("ACE"), asset<Persona, PersonaIdAsset>("BO") };
+		set(rivals[0], "_car_number_string", "7");
+		set(rivals[1], "_car_number_string", "11");
+		set(store, "m_persona_res_list", enabled_list<PersonaResourceList, Persona>(rivals));
+		league.SetActive(true);
+		store.SetTrackList(new SimpleTrackList(new List<ITrackInfo> { track }));
+		var warehouse = league.AddComponent<LeagueInfoWarehouse>();
+		set(warehouse, "m_leagues", new List<LeagueInfo> { info });
+		var stores = new LiteDictionary<LeagueId, LeagueDataStore>(8);
+		stores.Add(info.id, store);
+		LeagueManager lm = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance as LeagueManager ?? new LeagueManager();
+		set(lm, "m_cur_league_info", info);
+		set(lm, "m_cur_data_store", store);
+		set(lm, "m_data_stores", stores);
+		set(lm, "m_valid_ids", new List<LeagueId> { info.id });
+		set(lm, "m_present_league_warehouse", warehouse);
+		set(lm, "m_future_league_warehouse", warehouse);
+		// The game data warehouse of the start's bundles.
+		var game_data = prefab<GameDataWarehouse>(holder.transform, "GameDataWarehouse");
+		fill(game_data);
+		set(GameDataManager.Instance, "m_present_warehouse", game_data);
+		var proxy = Object.FindObjectOfType<GSProxy>();
+		set(proxy, "m_game_state", new NullGameState());
+		set(proxy, "m_game_state", new QuickRaceState(1));
+
+		// The looks of the rivals, from the car appearance bundle.
+		var map = ScriptableObject.CreateInstance<MasterCarAppearanceMap>();
+		TestGame.Populate("{'m_map':[{'personaId':{'m_val':'ACE'},'appearances':[{'appearance':{'m_val':'ace_car'}}]},{'personaId':{'m_val':'BO'},'appearances':[{'appearance':{'m_val':'bo_car'}}]}]}", map);
+		set(CarAppearanceManager.Instance, "m_map", map);
+		// This test plays the race entry's part: a game runner or car manager left by an earlier
+		// start goes.
+		if (DORNEMEX.UI.CoreRunner.isInstantiated)
+			Object.DestroyImmediate(DORNEMEX.UI.CoreRunner.Instance);
+		if (DORNEMEX.CarManager.CarManager.isInstantiated)
+			Object.DestroyImmediate(DORNEMEX.CarManager.CarManager.Instance.gameObject);
+		var cars = new GameObject("CarManager").AddComponent<DORNEMEX.CarManager.CarManager>();
+		for (int frame = 0; frame < 10; ++frame)
+			StandInPlayer.Step();
+
+		var errors = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert) errors.Add(text); };
+		Application.logMessageReceivedThreaded += log;
+		try
+		{
+			// What the race entry does before it loads the race loader scene.
+			DORNEMEXOptionsHub.Create(ev);
+			CarList.GetGlobal().SetParticipants(GSProxy.gameState.MakeCarList(3));
+
+			// The boot scene's car manager, with the car and pace car models of its bundles, and
+			// the looks of the field as the race entry loads them.
+			var loader = ((DORNEMEX.CarManager.CarLoader[])get(cars, "m_car_loader"))[0];
+			((Dictionary<string, DORNEMEX.CarManager.CarData>)get(loader, "m_loaded_cars"))["ford"] = new DORNEMEX.CarManager.CarData { shell = prefab<Transform>(holder.transform, "Car").gameObject };
+			set(get(cars, "m_pacecar_loader"), "m_shell", prefab<Transform>(holder.transform, "Pacecar").gameObject);
+			var tires = ((DORNEMEX.CarManager.TireLoader[])get(cars, "m_tire_loader"))[0];
+			var tire_type = typeof(DORNEMEX.CarManager.TireLoader).GetNestedType("Tire", BindingFlags.NonPublic);
+			var four = Array.CreateInstance(tire_type, 4);
+			for (int i = 0; i < 4; ++i)
+				four.SetValue(Activator.CreateInstance(tire_type, tire(holder.transform), tire(holder.transform), material("Tire"), material("Tire")), i);
+			set(tires, "m_tires", four);
+			set(tires, "m_rim_mat", material("Rim"));
+			set(tires, "m_rim_mat_instanced", material("Rim"));
+			set(tires, "m_is_loaded", true);
+			var looks = (Dictionary<CarAppearanceId, ICarAppearance>)get(CarAppearanceManager.Instance, "m_loaded");
+			for (int i = 0; i < CarList.GetGlobal().Count(); ++i)
+			{
+				var look = CarList.GetGlobal()[i].passport.appearance_id;
+				looks[look] = new CarAppearance { id = look, chassis = ((IChassisInfo)chassis).id, manufacturer = maker.id };
+			}
+
+			// The race loader scene's objects, and the track scene's, as the race entry loads them.
+			DORNEMEXProviderManager pm = null;
+			StandInPlayer.PopulateScene = scene =>
+			{
+				if (scene.name != "RaceLoader")
+					return;
+				line("Centerline", 100f, 12f);
+				line("PitLine1", 90f, 6f);
+				var stalls = new GameObject("PitStalls").AddComponent<DORNEMEXPitStalls>();
+				var stall_list = new List<DORNEMEXPitStalls.PitStall>();
+				for (int i = 0; i < 4; ++i)
+					stall_list.Add(new DORNEMEXPitStalls.PitStall { position = new Vector3(90f, 0f, 10f * i), forward = Vector3.forward });
+				set(stalls, "m_l", stall_list);
+
+				var loader_go = new GameObject("RaceLoader");
+				loader_go.AddComponent<DORNEMEXWheelDrawer>();
+				var prefabs = loader_go.AddComponent<DORNEMEXPhysicsPrefabWarehouse>();
+				// Its load from the resources, done: the resources are not here.
+				prefabs.StopAllCoroutines();
+				set(prefabs, "m_resources", physics_prefabs(holder.transform, chassis_id));
+				set(prefabs, "m_loaded_skyboxes", new Transform[DORNEMEXPhysicsPrefabWarehouse.TOTAL_SKYBOXES]);
+				set(prefabs, "m_is_loaded", true);
+				pm = new GameObject("ProviderManager").AddComponent<DORNEMEXProviderManager>();
+				set(pm, "m_trackname", "OVAL_TRACK");
+			};
+			SceneManager.LoadScene("RaceLoader");
+
+			try
+			{
+				for (int frame = 0; frame < 120 && errors.Count == 0; ++frame)
+				{
+					StandInPlayer.Step();
+					// The in-game overlays, a prefab that is not here, are left out: their system
+					// does not start.
+					var hud = Object.FindObjectOfType<OverlaySys>();
+					if (hud != null)
+						hud.enabled = false;
+				}
+				Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+				// The library was started, and the game master has the field: one player car, the
+				// rest AI and the pace car, each made as the library asked for it.
+				Assert.Same(pm, DORNEMEXProviderManager.GetGlobal());
+				var gm = DORNEMEXGameMaster.GetGlobal();
+				var field = CarList.GetGlobal();
+				Assert.Equal(1, gm.GetPlayerCount());
+				Assert.Equal(0, gm.GetPlayerCar(0));
+				var px = pm.GetPhysXProvider();
+				for (int i = 0; i < field.Count(); ++i)
+				{
+					var body = px.GetRigidBody(i);
+					Assert.Equal("phys", body.name);
+					Assert.StartsWith(string.Format("Car{0:00} {1}", i, field[i].car_type), body.transform.parent.name);
+				}
+				Assert.Equal(3, field.GetRacingCarCount());
+				Assert.True(field[3].IsPaceCar());
+			}
+			finally
+			{
+				// Leaving the race: its scenes go.
+				Application.logMessageReceivedThreaded -= log;
+				StandInPlayer.PopulateScene = null;
+				SceneManager.LoadScene("EmptyScene");
+				StandInPlayer.Step();
+			}
+		}
+		finally
+		{
+			Application.logMessageReceivedThreaded -= log;
+		}
+	}
+}
