@@ -289,105 +289,101 @@ public class RaceStartTests
 		for (int frame = 0; frame < 10; ++frame)
 			StandInPlayer.Step();
 
+		// What the race entry does before it loads the race loader scene.
+		DORNEMEXOptionsHub.Create(ev);
+		CarList.GetGlobal().SetParticipants(GSProxy.gameState.MakeCarList(3));
+
+		// The boot scene's car manager, with the car and pace car models of its bundles, and
+		// the looks of the field as the race entry loads them.
+		var loader = ((DORNEMEX.CarManager.CarLoader[])get(cars, "m_car_loader"))[0];
+		((Dictionary<string, DORNEMEX.CarManager.CarData>)get(loader, "m_loaded_cars"))["ford"] = new DORNEMEX.CarManager.CarData { shell = prefab<Transform>(holder.transform, "Car").gameObject };
+		set(get(cars, "m_pacecar_loader"), "m_shell", prefab<Transform>(holder.transform, "Pacecar").gameObject);
+		var tires = ((DORNEMEX.CarManager.TireLoader[])get(cars, "m_tire_loader"))[0];
+		var tire_type = typeof(DORNEMEX.CarManager.TireLoader).GetNestedType("Tire", BindingFlags.NonPublic);
+		var four = Array.CreateInstance(tire_type, 4);
+		for (int i = 0; i < 4; ++i)
+			four.SetValue(Activator.CreateInstance(tire_type, tire(holder.transform), tire(holder.transform), material("Tire"), material("Tire")), i);
+		set(tires, "m_tires", four);
+		set(tires, "m_rim_mat", material("Rim"));
+		set(tires, "m_rim_mat_instanced", material("Rim"));
+		set(tires, "m_is_loaded", true);
+		var looks = (Dictionary<CarAppearanceId, ICarAppearance>)get(CarAppearanceManager.Instance, "m_loaded");
+		for (int i = 0; i < CarList.GetGlobal().Count(); ++i)
+		{
+			var look = CarList.GetGlobal()[i].passport.appearance_id;
+			looks[look] = new CarAppearance { id = look, chassis = ((IChassisInfo)chassis).id, manufacturer = maker.id };
+		}
+
+		// The race loader scene's objects, and the track scene's, as the race entry loads them.
+		DORNEMEXProviderManager pm = null;
+		StandInPlayer.PopulateScene = scene =>
+		{
+			if (scene.name != "RaceLoader")
+				return;
+			line("Centerline", 100f, 12f);
+			line("PitLine1", 90f, 6f);
+			var stalls = new GameObject("PitStalls").AddComponent<DORNEMEXPitStalls>();
+			var stall_list = new List<DORNEMEXPitStalls.PitStall>();
+			for (int i = 0; i < 4; ++i)
+				stall_list.Add(new DORNEMEXPitStalls.PitStall { position = new Vector3(90f, 0f, 10f * i), forward = Vector3.forward });
+			set(stalls, "m_l", stall_list);
+
+			var loader_go = new GameObject("RaceLoader");
+			loader_go.AddComponent<DORNEMEXWheelDrawer>();
+			var prefabs = loader_go.AddComponent<DORNEMEXPhysicsPrefabWarehouse>();
+			// Its load from the resources, done: the resources are not here.
+			prefabs.StopAllCoroutines();
+			set(prefabs, "m_resources", physics_prefabs(holder.transform, chassis_id));
+			set(prefabs, "m_loaded_skyboxes", new Transform[DORNEMEXPhysicsPrefabWarehouse.TOTAL_SKYBOXES]);
+			set(prefabs, "m_is_loaded", true);
+			pm = new GameObject("ProviderManager").AddComponent<DORNEMEXProviderManager>();
+			set(pm, "m_trackname", "OVAL_TRACK");
+		};
+
 		var errors = new List<string>();
 		Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error || type == LogType.Assert) errors.Add(text); };
 		Application.logMessageReceivedThreaded += log;
+		SceneManager.LoadScene("RaceLoader");
 		try
 		{
-			// What the race entry does before it loads the race loader scene.
-			DORNEMEXOptionsHub.Create(ev);
-			CarList.GetGlobal().SetParticipants(GSProxy.gameState.MakeCarList(3));
-
-			// The boot scene's car manager, with the car and pace car models of its bundles, and
-			// the looks of the field as the race entry loads them.
-			var loader = ((DORNEMEX.CarManager.CarLoader[])get(cars, "m_car_loader"))[0];
-			((Dictionary<string, DORNEMEX.CarManager.CarData>)get(loader, "m_loaded_cars"))["ford"] = new DORNEMEX.CarManager.CarData { shell = prefab<Transform>(holder.transform, "Car").gameObject };
-			set(get(cars, "m_pacecar_loader"), "m_shell", prefab<Transform>(holder.transform, "Pacecar").gameObject);
-			var tires = ((DORNEMEX.CarManager.TireLoader[])get(cars, "m_tire_loader"))[0];
-			var tire_type = typeof(DORNEMEX.CarManager.TireLoader).GetNestedType("Tire", BindingFlags.NonPublic);
-			var four = Array.CreateInstance(tire_type, 4);
-			for (int i = 0; i < 4; ++i)
-				four.SetValue(Activator.CreateInstance(tire_type, tire(holder.transform), tire(holder.transform), material("Tire"), material("Tire")), i);
-			set(tires, "m_tires", four);
-			set(tires, "m_rim_mat", material("Rim"));
-			set(tires, "m_rim_mat_instanced", material("Rim"));
-			set(tires, "m_is_loaded", true);
-			var looks = (Dictionary<CarAppearanceId, ICarAppearance>)get(CarAppearanceManager.Instance, "m_loaded");
-			for (int i = 0; i < CarList.GetGlobal().Count(); ++i)
+			for (int frame = 0; frame < 120 && errors.Count == 0; ++frame)
 			{
-				var look = CarList.GetGlobal()[i].passport.appearance_id;
-				looks[look] = new CarAppearance { id = look, chassis = ((IChassisInfo)chassis).id, manufacturer = maker.id };
-			}
-
-			// The race loader scene's objects, and the track scene's, as the race entry loads them.
-			DORNEMEXProviderManager pm = null;
-			StandInPlayer.PopulateScene = scene =>
-			{
-				if (scene.name != "RaceLoader")
-					return;
-				line("Centerline", 100f, 12f);
-				line("PitLine1", 90f, 6f);
-				var stalls = new GameObject("PitStalls").AddComponent<DORNEMEXPitStalls>();
-				var stall_list = new List<DORNEMEXPitStalls.PitStall>();
-				for (int i = 0; i < 4; ++i)
-					stall_list.Add(new DORNEMEXPitStalls.PitStall { position = new Vector3(90f, 0f, 10f * i), forward = Vector3.forward });
-				set(stalls, "m_l", stall_list);
-
-				var loader_go = new GameObject("RaceLoader");
-				loader_go.AddComponent<DORNEMEXWheelDrawer>();
-				var prefabs = loader_go.AddComponent<DORNEMEXPhysicsPrefabWarehouse>();
-				// Its load from the resources, done: the resources are not here.
-				prefabs.StopAllCoroutines();
-				set(prefabs, "m_resources", physics_prefabs(holder.transform, chassis_id));
-				set(prefabs, "m_loaded_skyboxes", new Transform[DORNEMEXPhysicsPrefabWarehouse.TOTAL_SKYBOXES]);
-				set(prefabs, "m_is_loaded", true);
-				pm = new GameObject("ProviderManager").AddComponent<DORNEMEXProviderManager>();
-				set(pm, "m_trackname", "OVAL_TRACK");
-			};
-			SceneManager.LoadScene("RaceLoader");
-
-			try
-			{
-				for (int frame = 0; frame < 120 && errors.Count == 0; ++frame)
-				{
-					StandInPlayer.Step();
-					// The in-game overlays, a prefab that is not here, are left out: their system
-					// does not start.
-					var hud = Object.FindObjectOfType<OverlaySys>();
-					if (hud != null)
-						hud.enabled = false;
-				}
-				Assert.True(errors.Count == 0, string.Join("\n", errors));
-
-				// The library was started, and the game master has the field: one player car, the
-				// rest AI and the pace car, each made as the library asked for it.
-				Assert.Same(pm, DORNEMEXProviderManager.GetGlobal());
-				var gm = DORNEMEXGameMaster.GetGlobal();
-				var field = CarList.GetGlobal();
-				Assert.Equal(1, gm.GetPlayerCount());
-				Assert.Equal(0, gm.GetPlayerCar(0));
-				var px = pm.GetPhysXProvider();
-				for (int i = 0; i < field.Count(); ++i)
-				{
-					var body = px.GetRigidBody(i);
-					Assert.Equal("phys", body.name);
-					Assert.StartsWith(string.Format("Car{0:00} {1}", i, field[i].car_type), body.transform.parent.name);
-				}
-				Assert.Equal(3, field.GetRacingCarCount());
-				Assert.True(field[3].IsPaceCar());
-			}
-			finally
-			{
-				// Leaving the race: its scenes go.
-				Application.logMessageReceivedThreaded -= log;
-				StandInPlayer.PopulateScene = null;
-				SceneManager.LoadScene("EmptyScene");
 				StandInPlayer.Step();
+				// The in-game overlays, a prefab that is not here, are left out: their system
+				// does not start.
+				var hud = Object.FindObjectOfType<OverlaySys>();
+				if (hud != null)
+					hud.enabled = false;
 			}
+			Assert.True(errors.Count == 0, string.Join("\n", errors));
+
+			// The library was started, and the game master has the field: one player car, the
+			// rest AI and the pace car, each made as the library asked for it.
+			Assert.Same(pm, DORNEMEXProviderManager.GetGlobal());
+			var gm = DORNEMEXGameMaster.GetGlobal();
+			var field = CarList.GetGlobal();
+			Assert.Equal(1, gm.GetPlayerCount());
+			Assert.Equal(0, gm.GetPlayerCar(0));
+			var px = pm.GetPhysXProvider();
+			for (int i = 0; i < field.Count(); ++i)
+			{
+				var body = px.GetRigidBody(i);
+				Assert.Equal("phys", body.name);
+				Assert.StartsWith(string.Format("Car{0:00} {1}", i, field[i].car_type), body.transform.parent.name);
+			}
+			Assert.Equal(3, field.GetRacingCarCount());
+			Assert.True(field[3].IsPaceCar());
 		}
 		finally
 		{
+			// Leaving the race: its scenes go, and what the start held for it.
 			Application.logMessageReceivedThreaded -= log;
+			StandInPlayer.PopulateScene = null;
+			SceneManager.LoadScene("EmptyScene");
+			StandInPlayer.Step();
+			DORNEMEXOptionsHub.GetGlobal().Destroy();
+			foreach (var go in new[] { holder, league, cars.gameObject })
+				Object.DestroyImmediate(go);
 		}
 	}
 }
