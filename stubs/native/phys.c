@@ -1,10 +1,10 @@
 /* Stand-in for the game's native physics library phys, the car physics, AI and race simulation
-   (the phys.dll that PhysDLL.cs, DLLBridge.cs and NSExport.cs import). It simulates nothing: it
-   loads, reports the version the game checks for, keeps the callbacks the game installs and the
-   settings the game reads back (race mode, pause, stages, heats, qualifying rounds, camera focus,
-   pit requests), and answers every other query with zero, false or an empty structure. As the
-   library does, it calls the game's installed create-car function for each car it is asked to
-   create, so that the game makes the car's objects. */
+   that PhysDLL.cs, DLLBridge.cs and NSExport.cs import. It simulates nothing: it loads, reports
+   the version the game checks for, keeps the callbacks the game installs and the settings the
+   game reads back (race mode, pause, stages, heats and the option that disables them, qualifying
+   rounds, camera focus, pit requests), and answers every other query with zero, false or an
+   empty structure. As the library does, it calls the game's installed create-car function for
+   each car it is asked to create, so that the game makes the car's objects. */
 
 #include <string.h>
 
@@ -35,6 +35,18 @@ typedef struct { int stage_type; } HeatStageDef;
 
 typedef struct { int car_idx; int car_type; int is_player; int player_idx; } CarPhobConstructionData;
 
+typedef struct
+{
+	int damage_mode, rules, field_type, heat_laps, b_main_laps, race_laps, ghost_type;
+	int ai_strength, ai_custom_strength, ai_pack_spread, ai_tire_wear, ai_fuel_consumption;
+	int player_tire_wear, player_tire_wear_grip_falloff, draft_influence_factor;
+	float physics_wear_factor;
+	int flags;
+	int start_race_in_carlist_order;
+} GameOptions;
+
+#define GAME_OPTION_DANGER_DISABLE_HEATS (1 << 11)
+
 typedef struct { int car_idx; int place; float time_from_focus_car; } LAheadBehindElement;
 typedef struct { LAheadBehindElement elem[5]; } LAheadBehindList;
 typedef struct { int buddies[2]; } DraftBuddyInfo;
@@ -56,7 +68,6 @@ typedef struct { unsigned char b[1404]; } FrameworkNetPacket;
 
 typedef struct TrackTerrainProperties TrackTerrainProperties;
 typedef struct InGameDrivingAidFactors InGameDrivingAidFactors;
-typedef struct GameOptions GameOptions;
 typedef struct ChaseCameraConfig ChaseCameraConfig;
 typedef struct NewChaseCameraConfig NewChaseCameraConfig;
 typedef struct FixedOnCarCameraConfig FixedOnCarCameraConfig;
@@ -161,6 +172,7 @@ static StageConfiguration g_stages;
 static int g_heat_count;
 static int g_heat_stage;
 static int g_heats_active;
+static int g_heats_disabled;
 static int g_qualify_rounds;
 static int g_qualify_started;
 static int g_focus_car[MAX_VIEWPORTS];
@@ -366,7 +378,7 @@ void HMActivateHeats(void)
 
 int HMHeatsAreEnabled(void)
 {
-	return g_heat_count > 0;
+	return g_heat_count > 0 && !g_heats_disabled;
 }
 
 int HMHeatsAreActive(void)
@@ -527,12 +539,12 @@ void PhysicsCreateCar(const CarPhobConstructionData *d)
 
 void PhysicsBegin(const GameOptions *opts, const char *track_name, const char *driving_backwards_rules, int random_seed32)
 {
-	(void)opts;
 	(void)track_name;
 	(void)driving_backwards_rules;
 	(void)random_seed32;
 	g_race_mode = 0;
 	g_paused = 0;
+	g_heats_disabled = (opts->flags & GAME_OPTION_DANGER_DISABLE_HEATS) != 0;
 }
 
 void PhysicsStart(void)
