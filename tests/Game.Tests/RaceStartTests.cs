@@ -195,7 +195,7 @@ public class RaceStartTests
 		new MemCardSystem();
 		var audio = new GameObject("Audio");
 		audio.SetActive(false);
-		TestGame.Populate("{'Mixers':[{},{},{},{}],'Jingles':{'JingleCategories':[{},{},{},{},{},{},{},{}]},'EngineSounds':[],'TransmissionSounds':[],'MiscSounds':{},'MainBanks':[],'RacedayBanks':[],'SpotterBanks':[]}", audio.AddComponent<DORNEMEXAudio>());
+		TestGame.Populate("{'Mixers':[{},{},{},{}],'Jingles':{'JingleCategories':[{},{},{},{},{},{},{},{},{}]},'EngineSounds':[],'TransmissionSounds':[],'MiscSounds':{},'MainBanks':[],'RacedayBanks':[],'SpotterBanks':[{'id':'Spotter1','Bank':'Spotter1','IsDefault':true}]}", audio.AddComponent<DORNEMEXAudio>());
 		audio.SetActive(true);
 
 		var holder = new GameObject("Prefabs");
@@ -346,6 +346,8 @@ public class RaceStartTests
 		SceneManager.LoadScene("RaceLoader");
 		try
 		{
+			// As the race entry does once the loader scene is in.
+			DORNEMEXAudio.spotterPlayer.Start();
 			for (int frame = 0; frame < 120 && errors.Count == 0; ++frame)
 			{
 				StandInPlayer.Step();
