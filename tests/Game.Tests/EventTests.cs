@@ -21,7 +21,7 @@ public class EventTests
 	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
 	// Sets a serialized field as the engine would when it loads the asset.
-	static void set(object target, string field, object value)
+	internal static void set(object target, string field, object value)
 	{
 		for (var t = target.GetType(); t != null; t = t.BaseType)
 			if (t.GetField(field, ALL) is FieldInfo f) { f.SetValue(target, value); return; }
@@ -31,7 +31,7 @@ public class EventTests
 	static object get(object target, string field) { return target.GetType().GetField(field, ALL).GetValue(target); }
 
 	// An asset whose `_id_asset` holds `id`.
-	static T asset<T, TIdAsset>(string id) where T : ScriptableObject where TIdAsset : ScriptableObject
+	internal static T asset<T, TIdAsset>(string id) where T : ScriptableObject where TIdAsset : ScriptableObject
 	{
 		var ida = ScriptableObject.CreateInstance<TIdAsset>();
 		TestGame.Populate("{\"m_id\":{\"m_val\":\"" + id + "\"}}", ida);

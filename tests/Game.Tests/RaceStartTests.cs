@@ -11,18 +11,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
+using static EventTests;
 
 public class RaceStartTests
 {
 	const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
-	// Sets a serialized field as the engine would when it loads the asset or scene.
-	static void set(object target, string field, object value)
-	{
-		for (var t = target.GetType(); t != null; t = t.BaseType)
-			if (t.GetField(field, ALL) is FieldInfo f) { f.SetValue(target, value); return; }
-		throw new MissingFieldException(target.GetType().Name, field);
-	}
 
 	static object get(object target, string field)
 	{
@@ -36,13 +29,6 @@ public class RaceStartTests
 		var ida = ScriptableObject.CreateInstance<TIdAsset>();
 		TestGame.Populate("{\"m_id\":{\"m_val\":\"" + id + "\"}}", ida);
 		return ida;
-	}
-
-	static T asset<T, TIdAsset>(string id) where T : ScriptableObject where TIdAsset : ScriptableObject
-	{
-		var a = ScriptableObject.CreateInstance<T>();
-		set(a, "_id_asset", id<TIdAsset>(id));
-		return a;
 	}
 
 	static R enabled_list<R, T>(params T[] items) where R : ScriptableObject
