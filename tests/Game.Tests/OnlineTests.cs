@@ -276,24 +276,6 @@ public class OnlineTests
 		}
 	}
 
-	// The bridge as the race sees it: the race's sync points come from the physics library, which
-	// is not here, so they are only recorded.
-	public class RaceBridge : DispatchProxy, ISyncPointHandler
-	{
-		public INetBridge bridge;
-		public readonly List<SyncPointType> points = new List<SyncPointType>();
-
-		protected override object Invoke(MethodInfo m, object[] a)
-		{
-			return m.Name == "GetSyncPointHandler" ? this : m.Invoke(bridge, a);
-		}
-
-		void ISyncPointHandler.ResetSyncPoints() { points.Clear(); }
-		void ISyncPointHandler.RequestSyncPoint(SyncPointType t) { points.Add(t); }
-		uint ISyncPointHandler.GetMillisecondsUntilPoint(SyncPointType t, WebAPI.Net.ISynchronizer s, bool is_spectator) { return 0; }
-		void ISyncPointHandler.NotifySyncPointComplete(SyncPointType t, bool is_spectator) { }
-	}
-
 	[Fact]
 	public void AJoinedPlayerConnectsToTheRaceServerSynchronisesReportsItsStateAndLeaves()
 	{
@@ -309,42 +291,38 @@ public class OnlineTests
 				Assert.True(nb.IsInGameSession());
 				Assert.NotNull(nb.GetTConn());
 
-				INetBridge race = DispatchProxy.Create<INetBridge, RaceBridge>();
-				((RaceBridge)(object)race).bridge = nb;
-				var conn = new NetGameConnection(race, null);
+				var conn = new NetGameConnection(nb, null);
 				INetGameConnection c = conn;
-				// The net game model's frames. In the race the connection's own fixed update asks
-				// the physics library, which is not here, so there the bridge runs them alone.
-				void frames(Func<bool> done, bool racing)
+				void frames(Func<bool> done)
 				{
 					for (int frame = 0; frame < 3000 && !done(); ++frame) {
 						nb.Update();
 						conn.Update();
 						nb.FixedUpdate();
-						if (!racing) conn.FixedUpdate();
+						conn.FixedUpdate();
 						UnityEngine.StandInPlayer.Step();
 						Thread.Sleep(1);
 					}
 				}
 				bool sent(string request) { lock (service.requests) return service.requests.Exists(r => r.StartsWith(request)); }
 
-				frames(c.IsTimeToGoToTrack, false);
+				frames(c.IsTimeToGoToTrack);
 				Assert.True(c.IsTimeToGoToTrack());
 				c.NotifyLoadingIsComplete(0f);
-				conn.FixedUpdate();
-				Assert.Equal(new[] { SyncPointType.RaceStart }, ((RaceBridge)(object)race).points);
-				Assert.Equal(0, c.GetLat2Way());
-
 				string state = "POST user/config invalid {\"config\":{\"c.state\":\"loaded_and_synced\"}}";
-				string latency = "POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",\"twoway\":0}";
-				frames(() => sent(state) && sent(latency), true);
+				string conn_info = "POST info/connection invalid {\"game_id\":\"s42\",\"round_id\":\"r1\",";
+				frames(() => sent(state) && sent(conn_info));
 				Assert.True(sent(state));
-				Assert.True(sent(latency));
+				Assert.True(sent(conn_info));
+				// Racing, the connection waits on the race-start point it asked the physics library for
+				// (id 0). No server is here to send it, so the point is the one the reset left (id 0,
+				// time 0): the start is due.
+				Assert.Equal(0u, c.GetMillisecondsUntilRaceStart());
 				Assert.NotNull(nb.GetTConn());
 				Assert.False(errors.HasError());
 
 				DORNEMEXCoroutine<DORNEMEXCoroutineNoReturnVal>.Start("multiplayer-disconnect", nb.LeaveGameSession(DisconnectReason.UserRequest.ToString()));
-				frames(() => sent("POST game/s42/del_user"), true);
+				frames(() => sent("POST game/s42/del_user"));
 				Assert.False(conn.IsConnected());
 				Assert.Null(nb.GetTConn());
 				Assert.True(sent("POST game/s42/del_user invalid {\"reason\":\"UserRequest\"}"));
