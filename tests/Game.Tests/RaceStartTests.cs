@@ -92,6 +92,7 @@ public class RaceStartTests
 		car.gameObject.AddComponent<DORNEMEXCarAudioLocator>();
 		r.m_car_rigid_body = car;
 		r.m_in_game_overlays = prefab<Transform>(holder, "InGameOverlays");
+		overlays(r.m_in_game_overlays);
 		r.m_black_screen = prefab<Transform>(holder, "BlackScreen");
 		r.m_wall_scrape_controller = prefab<DORNEMEXWallScrapeController>(holder, "WallScrape");
 		r.m_pitbox_controller = prefab<DORNEMEXPitboxController>(holder, "Pitbox");
@@ -106,6 +107,89 @@ public class RaceStartTests
 		part<MeshCollider>(collision, "Body");
 		r.m_chassisdata = new[] { new PhysicsPrefabChassisData { chassis_id = chassis, car_collision_assembly = collision } };
 		return r;
+	}
+
+	// A presenter as a prefab holds it: the objects and components it refers to are its children.
+	static Component presenter(GameObject go, Type type, int depth = 2)
+	{
+		var c = go.GetComponent(type) ?? go.AddComponent(type);
+		fill(c);
+		for (var t = type; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+			foreach (var f in t.GetFields(ALL))
+			{
+				if (f.IsStatic || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) as Object != null || depth == 0)
+					continue;
+				if (f.FieldType == typeof(GameObject))
+					f.SetValue(c, part<Transform>(go.transform, f.Name).gameObject);
+				else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
+					f.SetValue(c, presenter(part<Transform>(go.transform, f.Name).gameObject, f.FieldType, depth - 1));
+			}
+		return c;
+	}
+
+	// The visual packages that the overlay factory and its overlays look up by name, beside those
+	// that the overlay policy names for each race mode.
+	static readonly string[] VISUAL_PACKAGES =
+	{
+		"321Go", "BurnoutMode", "CarStatusPanel", "ChaseStandings", "ChaseStandings_Continue",
+		"CoursePenaltyWarning", "CurrentLapPanel", "DamageIndicators", "LandingMenu", "LapInfoPanel",
+		"LeaderboardPanel", "MultiplayerLandingMenu", "MultiplayerSpectator", "PittingOptions",
+		"Pitting_AtPitStall", "Pitting_SpeedWarning", "Pitting_WrongLaneWarning",
+		"PracticePostRace_InRaceday", "PracticeSponsorPanel", "QualifyPostRace_Stage2",
+		"QualifyPostRace_Stage2_Session", "QualifySponsorPanel", "QualifyStandingsPanel_Session",
+		"QualifyTimePanel_Session", "RaceIntro", "RaceIntroCutScene", "RacePostRace_CareerPayout",
+		"RacePostRace_CareerPayout_Continue", "RacePostRace_ChallengeFail",
+		"RacePostRace_ChallengeSuccess", "RacePostRace_EventEnd", "RacePostRace_FinishEvent",
+		"RacePostRace_FinishEvent_Intro", "RacePostRace_FinishEvent_RaceResults",
+		"RacePostRace_MultiplayerOfficial", "RacePostRace_MultiplayerPostRace",
+		"RacePostRace_MultiplayerUnofficial", "RacePostRace_RaceResults",
+		"RacePostRace_RaceResults_Details", "RacePostRace_RaceResults_SkipSpeedRating",
+		"RacePostRace_RaceResults_SpeedRating_PromptBurnoutMode", "RacePostRace_Trophy",
+		"RacePostRace_TrophyTransitionOff", "RacePostRace_TrophyTransitionOn", "Replay",
+		"ReplayMinimal", "SeasonStandings", "SeasonStandings_Continue", "SubScreenPostQualify_Result",
+		"SubScreenPostQualify_Waiting", "SubScreenPostRace", "SubScreenPostRaceTimeKiller",
+		"SubScreenPostStage", "SubScreenPostStageFinalResults", "SubScreenPostStageLiveResults",
+		"YellowFlag_BeforeSkip", "YellowFlag_SharedSummary", "YellowFlag_SubEntry",
+		"YellowFlag_SubPitOptions", "YellowFlag_SubSkipConfirmed", "YellowFlag_SubSkipPrompt",
+		"YellowFlag_SubSummary", "fade"
+	};
+
+	static string policy(string name, params object[] args)
+	{
+		return (string)typeof(OverlayFactory).Assembly.GetType("Overlay.OverlayPolicy").GetMethod(name).Invoke(null, args);
+	}
+
+	// The in-game overlays prefab: its canvas holds the audio fader and, under "Collections", one
+	// visual package for each name that is looked up, each package one visual (off until shown),
+	// with the presenter that the overlays take from it: the fade's, and the race day menus' with
+	// the panels that they show.
+	static void overlays(Transform prefab)
+	{
+		var names = new List<string>(VISUAL_PACKAGES) { policy("GetYFEscMenuName") };
+		var menus = new List<string>();
+		foreach (var rm in new object[] { PhysType.RaceMode.RM_PRACTICE, PhysType.RaceMode.RM_QUALIFY, PhysType.RaceMode.RM_RACE })
+		{
+			menus.Add(policy("GetRaceDayMenuOverlay", rm));
+			foreach (var name in new[] { "GetEscMenuName", "GetLapPanelVisualName", "GetStaticInGameOverlaysNameTopLevel", "GetStaticInGameOverlaysNamePerPlayer" })
+				names.Add(policy(name, rm));
+		}
+		var canvas = part<Transform>(prefab, "OverlayCanvas");
+		part<DORNEMEXOverlayAudioFader>(canvas, "AudioFader");
+		var collections = part<Transform>(canvas, "Collections");
+		names.AddRange(menus);
+		foreach (var name in names)
+		{
+			var vis = part<Transform>(part<VisualCollection>(collections, name).transform, name).gameObject;
+			vis.SetActive(false);
+			VisualComponent v = name == "fade" ? (VSFade)presenter(vis, typeof(VSFade)) : vis.AddComponent<VisualComponent>();
+			set(vis.transform.parent.GetComponent<VisualCollection>(), "m_elem", new[] { v });
+			if (!menus.Contains(name))
+				continue;
+			presenter(vis, typeof(VSRaceDayFlow));
+			foreach (var panel in new[] { "PracticeGoalLapPanel", "PracticeBestLapPanel", "PracticeSkipped", "PracticeCareerBonus", "QualifyGoalTimePanel", "QualifySkipped", "CareerGoalPanel", "MainStartingPosition" })
+				part<Transform>(vis.transform, panel);
+		}
+		((GameObject)get(collections.GetComponentInChildren<VSActualFade>(true), "m_fade_canvas")).AddComponent<CanvasGroup>();
 	}
 
 	static T part<T>(Transform parent, string name) where T : Component
@@ -184,6 +268,8 @@ public class RaceStartTests
 		TestGame.Populate("{'Mixers':[{},{},{},{}],'Jingles':{'JingleCategories':[{},{},{},{},{},{},{},{},{}]},'EngineSounds':[],'TransmissionSounds':[],'MiscSounds':{},'MainBanks':[],'RacedayBanks':[],'SpotterBanks':[{'id':'Spotter1','Bank':'Spotter1','IsDefault':true}]}", audio.AddComponent<DORNEMEXAudio>());
 		audio.SetActive(true);
 
+		// The boot scene's shadow quality settings, with their quality assets.
+		fill(DORNEMEXShadowQualitySettings.Instance);
 		var holder = new GameObject("Prefabs");
 		holder.SetActive(false);
 		Object.DontDestroyOnLoad(holder);
@@ -205,6 +291,10 @@ public class RaceStartTests
 		TestGame.Populate("{'_event_laps':{'heat':2,'bMain':2,'mainEvent':10}}", ev);
 		set(ev, "_track", track);
 		fill(ev);
+		// Its lighting: a fog for each session.
+		var lighting = ev.lightingInfo;
+		foreach (var mode in new[] { lighting.practice, lighting.qualify, lighting.stage1, lighting.stage2, lighting.stage3 })
+			mode.fogInfo = fill(ScriptableObject.CreateInstance<FogInfo>());
 
 		var info = asset<LeagueInfo, LeagueIdAsset>("Cup");
 		var chassis = ScriptableObject.CreateInstance<ChassisInfo>();
@@ -282,7 +372,15 @@ public class RaceStartTests
 		// The boot scene's car manager, with the car and pace car models of its bundles, and
 		// the looks of the field as the race entry loads them.
 		var loader = ((DORNEMEX.CarManager.CarLoader[])get(cars, "m_car_loader"))[0];
-		((Dictionary<string, DORNEMEX.CarManager.CarData>)get(loader, "m_loaded_cars"))["ford"] = new DORNEMEX.CarManager.CarData { shell = prefab<Transform>(holder.transform, "Car").gameObject };
+		// The car model: its blender and a renderer for each level of detail.
+		var shell = prefab<DORNEMEX.CarManager.CarBlender>(holder.transform, "Car");
+		var model = part<LODGroup>(shell.transform, "Model");
+		foreach (var lod in new[] { "LOD0", "LOD1", "LOD2", "Shadow" })
+		{
+			part<MeshFilter>(model.transform, "Body_" + lod).sharedMesh = new Mesh();
+			model.transform.Find("Body_" + lod).gameObject.AddComponent<MeshRenderer>().sharedMaterials = new[] { material("Body") };
+		}
+		((Dictionary<string, DORNEMEX.CarManager.CarData>)get(loader, "m_loaded_cars"))["ford"] = new DORNEMEX.CarManager.CarData { shell = shell.gameObject, animators = new DORNEMEX.CarAnimator[0] };
 		set(get(cars, "m_pacecar_loader"), "m_shell", prefab<Transform>(holder.transform, "Pacecar").gameObject);
 		var tires = ((DORNEMEX.CarManager.TireLoader[])get(cars, "m_tire_loader"))[0];
 		var tire_type = typeof(DORNEMEX.CarManager.TireLoader).GetNestedType("Tire", BindingFlags.NonPublic);
@@ -304,8 +402,21 @@ public class RaceStartTests
 		DORNEMEXProviderManager pm = null;
 		StandInPlayer.PopulateScene = scene =>
 		{
+			// The race day garage's scenes: its rig, and a light group with its camera for each
+			// time of day.
+			if (scene.name == "TrackGarage_Resources_Common")
+			{
+				var rig = new GameObject("GarageRig");
+				part<Transform>(rig.transform, "Car_Locator");
+				part<Transform>(rig.transform, "CarShadow");
+			}
+			else if (scene.name.StartsWith("TrackGarage_Resources_TOD"))
+				part<Camera>(new GameObject(scene.name.Replace("Resources", "Cam_Lights")).transform, "Camera");
 			if (scene.name != "RaceLoader")
 				return;
+			// The race day garage animation, and the track scene's time of day.
+			new GameObject("RaceDayAnimations").AddComponent<RaceDayAnimations>();
+			part<TimeOfDayToggle>(new GameObject("Track").transform, "TimeOfDay");
 			line("Centerline", 100f, 12f);
 			line("PitLine1", 90f, 6f);
 			var stalls = new GameObject("PitStalls").AddComponent<DORNEMEXPitStalls>();
@@ -320,10 +431,16 @@ public class RaceStartTests
 			// Its load from the resources, done: the resources are not here.
 			prefabs.StopAllCoroutines();
 			set(prefabs, "m_resources", physics_prefabs(holder.transform, chassis_id));
-			set(prefabs, "m_loaded_skyboxes", new Transform[DORNEMEXPhysicsPrefabWarehouse.TOTAL_SKYBOXES]);
+			// One sky box, with its sun, for every slot.
+			var sky = prefab<DORNEMEXSkyBox>(holder.transform, "SkyBox");
+			part<Light>(sky.transform, "Light");
+			set(prefabs, "m_loaded_skyboxes", Array.ConvertAll(new int[DORNEMEXPhysicsPrefabWarehouse.TOTAL_SKYBOXES], i => sky.transform));
 			set(prefabs, "m_is_loaded", true);
 			pm = new GameObject("ProviderManager").AddComponent<DORNEMEXProviderManager>();
 			set(pm, "m_trackname", "OVAL_TRACK");
+			// As the race entry does once the loader scene is in: the spotter joins the scene's
+			// message relayer.
+			DORNEMEXAudio.spotterPlayer.Start();
 		};
 
 		var errors = new List<string>();
@@ -332,17 +449,8 @@ public class RaceStartTests
 		SceneManager.LoadScene("RaceLoader");
 		try
 		{
-			// As the race entry does once the loader scene is in.
-			DORNEMEXAudio.spotterPlayer.Start();
 			for (int frame = 0; frame < 120 && errors.Count == 0; ++frame)
-			{
 				StandInPlayer.Step();
-				// The in-game overlays, a prefab that is not here, are left out: their system
-				// does not start.
-				var hud = Object.FindObjectOfType<OverlaySys>();
-				if (hud != null)
-					hud.enabled = false;
-			}
 			Assert.True(errors.Count == 0, string.Join("\n", errors));
 
 			// The library was started, and the game master has the field: one player car, the
@@ -361,12 +469,20 @@ public class RaceStartTests
 			}
 			Assert.Equal(3, field.GetRacingCarCount());
 			Assert.True(field[3].IsPaceCar());
+
+			// The overlays started, and the race day flow shows its first menu, practice's, with
+			// the practice panels.
+			var flow = Assert.Single(Object.FindObjectsOfType<VSRaceDayFlow>());
+			Assert.Equal(policy("GetRaceDayMenuOverlay", PhysType.RaceMode.RM_PRACTICE), flow.name);
+			Assert.True(flow.transform.Find("PracticeGoalLapPanel").gameObject.activeSelf);
+			Assert.False(flow.transform.Find("QualifyGoalTimePanel").gameObject.activeSelf);
 		}
 		finally
 		{
 			// Leaving the race: its scenes go, and what the start held for it.
 			Application.logMessageReceivedThreaded -= log;
 			StandInPlayer.PopulateScene = null;
+			DORNEMEXAudio.spotterPlayer.Stop();
 			SceneManager.LoadScene("EmptyScene");
 			StandInPlayer.Step();
 			DORNEMEXOptionsHub.GetGlobal().Destroy();
