@@ -53,12 +53,6 @@ void GetProductGUID(int idx, void *guid)
 	memset(guid, 0, 16);
 }
 
-int AcquireDevice(int idx)
-{
-	(void)idx;
-	return 0;
-}
-
 void ReleaseDevice(int idx)
 {
 	(void)idx;

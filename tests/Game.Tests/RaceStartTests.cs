@@ -31,13 +31,6 @@ public class RaceStartTests
 		return ida;
 	}
 
-	static R enabled_list<R, T>(params T[] items) where R : ScriptableObject
-	{
-		var l = ScriptableObject.CreateInstance<R>();
-		set(l, "m_list", new List<T>(items));
-		return Object.Instantiate(l);
-	}
-
 	// The fields an asset or prefab leaves unset, as the engine loads them: serialized classes,
 	// lists, arrays and strings made empty; data assets it refers to, blank.
 	static T fill<T>(T target, int depth = 3) where T : class
@@ -296,7 +289,6 @@ public class RaceStartTests
 		foreach (var mode in new[] { lighting.practice, lighting.qualify, lighting.stage1, lighting.stage2, lighting.stage3 })
 			mode.fogInfo = fill(ScriptableObject.CreateInstance<FogInfo>());
 
-		var info = asset<LeagueInfo, LeagueIdAsset>("Cup");
 		var chassis = ScriptableObject.CreateInstance<ChassisInfo>();
 		var chassis_id = id<ChassisIdAsset>("CUP");
 		set(chassis, "id_asset", chassis_id);
@@ -320,36 +312,22 @@ public class RaceStartTests
 		set(chassis, "_shadow_imposter_scales", new[] { Vector3.one, Vector3.one, Vector3.one, Vector3.one });
 		fill(chassis);
 		set(((IChassisInfo)chassis).GetMiscData(), "m_cockpit", prefab<Transform>(holder.transform, "Cockpit").gameObject);
-		set(info, "_chassis_info", chassis);
-		var league = new GameObject("League");
-		league.SetActive(false);
-		Object.DontDestroyOnLoad(league);
-		var store = league.AddComponent<LeagueDataStore>();
-		set(store, "m_event_res_list", enabled_list<EventResourceList, EventInfo>(ev));
 		var rivals = new[] { asset<Persona, PersonaIdAsset>("ACE"), asset<Persona, PersonaIdAsset>("BO") };
 		set(rivals[0], "_car_number_string", "7");
 		set(rivals[1], "_car_number_string", "11");
-		set(store, "m_persona_res_list", enabled_list<PersonaResourceList, Persona>(rivals));
-		league.SetActive(true);
-		store.SetTrackList(new SimpleTrackList(new List<ITrackInfo> { track }));
-		var warehouse = league.AddComponent<LeagueInfoWarehouse>();
-		set(warehouse, "m_leagues", new List<LeagueInfo> { info });
-		var stores = new LiteDictionary<LeagueId, LeagueDataStore>(8);
-		stores.Add(info.id, store);
-		LeagueManager lm = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance as LeagueManager ?? new LeagueManager();
-		set(lm, "m_cur_league_info", info);
-		set(lm, "m_cur_data_store", store);
-		set(lm, "m_data_stores", stores);
-		set(lm, "m_valid_ids", new List<LeagueId> { info.id });
-		set(lm, "m_present_league_warehouse", warehouse);
-		set(lm, "m_future_league_warehouse", warehouse);
+		in_quick_race(new[] { ev }, rivals, _ => race_in(holder, ev, chassis, chassis_id, maker));
+	}
+
+	void race_in(GameObject holder, EventInfo ev, ChassisInfo chassis, ChassisIdAsset chassis_id, ManufacturerInfo maker)
+	{
+		// The league's chassis, and its data store, which stays while the race's scenes load.
+		var lm = (LeagueManager)InterfaceSingleton<LeagueManager, ILeagueManager>.Instance;
+		set(get(lm, "m_cur_league_info"), "_chassis_info", chassis);
+		Object.DontDestroyOnLoad(((Component)get(lm, "m_cur_data_store")).gameObject);
 		// The game data warehouse of the start's bundles.
 		var game_data = prefab<GameDataWarehouse>(holder.transform, "GameDataWarehouse");
 		fill(game_data);
 		set(GameDataManager.Instance, "m_present_warehouse", game_data);
-		var proxy = Object.FindObjectOfType<GSProxy>();
-		set(proxy, "m_game_state", new NullGameState());
-		set(proxy, "m_game_state", new QuickRaceState(1));
 
 		// The looks of the rivals, from the car appearance bundle.
 		var map = ScriptableObject.CreateInstance<MasterCarAppearanceMap>();
@@ -486,7 +464,7 @@ public class RaceStartTests
 			SceneManager.LoadScene("EmptyScene");
 			StandInPlayer.Step();
 			DORNEMEXOptionsHub.GetGlobal().Destroy();
-			foreach (var go in new[] { holder, league, cars.gameObject })
+			foreach (var go in new[] { holder, cars.gameObject })
 				Object.DestroyImmediate(go);
 		}
 	}
