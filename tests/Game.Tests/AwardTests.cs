@@ -6,6 +6,7 @@ using DORNEMEX;
 using DORNEMEX.Game;
 using DORNEMEX.GameState;
 using DORNEMEX.Globals;
+using DORNEMEX.TrackData;
 using DORNEMEX.Types;
 using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
@@ -181,6 +182,10 @@ public class AwardTests
 			set(team, f, v);
 		var close_win = tweet(ConditionalMessageType.TWEET, 9, "close win");
 		set(close_win, "_closeWinFactor", 0.5f);
+		var close_loss = tweet(ConditionalMessageType.TWEET, 8, "close loss");
+		set(close_loss, "_closeLossFactor", 0.5f);
+		var pleasant = tweet(ConditionalMessageType.TWEET, 6, "pleasant");
+		set(pleasant, "_incidentSeverity", PhysType.AIIncidentType.PleasantInteraction);
 		var open = tweet(ConditionalMessageType.TWEET, 1, "open");
 		var schedule = new List<SeasonEvent>();
 		foreach (string id in new[] { "Cup#1", "Cup#2" })
@@ -191,19 +196,24 @@ public class AwardTests
 			set(schedule[schedule.Count - 1], "_eventInfo", ev);
 		}
 		var fake_team = CareerScreenTests.Fake<ITeamDisplay>.Make(("get_id", team_asset.id), ("get_ranking", 2));
-		var severe = new IncidentPacket(null, PhysType.AIIncidentType.Severe);
+		// The last race's incidents, with each other driver.
+		List<IncidentPacket> incidents(params PhysType.AIIncidentType[] types)
+		{
+			return types.Select((type, i) => new IncidentPacket(PersonaId.FabricatePersonaId("Driver" + i), type)).ToList();
+		}
 		var met = new Dictionary<string, object> {
 			["PlayerIsInLeague"] = true, ["GetActiveHotSeat"] = new HotSeatDisplay(), ["GetSeasonCount"] = 2, ["IsSeasonFinished"] = true,
 			["GetCurrentState"] = CareerProgressState.POST_SEASON, ["GetPointsPos"] = 4,
 			["GetSeasonSchedule"] = schedule, ["GetFinishPos"] = 0, ["GetTotalSeasonWins"] = 2,
 			["CalcTotalWins"] = 7, ["GetRacesRaced"] = 4, ["GetWinStreak"] = 2, ["GetFans"] = 500, ["GetLifetimeEarnings"] = 20000,
-			["GetRecentIncidentPacketList"] = new List<IncidentPacket> { severe, new IncidentPacket(null, PhysType.AIIncidentType.Moderate) },
+			["GetRecentPosUpRaceTimeDelta"] = -1f, ["GetRecentPosDownRaceTimeDelta"] = 0.3f,
+			["incidents"] = incidents(PhysType.AIIncidentType.Severe, PhysType.AIIncidentType.Moderate, PhysType.AIIncidentType.PleasantInteraction),
 			["GetRecentRivalsList"] = new List<ResponseDisplay> { new ResponseDisplay() }, ["GetRecentFriendsList"] = new List<ResponseDisplay> { new ResponseDisplay() },
 			["GetRivalCountByAngerLevel"] = 2, ["GetFriendCountByFriendLevel"] = 1,
 			["JustGainedMomentum"] = true, ["IsInChase"] = true, ["GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague"] = fake_team,
 		};
 
-		in_league(new EventInfo[0], new[] { season_end, results, relations, team, close_win, open }, league =>
+		in_league(new EventInfo[0], new[] { season_end, results, relations, team, close_win, close_loss, pleasant, open }, league =>
 		{
 			var proxy = Object.FindObjectOfType<GSProxy>();
 			var data = ((IGameState)get(proxy, "m_game_state")).GetGameDataProvider();
@@ -212,6 +222,11 @@ public class AwardTests
 			{
 				var a = new Dictionary<string, object>(met);
 				foreach (var (n, v) in changed) a[n] = v;
+				// The career progress reads the last race's incidents from its relation manager.
+				var relation_manager = new RelationManager();
+				relation_manager.ReportIncidents((List<IncidentPacket>)a["incidents"], TrackType.SHORT);
+				a["GetRecentIncidentCount"] = relation_manager.GetRecentIncidentCount();
+				a["HadRecentIncidentofSeverity"] = (Func<object[], object>)(x => relation_manager.HadRecentIncidentOfSeverity((PhysType.AIIncidentType)x[0]));
 				var all = a.Select(kv => (kv.Key, kv.Value)).ToArray();
 				var progress = CareerScreenTests.Fake<ICareerProgress>.Make(all.Concat(new (string, object)[] {
 					("GetCareerPlayerState", CareerScreenTests.Fake<ICareerPlayerState>.Make(all)),
@@ -225,21 +240,30 @@ public class AwardTests
 			}
 
 			EventId cup2 = EventId.FabricateEventId("Cup#2");
-			Assert.Equal(new[] { "season end", "results", "relations", "team", "open" }, offered(cup2));
+			string[] every = { "close win", "pleasant", "season end", "results", "relations", "team", "open" };
+			string[] all_but(params string[] held) { return every.Except(held).ToArray(); }
+			Assert.Equal(every, offered(cup2));
 			// One condition of a message fails: that message alone is held back.
-			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(cup2, ("GetFans", 499)));
-			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(cup2, ("GetFinishPos", 1)));
-			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(null));
-			Assert.Equal(new[] { "season end", "relations", "team", "open" }, offered(EventId.FabricateEventId("Cup#9")));
-			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetPointsPos", 5)));
-			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetActiveHotSeat", null)));
-			Assert.Equal(new[] { "results", "relations", "team", "open" }, offered(cup2, ("GetCurrentState", CareerProgressState.END_OF_SEASON)));
-			Assert.Equal(new[] { "season end", "results", "team", "open" },
-				offered(cup2, ("GetRecentIncidentPacketList", new List<IncidentPacket> { severe, new IncidentPacket(null, PhysType.AIIncidentType.Mild) })));
-			Assert.Equal(new[] { "season end", "results", "team", "open" }, offered(cup2, ("GetRivalCountByAngerLevel", 1)));
-			Assert.Equal(new[] { "season end", "results", "relations", "open" }, offered(cup2, ("JustGainedMomentum", false)));
-			Assert.Equal(new[] { "season end", "results", "relations", "open" },
+			Assert.Equal(all_but("results"), offered(cup2, ("GetFans", 499)));
+			Assert.Equal(all_but("close win", "results"), offered(cup2, ("GetFinishPos", 1)));
+			Assert.Equal(all_but("close win", "results"), offered(null));
+			Assert.Equal(all_but("close win", "results"), offered(EventId.FabricateEventId("Cup#9")));
+			Assert.Equal(all_but("season end"), offered(cup2, ("GetPointsPos", 5)));
+			Assert.Equal(all_but("season end"), offered(cup2, ("GetActiveHotSeat", null)));
+			Assert.Equal(all_but("season end"), offered(cup2, ("GetCurrentState", CareerProgressState.END_OF_SEASON)));
+			Assert.Equal(all_but("relations"), offered(cup2, ("GetRivalCountByAngerLevel", 1)));
+			Assert.Equal(all_but("team"), offered(cup2, ("JustGainedMomentum", false)));
+			Assert.Equal(all_but("team"),
 				offered(cup2, ("GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague", CareerScreenTests.Fake<ITeamDisplay>.Make(("get_id", team_asset.id), ("get_ranking", 3)))));
+			// The finishing margins: a win or a loss by more than the factor is not close.
+			Assert.Equal(all_but("close win"), offered(cup2, ("GetRecentPosDownRaceTimeDelta", 0.8f)));
+			Assert.Equal(new[] { "close loss" }.Concat(all_but("close win", "results")),
+				offered(cup2, ("GetFinishPos", 1), ("GetRecentPosUpRaceTimeDelta", 0.3f)));
+			Assert.Equal(all_but("close win", "results"), offered(cup2, ("GetFinishPos", 1), ("GetRecentPosUpRaceTimeDelta", 0.8f)));
+			// The incidents: too few, none as bad as asked, no pleasant interaction (pleasant ones are no incidents).
+			Assert.Equal(all_but("relations"), offered(cup2, ("incidents", incidents(PhysType.AIIncidentType.Severe, PhysType.AIIncidentType.PleasantInteraction))));
+			Assert.Equal(all_but("relations"), offered(cup2, ("incidents", incidents(PhysType.AIIncidentType.Mild, PhysType.AIIncidentType.Mild, PhysType.AIIncidentType.PleasantInteraction))));
+			Assert.Equal(all_but("pleasant"), offered(cup2, ("incidents", incidents(PhysType.AIIncidentType.Severe, PhysType.AIIncidentType.Moderate))));
 		});
 	}
 

@@ -9,8 +9,8 @@ namespace DORNEMEX.GameState
     /// it is of the asked kind; it was not seen yet, or may repeat; its prerequisite was seen; its
     /// league, if any, is the current one; if it is post-race only, a race has just been run; and
     /// each further career condition it sets holds in the current career progress. Conditions that
-    /// no class of the game keeps (the finish and streak factors, the finishing margins, a newly
-    /// joined team) are never met. Of the messages left, the one of highest priority is offered.
+    /// no class of the game keeps (the finish and streak factors, a newly joined team) are never
+    /// met. Of the messages left, the one of highest priority is offered.
     /// </summary>
     public class TweetManager : ITweetManager
     {
@@ -53,7 +53,8 @@ namespace DORNEMEX.GameState
                 && t.seasonStanding == 0 && t.maxSeasonStanding == -1 && t.fansRequired == 0 && t.careerEarnings == 0
                 && t.didWin == WinMessageRequirement.DOESNT_MATTER && !t.gotTop5 && !t.gotTop10 && !t.gotTop20
                 && t.numberOfWins == 0 && t.lifetimeWins == -1 && t.numberOfRaces == 0 && t.winsInARow == 0
-                && t.incidentCount == 0 && !t.recentRival && !t.recentFriend && t.rivalLevel == 0 && t.rivalCount == 0
+                && t.incidentCount == 0 && t.incidentSeverity == PhysType.AIIncidentType.None
+                && !t.recentRival && !t.recentFriend && t.rivalLevel == 0 && t.rivalCount == 0
                 && t.friendLevel == -1 && t.friendCount == -1 && t.badFinishFactor == -1 && t.goodFinishFactor == -1
                 && t.slumpFactor == -1 && t.streakFactor == -1 && t.closeWinFactor == -1 && t.closeLossFactor == -1
                 && !t.gainedMomentum && !t.isInChase && !t.joinedNewTeam && t.teamId == null && t.teamRanking == -1
@@ -62,24 +63,25 @@ namespace DORNEMEX.GameState
 
         private static bool sets_unkept_condition(ITweetInfo t)
         {
-            // No class of the game keeps these; the finishing margins are kept for analytics only.
+            // No class of the game keeps these.
             return t.badFinishFactor != -1 || t.goodFinishFactor != -1 || t.slumpFactor != -1 || t.streakFactor != -1
-                || t.closeWinFactor != -1 || t.closeLossFactor != -1 || t.joinedNewTeam;
+                || t.joinedNewTeam;
         }
 
-        private static bool incident_matches(PhysType.AIIncidentType recorded, ITweetInfo t)
+        private static bool incident_count_matches(int recorded, ITweetInfo t)
         {
-            // Where the message names no severity, an incident of any severity counts.
-            if (t.incidentSeverity == PhysType.AIIncidentType.None)
-            {
-                return true;
-            }
             switch (t.incidentComparison)
             {
-                case IncidentComparison.EQUAL_OR_WORSE: return recorded >= t.incidentSeverity;
-                case IncidentComparison.EQUAL_OR_BETTER: return recorded <= t.incidentSeverity;
+                case IncidentComparison.EQUAL_OR_WORSE: return recorded >= t.incidentCount;
+                case IncidentComparison.EQUAL_OR_BETTER: return recorded <= t.incidentCount;
             }
-            return recorded == t.incidentSeverity;
+            return recorded == t.incidentCount;
+        }
+
+        // A finishing margin of -1 (no car there) is never close.
+        private static bool is_close(float margin, float factor)
+        {
+            return margin >= 0 && margin <= factor;
         }
 
         // The player's 0-based place in the event that the career progress handed in, or -1.
@@ -103,7 +105,8 @@ namespace DORNEMEX.GameState
             }
             ICareerPlayerState ps = cp.GetCareerPlayerState();
             ITeamDisplay team = ps.GetThisCareerProgressTeamCompletelyIgnoringPassedInLeague(league);
-            bool race_set = t.didWin != WinMessageRequirement.DOESNT_MATTER || t.gotTop5 || t.gotTop10 || t.gotTop20;
+            bool race_set = t.didWin != WinMessageRequirement.DOESNT_MATTER || t.gotTop5 || t.gotTop10 || t.gotTop20
+                || t.closeWinFactor != -1 || t.closeLossFactor != -1;
             int place = race_set ? last_event_place(cp) : 0;
             // 1-based: seasonStanding alone asks that place; maxSeasonStanding makes it a range.
             int standing = (t.seasonStanding != 0 || t.maxSeasonStanding != -1) ? cp.GetCurrentSeasonProgressPlayerViewModel().GetPointsPos() + 1 : 0;
@@ -122,8 +125,10 @@ namespace DORNEMEX.GameState
                 && (t.lifetimeWins == -1 || GSProxy.gameState.GetCareerCompany().CalcTotalWins() >= t.lifetimeWins)
                 && (t.numberOfRaces == 0 || cp.GetCurrentSeasonProgressPlayerViewModel().GetRacesRaced() >= t.numberOfRaces)
                 && (t.winsInARow == 0 || cp.GetCurrentSeasonProgressPlayerViewModel().GetWinStreak() >= t.winsInARow)
-                && (t.incidentCount == 0
-                    || cp.GetRecentIncidentPacketList().FindAll(p => incident_matches(p.incidentType, t)).Count >= t.incidentCount)
+                && (t.closeWinFactor == -1 || (place == 0 && is_close(ps.GetRecentPosDownRaceTimeDelta(), t.closeWinFactor)))
+                && (t.closeLossFactor == -1 || (place > 0 && is_close(ps.GetRecentPosUpRaceTimeDelta(), t.closeLossFactor)))
+                && (t.incidentCount == 0 || incident_count_matches(cp.GetRecentIncidentCount(), t))
+                && (t.incidentSeverity == PhysType.AIIncidentType.None || cp.HadRecentIncidentofSeverity(t.incidentSeverity))
                 && (!t.recentRival || cp.GetRecentRivalsList().Count > 0) && (!t.recentFriend || cp.GetRecentFriendsList().Count > 0)
                 && (t.rivalLevel == 0 && t.rivalCount == 0 || cp.GetRivalCountByAngerLevel(t.rivalLevel, league) >= Math.Max(t.rivalCount, 1))
                 && (t.friendLevel == -1 && t.friendCount == -1
