@@ -42,6 +42,7 @@ public class AnimatedVisualComponent : VisualComponent
 			if (m_anim != null)
 			{
 				// Waits frame by frame while layer 0 is mid-transition.
+				yield return null;
 				while(m_anim.IsInTransition(0))
 					yield return this;
 			}
