@@ -236,7 +236,7 @@ public class BezierObjectPlacer : MonoBehaviour
                 var prefab = objects[ index ];
                 if ( prefab == null ) { return; }
                 GameObject obj = Instantiate( prefab );
-                var info = placement_infos[ index ];
+                var info = index < placement_infos.Count ? placement_infos[ index ] : new BezierPlacementInfo();
 
                 Vector3 y_offset = new Vector3( 0, info.y_placement_offset, 0 );
                 y_offsets.Add( y_offset );
@@ -473,8 +473,8 @@ public class BezierObjectPlacer : MonoBehaviour
         float next = ( t + step ) > 1 ? t : ( t + step );
         float previous = ( t - step ) < 0 ? 0 : ( t - step );
 
-        var p1 = get_point_on_cubic_curve( next );
-        var p2 = get_point_on_cubic_curve( previous );
+        var p1 = get_point_on_curve( next );
+        var p2 = get_point_on_curve( previous );
 
         distance = Vector3.Distance( p1, p2 );
         return p1 - p2;
