@@ -423,6 +423,13 @@ public class CarHat : MonoBehaviour {
     }
 
     private void OnDestroy() {
+        if (RaceCameras.RaceCameraPackage.isInstantiated) {
+            RaceCameras.RaceCameraPackage.Instance.CameraObjectChangedEvent -= on_camera_change;
+        }
+        if (m_camera && m_camera.TryGetComponent<DORNEMEXCamera>(out var dornemex_cam)) {
+            dornemex_cam.RemoveCommandBuffer(DORNEMEXPipelineEvent.DuringAlpha, m_cmds);
+        }
+        m_cmds.Release();
         m_mesh_helper.Dispose();
     }
 

@@ -31,6 +31,10 @@ namespace UnityEngine.Rendering
         {
         }
 
+        public void Release()
+        {
+        }
+
         public void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int submeshIndex = 0, int shaderPass = -1, MaterialPropertyBlock properties = null)
         {
         }
