@@ -1451,8 +1451,13 @@ public class DLLBridge
 					m_cur_h = 0;
 				if (null == m_obj[m_cur_h])
 					return m_cur_h;
-				// The assert fires once all 64 slots have been visited and none was empty.
+				// The scan stops once all 64 slots have been visited and none was empty.
 				DORNEMEXDebug.Assert(count < m_obj.Length);
+				if (count >= m_obj.Length)
+				{
+					DORNEMEXDebug.Panic("No free physics object handle.");
+					return -1;
+				}
 				++count;
 			}
 		}
