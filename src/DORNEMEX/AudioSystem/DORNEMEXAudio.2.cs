@@ -636,6 +636,10 @@ namespace DORNEMEX.AudioSystem
             float volume_right = 0;
             get_mixer(m).getVolume(out volume_left, out volume_right);
 
+            if (settings_percent <= 0f)
+                {
+                return 0f;
+                }
             return Mathf.Clamp01(volume_left / settings_percent);
             }
 
