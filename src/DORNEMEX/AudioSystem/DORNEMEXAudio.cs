@@ -672,6 +672,7 @@ namespace DORNEMEX.AudioSystem
                 data.paused     = false;
                 data.updateFunc = update_func;
 
+                Stop( ramp );
                 m_running_ramps.Add( ramp, data );
 
             }
