@@ -587,6 +587,7 @@ namespace DORNEMEX.AudioSystem
 				{
 					m_param_idx_map.Add(pd.name, idx);
 					m_param_ids[idx] = pd.id;
+					m_params[idx] = pd.defaultvalue;
 					++idx;
 				}
 			}
@@ -794,7 +795,7 @@ namespace DORNEMEX.AudioSystem
 			{
 				begin = m_xform.position;
 			}
-			float sq_max_dist = m_max_dist * m_max_dist;
+			float sq_max_dist = max_dist * max_dist;
 			FMOD.Studio.System ss = RuntimeManager.StudioSystem;
 			int nlisteners = 0;
 			// With zero listeners the loop never runs and a 3D event with a max distance counts as

@@ -67,6 +67,7 @@ namespace FMOD.Studio
         public string name;
         public PARAMETER_ID id;
         public PARAMETER_TYPE type;
+        public float defaultvalue;
     }
 
     /// <summary>
