@@ -90,6 +90,7 @@ namespace DORNEMEX.AudioSystem {
 
             if ( DORNEMEXRaceMessageRelayer.IsInstantiated) {
                 DORNEMEXRaceMessageRelayer.Instance.e_OnUpdate -= cb_update;
+                DORNEMEXRaceMessageRelayer.Instance.e_OnStart -= cb_start;
             }
         }
 
@@ -698,7 +699,7 @@ namespace DORNEMEX.AudioSystem {
 
                             int goal_position = gamemaster.GetQualifyGoalPosition();
                             if ( cars_faster > 10 && cars_faster <= goal_position && goal_position > 10) {
-                                if ( m_cur_lap == LAP_TO_START_CARING_ABOUT_QUALIFY_TIME - 1) {
+                                if ( m_cur_lap == LAP_TO_START_CARING_ABOUT_QUALIFY_TIME) {
                                     play_announcer_phrase( AnnouncerPhraseID.AN_QUALIFY_GOAL);
                                 }
                             }
