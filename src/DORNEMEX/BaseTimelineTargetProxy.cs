@@ -271,7 +271,7 @@ namespace DORNEMEX
                     if (m_bound_tracks != null && m_bound_tracks.Count > 0)
                     {
                         // go and attach the new track to the proper group
-                        foreach (var grp in find_track_siblings(m_bound_tracks[0]))
+                        foreach (var grp in find_track_siblings(m_bound_tracks[0]) ?? Enumerable.Empty<TrackAsset>())
                         {
                             GroupTrack group = grp as GroupTrack;
                             if (group != null)
