@@ -647,7 +647,7 @@ namespace DORNEMEX.CarManager {
                 m_is_replay = true;
                 m_last_replay_blend = null;
                 reset_blends();
-            } else {
+            } else if(mode != DORNEMEXReplayController.Mode.Playback) {
                 m_is_replay = false;
             }
         }
