@@ -277,7 +277,10 @@ namespace DORNEMEX.CarManager
             Camera cur_cam = BaseMonoSingleton<RaceCameraPackage, RaceCameraPackage>.Instance.GetCamera(cur_viewport_idx);
             // The buffer is removed every frame, even when no hood is drawn, so a camera leaving
             // cockpit view does not keep the last buffer.
-            cur_cam.RemoveCommandBuffer(CameraEvent.BeforeImageEffectsOpaque, m_hood_motion_vector_commands);
+            if (m_hood_motion_vector_commands != null)
+            {
+                cur_cam.RemoveCommandBuffer(CameraEvent.BeforeImageEffectsOpaque, m_hood_motion_vector_commands);
+            }
             if (visible && cam_prop.IsFocusCarCockpitVisible())
             {
                 draw_hood(cur_cam);
