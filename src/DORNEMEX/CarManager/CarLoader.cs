@@ -95,10 +95,10 @@ namespace DORNEMEX.CarManager {
 
             data.animators = supported_list.ToArray();
 
-            // When lods is present, slots 0 to 3 of extra_buffers each get one raw compute buffer
-            // filled from that LOD's bytes.
+            // When lods is present, slots 0 to 3 of extra_buffers get one raw compute buffer each
+            // for the LODs it holds, filled from that LOD's bytes; the other slots stay null.
             if (bundled_data.lods != null && bundled_data.lods.Length > 0) {
-                for (int i = 0; i < 4; i++) {
+                for (int i = 0; i < 4 && i < bundled_data.lods.Length; i++) {
                     var bytes = bundled_data.lods[i].bytes;
                     var buffer = new ComputeBuffer( bytes.Length, sizeof( int ), ComputeBufferType.Raw );
                     buffer.SetData( bytes );
