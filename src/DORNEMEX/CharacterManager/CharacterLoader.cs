@@ -129,7 +129,7 @@ namespace DORNEMEX.CharacterManager
 		
 		public Material MakeTintedMaterial(MatCategories category, int idx, Color color)
 		{
-			Material mat = MakeMaterial(category, idx);
+			Material mat = GameObject.Instantiate(MakeMaterial(category, idx));
 			mat.color = color;
 			return mat;
 		}
