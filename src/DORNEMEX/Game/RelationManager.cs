@@ -821,11 +821,12 @@ namespace DORNEMEX.Game
             m_recent_rival_list = new List<PersonaId>();
             m_recent_friend_list = new List<PersonaId>();
 
+            m_relationship_scores.Clear();
+
             for (int i = 0; i < save_data.relationship_scores.Length; i++)
             {
-                // Entries are added to the existing table without clearing it, and Dictionary.Add
-                // throws if a saved id is already present, for example after NotifyStartNewSeason
-                // ran first. Loaded scores are not passed through validate_score.
+                // The table is cleared first, so the loaded entries replace any earlier scores.
+                // Loaded scores are not passed through validate_score.
                 m_relationship_scores.Add( save_data.relationship_scores[i].personaId, save_data.relationship_scores[i].relationshipScore );
             }
 
