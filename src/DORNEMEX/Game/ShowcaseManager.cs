@@ -102,7 +102,7 @@ namespace DORNEMEX.Game
                                                                               )
         {
             GameState.ShowcaseDisplay showcase = m_showcases.Find((s) => s.id == showcase_id);
-            if(is_intro)
+            if(is_intro && showcase != null)
             {
                 showcase = make_intro_showcase(showcase);
             }
