@@ -73,14 +73,15 @@ namespace DORNEMEX.Game
 
         /// <summary>
         /// Builds new CarPart instances from the series ids on every call, so callers never share
-        /// parts with the pool.
+        /// parts with the pool. Empty slots of the pool are left out.
         /// </summary>
         CarPart[] generate_car_parts(CarPartSeriesInfo[] carPartInfos)
         {
-            CarPart[] result = new CarPart[carPartInfos.Length];
+            List<CarPart> result = new List<CarPart>(carPartInfos.Length);
             for (int i = 0; i < carPartInfos.Length; i++)
-                result[i] = new CarPart(carPartInfos[i].info.id);
-            return result;
+                if (carPartInfos[i] != null)
+                    result.Add(new CarPart(carPartInfos[i].info.id));
+            return result.ToArray();
         }
 
         StaticTeamFacilityData make_static_team_facility_config(LeagueId league)
@@ -199,7 +200,7 @@ namespace DORNEMEX.Game
             {
                 for(int j = 0; j < PartsSeriesPool.Count; j++)
                 {
-                    if(BaseSingleton<TeamDataLibrary>.Instance.are_car_parts_equal(_IntroCarParts[i], PartsSeriesPool[j].info))
+                    if(PartsSeriesPool[j] != null && BaseSingleton<TeamDataLibrary>.Instance.are_car_parts_equal(_IntroCarParts[i], PartsSeriesPool[j].info))
                     {
                         partsList.Add(PartsSeriesPool[j].info);
                     }
