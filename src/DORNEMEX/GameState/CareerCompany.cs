@@ -760,7 +760,8 @@ namespace DORNEMEX.GameState
           career.GetMaxPossiblePerformance(league_id, bay_index)
         );
       }
-      else if(career.IsCareerInProgress())
+      else if(career.IsCareerInProgress() &&
+              career.GetSummary().carPerformancePacket != null)
       {
         var career_progress_summary = career.GetSummary();
         upgrade_percent = StarManager.CalcUpgradePercentage(
@@ -1244,9 +1245,8 @@ namespace DORNEMEX.GameState
     }
 
     /// <summary>
-    /// Null data counts as success. A wrong type, an available unlocked league with no progress, or
-    /// any part that fails to load returns false at once, so parts loaded before the failure stay
-    /// loaded.
+    /// Null data counts as success. A wrong type returns false at once. An available unlocked league
+    /// with no progress, or any part that fails to load, gives false, but the other parts still load.
     /// </summary>
     private bool load_save_data(object data)
     {
@@ -1267,6 +1267,7 @@ namespace DORNEMEX.GameState
 
       // Shallow copy our save-replicated data.
       m_data = save.data;
+      bool loaded_all = true;
 
       for(int i = 0; i < save.careerProgresses.Count; i++ )
       {
@@ -1285,23 +1286,23 @@ namespace DORNEMEX.GameState
               bool loaded = career_progress.NotifyLoad(save.careerProgresses[i].save);
               if(!loaded)
               {
-                return false;
+                loaded_all = false;
               }
             }
             else
             {
-              return false;
+              loaded_all = false;
             }
           }
         }
       }
 
       // Wallet, history and tutorials load in this order, after all series.
-      if(!m_mod_data.wallet.NotifyLoad(save.wallet)) return false;
-      if(!m_mod_data.historicSeasonBundle.NotifyLoad(save.historicSeasonBundle)) return false;
-      if(!m_mod_data.tutorialManager.NotifyLoad(m_save.tutorialManager)) return false;
+      if(!m_mod_data.wallet.NotifyLoad(save.wallet)) loaded_all = false;
+      if(!m_mod_data.historicSeasonBundle.NotifyLoad(save.historicSeasonBundle)) loaded_all = false;
+      if(!m_mod_data.tutorialManager.NotifyLoad(m_save.tutorialManager)) loaded_all = false;
 
-      return true;
+      return loaded_all;
     }
 
     private IEnumerator activate_career_progresses(List<CareerProgress> career_progresses)
