@@ -439,6 +439,32 @@ namespace DORNEMEX.GameState
                 m_mod_data.currentTeam = team;
             }
 
+            if (save_data.teamDuringSeason != null)
+            {
+                if (save_data.teamDuringSeason.isPlayerOwned)
+                {
+                    m_mod_data.teamDuringSeason = m_mod_data.playerOwnedTeam;
+                }
+                else
+                {
+                    ITeamInfo season_team_info = p.team_manager.FindTeamById(save_data.teamDuringSeason.id);
+                    ITeamDisplay season_team = new TeamDisplay( season_team_info, p.sponsor_manager.GetSponsorByTeam(season_team_info) );
+
+                    // remove drivers who have left.
+                    for (int j = season_team.members.Count - 1; j >= 0; --j)
+                    {
+                        if (System.Array.IndexOf(save_data.teamDuringSeason.memberIds, season_team.members[j].id) < 0)
+                        {
+                            season_team.members.RemoveAt(j);
+                        }
+                    }
+
+                    // must add the resident career player.
+                    season_team.members.Add(GSProxy.gameState.GetGameDataProvider().personaList.GetById(PersonaId.CAREER_PERSONA_ID));
+                    m_mod_data.teamDuringSeason = season_team;
+                }
+            }
+
             if (save_data.hotSeat != null)
             {
                 m_mod_data.hotSeat = make_hot_seat(p.hot_seat_scheduler, p.team_manager, save_data.hotSeat, save_data.data.hotSeatLeague);
