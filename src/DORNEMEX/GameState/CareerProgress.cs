@@ -1144,7 +1144,7 @@ namespace DORNEMEX.GameState
 			m_race_result_display.chassisBeforeRace = chassis_before_race;
 			m_race_result_display.chassisAfterRace = chassis_after_race;
 
-			for(int i = 0; i < parts.Count; ++i)
+			for(int i = 0; chassis_before_race != null && chassis_after_race != null && i < parts.Count; ++i)
 			{
 				var part = parts[i];
 				switch(part.GetPartType())
@@ -3412,7 +3412,7 @@ namespace DORNEMEX.GameState
 				calc_current_stars( true ),
 				find_current_star_requirement( true ),
 				calc_current_stars( false ),
-				find_current_star_requirement( true ),
+				find_current_star_requirement( false ),
 				is_post_season(),
 				get_next_track_name(),
 				bracket_pos,
