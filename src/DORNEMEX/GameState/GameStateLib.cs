@@ -583,10 +583,23 @@ namespace DORNEMEX.GameState {
 		public float fastest_lap;
 		public PerDifficultyData[] per_difficulty;
 		public TrackRecord Clone() {
-			// MemberwiseClone is shallow. The clone shares the same per_difficulty array and its
-			// PerDifficultyData objects with the source, so editing a difficulty entry on one
-			// shows on both.
+			// MemberwiseClone is shallow, so the per_difficulty array and its PerDifficultyData
+			// objects are copied separately and editing a difficulty entry on one leaves the other.
 			var result = base.MemberwiseClone() as TrackRecord;
+			if (per_difficulty != null) {
+				result.per_difficulty = new PerDifficultyData[per_difficulty.Length];
+				for (int i = 0; i < per_difficulty.Length; ++i) {
+					var src = per_difficulty[i];
+					if (src == null)
+						continue;
+					var copy = new PerDifficultyData();
+					copy.wins = src.wins;
+					copy.best_finish_place = src.best_finish_place;
+					copy.practice_goal_beaten = src.practice_goal_beaten;
+					copy.qualify_goal_beaten = src.qualify_goal_beaten;
+					result.per_difficulty[i] = copy;
+				}
+			}
 			return result;
 		}
 		public TrackRecord() {
