@@ -240,7 +240,7 @@ namespace DORNEMEX.GameState
 
         /// <summary>
         /// Running standings cache, kept in points order. Submit, remove and commit replace it, and
-        /// SortStandingsInfoForBracket reorders it when handed this list.
+        /// SortStandingsInfoForBracket is handed copies of it.
         /// </summary>
         List<ISPParticipantStandingsInfo> m_points_sorted_standings = new List<ISPParticipantStandingsInfo>();
 
@@ -1057,7 +1057,7 @@ namespace DORNEMEX.GameState
                 {
                     int new_points = temp_points_standings_init[i].championshipPoints + (direction * cur_entry.championshipPoints);
                     int new_playoff_points = temp_points_standings_init[i].playoffPoints + (direction * cur_entry.playoffPoints);
-                    int new_unapplied_playoff_points = temp_points_standings_init[i].unappliedPlayoffPoints + (cur_entry.unappliedPlayoffPoints);
+                    int new_unapplied_playoff_points = temp_points_standings_init[i].unappliedPlayoffPoints + (direction * cur_entry.unappliedPlayoffPoints);
                     int new_wins = temp_points_standings_init[i].totalWins + (direction * cur_entry.totalWins);
                     int new_wins_cur_bracket = temp_points_standings_init[i].winsInCurrentBracket + (direction * cur_entry.winsInCurrentBracket);
 
@@ -1534,9 +1534,8 @@ namespace DORNEMEX.GameState
         //-------
         public List<ISPParticipantStandingsInfo> SortStandingsInfoForBracket(List<ISPParticipantStandingsInfo> standings, int bracketIdx)
         {
-            // The list is sorted in place and the same instance is returned. Passing
-            // m_points_sorted_standings, as the needs-wins and needs-points queries do, therefore
-            // reorders the cached standings.
+            // The list is sorted in place and the same instance is returned. The comparers read
+            // m_points_sorted_standings, so callers hand in a copy of it, never the cache itself.
             List<ISPParticipantStandingsInfo> sorted = standings;
 
             int nextBracketIdx = bracketIdx + 1;
@@ -1613,15 +1612,15 @@ namespace DORNEMEX.GameState
         {
             this.IsSeasonFinished();
 
-            // Requires IsNeedsPointsOrWinsValid. The bracket sort below reorders
-            // m_points_sorted_standings in place.
+            // Requires IsNeedsPointsOrWinsValid. The bracket sort below works on a copy of
+            // m_points_sorted_standings.
             int currentBracketIdx = get_current_bracket_index();
             int nextBracketIdx = currentBracketIdx + 1;
             int numInBottomBracketWhoNeedWins = m_season_info.seasonBracketList[nextBracketIdx].numChaseDrivers;
             ISeasonBracket currentBracket = m_season_info.seasonBracketList[currentBracketIdx];
 
             // Current event sorted into brackets
-            IList<ISPParticipantStandingsInfo> sortedStandings = SortStandingsInfoForBracket(m_points_sorted_standings, currentBracketIdx);
+            IList<ISPParticipantStandingsInfo> sortedStandings = SortStandingsInfoForBracket(new List<ISPParticipantStandingsInfo>(m_points_sorted_standings), currentBracketIdx);
 
             // Get champions Points 
             int championsPoints = sortedStandings[numInBottomBracketWhoNeedWins - 1].championshipPoints;
@@ -1667,7 +1666,7 @@ namespace DORNEMEX.GameState
             ISeasonBracket currentBracket = m_season_info.seasonBracketList[currentBracketIdx];
 
             // Current event sorted into brackets
-            IList<ISPParticipantStandingsInfo> sortedStandings = SortStandingsInfoForBracket(m_points_sorted_standings, currentBracketIdx);
+            IList<ISPParticipantStandingsInfo> sortedStandings = SortStandingsInfoForBracket(new List<ISPParticipantStandingsInfo>(m_points_sorted_standings), currentBracketIdx);
 
             // Get champions Points 
             int championsPoints = sortedStandings[numInBottomBracketWhoNeedWins - 1].championshipPoints;

@@ -61,7 +61,7 @@ namespace DORNEMEX.GameState {
 
 			var current_standings_info = season_progress.GetCurrentStandingsInfo();
 			var points_sorted_standings_info = season_progress.SortStandingsInfoForBracket(
-				current_standings_info,
+				new List<ISPParticipantStandingsInfo>(current_standings_info),
 				event_list[valid_current_event_idx].seasonBracketIdx
 			);
 
@@ -347,7 +347,7 @@ namespace DORNEMEX.GameState {
 			int bracketidx = event_list[last_completed_event_idx].seasonBracketIdx;
 
 			// Sort standings based on Points (desc) or criteria (if in chase), depending on what season state we are in
-			var chase_sorted_standings_info = season_progress.SortStandingsInfoForBracket(season_progress.GetCurrentStandingsInfo(), bracketidx);
+			var chase_sorted_standings_info = season_progress.SortStandingsInfoForBracket(new List<ISPParticipantStandingsInfo>(season_progress.GetCurrentStandingsInfo()), bracketidx);
 
 			m_points_sorted_display_standings = create_standings_display_list(
 				point_sorted_standings_info, chase_sorted_standings_info, last_completed_event_idx, season_progress
