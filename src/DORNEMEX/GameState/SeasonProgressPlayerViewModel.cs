@@ -169,10 +169,19 @@ namespace DORNEMEX.GameState
 
 		void remove_finish_position(int event_idx)
 		{
-			// Steps the streak back by one only when the removed race was a win.
+			// Steps the streak back by one when the removed race was a win; otherwise restores the
+			// run of wins that preceded it.
 			if (m_finish_positions[event_idx] == FIRST_PLACE_IDX)
 			{
 				m_win_streak--;
+			}
+			else
+			{
+				m_win_streak = 0;
+				for (int i = event_idx - 1; i >= 0 && m_finish_positions[i] == FIRST_PLACE_IDX; i--)
+				{
+					m_win_streak++;
+				}
 			}
 			m_finish_positions.RemoveAt(event_idx);
 		}
