@@ -130,7 +130,7 @@ namespace DORNEMEX.GameState {
 
 			// This is zero without playoffs, so no per-bracket snapshots and no final snapshot are
 			// built.
-			int num_playoff_brackets = m_has_playoffs ? event_list.Count - m_first_playoff_bracket : 0;
+			int num_playoff_brackets = m_has_playoffs ? season_info.seasonBracketList.Count - m_first_playoff_bracket : 0;
 
 			m_bracket_snapshots = new List<BracketSnapshot>(num_playoff_brackets);
 			int valid_current_event_idx = get_valid_current_event_idx(season_progress);
@@ -370,7 +370,7 @@ namespace DORNEMEX.GameState {
 				m_bracket_snapshots[current_bracket_idx].standings = chase_sorted_display_standings.GetRange(0, num_chase_drivers);
 
 				// Update the future brackets, based on who is eliminated. This cannot happen with the current bracket because the current bracket hasn't actually over over yet.
-				m_bracket_snapshots[next_bracket_idx].standings = create_future_bracket_snapshot(season_progress, season_info, chase_sorted_display_standings, next_bracket_idx);
+				m_bracket_snapshots[next_bracket_idx].standings = create_future_bracket_snapshot(season_progress, season_info, chase_sorted_display_standings, bracketidx + 1);
 			}
 		}
 
@@ -473,7 +473,7 @@ namespace DORNEMEX.GameState {
 				bool alive_in_any_chase_bracket = in_playoffs && season_info.hasChase;
 
 				// Each row's deficit compares its points with the cut line, chosen by the row's
-				// points position i against the cut index. For example, with a cut driver on 2000
+				// chase position against the cut index. For example, with a cut driver on 2000
 				// and the next on 1980, a row at position 15 with 1950 gets -50, and a row at
 				// position 3 with 2100 gets 2100 - 1980 = 120.
 				cur_standings_display_list.Add(
@@ -490,7 +490,7 @@ namespace DORNEMEX.GameState {
 						points_sorted_standings[i].playoffPoints,
 						points_sorted_standings[i].unappliedPlayoffPoints,
 						points_sorted_standings[i].championshipPoints -
-							(i > eliminated_standings_idx ? chase_top_idx : chase_bottom_idx),
+							(bracket_chase_idx_lookup[participant_id] > eliminated_standings_idx ? chase_top_idx : chase_bottom_idx),
 						alive_in_this_chase_bracket,
 						alive_in_any_chase_bracket
 					)
@@ -763,7 +763,7 @@ namespace DORNEMEX.GameState {
 			var season_info = season_progress.GetSeasonInfo();
 			var event_list = season_progress.GetSeasonSchedule();
 
-			int current_event_idx = season_progress.GetCurrentEventIdx();
+			int current_event_idx = get_valid_current_event_idx(season_progress);
 			int bracket_idx = event_list[current_event_idx].seasonBracketIdx;
 
 			return bracket_idx <= season_participant_info.furthestBracketReachedIdx && season_info.seasonBracketList[bracket_idx].isChase;
