@@ -32,7 +32,9 @@ public class ErrorHandler : MonoPersistentSingleton<ErrorHandler>
 	[Conditional("ENABLE_ERROR_HANDLER")]
 	void OnEnable()
 	{
+#if ENABLE_ERROR_HANDLER
 		Application.logMessageReceivedThreaded += OnLog;
+#endif
 	}
 
 	[Conditional("ENABLE_ERROR_HANDLER")]
