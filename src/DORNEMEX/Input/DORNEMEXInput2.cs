@@ -109,6 +109,7 @@ public class DORNEMEXInput2 : IInputSystem
 				DORNEMEXRaceMessageRelayer.Instance.e_OnEarlyFixedUpdate -= update_states;
 			}
 
+			MessageRelay.Instance.e_OnFixedUpdate -= update_states;
 			MessageRelay.Instance.e_OnFixedUpdate += update_states;
 		}
 	}
