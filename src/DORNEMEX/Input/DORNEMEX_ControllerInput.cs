@@ -19,6 +19,7 @@ public static class DORNEMEX_ControllerInput
 		{ CONTROLLER_BUTTONS.ALT1, GameDigitalControlType.UI_ALT_1 },
 		{ CONTROLLER_BUTTONS.ALT2, GameDigitalControlType.UI_ALT_2 },
 		{ CONTROLLER_BUTTONS.START, GameDigitalControlType.UI_START },
+		{ CONTROLLER_BUTTONS.SELECT, GameDigitalControlType.UI_SELECT },
 		{ CONTROLLER_BUTTONS.D_PAD_DOWN, GameDigitalControlType.UI_DOWN },
 		{ CONTROLLER_BUTTONS.D_PAD_LEFT, GameDigitalControlType.UI_LEFT },
 		{ CONTROLLER_BUTTONS.D_PAD_RIGHT, GameDigitalControlType.UI_RIGHT },
