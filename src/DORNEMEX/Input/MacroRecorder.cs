@@ -113,8 +113,8 @@ namespace DORNEMEX.Input
 						break;
 					}
 
-					// A recorded state replaces the live input only on the call its timestamp is
-					// reached. After the last entry the clock restarts, so the macro loops.
+					// A recorded state replaces the live input from the call its timestamp is
+					// reached until the next entry. After the last entry the clock restarts, so the macro loops.
 					if (m_clock - m_start_t >= m_list[m_playback_idx].t) {
 						src.Copy(m_list[m_playback_idx].vcs);
 						m_playback_idx++;
@@ -123,6 +123,8 @@ namespace DORNEMEX.Input
 							m_playback_idx = 0;
 							m_start_t = m_clock;
 						}
+					} else if (m_playback_idx > 0) {
+						src.Copy(m_list[m_playback_idx - 1].vcs);
 					}
 					
 					break;
