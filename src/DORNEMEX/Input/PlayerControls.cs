@@ -837,6 +837,7 @@ namespace DORNEMEX.Input
                     {
                         clutch_val = 1f;
                     }
+                    clutch_val = apply_deadzone(clutch_val, ds_clutch);
                 }
             }
             else // NOT A STEERING WHEEL CONTROLLER
