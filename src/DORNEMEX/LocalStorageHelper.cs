@@ -147,7 +147,7 @@ namespace DORNEMEX
     private static void cull_cache_to_size( LocalStorageType st, int max_size )
     {
       // convert MB -> bytes
-      long max_size_bytes = max_size * 1024 * 1024;
+      long max_size_bytes = (long)max_size * 1024 * 1024;
 
       string cache_root = get_cache_dir( st );
       FileInfo[] all_files = get_all_fileinfos_recursively_sorted_ascending_by_modify_time( cache_root );
@@ -224,6 +224,10 @@ namespace DORNEMEX
       {
         // The invoker starts only when none is running. It clears itself once the thread has ended
         // and no callback is pending.
+        if ( m_thread != null && ( m_thread.IsAlive == true || m_callback != null ) )
+        {
+          throw new InvalidOperationException( THREAD_IN_USE_ERROR );
+        }
         if ( m_callback_invoker_crt == null )
         {
           m_callback_invoker_crt = DORNEMEXCoroutine.Start( COROUTINE_NAME, callback_invoker() );
@@ -242,6 +246,10 @@ namespace DORNEMEX
 
       public void Write( string filename, byte[] data, Action<bool> callback, LocalStorageType st = DEFAULT_STORAGE )
       {
+        if ( m_thread != null && ( m_thread.IsAlive == true || m_callback != null ) )
+        {
+          throw new InvalidOperationException( THREAD_IN_USE_ERROR );
+        }
         if ( m_callback_invoker_crt == null )
         {
           m_callback_invoker_crt = DORNEMEXCoroutine.Start( COROUTINE_NAME, callback_invoker() );
@@ -252,7 +260,15 @@ namespace DORNEMEX
         
         m_thread = new Thread( () =>
         {
-          bool success = LocalStorageHelper.push_to_cache( filename, cache_root, data );
+          bool success;
+          try
+          {
+            success = LocalStorageHelper.push_to_cache( filename, cache_root, data );
+          }
+          catch ( Exception )
+          {
+            success = false;
+          }
           m_callback = () => {
             callback( success );
             // Culling runs inside the delivered callback, after the caller's callback, and not on
@@ -277,8 +293,9 @@ namespace DORNEMEX
 
           if ( m_callback != null )
           {
-            m_callback();
+            Action pending = m_callback;
             m_callback = null;
+            pending();
           }
 
         } while ( m_thread.IsAlive == true || m_callback != null );
