@@ -45,23 +45,23 @@ namespace DORNEMEX
 
         /// <summary>
         /// This builds a name from the league's resourceId, so resourceId "S2" with "FirstWin"
-        /// gives "CareerMode_S2FirstWin". Unlike the constants above, the result has no "Career/"
+        /// gives "Career/CareerMode_S2FirstWin". Like the constants above, the result has the "Career/"
         /// prefix.
         /// </summary>
         private static string get_career_series_name(LeagueId league, string suffix)
         {
             ILeagueInfo linfo = LeagueManager.Instance.GetLeagueInfo(league);
-            return string.Format("CareerMode_{0}{1}", linfo.resourceId, suffix);
+            return CAREER_DIRECTORY + string.Format("CareerMode_{0}{1}", linfo.resourceId, suffix);
         }
 
         /// <summary>
-        /// This gives "Season_&lt;resourceId&gt;&lt;suffix&gt;", also without the "Season/"
+        /// This gives "Season/Season_SizzlerVideo_&lt;resourceId&gt;&lt;suffix&gt;", also with the "Season/"
         /// directory prefix.
         /// </summary>
         private static string get_season_series_name(LeagueId league, string suffix)
         {
             ILeagueInfo linfo = LeagueManager.Instance.GetLeagueInfo(league);
-            return string.Format("Season_{0}{1}", linfo.resourceId, suffix);
+            return SEASON_DIRECTORY + string.Format("Season_SizzlerVideo_{0}{1}", linfo.resourceId, suffix);
         }
 
         public static string GetChampionshipWonName(LeagueId league)
