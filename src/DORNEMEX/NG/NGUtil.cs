@@ -408,7 +408,9 @@ namespace DORNEMEX.NG
 				// Badge keys carry a subgroup suffix, so they are matched by prefix before the
 				// switch. ValidateItem passes them unchecked.
 				if (k.StartsWith(NGKeys.badgePrefix)) {
-					r.badge = JsonConvert.DeserializeObject<TournamentBadge>(v);
+					if (NGUtil.StringIsValid(v)) {
+						r.badge = JsonConvert.DeserializeObject<TournamentBadge>(v);
+					}
 				} else {
 					switch (k) {
 					case NGKeys.userName: {
