@@ -74,6 +74,7 @@ namespace DORNEMEX.NG
         {
             m_sync_id = -1;
             m_sync_point = default(SyncPointPair);
+            m_sync_point.sync_id = -1;
         }
 
         void ISyncPointHandler.RequestSyncPoint(SyncPointType t)
