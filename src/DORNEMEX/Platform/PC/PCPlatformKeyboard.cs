@@ -17,6 +17,10 @@ namespace DORNEMEX.Platform.PC {
 											title,
 											description, max_length);
 			yield return MachUIWindowManager.DoScreen(m_h);
+			if (m_h == null) {
+				// CancelKeyboard already stored the CANCELED result.
+				yield break;
+			}
 			PCTextInputReturn tmp = m_h.GetReturnValue();
 			if (tmp.canceled) {
 				m_result.exit_state = PlatformKeyboardExitState.CANCELED;
