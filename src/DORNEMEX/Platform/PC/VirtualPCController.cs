@@ -887,6 +887,8 @@ namespace DORNEMEX.Platform.PC
                     if (inst_id == expected_inst_id)
                     {
                         var d = get_xinput_debug_config();
+                        d.dig.RemoveAll(m => m_dig_controls.Exists(x => x.virt_control == m.virt_control && x.controller_id == inst_id && x.control_idx == m.control_idx));
+                        d.ana.RemoveAll(m => m_ana_controls.Exists(x => x.virt_control == m.virt_control && x.controller_id == inst_id && x.control_idx == m.control_idx));
                         add_mappings(d, inst_id, inst_id);
                     }
                 }
