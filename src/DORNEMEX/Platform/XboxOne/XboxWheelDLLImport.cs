@@ -45,6 +45,7 @@ namespace DORNEMEX.Platform.XboxOne
 
 		//DLLEXPORT bool GetWheelState(unsigned long long id, XboxWheelState& state);
 		[DllImport("XboxOneWheel", EntryPoint="GetWheelState") ]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool GetWheelState( UInt64 id, ref XboxWheelState state );
 
 		//DLLEXPORT int GetSteeringRange(unsigned long long id);
@@ -53,6 +54,7 @@ namespace DORNEMEX.Platform.XboxOne
 
 		//DLLEXPORT bool SetWheelConstantForce(unsigned long long id, float force);
 		[DllImport("XboxOneWheel", EntryPoint="SetWheelConstantForce") ]
+		[return: MarshalAs(UnmanagedType.I1)]
 		public static extern bool SetWheelConstantForce( UInt64 id, float force );
 
 		//DLLEXPORT unsigned int GetWheelXboxUserId(unsigned long long id);
