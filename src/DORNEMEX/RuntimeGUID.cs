@@ -68,11 +68,11 @@ namespace DORNEMEX
         /// </summary>
         public static bool operator == (RuntimeGUID x, RuntimeGUID y)
         {
-            // If either is null, return false.
+            // If either is null, return true only when both are null.
             // This is necessary because we cannot 'return x.eq(y)' in the
             // case where x or y is null.
-            if ((object)x == null || (object)y == null) { return false; }
-            // Reached only with two non-null operands. Null on either side, even both, gives
+            if ((object)x == null || (object)y == null) { return (object)x == (object)y; }
+            // Reached only with two non-null operands. Null on one side only gives
             // false, and Equals(object) routes here too.
             return x.eq(y);
         }
