@@ -144,8 +144,8 @@ namespace DORNEMEX {
       // *********************
       Matrix4x4 bone_spoiler;
       {
-        // Kept outside the block because the front wheel points below follow this matrix. It keeps
-        // no pivot shift, as the helper works on a copy.
+        // Kept outside the block. It keeps no pivot shift, as the helper works on a copy; the front
+        // wheel points below follow the pivot-shifted bone 2 instead.
         bone_spoiler = default;
 
         // Project rear wheel into plane of spoiler bone
@@ -222,11 +222,11 @@ namespace DORNEMEX {
         // Subframe
         Vector3 subframe_displace_lf = pose_p_subframe_in_lf - p_subframe_in_lf;
         m_bones[7] = Matrix4x4.identity;
-        m_bones[7].SetColumn(3, subframe_displace_lf);
+        m_bones[7].SetColumn(3, new Vector4(subframe_displace_lf.x, subframe_displace_lf.y, subframe_displace_lf.z, 1.0f));
 
         Vector3 subframe_displace_rf = pose_p_subframe_in_rf - p_subframe_in_rf;
         m_bones[12] = Matrix4x4.identity;
-        m_bones[12].SetColumn(3, subframe_displace_rf);
+        m_bones[12].SetColumn(3, new Vector4(subframe_displace_rf.x, subframe_displace_rf.y, subframe_displace_rf.z, 1.0f));
 
 
         // Set lower arm rotations
@@ -338,8 +338,8 @@ namespace DORNEMEX {
       Vector3 p_wheelrf = m_bone_positions[18];
 
       // Move the front wheel points along with the spoiler
-      Vector3 p_wheellf_moved = bone_spoiler.MultiplyPoint3x4(p_wheellf);
-      Vector3 p_wheelrf_moved = bone_spoiler.MultiplyPoint3x4(p_wheelrf);
+      Vector3 p_wheellf_moved = m_bones[2].MultiplyPoint3x4(p_wheellf);
+      Vector3 p_wheelrf_moved = m_bones[2].MultiplyPoint3x4(p_wheelrf);
 
       // Each shoulder shifts by the same amount its wheel point moved under the spoiler matrix,
       // which gives its support position.
@@ -355,13 +355,13 @@ namespace DORNEMEX {
 
       Vector3 disp_support_lf = p_support_lf - p_shoulder_lf;
       Matrix4x4 bone_support_lf = Matrix4x4.identity;
-      bone_support_lf.SetColumn(3, disp_support_lf);
+      bone_support_lf.SetColumn(3, new Vector4(disp_support_lf.x, disp_support_lf.y, disp_support_lf.z, 1.0f));
       int support_lf_id = 14;
       m_bones[support_lf_id] = bone_support_lf;
 
       Vector3 disp_support_rf = p_support_rf - p_shoulder_rf;
       Matrix4x4 bone_support_rf = Matrix4x4.identity;
-      bone_support_rf.SetColumn(3, disp_support_rf);
+      bone_support_rf.SetColumn(3, new Vector4(disp_support_rf.x, disp_support_rf.y, disp_support_rf.z, 1.0f));
       int support_rf_id = 17;
       m_bones[support_rf_id] = bone_support_rf;
 
