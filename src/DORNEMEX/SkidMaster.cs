@@ -348,6 +348,20 @@ public class SkidMaster
 
 		void ISkidMaster.Destroy()
 		{
+			var rc = DORNEMEXReplayController.GetGlobal();
+
+			rc.StatusListener -= notify_replay_status;
+			rc.PlaybackRestartedListener -= notify_replay_restarted;
+			rc.ShuttleListener -= notify_replay_shuttle;
+
+			// The game master goes down before PhysX, so it may already be gone here.
+			var gm = DORNEMEXGameMaster.TryGlobal();
+			if (gm != null)
+				gm.RestartNewRaceModeEvent -= notify_new_race_mode;
+
+			if (TrackSupport.DORNEMEXRaceMessageRelayer.IsInstantiated)
+				TrackSupport.DORNEMEXRaceMessageRelayer.Instance.e_OnLateUpdate -= draw_skids;
+
 			for (int i = 0; i < m_skid_controllers.Count; i++) {
 				m_skid_controllers[i].road.Destroy();
 				m_skid_controllers[i].grass.Destroy();
