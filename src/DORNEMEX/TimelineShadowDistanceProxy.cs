@@ -83,6 +83,10 @@ namespace DORNEMEX
 			{
 				settings.cascadeDistances[i] = settings.cascadeDistances[i] * desired_scalar;
 			}
+			if(rp != null)
+			{
+				rp.SetShadowSettings(settings);
+			}
 		}
 
 		private void OnDisable()
