@@ -69,7 +69,7 @@ public class TrackProfiler : Types.MonoSingleton<TrackProfiler>
 
 	public void EndRace()
 	{
-		if (Policy.ProfileQuickrace()) {
+		if (Policy.ProfileQuickrace() && m_profiler != null) {
 			m_profile_state = ProfileState.NOT_PROFILING;
 			m_profiler.Dump();
 		}
