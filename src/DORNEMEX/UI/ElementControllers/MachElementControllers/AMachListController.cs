@@ -156,7 +156,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
             int visible_items = 0;
 
             int idx_to_check = high_idx;
-            while (idx_to_check >= low_idx)
+            while (idx_to_check >= low_idx && idx_to_check >= 0)
             {
                 TDataElement data_el = m_data_els[idx_to_check];
                 if (data_el.IsVisible())
@@ -317,7 +317,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 
                 idx++;
             }
-            return count_visible - 1;
+            return m_high_visible_edge_idx;
         }
 
         /// <summary>
@@ -571,7 +571,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
                     // The window end is capped at one below the count of non-blank items. The
                     // start is then found by counting window-size visible items back from that
                     // end, inclusive.
-                    int max_possible_high_idx = DORNEMEXMath.iMin(non_blanks - 1, find_visible_index_high(m_high_selectable_edge_idx, m_window_size) + m_high_selectable_edge_idx);
+                    int max_possible_high_idx = DORNEMEXMath.iMin(non_blanks - 1, find_visible_index_high(m_high_selectable_edge_idx, m_window_size));
                     int low_visible_idx = find_visible_index_low(max_possible_high_idx, m_window_size);
                     update_scroll_window(low_visible_idx, max_possible_high_idx);
                 }
@@ -678,7 +678,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
             return -1;
         }
 
-        protected virtual IEnumerator update_animated_selected(int new_idx, int direction) { yield return update_animated_selected(new_idx, direction); }
+        protected virtual IEnumerator update_animated_selected(int new_idx, int direction) { update_selected_immediate(new_idx, direction); yield break; }
         protected virtual void update_selected(int new_idx, int direction) { update_selected_immediate(new_idx, direction); }
 
         protected virtual string screen_history_get_selection()
