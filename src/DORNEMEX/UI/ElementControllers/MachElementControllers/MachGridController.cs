@@ -59,6 +59,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
             }
 
             //start with our first element selected:
+            m_selected_data_idx = 0;
             for (int i = 0; i < m_data_els.Count; i++)
             {
                 if (m_data_els[i].GetId() == starting_id)
