@@ -192,10 +192,10 @@ public class MachHorizontalMenuController<TElement, TVisualElement> : AMachListC
 
         for(int i = 0; i < m_display_btns.Count; ++i)
         {
-            // Example: 5 buttons, window 5, selected 7 gives 7 - 4 + 0 + 5 = 8 for the first
-            // button. Adding the window size keeps the value non-negative at selected 0 while
-            // there are at most window size + 1 buttons.
-            int new_idx = loop_index(m_selected_data_idx - scroll_idx + i + window_size);
+            // Example: 5 buttons, selected 7 gives data index 7 - 4 + 0 = 3 for the first
+            // button. Adding window size times the data count keeps the value non-negative at
+            // selected 0 while there are at most window size + 1 buttons, without shifting it.
+            int new_idx = loop_index(m_selected_data_idx - scroll_idx + i + window_size * m_data_els.Count);
 
             m_display_btns[i].SetData(m_data_els[new_idx]);
         }
