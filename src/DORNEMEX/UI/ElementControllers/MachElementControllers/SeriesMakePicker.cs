@@ -322,7 +322,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 
         public MachBasicMenuDataElement GetSelectedPayload()
         {
-            int id = int.Parse( GetSelected() ) + 1;
+            int id = int.Parse( GetSelected() );
             return m_our_series_selections[id];
         }
 
