@@ -116,7 +116,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 			for (int i = 0; i < m_visualCapacity; i++)
 			{
 				TextMeshProUGUI button_instance = GetVisualList<TextMeshProUGUI>()[i];
-				button_instance.enabled = false;
+				button_instance.enabled = true;
 			}
 
 			position_selection_arrows();
