@@ -386,7 +386,7 @@ namespace DORNEMEX.UI.ElementControllers.MachElementControllers
             string initial_id = m_tab_menu_data[0].GetId();
             for (int i = 0; i < m_tab_menu_visuals.Count; ++i)
             {
-                m_tab_menu_visuals[i].InitVisuals(m_anim_sys);
+                m_tab_menu_visuals[i].InitVisuals(m_anim_system);
             }
 
             init_list_controller(m_tab_menu_data, m_tab_menu_visuals, initial_id, m_anim_system);
