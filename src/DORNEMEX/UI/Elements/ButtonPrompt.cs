@@ -20,13 +20,17 @@ namespace DORNEMEX.UI.Elements
 		}
 
 		/// <summary>
-		/// Show and hide differ: showing only activates the GameObject, while hiding keeps it
+		/// Show and hide differ: showing activates the GameObject and restores the alpha, while hiding keeps it
 		/// active and sets the CanvasGroup alpha to zero.
 		/// </summary>
 		public void ShowWithNoAnimation( bool show )
 		{
 			if (show)
+			{
 				gameObject.SetActive(true);
+				if (null != _cg)
+					_cg.alpha = 1f;
+			}
 			else
 			{
 				Animatable.SkipToStart(m_textAnimatables);
