@@ -151,6 +151,8 @@ namespace DORNEMEX.UI.Elements.MachElements
             {
                 m_empty_display.SetActive(false);
                 m_part_name.text = part_display.name;
+                m_condition_fill_bar.gameObject.SetActive(true);
+                m_durability_fill_bar_static.gameObject.SetActive(true);
                 m_part_rank.text = DORNEMEX.Utility.CareerProgressUtil.GetPartRankFriendlyName(part_display.rank);
                 m_brand.enabled = true;
                 m_brand.sprite = part_display.brandLogo;
@@ -196,7 +198,9 @@ namespace DORNEMEX.UI.Elements.MachElements
                 m_brand.enabled = false;
                 m_condition.text = EMPTY_TEXT;
                 m_condition_fill_bar.SetFillBar(0, 1, false);
+                m_condition_fill_bar.gameObject.SetActive(true);
                 m_durability_fill_bar_static.SetFillBar(0, 1, false);
+                m_durability_fill_bar_static.gameObject.SetActive(true);
                 m_performance.text = String.Format("{0}<size=50%> / {1}</size>", EMPTY_TEXT, EMPTY_TEXT);
                 m_warning_icon.SetActive(false);
                 m_empty_display.SetActive(false);
