@@ -272,7 +272,7 @@ namespace DORNEMEX.UI.Elements.MachElements
             m_data = data;
             set_data_helper();
 
-            if (m_data.IsEnabled())
+            if (m_data != null && m_data.IsEnabled())
             {
                 if (m_overlaping_button_anim_sys.GetSelected())
                 {
@@ -288,7 +288,7 @@ namespace DORNEMEX.UI.Elements.MachElements
                 set_state_to_disabled(true);
             }
 
-            this.gameObject.SetActive(m_data.IsVisible());
+            this.gameObject.SetActive(m_data != null && m_data.IsVisible());
         }
 
         void IMachListable<IMachMenuButtonDisplayable>.OnSelected()
