@@ -119,7 +119,7 @@ namespace DORNEMEX.UI.Elements.MachElements
         {
             m_data = data;
 
-            if (m_data.IsEnabled())
+            if (m_data != null && m_data.IsEnabled())
             {
                 if (m_overlaping_button_anim_sys.GetSelected())
                 {
@@ -135,7 +135,7 @@ namespace DORNEMEX.UI.Elements.MachElements
                 set_state_to_disabled(true);
             }
 
-            this.gameObject.SetActive(m_data.IsVisible());
+            this.gameObject.SetActive(m_data != null ? m_data.IsVisible() : this.gameObject.activeSelf);
 
             if (m_data != null)
             {
