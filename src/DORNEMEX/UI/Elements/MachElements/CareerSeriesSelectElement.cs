@@ -101,7 +101,7 @@ namespace DORNEMEX.UI.Elements.MachElements
 
             // Reads the selection from the animation system so a data reload keeps the highlight.
             // The regular state snaps instantly, while the selected state animates.
-            if (m_data.IsEnabled())
+            if (m_data != null && m_data.IsEnabled())
             {
                 if (m_overlaping_button_anim_sys.GetSelected())
                     set_state_to_selected(false);
@@ -113,7 +113,7 @@ namespace DORNEMEX.UI.Elements.MachElements
                 set_state_to_disabled(true);
             }
 
-            gameObject.SetActive(m_data.IsVisible());
+            gameObject.SetActive(m_data != null && m_data.IsVisible());
 
             if (m_data != null)
             {
