@@ -136,7 +136,7 @@ namespace DORNEMEX.UI.Elements.MachElements {
 
             // A null logo hides the logo images rather than showing an empty sprite.
             if (logo != null)
-                Array.ForEach(m_logos, image => image.sprite = logo);
+                Array.ForEach(m_logos, image => { image.sprite = logo; image.gameObject.SetActive(true); });
             else
                 Array.ForEach(m_logos, image => image.gameObject.SetActive(false));
 
