@@ -121,8 +121,11 @@ namespace DORNEMEX.UI.Elements.MachElements
             // Normalised ratio, e.g. 3 of 12 gives 0.25. A zero total gives NaN or infinity.
             float new_fill_amt = count / total;
 
+            m_count = count;
+            m_total = total;
+
             // Only a changed ratio restarts or snaps the fill. Repeating the same values leaves a
-            // running animation alone, but count and total are still stored below.
+            // running animation alone, but count and total are still stored above.
             if( m_future_fill_amt != new_fill_amt )
             {
                 m_future_fill_amt = new_fill_amt;
@@ -144,9 +147,6 @@ namespace DORNEMEX.UI.Elements.MachElements
                     set_fill_bar(count, total);
                 }
             }
-
-            m_count = count;
-            m_total = total;
         }
 
         // private, helper methods
@@ -162,7 +162,7 @@ namespace DORNEMEX.UI.Elements.MachElements
                     // shows a sliver. With a 200-wide container, 0.25 gives 50 and 0 gives 4.
                     float new_width = Mathf.Max(m_fillbar_rect.rect.width * (float)(count / total), 4);
                     rect.sizeDelta = new Vector2(new_width, rect.sizeDelta.y);
-                    SetText(count.ToString());
+                    SetText(m_count.ToString());
                     break;
                 }
                 case FillType.RING:
