@@ -92,6 +92,7 @@ public class MachVerticalList_DecalChooser : AMachVListSwitchable
 		m_text.fontSize = MachStyleSupplier.verticalListSwitchUnselectedTextSize;
         m_text.color = MachStyleSupplier.verticalListTextColor;
         m_text.alignment = TextAlignmentOptions.Center;
+		m_is_selected = false;
     }
 
     public override void OnSelected()
