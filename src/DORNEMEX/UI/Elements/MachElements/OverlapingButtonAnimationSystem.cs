@@ -270,11 +270,15 @@ namespace DORNEMEX.UI.Elements.MachElements
                 // uniformly at spec_amt.
                 if(m_scale_based_on_x_seperate) {
                     for (int i = 0; i < m_rects_that_scale_ignoring_seperate_x.Length; i++) {
-                        m_rects_that_scale_ignoring_seperate_x[i].localScale = new Vector3(amt/spec_amt, 1f, 1f);
+                        if ( m_rects_that_scale_ignoring_seperate_x[i] != null ) {
+                            m_rects_that_scale_ignoring_seperate_x[i].localScale = new Vector3(amt/spec_amt, 1f, 1f);
+                        }
                     }
 
                     for (int i = 0; i < m_rects_that_retain_scale_ignoring_seperate_x.Length; i++) {
-                        m_rects_that_retain_scale_ignoring_seperate_x[i].localScale = new Vector3(1f, spec_amt / amt, 1f);
+                        if ( m_rects_that_retain_scale_ignoring_seperate_x[i] != null ) {
+                            m_rects_that_retain_scale_ignoring_seperate_x[i].localScale = new Vector3(1f, spec_amt / amt, 1f);
+                        }
                     }
                 }
             }
