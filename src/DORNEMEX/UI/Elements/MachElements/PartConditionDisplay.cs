@@ -52,6 +52,8 @@ public class PartConditionDisplay : MonoBehaviour
          // Only the status and current value take the condition colour. The maximum stays in the
          // main text colour.
          m_max_performance.color = MachStyleSupplier.mainTextColor;
+         m_dept.color = MachStyleSupplier.mainTextColor;
+         m_icon.color = MachStyleSupplier.iconColor;
       }
       else
       {
