@@ -90,6 +90,7 @@ public class PrevCompetitionRow : AMachVisual, IMachListable<IMachMenuButtonDisp
          else
          {
             m_rank_image.gameObject.SetActive(false);
+            m_series_logo.gameObject.SetActive(true);
             m_rank_text.text = "--";
             m_race_time.text = "N/A";
          }
