@@ -94,7 +94,7 @@ namespace DORNEMEX.UI.Elements.MachElements
 		{
 			m_data = data;
 			
-			if(m_data.IsEnabled())
+			if(m_data != null && m_data.IsEnabled())
 			{
 				// Rebinding a selected card animates back to selected. Otherwise the state snaps
 				// instantly, so recycled cards don't play a transition.
@@ -112,7 +112,7 @@ namespace DORNEMEX.UI.Elements.MachElements
 				set_state_to_disabled(true);
 			}
 			
-			gameObject.SetActive(m_data.IsVisible());
+			gameObject.SetActive(m_data != null && m_data.IsVisible());
 			
 			if(m_data != null)
 			{
