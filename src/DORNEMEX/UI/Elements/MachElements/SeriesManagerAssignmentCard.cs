@@ -95,6 +95,11 @@ namespace DORNEMEX.UI.Elements.MachElements
 				}
 				else
 				{
+					Array.ForEach(m_mgr_photo, p =>
+					{
+						p.sprite = null;
+						p.enabled = false;
+					});
 					m_mgr_bonus1_label.text = "";
 					m_mgr_bonus2_label.text = "";
 					m_mgr_bonus1.text = "";
