@@ -210,6 +210,11 @@ namespace UnityEngine
             s_running.RemoveAll(c => c.m_done);
         }
 
+        internal static void Stop(Coroutine co)
+        {
+            Finish(co);
+        }
+
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (Coroutine co in s_running)

@@ -18,6 +18,12 @@ namespace UnityEngine
             return CoroutineRunner.Start(this, routine);
         }
 
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+                CoroutineRunner.Stop(routine);
+        }
+
         public void StopAllCoroutines()
         {
             CoroutineRunner.StopAll(this);

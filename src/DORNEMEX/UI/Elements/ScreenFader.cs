@@ -43,6 +43,8 @@ namespace DORNEMEX.UI.Elements
         [SerializeField]
         private Image m_image;
 
+        private Coroutine m_fade;
+
         /// <summary>
         /// Alpha is zeroed at wake so the screen starts uncovered until the first push. The image
         /// itself is left enabled.
@@ -138,6 +140,17 @@ namespace DORNEMEX.UI.Elements
         /// </summary>
         private void clear_and_stop_fader()
         {
+            if (this == null)
+            {
+                global::ApplicationState.e_returning_to_screen -= clear_and_stop_fader;
+                global::ApplicationState.e_screen_returned_to -= start_fader;
+                return;
+            }
+            if (m_fade != null)
+            {
+                StopCoroutine(m_fade);
+                m_fade = null;
+            }
             faderList.Clear();
             m_image.color = new Color(m_image.color.r, m_image.color.g, m_image.color.b, 0.0f);
             if (!InputSys.Global().IsUIEnabled())
@@ -186,7 +199,11 @@ namespace DORNEMEX.UI.Elements
 
             if (faderList.Count == 0)
             {
-                StartCoroutine(fade_in());
+                if (m_fade != null)
+                {
+                    StopCoroutine(m_fade);
+                }
+                m_fade = StartCoroutine(fade_in());
             }
             faderList.Add(name);
         }
@@ -205,7 +222,11 @@ namespace DORNEMEX.UI.Elements
                 faderList.Remove(name);
                 if (faderList.Count < 1)
                 {
-                    StartCoroutine(fade_out());
+                    if (m_fade != null)
+                    {
+                        StopCoroutine(m_fade);
+                    }
+                    m_fade = StartCoroutine(fade_out());
                 }
             }
         }
@@ -215,7 +236,7 @@ namespace DORNEMEX.UI.Elements
             PushFader(name);
 
             //wait for the animation to finish
-            while (!IsFadedIn())
+            while (m_enabled && !IsFadedIn())
             {
                 yield return null;
             }
