@@ -394,7 +394,7 @@ namespace DORNEMEX.UI {
                                 bool locked_to_event = MultiplayerUtil.FindEventSetGivenId(lobbyInfo.eventSetResourceId, lobbyInfo.league).ShouldLockToSingleEvent();
                                 // Only the host moves the lobby on to the next event, and only
                                 // when the event set is not locked to one event.
-                                if (locked_to_event == false && MultiplayerUtil.IsLocalUserAlsoHost(nlm.Connection().GetUsers()) == true)
+                                if (race_handler.results != null && locked_to_event == false && MultiplayerUtil.IsLocalUserAlsoHost(nlm.Connection().GetUsers()) == true)
                                     yield return advance_event(race_handler.results);
                                 bool noResults = race_handler.results == null || race_handler.results.GetResultCount() <= 0;
                                 bool isLicensedEvent = lobbyInfo.tournamentClass != TournamentClass.Invalid && lobbyInfo.tournamentClass != TournamentClass._Delimiter;
