@@ -219,9 +219,9 @@ namespace DORNEMEX.UI
 
       yield return null;
 
-      // Stops waiting as soon as either the transition-offs end or the last screen unload
+      // Keeps waiting until both the transition-offs end and the last screen unload
       // finishes.
-      while (MachUIWindowManager.TransitionOffsAreActive() && MachUIScreenLibrary.LastUnloadOpIsStillInProgress())
+      while (MachUIWindowManager.TransitionOffsAreActive() || MachUIScreenLibrary.LastUnloadOpIsStillInProgress())
       {
         yield return null;
       }
