@@ -114,7 +114,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_LeagueCareerSelection
                 m_season_list.AddButton(go);
             }
             // Initialize LMC
-            string id = cdde_list[0].GetId();
+            string id = cdde_list.Count > 0 ? cdde_list[0].GetId() : null;
             m_season_list.Initialize(cdde_list, id, m_anim_system);
         }
 
