@@ -87,6 +87,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_MyCars
 				yield return m_snapshot_loaders[i].DoLoad();
 			}
 			htmyc_garage_scene.EnableGarageCameraAnimator(true);
+			yield return htmyc_ui_garage_sc.SetMode(htmyc_initial_ui_garage_mode);
 
 			// Restores the league and paint job captured before the loads, then switches to the
 			// championship animation.
