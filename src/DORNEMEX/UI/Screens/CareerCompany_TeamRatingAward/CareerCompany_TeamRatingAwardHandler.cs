@@ -129,7 +129,8 @@ namespace DORNEMEX.UI.Screens.CareerCompany_TeamRatingAward
 				}
 			}
 			//fail safe
-			m_screen.DoImmediateAction("SetStarSummary", m_nsad.finalStarSummary);
+			if(is_dlc)
+				m_screen.DoImmediateAction("SetStarSummary", m_nsad.finalStarSummary);
 
 			yield return null;
 		}
