@@ -340,6 +340,9 @@ namespace DORNEMEX.UI.Screens.Career_Event {
                             }
                         }
 
+                        HotSeatOfferDisplay hot_seat_result = career_progress.GetHotSeatResult();
+                        update_career_status(hot_seat_result.moneyFinish, hot_seat_result.fanFinish, career_company.GetTotalStarCount());
+
                         state = EventState.TWEET_CHECK;
                         break;
                     }
