@@ -184,6 +184,12 @@ namespace DORNEMEX.UI.Screens.Career_PostSeasonConfirm
 				button_elements.Add(make_data_element(displayParam[i].returnValue, displayParam[i].buttonTitle));
             }
 			
+			if (button_elements.Count <= 0)
+			{
+				m_menu.gameObject.SetActive(false);
+				return;
+			}
+
             // The first shown button starts selected.
             string selectedId = button_elements[0].GetId();
 
