@@ -228,6 +228,7 @@ namespace DORNEMEX.UI.Screens.Common_BasicScreen
             ngm = GSProxy.gameState.GetNetGameModel();
             if (ngm == null)
             {
+                Exit();
                 yield break;
             }
 
