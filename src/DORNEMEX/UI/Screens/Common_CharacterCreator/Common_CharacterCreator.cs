@@ -659,9 +659,12 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
                 our_sprite_picker.sfd = m_original_decal_selected.sfd;
 
                 int decal_idx = get_decal_idx(m_menu_controller.GetCurrentSelectedID());
-                m_outfit_def.decals[decal_idx].sfd_set = m_original_decal_selected.sfd.set;
-                m_outfit_def.decals[decal_idx].sfd_idx_in_set = m_original_decal_selected.sfd.idx_in_set;
-                m_outfit_def.decals[decal_idx].panel_set = m_original_decal_selected.panel_set;
+                if (m_outfit_def.decals[decal_idx] != null)
+                {
+                    m_outfit_def.decals[decal_idx].sfd_set = m_original_decal_selected.sfd.set;
+                    m_outfit_def.decals[decal_idx].sfd_idx_in_set = m_original_decal_selected.sfd.idx_in_set;
+                    m_outfit_def.decals[decal_idx].panel_set = m_original_decal_selected.panel_set;
+                }
 
                 BaseMonoSingleton<TextureBuilder.TextureBuilder, TextureBuilder.TextureBuilder>.Instance.SetOneOutfitDecal(get_decal_idx(m_menu_controller.GetCurrentSelectedID()), m_outfit_def.decals[decal_idx]);
                 set_decal_sprite_data(m_menu_controller.GetCurrentSelectedID(), m_outfit_def.decals[decal_idx]);
