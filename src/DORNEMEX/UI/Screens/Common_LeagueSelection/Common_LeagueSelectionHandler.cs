@@ -116,7 +116,7 @@ namespace DORNEMEX.UI.Screens.Common_LeagueSelection
                 int list_index = button_list.Count;
 
                 // Every league button is passed as enabled, locked ones included.
-                button_list.Add(new ButtonInfo(logo, label, false, contract, totalLeagueTracks, leagueTracksWon, list_index, payload, starter, unlocked, true));
+                button_list.Add(new ButtonInfo(logo, label, contract, false, totalLeagueTracks, leagueTracksWon, list_index, payload, starter, unlocked, true));
 
             });
 
