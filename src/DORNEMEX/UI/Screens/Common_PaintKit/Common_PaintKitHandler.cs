@@ -133,16 +133,21 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
       ChassisId personaLeagueChassisId = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetLeagueInfo(personaLeagueId).chassisInfo.id;
 
       string persona_pk_def_filepath = BaseMonoSingleton<TextureBuilder, TextureBuilder>.Instance.GetPersonaPaintKitDefPath(m_saved_persona_id);
-      File.Exists(persona_pk_def_filepath);
-      // ReadAllBytes throws if the file is missing, and that would stop the handler from being
-      // built.
-      var json = Encoding.UTF8.GetString(File.ReadAllBytes(persona_pk_def_filepath));
-      m_saved_paint_kit_def = TextureBuilder.PaintKitDefinition.DeserializeFromJSON(json, personaLeagueChassisId);
+      // A missing file falls back to the default definition for the league chassis.
+      if (File.Exists(persona_pk_def_filepath))
+      {
+        var json = Encoding.UTF8.GetString(File.ReadAllBytes(persona_pk_def_filepath));
+        m_saved_paint_kit_def = TextureBuilder.PaintKitDefinition.DeserializeFromJSON(json, personaLeagueChassisId);
+      }
+      else
+      {
+        m_saved_paint_kit_def = TextureBuilder.PaintKitDefinition.MakeDefault(personaLeagueChassisId);
+      }
       // The car number in the file is replaced by the persona's current league number.
       m_saved_paint_kit_def.car_number = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance.GetPersonaFromAnyLeagueByPersonaId(m_saved_persona_id).carNumberString;
 
-      // Chassis and make come from the loaded file. The league chassis is only used to deserialize
-      // it.
+      // Chassis and make come from the loaded definition. The league chassis is only used to
+      // deserialize it or to pick the fallback.
       m_chassis_id = m_saved_paint_kit_def.chassis;
       m_mfr_id = m_saved_paint_kit_def.manufacturer;
       m_sponsor_set = -1;
