@@ -554,7 +554,7 @@ namespace DORNEMEX.UI.Screens.Common_SeasonStandings {
             m_league_type = display_info.seasonInfo.leagueType;
             m_season_display_info = display_info;
             m_next_event_idx = display_info.nextEventIndex;
-            m_race_list_controller.Init(0, display_info.seasonProgress.GetSeasonSchedule().Count, display_info.nextEventIndex, m_anim_system);
+            m_race_list_controller.Init(0, display_info.seasonProgress.GetSeasonSchedule().Count, display_info.prevSelectedEventIndex, m_anim_system);
             m_season_type.text = GSProxy.IsCareerMode() ? "Season Schedule" : display_info.seasonInfo.seasonName;
             m_purse_object.SetActive(display_info.isCareer);
             switch_to_points_view();
