@@ -208,7 +208,7 @@ namespace DORNEMEX.UI.Screens.Common_TrackSelection
 
 					// A wins increase equal to the wins recorded at this difficulty means these
 					// are the first wins there. For example, 1 win recorded and +1 from this race.
-					if (current_difficulty_level <= MAX_TROPHY_DIFFICULTY_LEVEL && pr.GetWinsIncrease() > 0 && pr.GetWinsIncrease() == track_record.per_difficulty[current_difficulty_level].wins)
+					if (current_difficulty_level <= MAX_TROPHY_DIFFICULTY_LEVEL && pr.GetWinsIncrease() > 0 && pr.GetWinsIncrease() == get_current_track_record(track_id).per_difficulty[current_difficulty_level].wins)
 					{
 						var first_win_for_difficulty = true;
 						// A win already recorded at a higher level means no new medal is shown.
