@@ -114,13 +114,15 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home {
             }
 
             private bool is_at_end() {
-                return (m_timeframe_counter >= m_timeframe.Count - 1 
-                        && m_league_counter >= m_league_list.Count - 1);
+                return (m_league_list.Count == 0
+                        || (m_timeframe_counter >= m_timeframe.Count - 1 
+                        && m_league_counter >= m_league_list.Count - 1));
             }
 
             private bool is_at_start() {
-                return (m_timeframe_counter <= 0 
-                        && m_league_counter <= 0);
+                return (m_league_list.Count == 0
+                        || (m_timeframe_counter <= 0 
+                        && m_league_counter <= 0));
             }
         }
 
@@ -205,9 +207,12 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home {
             switch(m_leaderboard_list[m_leaderboard_counter]) {
                 case LeaderboardType.FASTESTLAP:
                 if(!m_track_list[m_track_counter].Increment()) {
-                    // This track has no options left, so move to the next track and start at its
-                    // first option.
+                    // This track has no options left, so move to the next track with options and
+                    // start at its first option.
                     m_track_counter++;
+                    while(m_track_counter < m_track_list.Count && m_track_list[m_track_counter].GetOptionCount() == 0) {
+                        m_track_counter++;
+                    }
                     if(m_track_counter >= m_track_list.Count) {
                         // Past the last track, the index is pinned to a valid track before
                         // switching board type. increment_leaderboard_counter resets it again when
@@ -245,9 +250,12 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home {
             switch(m_leaderboard_list[m_leaderboard_counter]) {
                 case LeaderboardType.FASTESTLAP:
                 if(!m_track_list[m_track_counter].Decrement()) {
-                    // Before the first option of this track, step to the previous track and land
-                    // on its last option.
+                    // Before the first option of this track, step to the previous track with
+                    // options and land on its last option.
                     m_track_counter--;
+                    while(m_track_counter >= 0 && m_track_list[m_track_counter].GetOptionCount() == 0) {
+                        m_track_counter--;
+                    }
                     if(m_track_counter < 0) {
                         m_track_counter = 0;
                         decrement_leaderboard_counter();
@@ -399,6 +407,15 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home {
 
             if(m_leaderboard_list[m_leaderboard_counter] == LeaderboardType.FASTESTLAP) {
                 m_track_counter = 0;
+                while(m_track_counter < m_track_list.Count && m_track_list[m_track_counter].GetOptionCount() == 0) {
+                    m_track_counter++;
+                }
+                if(m_track_counter >= m_track_list.Count) {
+                    // No track has any option, so FASTESTLAP has no pages to show.
+                    m_track_counter = 0;
+                    increment_leaderboard_counter();
+                    return;
+                }
                 m_track_list[m_track_counter].ResetCounters();
             }
         }
@@ -417,8 +434,17 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home {
             }
 
             if(m_leaderboard_list[m_leaderboard_counter] == LeaderboardType.FASTESTLAP) {
-                // Entering FASTESTLAP backwards lands on the last option of the last track.
+                // Entering FASTESTLAP backwards lands on the last option of the last track with
+                // options.
                 m_track_counter = m_track_list.Count - 1;
+                while(m_track_counter >= 0 && m_track_list[m_track_counter].GetOptionCount() == 0) {
+                    m_track_counter--;
+                }
+                if(m_track_counter < 0) {
+                    m_track_counter = 0;
+                    decrement_leaderboard_counter();
+                    return;
+                }
                 m_track_list[m_track_counter].MaxOutCounters();
             }
         }
