@@ -232,7 +232,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home
         // leaderboards
         MachMultiplayerGlobalLeaderboardRowDataElement make_lap_leaderboard_data_element(LeaderboardEntry entry, int pos)
         {
-            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1, entry.display_name, entry.is_verified_user, VSUtil.FormatLapTime(entry.val), convert_int_to_data_id(pos));
+            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos, entry.display_name, entry.is_verified_user, VSUtil.FormatLapTime(entry.val), convert_int_to_data_id(pos));
             element.SetPayload<string>(entry.platform_user_id);
             return element;
         }
@@ -240,13 +240,13 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home
         {
             // The value is floored for display, so 12.9 shows as "12".
             int entry_display = Mathf.FloorToInt(entry.val);
-            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1, entry.display_name, entry.is_verified_user, entry_display.ToString(), convert_int_to_data_id(pos));
+            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos, entry.display_name, entry.is_verified_user, entry_display.ToString(), convert_int_to_data_id(pos));
             element.SetPayload<string>(entry.platform_user_id);
             return element;
         }
         MachMultiplayerGlobalLeaderboardRowDataElement make_leaderboard_data_element(int pos)
         {
-            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1, convert_int_to_data_id(pos));
+            var element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos, convert_int_to_data_id(pos));
             // Blank rows carry string.Empty as payload, so a user request on a blank row returns
             // that value.
             element.SetPayload<string>(string.Empty);
@@ -328,6 +328,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Home
             for(int i = ( entry_info.entryList != null ? entry_info.entryList.Length : 0 ); i < 7; i += 1)
             {
                 m_data_list[i].UpdateData(i);
+                m_data_list[i].SetPayload<string>(string.Empty);
                 m_data_list[i].SetSelectable(false);
                 if(i == 0)
                 {
