@@ -190,7 +190,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Leaderboards
 		/// </summary>
 		private MachMultiplayerGlobalLeaderboardRowDataElement make_lap_leaderboard_data_element(WebAPI.Responses.LeaderboardEntry entry, int pos)
 		{
-			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1,
+			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos,
 			                                                                      entry.display_name,
 			                                                                      entry.is_verified_user,
 			                                                                      VSUtil.FormatLapTime(entry.val),
@@ -204,7 +204,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Leaderboards
 		{
 			// FloorToInt rounds down, so a value of 12.9 shows as "12".
 			var value = Mathf.FloorToInt(entry.val);
-			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1,
+			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos,
 			                                                                      entry.display_name,
 			                                                                      entry.is_verified_user,
 			                                                                      value.ToString(),
@@ -220,7 +220,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Leaderboards
 		/// </summary>
 		private MachMultiplayerGlobalLeaderboardRowDataElement make_leaderboard_data_element(int pos)
 		{
-			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos + 1, convert_int_to_data_id(pos));
+			var data_element = new MachMultiplayerGlobalLeaderboardRowDataElement(pos, convert_int_to_data_id(pos));
 			data_element.SetPayload(string.Empty);
 
 			return data_element;
@@ -309,6 +309,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Leaderboards
 			while (i < NUM_LEADERBOARD_ENTRIES)
 			{
 				m_data_list[i].UpdateData(i);
+				m_data_list[i].SetPayload(string.Empty);
 				m_data_list[i].SetSelectable(false);
                 // Index 0 is always selected
                 if (i == 0)
