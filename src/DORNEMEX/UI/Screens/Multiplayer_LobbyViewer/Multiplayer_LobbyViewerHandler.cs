@@ -883,10 +883,10 @@ namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
         private void set_event( EventId new_event_id )
         {
             var conn = get_connection();
-            while( conn == null )
+            if( conn == null )
             {
                 // This shouldn't happen.
-                conn = get_connection();
+                return;
             }
             NGMSessionConfigureParams newInfo = new NGMSessionConfigureParams();
             INetLobby info = conn.GetInfo();
@@ -1121,6 +1121,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_LobbyViewer
             if (m_pending_settings != null)
             {
                 // Punt back to the server event. Changes won't take effect.
+                m_pending_settings = null;
                 set_event(m_last_known_event_id);
             }
         }
