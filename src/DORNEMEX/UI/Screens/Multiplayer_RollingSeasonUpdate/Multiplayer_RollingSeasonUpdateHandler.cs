@@ -72,9 +72,12 @@ namespace DORNEMEX.UI.Screens.Multiplayer_RollingSeasonUpdate
             {
                 yield return handle_mp_errors(net_model);
             }
-            // Puts back a fresh HA_ERROR value; the retVal field is unchanged and mach_update
-            // replaces the value on accept or timeout.
-            SetReturnValue(new Multiplayer_RollingSeasonUpdateReturn(HandlerAction.HA_ERROR));
+            else
+            {
+                // Puts back a fresh HA_ERROR value; the retVal field is unchanged and mach_update
+                // replaces the value on accept or timeout.
+                SetReturnValue(new Multiplayer_RollingSeasonUpdateReturn(HandlerAction.HA_ERROR));
+            }
         }
         protected override IEnumerator mach_update()
         {
