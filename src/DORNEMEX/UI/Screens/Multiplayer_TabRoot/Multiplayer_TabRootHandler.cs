@@ -165,7 +165,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_TabRoot
                         }
                         else
                         {
-                            m_should_exit = sub_screen_handle_input();
+                            m_should_exit |= sub_screen_handle_input();
                         }
                     }
                     else if (m_input_state.RIGHT_BUMPER)
@@ -186,7 +186,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_TabRoot
                     }
                     else
                     {
-                        m_should_exit = sub_screen_handle_input();
+                        m_should_exit |= sub_screen_handle_input();
                     }
                 }
 
