@@ -83,12 +83,14 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Tournament
 
         public LeaderboardSearchParams()
         {
-            // One entry per track in the game data. The list is then sorted so page order doesn't
-            // depend on track-list order.
+            // One entry per track in the game data that has at least one option. The list is then
+            // sorted so page order doesn't depend on track-list order.
             ITrackList tracks = GSProxy.gameState.GetGameDataProvider().trackList;
             for (int i = 0; i < tracks.Count; ++i)
             {
-                m_track_list.Add(new TrackLeaderboardSearchParams(tracks[i].id));
+                TrackLeaderboardSearchParams track_params = new TrackLeaderboardSearchParams(tracks[i].id);
+                if (track_params.GetOptionCount() > 0)
+                    m_track_list.Add(track_params);
             }
             m_track_list.Sort(SortByName);
 
