@@ -98,6 +98,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_Tournament
         /// </summary>
         protected override void mach_init()
         {
+            m_should_exit               = false;
             m_we_are_live               = false;
             m_we_doing_network_stuff    = false;
             m_have_initialized_the_list = false;
