@@ -417,6 +417,7 @@ namespace DORNEMEX.UI.Screens.Options_ControllerMapping
         /// </summary>
         protected override IEnumerator save_changes( bool save )
         {
+            if( m_pc_con_man == null ) yield break;
             for( int i = 0; i < MAX_PLAYER_COUNT; ++i )
             {
                 IVirtualPCController vcon = m_pc_con_man.GetVirtualController( i );
@@ -431,6 +432,7 @@ namespace DORNEMEX.UI.Screens.Options_ControllerMapping
         /// </summary>
         protected override IEnumerator cancel_changes( bool save )
         {
+            if( m_pc_con_man == null ) yield break;
             for( int i = 0; i < MAX_PLAYER_COUNT; ++i )
             {
                 IVirtualPCController vcon = m_pc_con_man.GetVirtualController( i );
