@@ -500,6 +500,7 @@ namespace DORNEMEX.UI.Screens.Options_ControllerSettings
 			if (has_rumble_cap)
 			{
 				set_as_selectable(VIB_DRIVING_ID);
+				set_as_selectable(VIB_DRAFT_ID);
 			}
 			if (has_pedal_rumble)
 			{
