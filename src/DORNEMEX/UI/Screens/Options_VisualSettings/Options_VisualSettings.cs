@@ -188,7 +188,10 @@ namespace DORNEMEX.UI.Screens.Options_VisualSettings
 
       // Runs after Initialize so the row already exists. The saved factor snaps to the nearest
       // step; for example, 1.0 is 30 steps above 0.85.
-      m_visual_settings_controller.SetSubControlSelectedById(SCREEN_ADJ, m_sh.GetNearestStepId(SCREEN_ADJ, settingsData.screenScaleFactor));
+      if (settingsData != null)
+      {
+        m_visual_settings_controller.SetSubControlSelectedById(SCREEN_ADJ, m_sh.GetNearestStepId(SCREEN_ADJ, settingsData.screenScaleFactor));
+      }
 
       // -------------------------------------------------------------------------
       // conditional options
