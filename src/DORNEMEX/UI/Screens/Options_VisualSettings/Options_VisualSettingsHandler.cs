@@ -69,7 +69,7 @@ namespace DORNEMEX.UI.Screens.Options_VisualSettings
       }
 
       m_screen.DoImmediateAction("SetScale", m_original_ui_screen_size);
-      GfxOptimizationSetting gfx_opt = settingsData.gfxOptimization;
+      GfxOptimizationSetting gfx_opt = (settingsData != null) ? settingsData.gfxOptimization : m_original_gfx_optimization;
       m_original_gfx_optimization = gfx_opt;
       m_screen.DoImmediateAction("SetGfxOptimization", gfx_opt);
     }
