@@ -552,11 +552,12 @@ namespace DORNEMEX.UI.Screens.Popups.Career_RaceSummary_Popup
         {
             float sound_trigger_value = 0f;
             float time_counter = 0f;
+            float start_time = Time.time;
             while (time_counter < anim_duration)
             {
                 yield return new WaitForSeconds(0.015f);
-                // Elapsed time advances by the frame delta, not by the 0.015 s wait.
-                time_counter += Time.deltaTime;
+                // Elapsed time is measured from the start of the animation, whatever the frame rate.
+                time_counter = Time.time - start_time;
 
                 // Normalise elapsed time to 0..1, ease it, then map it back to seconds.
                 var x1 = DORNEMEXMath.Map(0f, anim_duration, 0f, 1f, time_counter);
