@@ -174,6 +174,8 @@ namespace DORNEMEX.UI.Screens.Popups.PCTextInputPopup
             // it and caps appends.
             m_sb = new StringBuilder(displayParam.maxLength);
             m_max_length = displayParam.maxLength;
+            m_text[0] = "";
+            m_text[1] = string.Format("{0}", CURSOR);
 
             m_title_text.text = displayParam.titleText;
             m_desc_text.text = displayParam.messageText;
