@@ -105,10 +105,10 @@ namespace DORNEMEX.UI.Screens.Popups.PCTextInputPopup
             {
                 DORNEMEX.Input.IMGIKeyboard keyboard = InputSys.Global().GetKeyboard();
 
-                if(keyboard != null)
+                // Keys are read only when a keyboard is present; controller buttons are always read.
                 {
                     bool accept_pressed = false;
-                    for(int ix = 0; ix < ACCEPT_KEYS.Length; ++ix)
+                    for(int ix = 0; keyboard != null && ix < ACCEPT_KEYS.Length; ++ix)
                     {
                         if(keyboard.GetKeyDown(ACCEPT_KEYS[ix]))
                         {
@@ -118,7 +118,7 @@ namespace DORNEMEX.UI.Screens.Popups.PCTextInputPopup
                     }
 
                     bool cancel_pressed = false;
-                    for(int ix = 0; ix < CANCEL_KEYS.Length; ++ix)
+                    for(int ix = 0; keyboard != null && ix < CANCEL_KEYS.Length; ++ix)
                     {
                         if(keyboard.GetKeyDown(CANCEL_KEYS[ix]))
                         {
@@ -174,8 +174,7 @@ namespace DORNEMEX.UI.Screens.Popups.PCTextInputPopup
 
         public void CancelKeyboard()
         {
-            // The flag is picked up on the next loop pass, and only on a frame where a keyboard is
-            // present.
+            // The flag is picked up on the next loop pass.
             m_cancel_requested = true;
         }
     }
