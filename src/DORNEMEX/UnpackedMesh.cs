@@ -410,14 +410,14 @@ public class UnpackedMesh {
 		// Fix up bone weights and bone indices. The indices will be slightly
 		// different since the bones are concatenated.
 		int bones_offset = a.restPose.Count;
-		int bw_offset = a.boneWeights.Count;
+		int bw_offset = a_verts;
 
 		// Offsets are read before appending. If a has 2 bones, b's bone index 0 becomes 2.
 		a.restPose.AddRange(b.restPose);
 		a.bones.AddRange(b.bones);
-		a.boneWeights.AddRange(b.boneWeights);
+		concat_attrib(a.boneWeights, b.boneWeights, a_verts, b_verts, new BoneWeight());
 
-		for (int i = bw_offset; i < a.boneWeights.Count; i++) {
+		for (int i = bw_offset; i < a.boneWeights.Count && b.boneWeights.Count > 0; i++) {
 			BoneWeight w = a.boneWeights[i];
 			w.boneIndex0 += bones_offset;
 			w.boneIndex1 += bones_offset;
@@ -467,14 +467,14 @@ public class UnpackedMesh {
 				continue;
 			}
 
-			// Shapes are matched by name. b's shape must have at least as many frames as a's.
+			// Shapes are matched by name. Frames of a's shape beyond b's frame count get zero deltas.
 			int min_frame_count = a_bs.frames.Count;
 			for (int f = 0; f < min_frame_count; f++) {
 				BlendShapeFrame a_bs_frame = a_bs.frames[f];
-				BlendShapeFrame b_bs_frame = b_bs.frames[f];
-				concat_attrib(a_bs_frame.deltaPositions, b_bs_frame.deltaPositions, a_verts, b_verts, Vector3.zero);
-				concat_attrib(a_bs_frame.deltaNormals, b_bs_frame.deltaNormals, a_verts, b_verts, Vector3.zero);
-				concat_attrib(a_bs_frame.deltaTangents, b_bs_frame.deltaTangents, a_verts, b_verts, Vector3.zero);
+				BlendShapeFrame b_bs_frame = (f < b_bs.frames.Count) ? b_bs.frames[f] : null;
+				concat_attrib(a_bs_frame.deltaPositions, b_bs_frame != null ? b_bs_frame.deltaPositions : null, a_verts, b_verts, Vector3.zero);
+				concat_attrib(a_bs_frame.deltaNormals, b_bs_frame != null ? b_bs_frame.deltaNormals : null, a_verts, b_verts, Vector3.zero);
+				concat_attrib(a_bs_frame.deltaTangents, b_bs_frame != null ? b_bs_frame.deltaTangents : null, a_verts, b_verts, Vector3.zero);
 			}
 		}
 	}
