@@ -16,13 +16,22 @@ namespace DORNEMEX.Utility.AssetBundles
 
         private void load_file_thread()
         {
-            string path = m_filename;
-            var reader = new FileReader();
-            reader.Open(path);
-            bytes = reader.GetBytes();
-            reader.Close();
-
-            m_file_is_loaded = true;
+            try
+            {
+                string path = m_filename;
+                var reader = new FileReader();
+                reader.Open(path);
+                bytes = reader.GetBytes();
+                reader.Close();
+            }
+            catch (System.Exception)
+            {
+                bytes = null;
+            }
+            finally
+            {
+                m_file_is_loaded = true;
+            }
         }
 
         public IEnumerator LoadBundle(string name)
