@@ -224,6 +224,12 @@ namespace DORNEMEX.Utility.AssetBundles
                 yield return (null);
 
             AssetBundle ab = abcr.assetBundle;
+            if (ab == null)
+            {
+                Log.LogWarningFormat("AssetBundleManager: failed to load bundle {0} from {1}", bundleName, file_path);
+                remove_pending(pending);
+                yield break;
+            }
 
             // Add throws if the name is already present; the pending-node check in the callers
             // keeps it unique.
