@@ -70,7 +70,14 @@ namespace DORNEMEX.Utility.FileIO
                 Stream stream = sp.stream;
                 object data = sp.data;
 
-                serialize(stream, data);
+                try
+                {
+                    serialize(stream, data);
+                }
+                catch (System.Exception)
+                {
+                    m_error = true;
+                }
             }
             else
             {
@@ -88,7 +95,14 @@ namespace DORNEMEX.Utility.FileIO
             if (sp != null)
             {
                 Stream stream = sp.stream;
-                m_deserialize_out = deserialize<T>(stream);
+                try
+                {
+                    m_deserialize_out = deserialize<T>(stream);
+                }
+                catch (System.Exception)
+                {
+                    m_error = true;
+                }
             }
             else
             {
