@@ -546,11 +546,12 @@ namespace DORNEMEX.Utility.MemCard
 						}
 					}
 
-					// -v- no hit whatsoever, bruh! -- we have failed / corrupt blob!
-					if (!any_hit)
-					{
-						return HeaderStatusType.INVALID;
-					}
+				}
+
+				// -v- no hit whatsoever, bruh! -- we have failed / corrupt blob!
+				if (!any_hit)
+				{
+					return HeaderStatusType.INVALID;
 				}
 			}
 			// we have fewer things in the blob than we have savables (common when adding new save chunks!)
@@ -573,11 +574,12 @@ namespace DORNEMEX.Utility.MemCard
 						}
 					}
 
-					// -v- no hit whatsoever, bruh! -- we have failed / corrupt blob!
-					if (!any_hit)
-					{
-						return HeaderStatusType.INVALID;
-					}
+				}
+
+				// -v- no hit whatsoever, bruh! -- we have failed / corrupt blob!
+				if (!any_hit)
+				{
+					return HeaderStatusType.INVALID;
 				}
 			}
 			else // standard 1:1 chunk file (and blob data) checking
@@ -880,7 +882,7 @@ namespace DORNEMEX.Utility.MemCard
 							{
 								bool load_new_list = true;
 
-								if (loaded_list == null || (!is_valid_file && is_valid_checksum))
+								if (loaded_list == null || !is_valid_file)
 									load_new_list = false;
 
 								if (load_new_list)
