@@ -43,7 +43,7 @@ public class DORNEMEXAnimationSystem
     int get_transition_idx(IAnimatable anim)
     {
         for(int i = m_transitions.Count - 1; i >= 0; i--)
-            if(m_transitions[i] == anim)
+            if(m_transitions[i].m_animation == anim)
                 return i;
 
         return -1;
@@ -176,7 +176,7 @@ public class DORNEMEXAnimationSystem
     public bool PressSkipButtonAndPlayTransition(IAnimatable anim, bool is_skippable)
     {
         var ret_val = press_skip_button();
-        m_transitions.Add(new TransitionClass(anim, is_skippable, 0));
+        DORNEMEXCoroutine.StartCoroutine(play_transition(anim, is_skippable, 0));
 
         return ret_val;
     }
