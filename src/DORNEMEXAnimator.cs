@@ -55,7 +55,7 @@ public class DORNEMEXAnimator : IAnimatable
 
     public bool IsDone()
     {
-        return m_loop ? false : animator_is_done(m_animator, m_has_started, m_anim_hash);
+        return m_loop ? m_skip_to_end_called : animator_is_done(m_animator, m_has_started, m_anim_hash);
     }
 
     public void SkipToEnd()
