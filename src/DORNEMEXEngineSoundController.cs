@@ -512,6 +512,7 @@ public class DORNEMEXEngineSoundController : MonoBehaviour, IPauseListener {
 				
 				m_is_in_cockpit = false;
 				m_cockpit_filter.Stop( false );
+				in_cockpit = false;
 				
 			}
 			
@@ -569,6 +570,11 @@ public class DORNEMEXEngineSoundController : MonoBehaviour, IPauseListener {
 	/// When sound was disabled nothing was created, so there is nothing to release.
 	/// </summary>
 	private void OnDestroy() {
+		
+		if ( DORNEMEXRaceMessageRelayer.IsInstantiated ) {
+			DORNEMEXRaceMessageRelayer.Instance.e_OnLateStart -= cb_late_start;
+			DORNEMEXRaceMessageRelayer.Instance.e_OnUpdate -= cb_update;
+		}
 		
 		if ( ! m_is_enabled ) {
 			
