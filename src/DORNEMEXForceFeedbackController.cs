@@ -177,7 +177,11 @@ public class DORNEMEXForceFeedbackController : MonoLazySingleton<DORNEMEXForceFe
 		
 		float fc = Mathf.Clamp( force , -1f , 1f );
 		
-		// controller_idx must be below the slot count, and Start must have finished.
+		// controller_idx must be below the slot count; requests before Start finishes are dropped.
+		if ( m_controller == null ) {
+			return;
+		}
+		
 		m_controller[controller_idx].Set( fc );
 		
 	}
