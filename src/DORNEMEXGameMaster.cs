@@ -454,7 +454,7 @@ public class DORNEMEXGameMaster
       DORNEMEXHeatRecords heats = new DORNEMEXHeatRecords();
       if (heats.CollectConsolidatedResults())
       {
-         int player = GetPlayerCar(0);
+         int player = GetPlayerCarOrAnyCar(0);
 
          DORNEMEX.Game.PlayerRaceResult.PRInput rr_params = new DORNEMEX.Game.PlayerRaceResult.PRInput();
 
@@ -486,7 +486,8 @@ public class DORNEMEXGameMaster
          }
 
          // Notify the race result handler that the FINISH_RACE stage is complete
-         rr_handler.NotifyRaceFinished(new DORNEMEX.Game.RaceCarPassportListSupplier(cl), heats, rr_params, record.GetDamageReportByPlayer(0));
+         if (!IsSpectatorMode())
+            rr_handler.NotifyRaceFinished(new DORNEMEX.Game.RaceCarPassportListSupplier(cl), heats, rr_params, record.GetDamageReportByPlayer(0));
 
          // notify SPR stuff
          DORNEMEX.GameState.IStandingsResultsHandler spr = DORNEMEX.GameState.GSProxy.gameState.GetStandingsResultsHandler();
@@ -716,7 +717,7 @@ public class DORNEMEXGameMaster
 
       for (int i = 0; i < cl.Count(); i++)
       {
-         if (anger_coordinator != null && anger_coordinator.IsParticipantStartingThisRaceMad(cl[i].passport.participant_id))
+         if (!IsSpectatorMode() && anger_coordinator != null && anger_coordinator.IsParticipantStartingThisRaceMad(cl[i].passport.participant_id))
             PhysDLL.AISetHatingCar(i, m_player_cars[0]);
          var draftBuddyConfig = DORNEMEX.GameState.GSProxy.gameState.GetDraftBuddyConfiguration(cl[i].passport.persona_id);
          PhysDLL.AIConfigureDraftBuddy(i, draftBuddyConfig.vs_player_active_t, draftBuddyConfig.vs_player_inactive_t);
