@@ -239,7 +239,7 @@ public class DORNEMEXGhostDataAsset : ScriptableObject {
 			float d = ( cur.p - last.p ).magnitude;
 			float s = ( cur.v.magnitude + last.v.magnitude ) / 2f;
 			
-			float t = d / s;
+			float t = ( d > 0f ) ? d / s : 0f;
 			ret += t;
 			
 			last = cur;
