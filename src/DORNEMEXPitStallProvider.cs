@@ -116,7 +116,7 @@ public class DORNEMEXPitStallProvider : IPitStallProvider
     {
         ReadOnlyCollection<DORNEMEXPitStalls.PitStall> pit_stalls = get_pitstall_list();
 
-        if (pit_stalls == null)
+        if (pit_stalls == null || pit_stalls.Count == 0)
         {
             // Without stall data, the stall sits at the origin facing +x.
             loc = new CalmeNo.Point2D(0, 0);
@@ -144,7 +144,7 @@ public class DORNEMEXPitStallProvider : IPitStallProvider
     {
         ReadOnlyCollection<DORNEMEXPitStalls.PitStall> pit_stalls = get_pitstall_list();
 
-        if (pit_stalls == null)
+        if (pit_stalls == null || pit_stalls.Count == 0)
         {
             dst = make_identity_frame();
             return;
@@ -157,7 +157,7 @@ public class DORNEMEXPitStallProvider : IPitStallProvider
 
 
         dst.origin = to_p3d(ps.position);
-        dst.rot.basis_z = to_p3d(ps.forward);
+        dst.rot.basis_z = CalmeNo.Util.Normalize(to_p3d(ps.forward));
         // Up is always world up, and x is taken from up crossed with forward.
         dst.rot.basis_y = new CalmeNo.Point3D(0f, 1f, 0f);
         dst.rot.basis_x = CalmeNo.Util.Normalize(CalmeNo.Util.Cross(dst.rot.basis_y, dst.rot.basis_z));
