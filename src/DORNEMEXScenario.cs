@@ -228,6 +228,10 @@ public class ScenarioSerializer
 			where OutT:class
 	{
 		ISerializableScenarioObject r=DORNEMEXUtil.GetChildComponent<T>(parent_xform);
+		if(r==null)
+		{
+			return null;
+		}
 		return (OutT)(r.Get());
 	}
 	public static OutT[] SerializeChildren<OutT,T>(Transform parent_xform)
