@@ -347,7 +347,10 @@ public class DORNEMEXTireSoundController : MonoBehaviour, IPauseListener
 
 	public void Mute(bool m)
 	{
-		set_players_muted(m);
+		if (m_is_enabled)
+		{
+			set_players_muted(m);
+		}
 	}
 
 	private void OnDestroy()
