@@ -126,6 +126,10 @@ public class DORNEMEXTransmissionSoundController : MonoBehaviour, IPauseListener
 
 	private void OnDestroy()
 	{
+		if (MonoLazySingleton<DORNEMEXRaceMessageRelayer>.IsInstantiated)
+		{
+			MonoLazySingleton<DORNEMEXRaceMessageRelayer>.Instance.e_OnUpdate -= cb_update;
+		}
 		if (m_is_enabled)
 		{
 			DORNEMEXPauseController dorneMexPauseController = DORNEMEXPauseController.TryGlobal();
