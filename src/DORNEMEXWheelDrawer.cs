@@ -357,6 +357,8 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
     }
 
     protected override void OnDestroy() {
+        if (DORNEMEXRaceMessageRelayer.isInstantiated)
+            DORNEMEXRaceMessageRelayer.Instance.e_OnLateUpdate -= do_late_update;
         m_prev_xforms_buffer.Dispose();
         m_index_buffer.Dispose();
         m_instance_data_buffer.Dispose();
