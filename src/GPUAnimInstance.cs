@@ -20,6 +20,7 @@ public class GPUAnimInstance : MonoBehaviour
     private float m_current_frame;
     private float m_prev_frame;
     private float m_scale_knob;
+    private DORNEMEXRaceMessageRelayer m_relayer;
 
     // Use this to scale the magnitude of the animation
     public void SetAnimMagnitude(float magnitude) {
@@ -67,6 +68,13 @@ public class GPUAnimInstance : MonoBehaviour
         m_mpb.SetFloat("_ScaleKnob", 1);
         m_renderer.SetPropertyBlock(m_mpb);
         // Driven by the relayer's event instead of this component's own LateUpdate.
-        MonoLazySingleton<DORNEMEXRaceMessageRelayer>.Instance.e_OnLateUpdate += do_late_update;
+        m_relayer = MonoLazySingleton<DORNEMEXRaceMessageRelayer>.Instance;
+        m_relayer.e_OnLateUpdate += do_late_update;
+    }
+
+    void OnDestroy() {
+        if (m_relayer != null) {
+            m_relayer.e_OnLateUpdate -= do_late_update;
+        }
     }
 }
