@@ -68,15 +68,21 @@ public class ListGarageOptionController : AFloatGarageOptionController
 	{
 		// Hides the arrow at each end of the list, so the player sees no further step is possible
 		// that way.
+		if(m_list_object == null)
+			return;
 		if(m_idx == 0)
 		{
 			if(m_leftArrow.activeSelf)
 				m_leftArrow.SetActive(false);
+			if(m_rightArrow.activeSelf != (m_list_object.Count() > 1))
+				m_rightArrow.SetActive(m_list_object.Count() > 1);
 		}
 		else if(m_idx == m_list_object.Count()-1)
 		{
 			if(m_rightArrow.activeSelf)
 				m_rightArrow.SetActive(false);
+			if(!m_leftArrow.activeSelf)
+				m_leftArrow.SetActive(true);
 		}
 		else
 		{
