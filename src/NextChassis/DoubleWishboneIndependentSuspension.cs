@@ -214,6 +214,11 @@ namespace NextChassis
 				return null;
 			}
 
+			if ( m_lower.wheel_mount.wheel == null )
+			{
+				return null;
+			}
+
 			LiteTransform wheel_xf_wrt_world = new LiteTransform( m_lower.wheel_mount.wheel.gameObject.transform, ax_xf );
 			LiteTransform wheel_xf_wrt_kingpin = resting_kingpin_xf.XFToLocal( wheel_xf_wrt_world );
 			LiteTransform posed_wheel_xf_wrt_world = posed_kingpin_xf.XFToWorld( wheel_xf_wrt_kingpin );
