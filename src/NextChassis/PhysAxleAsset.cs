@@ -121,6 +121,9 @@ namespace NextChassis
 			asset.sway = new Range(src.sway);
 			asset.bump = new Range(src.bump);
 			asset.rebound = new Range(src.rebound);
+			asset.camber = new Range(src.camber);
+			asset.ride = new Range(src.ride);
+			asset.stagger = new Range(src.stagger);
 			asset.rubber_rate = src.rubber_rate;
 			asset.rubber_height = src.rubber_height;
 			asset.resistance = src.resistance;
