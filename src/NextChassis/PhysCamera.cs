@@ -160,7 +160,8 @@ namespace NextChassis
 		}
 
 		/// <summary>
-		/// A null list sends nothing. Each Export call passes every entry to the add method again.
+		/// A null list sends nothing and an entry without a camera is skipped. Each Export call passes
+		/// the other entries to the add method again.
 		/// </summary>
 		private static void set_dll_oncar_tv_cams(ICameraReceiver rc, List<OnCarTVCamera> l, Transform gfx_model)
 		{
@@ -169,6 +170,9 @@ namespace NextChassis
 			}
 			for (int i = 0; i < l.Count; ++i) {
 				var src = l[i];
+				if (src == null || src.cam == null) {
+					continue;
+				}
 				var dst = new PhysType.OnCarTVCameraConfig();
 				dst.cam = get_cam_props(gfx_model, src.cam);
 				dst.look_min = src.min_look_deg;
