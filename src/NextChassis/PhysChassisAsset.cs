@@ -77,6 +77,7 @@ namespace NextChassis
 			asset.mz = src.mz;
 			asset.cm_height = src.cm_height;
 			asset.netcar_cm_height_adjust = src.netcar_cm_height_adjust;
+			asset.max_cosmetic_steer = src.max_cosmetic_steer;
 			asset.wheel_lock = new Range(src.wheel_lock);
 			asset.fuel_capacity = src.fuel_capacity;
 			asset.frontal_area = src.frontal_area;
