@@ -89,6 +89,7 @@ namespace NextChassis
 			asset.cold_idle_speed = src.cold_idle_speed;
 			asset.inertia = src.inertia;
 			asset.drag = src.drag;
+			asset.powercurve_drag = src.powercurve_drag;
 			asset.fuel_consumption = src.fuel_consumption;
 			asset.engine_temp = src.engine_temp;
 			asset.oil_pressure_hot_idle = src.oil_pressure.x;
