@@ -138,6 +138,8 @@ namespace Overlay
                 return;
             if (OverlayHelper.IsSplitscreen())
                 return;
+            if (m_rd_anim == null)
+                return;
             if (b)
                 m_rd_anim.ActivateAnim();
             else
