@@ -59,12 +59,12 @@ public class OverlayMultiSelectorBox : MonoBehaviour, IOverlaySelectable, IOverl
 
   /// <summary>
   /// Before Init, m_selectors is null, so the row reset is skipped. After that, each re-enable
-  /// starts back at the first row.
+  /// starts back at the first selectable row.
   /// </summary>
   void OnEnable()
   {
     if (m_is_initialized) {
-      set_index(0);
+      set_index(first_selectable_index());
     }
   }
 
@@ -146,7 +146,18 @@ public class OverlayMultiSelectorBox : MonoBehaviour, IOverlaySelectable, IOverl
       m_selectors[i].selector.Reset(get_inital_values_f(m_selectors[i].selector));
     }
 
-    set_index(0);
+    set_index(first_selectable_index());
+  }
+
+  int first_selectable_index()
+  {
+    for (int i = 0; i < m_selectors.Count; ++i) {
+      if (m_selectors[i].canBeSelected()) {
+        return i;
+      }
+    }
+
+    return 0;
   }
 
   void update_selector_states()
@@ -237,8 +248,8 @@ public class OverlayMultiSelectorBox : MonoBehaviour, IOverlaySelectable, IOverl
       default:
         m_list_canvas_group.alpha = 1.0f;
         m_list_canvas_group.gameObject.transform.localScale = Vector3.one;
-        // Entering SELECTED always jumps back to the first row.
-        m_idx = 0;
+        // Entering SELECTED always jumps back to the first row whose predicate allows selection.
+        m_idx = first_selectable_index();
         var first = m_selectors[m_idx];
         first.selector.SetSelected();
         break;
