@@ -28,8 +28,13 @@ public class PlatformStreamingAssetsHelper
         string path = Application.streamingAssetsPath;
         string subdir = "";
 
-        // This is always "PC", whatever Location is asked for.
-        subdir = get_platform_subdir();
+        // The platform-specific subdirectory is always "PC".
+        switch (l)
+        {
+            case Location.Common: subdir = "_Common"; break;
+            case Location.Shared: subdir = "_Common Shared"; break;
+            default: subdir = get_platform_subdir(); break;
+        }
 
         return bless_path_because_unity_sucks(Path.Combine(path, subdir));
     }
