@@ -220,6 +220,14 @@ public class RearViewMirror : VisualComponent
             }
         }
 
+        var game_master = DORNEMEXGameMaster.TryGlobal();
+        if (game_master != null) {
+            game_master.CameraChangedEvent -= cb_camera_changed;
+        }
+        if (RaceCameraPackage.isInstantiated) {
+            RaceCameraPackage.Instance.CameraObjectChangedEvent -= cb_camera_obj_changed;
+        }
+
         g_global = null;
     }
 
