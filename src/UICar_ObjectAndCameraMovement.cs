@@ -52,12 +52,14 @@ public class UICar_ObjectAndCameraMovement {
     }
 
     /// <summary>
-    /// Shifts first down by 360 when the two differ by more than 180. Example: 350 and 10 give -10,
+    /// Shifts first by 360 toward second when the two differ by more than 180. Example: 350 and 10 give -10,
     /// so a lerp covers 20 degrees instead of 340.
     /// </summary>
     static float closest_float_rot(float first, float second) {
-        if (Mathf.Abs(first - second) > 180)
+        if (first - second > 180)
             return first - 360f;
+        else if (second - first > 180)
+            return first + 360f;
         else
             return first;
     }
