@@ -107,13 +107,14 @@ public class UICar_UIGarageCoordinator {
         public IEnumerator Enter(Resources r) {
             // In a Unity coroutine this runs the shared entry to completion before the camera is
             // attached below.
+            m_garage_cam_original_fov = UIGarage.GetGarageUIScript().GetMainCamera().fieldOfView;
             yield return enter_character_creator_or_paintkit_mode(r, (g) => g.SwitchToPaintKitLightingAndEffects());
             var g = UIGarage.GetGarageUIScript();
             var c = g.GetMainCamera();
             g.SetupReflectionCamera(c);
-            // These are captured here and handed back to Leave, which restores them.
+            // The parent captured here and the field of view captured before entry are handed
+            // back to Leave, which restores them.
             m_garage_cams_original_parent = c.gameObject.transform.parent;
-            m_garage_cam_original_fov = c.fieldOfView;
             // After attaching, the local rotation and position below are relative to the new
             // parent.
             g.PaintKitAttachCamera(c.gameObject.transform);
@@ -133,11 +134,11 @@ public class UICar_UIGarageCoordinator {
             return UICarCameraMode.CHARACTER_CREATOR;
         }
         public IEnumerator Enter(Resources r) {
+            m_garage_cam_original_fov = UIGarage.GetGarageUIScript().GetMainCamera().fieldOfView;
             yield return enter_character_creator_or_paintkit_mode(r, (g) => g.SwitchToCharacterCreatorLightingAndEffects());
             var g = UIGarage.GetGarageUIScript();
             var c = g.GetMainCamera();
             m_garage_cams_original_parent = c.gameObject.transform.parent;
-            m_garage_cam_original_fov = c.fieldOfView;
             g.CharacterCreatorAttachCamera(c.gameObject.transform);
             c.gameObject.transform.localEulerAngles = Vector3.zero;
             c.gameObject.transform.localPosition = new Vector3(-0.25f, 0, 0);
