@@ -89,6 +89,10 @@ public class VSControllerView : MonoBehaviour, IVisualRequiringViewport
     {
         update_controller();
     }
+    void OnEnable()
+    {
+        Enable();
+    }
     /// <summary>
     /// Only stores the index. The diagram and labels change at the next update_controller call.
     /// </summary>
