@@ -110,6 +110,7 @@ public class VSGarageSetupChooser : MonoBehaviour
             // If we're showing a preset, go to Recommended
             else if (curr_idx < num_garages)
             {
+                m_last_known_setup_preset_idx[player_idx] = curr_idx;
                 gsm_local.SetSelectedSetupIdx(player_idx, num_garages + 1);
                 bSomethingChanged = true;
             }
