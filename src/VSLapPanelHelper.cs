@@ -53,9 +53,9 @@ public class VSLapPanelHelper : VisualComponent
                 last_end_lap = c.end_lap[stage - 1];
             }
 
-            // Counts the laps strictly between the previous stage's end lap and this one. With
-            // end_lap {20, 45}, stage 0 gives 20-0-1 = 19 and stage 1 gives 45-20-1 = 24.
-            return c.end_lap[stage] - last_end_lap - 1;
+            // Counts the laps after the previous stage's end lap up to and including this one. With
+            // end_lap {20, 45}, stage 0 gives 20-0 = 20 and stage 1 gives 45-20 = 25.
+            return c.end_lap[stage] - last_end_lap;
 
         }
         else // final stage
