@@ -148,6 +148,14 @@ public class VSPracticeGoalPanel : MonoBehaviour, IVisualRequiringViewport
 		DORNEMEXGameMaster.GetGlobal().RestartNewRaceModeEvent += cb_new_race_mode;
 	}
 
+	void OnDestroy()
+	{
+		if ( DORNEMEXProviderManager.GetGlobal() != null )
+			DORNEMEXProviderManager.GetGlobal().GetRecordProvider().NewLapEvent -= notify_new_lap;
+		if ( DORNEMEXGameMaster.TryGlobal() != null )
+			DORNEMEXGameMaster.TryGlobal().RestartNewRaceModeEvent -= cb_new_race_mode;
+	}
+
 	/// <summary>
 	/// Resets per-enable state and reloads the goal. m_beaten_already records whether the goal was
 	/// already met when the panel appeared, which later picks the AlreadyWon checkmark animation.
