@@ -19,8 +19,8 @@ public class VSQualifyLapPanel : MonoBehaviour, IVisualRequiringViewport
     void Awake()
     {
         m_laps_to_go = VSUtil.FindChildComponent<TextMeshProUGUI>( gameObject, "LapsToGo" );
-        // The text and the row are looked up under the same child name, "LapsToGo".
-        m_laps_to_go_row = VSUtil.FindChildComponent<Transform>( gameObject, "LapsToGo" ).gameObject;
+        // The row is looked up under its own child name, "LapsToGoRow", like the other rows.
+        m_laps_to_go_row = VSUtil.FindChildComponent<Transform>( gameObject, "LapsToGoRow" ).gameObject;
         m_last_lap = VSUtil.FindChildComponent<TextMeshProUGUI>( gameObject, "LastLap" );
         m_last_lap_row = VSUtil.FindChildComponent<Transform>( gameObject, "LastLapRow" ).gameObject;
         m_best_lap = VSUtil.FindChildComponent<TextMeshProUGUI>( gameObject, "BestLap" );
