@@ -136,8 +136,9 @@ public class VSQualifySessionStandingsPanel : MonoBehaviour, IVisualRequiringVie
 				row.driver.text = r.time >= 1f ? cars[r.car].driver_name : DEFAULT_STR;
 				row.time.text = VSUtil.FormatLapTime(r.time);
 				// "ADV." appears only before the last round, because nobody advances from the
-				// final one.
-				row.adv.text = r.time >= 1f && qs.current_round < qs.round_cnt - 1 ? "ADV." : DEFAULT_STR;
+				// final one, and only for cars within the place cutoff where one is set.
+				var within_cutoff = qs.place_required_to_advance <= 0 || r.place <= qs.place_required_to_advance;
+				row.adv.text = r.time >= 1f && within_cutoff && qs.current_round < qs.round_cnt - 1 ? "ADV." : DEFAULT_STR;
 				update_font_and_color(row, is_player && r.time >= 1f);
 			}
 		}
