@@ -35,6 +35,11 @@ public class VSReplayFader : MachVisualComponent
         
     }
 
+    void OnDisable()
+    {
+        m_is_fading = false;
+    }
+
     public void RestartFade(Action stuff_to_do)
     {
         // When inactive, the action runs at once with no fade, so callers still get their work
