@@ -14,6 +14,7 @@ public class VSSpeedometer : MonoBehaviour, IVisualRequiringViewport
     GameObject m_root;
     public Visibility m_vis = Visibility.OnlyInCar;
     private int m_viewport_idx;
+    private DORNEMEXGameMaster m_gm;
 
     void IVisualRequiringViewport.SetViewportIndex(int viewport_idx)
     {
@@ -37,9 +38,16 @@ public class VSSpeedometer : MonoBehaviour, IVisualRequiringViewport
         m_root = VSUtil.FindChildComponent<Transform>(gameObject, "Root").gameObject;
 
         DORNEMEXGameMaster gm = DORNEMEXGameMaster.GetGlobal();
+        m_gm = gm;
         gm.CameraChangedEvent += new System.Action<int, CamTypeProperties>(cb_camera_changed);
         // Applies the current camera state at once, using whatever viewport index is set at Awake
         // (0 by default).
         cb_camera_changed(m_viewport_idx, gm.GetCameraProperties(m_viewport_idx));
+    }
+
+    void OnDestroy()
+    {
+        if (m_gm != null)
+            m_gm.CameraChangedEvent -= new System.Action<int, CamTypeProperties>(cb_camera_changed);
     }
 }
