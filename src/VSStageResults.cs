@@ -82,9 +82,11 @@ public class VSStageResults : MonoBehaviour, IVisualRequiringViewport
             }
             else
             {
-                // Only time and laps down are reset for unfinished cars.
+                // Time, laps down, stage points and the stage-win flag are reset for unfinished cars.
                 result.time = 0;
                 result.lapsDown = 0;
+                result.stagePoints = 0;
+                result.wonAStage = false;
             }
         }
     }
