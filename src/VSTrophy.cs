@@ -99,7 +99,7 @@ public class VSTrophy : MonoBehaviour
 	private static bool has_any_player_won_event_trophy()
 	{
 		int win_idx = get_winning_player_idx();
-		return win_idx != 0 && win_idx >= 0;
+		return win_idx >= 0;
 	}
 
 	private static TrophyType get_trophy_type()
