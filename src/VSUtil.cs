@@ -107,7 +107,7 @@ public static class VSUtil
 			return empty_string;
 		int minutes = (int)(time / 60f);
 		float seconds = time % 60f;
-		return minutes >= 1 ? $"+{minutes}:{seconds:00.000}" : $"-{seconds:0.000}";
+		return minutes >= 1 ? $"+{minutes}:{seconds:00.000}" : $"+{seconds:0.000}";
 	}
 
 	public static string FormatPitTime(float time, string empty_string)
