@@ -93,6 +93,7 @@ namespace WebAPI
         {
             // -1 means no request exists, so IsDone reports done and Failed reports true.
             this.m_req = -1;
+            this.m_rr = ResponseResult.RR_PENDING;
 
             if (!g_once)
             {
