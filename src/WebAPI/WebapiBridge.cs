@@ -101,6 +101,7 @@ namespace WebAPI
             // both get the same message. Unlike the failed-state error, this one does not pass
             // EIsMultiplayerAllowed.No.
             if (w.Failed ()) {
+                m_in_failed_state = true;
                 yield return new TransportError("Failed to connect to Hal Brenner's All-American Racing server.");
                 yield break;
             }
