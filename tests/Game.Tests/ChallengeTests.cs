@@ -106,4 +106,16 @@ public class ChallengeTests
 		Assert.Empty(scenario.GetScenarioCars());
 		Assert.False(((ISerializableScenarioObject)scenario).Set("not scenario data"));
 	}
+
+	[Fact]
+	public void AScenarioWithoutConditionsIsWrittenBackWithoutOne()
+	{
+		DORNEMEXScenario scenario = load_scenario(@"{ ""name"": ""Free run"", ""lap_count"": 3 }");
+
+		var data = (DORNEMEXScenario.SerializedData)((ISerializableScenarioObject)scenario).Get();
+		Assert.Equal("Free run", data.name);
+		Assert.Equal(3, data.lap_count);
+		Assert.Null(data.serialized_condition);
+		Assert.Equal(-1, load_scenario(JsonConvert.SerializeObject(data)).GetWinningFinishPositionThreshold());
+	}
 }
