@@ -224,6 +224,40 @@ public class GarageTests
 		Assert.Equal(0f, s.wheel_lf.camber);
 	}
 
+	[Fact]
+	public void AGarageOptionShowsAnArrowForEachWayItCanStillStep()
+	{
+		// Wedge 40% or 45%: a list of two entries.
+		var items = ScriptableObject.CreateInstance<NormalizedGarageItems>();
+		foreach (var kv in new Dictionary<string, object> { { "_trueMax", 1f }, { "_displayMax", 100f }, { "_limitMin", 40f }, { "_limitMax", 45f }, { "_step", 5f }, { "_suffix", "%" } })
+			set(items, kv.Key, kv.Value);
+		ListGarageOptionController wedge = option(GarageOptionListController.SetupElement.WEDGE);
+		var left = new GameObject("left");
+		var right = new GameObject("right");
+		set(wedge, "m_leftArrow", left);
+		set(wedge, "m_rightArrow", right);
+		wedge.Setup(0.4f, items, true);
+		try
+		{
+			StandInPlayer.Step();
+			Assert.False(left.activeSelf);
+			Assert.True(right.activeSelf);
+			wedge.Right();
+			StandInPlayer.Step();
+			Assert.True(left.activeSelf);
+			Assert.False(right.activeSelf);
+			wedge.Left();
+			StandInPlayer.Step();
+			Assert.False(left.activeSelf);
+			Assert.True(right.activeSelf);
+		}
+		finally
+		{
+			foreach (var go in new[] { wedge.gameObject, left, right })
+				Object.DestroyImmediate(go);
+		}
+	}
+
 	static string get_field_text(ListGarageOptionController o)
 	{
 		return typeof(APittingOptionController<float>).GetField("m_option_field", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o) is TMPro.TextMeshProUGUI t ? t.text : null;
