@@ -194,6 +194,22 @@ public class HudTests
 	}
 
 	[Fact]
+	public void AGapBehindTheCutoffTimeIsSignedAsBehindUnderAMinuteAsOverOne()
+	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		try
+		{
+			Assert.Equal("+1.250", VSUtil.FormatBehindTime(1.25f, "---"));
+			Assert.Equal("+1:02.500", VSUtil.FormatBehindTime(62.5f, "---"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void TheLeaderboardShowsGapsInSecondsOrLapsAndPlacesWithTheirSuffix()
 	{
 		var culture = CultureInfo.CurrentCulture;
