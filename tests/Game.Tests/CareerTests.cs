@@ -50,6 +50,22 @@ public class CareerTests
 	}
 
 	[Fact]
+	public void LoadedRelationshipScoresReplaceTheScoresAlreadyHeld()
+	{
+		var ace = PersonaId.FabricatePersonaId("ACE");
+		var bo = PersonaId.FabricatePersonaId("BO");
+		var relations = new RelationManager();
+		relations.AdjustScore(ace, -30);
+		object saved = relations.GetRelationManagerSaveData();
+
+		relations.AdjustScore(ace, 50);
+		relations.AdjustScore(bo, 20);
+		Assert.True(relations.NotifyRelationManagerLoad(saved));
+		Assert.Equal(-30, relations.GetRelationshipScore(ace));
+		Assert.Equal(0, relations.GetRelationshipScore(bo));
+	}
+
+	[Fact]
 	public void ACompanyTeamHoldsOneManagerPerTypeAndNoneForOtherTypes()
 	{
 		ICompanyManagerTeam team = new CompanyManagerTeam();
