@@ -248,6 +248,16 @@ public class RaceStartTests
 	}
 
 	[Fact]
+	public void ACarAssetWithThreeLevelsOfDetailGetsADamageBufferForEach()
+	{
+		var asset = ScriptableObject.CreateInstance<BundledCarData>();
+		asset.lods = new[] { new CarVertexData { bytes = new byte[16] }, new CarVertexData { bytes = new byte[8] }, new CarVertexData { bytes = new byte[4] } };
+		var data = DORNEMEX.CarManager.CarLoader.ProcessCarData(asset);
+		Assert.NotNull(data.extra_buffers[(int)DORNEMEX.CarManager.CarBuffer.DAMAGE_LOD2]);
+		Assert.Null(data.extra_buffers[(int)DORNEMEX.CarManager.CarBuffer.DAMAGE_SHADOW]);
+	}
+
+	[Fact]
 	public void ARaceStartsOnThePhysicsLibraryWithEveryCarOfTheField()
 	{
 		TestGame.Start();
