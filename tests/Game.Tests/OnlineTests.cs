@@ -315,9 +315,9 @@ public class OnlineTests
 				Assert.True(sent(state));
 				Assert.True(sent(conn_info));
 				// Racing, the connection waits on the race-start point it asked the physics library for
-				// (id 0). No server is here to send it, so the point is the one the reset left (id 0,
-				// time 0): the start is due.
-				Assert.Equal(0u, c.GetMillisecondsUntilRaceStart());
+				// (id 0). No server is here to send it, so the reset's empty point (id -1) is all there
+				// is: the point is not the one asked for, and the start waits.
+				Assert.Equal(4000000u, c.GetMillisecondsUntilRaceStart());
 				Assert.NotNull(nb.GetTConn());
 				Assert.False(errors.HasError());
 
