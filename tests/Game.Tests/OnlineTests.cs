@@ -333,6 +333,16 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void AListedUserWithoutABadgeIsReadWithNoBadge()
+	{
+		var us = new UserSessionInfo { user = new UserSessionUser { user = "u2", idx = 1 }, fields = new[] { "Rival", null } };
+		NetGameUserInfo u = NGUtil.UserSessionInfo2NetGameUserInfo(us, "u1", new[] { NGKeys.userName, NGKeys.badgePrefix + "cup" });
+		Assert.Equal("Rival", u.name);
+		Assert.Equal(1, u.mpIdx);
+		Assert.Null(u.badge);
+	}
+
+	[Fact]
 	public void AJoinResponseIsUsableOnlyWithASessionAndAServer()
 	{
 		var ok = JsonConvert.DeserializeObject<JoinResponse>("{\"game_id\":\"g1\",\"host\":\"127.0.0.1\",\"port\":4555,\"token\":\"t\",\"idx\":2}");
