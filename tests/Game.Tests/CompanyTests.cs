@@ -104,6 +104,22 @@ public class CompanyTests
 				Assert.False(lc.ShouldShowTutorial(TutorialType.MANAGERS));
 				Assert.True(lc.ShouldShowTutorial(TutorialType.EVENT));
 				lc.Deactivate();
+
+				// Saved with its series, loaded without it: the series is left out, and the
+				// wallet, history and tutorials still load.
+				ICareerCompany with_series = new CareerCompany();
+				run(with_series.Activate(new List<LeagueId> { l[0] }));
+				with_series.GetWallet().AddTransaction(l[0], 2500, TransactionCategory.RACE_WINNINGS, "cup");
+				with_series.NotifyTutorialSeen(TutorialType.MANAGERS);
+				saved = JsonConvert.SerializeObject(((CareerCompany)with_series).GetSaveData(), json);
+				with_series.Deactivate();
+				var without_series = new CareerCompany();
+				Assert.True(without_series.NotifyLoad(JsonConvert.DeserializeObject<object>(saved, json)));
+				ICareerCompany wc = without_series;
+				run(wc.Activate(new List<LeagueId>()));
+				Assert.Equal(2500, wc.GetMoney());
+				Assert.False(wc.ShouldShowTutorial(TutorialType.MANAGERS));
+				wc.Deactivate();
 			}
 			finally
 			{
