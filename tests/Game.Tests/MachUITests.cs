@@ -225,4 +225,40 @@ public class MachUITests
 		Assert.True(cancel_prompt);
 		Assert.Equal(OptionChosen.OPTION3, ret.option);
 	}
+
+	// Pushes and pops on the fader as the screens do, around a return to the main menu.
+	[Fact]
+	public void AReturnToAScreenLeavesItUncoveredAndAWaitOnTheFaderEnds()
+	{
+		var fader = add<ScreenFader>("ScreenFader");
+		var image = fader.GetComponent<Image>();
+		try
+		{
+			fader.PushFader("PreRace_Fade");
+			for (int frame = 0; frame < 10; ++frame) StandInPlayer.Step();
+			Assert.True(image.color.a > 0f && !fader.IsFadedIn());
+			ApplicationState.ReturnToScreen(ApplicationState.ScreenState.MAIN_MENU);
+			for (int frame = 0; frame < 90; ++frame) StandInPlayer.Step();
+			Assert.True(fader.IsFadedOut());
+
+			IEnumerator wait = fader.PushFaderAndWait("PreRace_Fade");
+			int frames = 0;
+			for (; frames < 90 && wait.MoveNext(); ++frames) StandInPlayer.Step();
+			Assert.True(frames < 90);
+			ApplicationState.EnterScreen(ApplicationState.ScreenState.MAIN_MENU);
+
+			fader.PushFader("Career_Exit");
+			for (int frame = 0; frame < 10; ++frame) StandInPlayer.Step();
+			fader.PopFader("Career_Exit");
+			ApplicationState.ReturnToScreen(ApplicationState.ScreenState.MAIN_MENU);
+			for (int frame = 0; frame < 90; ++frame) StandInPlayer.Step();
+			Assert.True(fader.IsFadedOut());
+			Assert.True(DORNEMEX.InputSys.Global().IsUIEnabled());
+		}
+		finally
+		{
+			ApplicationState.EnterScreen(ApplicationState.ScreenState.MAIN_MENU);
+			UnityEngine.Object.DestroyImmediate(fader.gameObject);
+		}
+	}
 }
