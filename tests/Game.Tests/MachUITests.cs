@@ -261,4 +261,30 @@ public class MachUITests
 			UnityEngine.Object.DestroyImmediate(fader.gameObject);
 		}
 	}
+
+	// A bar with its count label, as its prefab holds it.
+	[Fact]
+	public void AnAnimatedFillBarLabelsItsCountAsASnappedOneDoes()
+	{
+		var bar = add<FillBar>("FillBar");
+		var fill = add<RectTransform>("Fill").gameObject.AddComponent<Image>();
+		var text = add<TextMeshProUGUI>("Count");
+		var back = add<RectTransform>("Back");
+		set(bar, "m_fillbar_rect", back);
+		set(bar, "m_fill", fill);
+		set(bar, "m_text", text);
+		try
+		{
+			bar.SetFillBar(3, 12, false);
+			Assert.Equal("3", text.text);
+			bar.SetFillBar(5, 12, true);
+			for (int frame = 0; frame < 30; ++frame) StandInPlayer.Step();
+			Assert.Equal("5", text.text);
+		}
+		finally
+		{
+			foreach (Component part in new Component[] { bar, fill, text, back })
+				UnityEngine.Object.DestroyImmediate(part.gameObject);
+		}
+	}
 }
