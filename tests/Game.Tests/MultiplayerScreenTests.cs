@@ -6,6 +6,7 @@ using DORNEMEX;
 using DORNEMEX.GameState;
 using DORNEMEX.NG;
 using DORNEMEX.UI.MachUI;
+using DORNEMEX.UI.Screens.Common_BasicScreen;
 using DORNEMEX.UI.Screens.Multiplayer_CreateLobby;
 using DORNEMEX.UI.Screens.Multiplayer_LobbySelect;
 using DORNEMEX.UI.Screens.Multiplayer_LobbyViewer;
@@ -185,5 +186,28 @@ public class MultiplayerScreenTests
 			// Back goes to the tab instead, which has chosen nothing: the root stays.
 			Assert.Null(back_on_tab_root(false));
 		});
+	}
+
+	[Fact]
+	public void TheNetworkCheckEndsNotConnectedWhenThereIsNoNetGame()
+	{
+		TestGame.Start();
+		FieldInfo f = typeof(GSProxy).GetField("m_game_state", ALL);
+		GSProxy proxy = UnityEngine.Object.FindObjectOfType<GSProxy>();
+		object was = f.GetValue(proxy);
+		f.SetValue(proxy, System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(NullGameState)));
+		try
+		{
+			var handler = new Multiplayer_ConnectionHandler();
+			((IMachScreenHandler)handler).Init(new TestScreen());
+			var on = new NestedCoroutineIterator(((IMachScreenHandler)handler).TransitionOn());
+			while (on.Update()) { }
+			var update = new NestedCoroutineIterator(((IMachScreenHandler)handler).Update());
+			int frames = 0;
+			while (frames < 20 && update.Update()) ++frames;
+			Assert.True(frames < 20);
+			Assert.False(handler.GetReturnValue().connected);
+		}
+		finally { f.SetValue(proxy, was); }
 	}
 }
