@@ -8,6 +8,8 @@ using DORNEMEX.NG;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Common_BasicScreen;
 using DORNEMEX.UI.Screens.Multiplayer_CreateLobby;
+using DORNEMEX.UI.Screens.Multiplayer_Home;
+using DORNEMEX.UI.Screens.Multiplayer_Leaderboards;
 using DORNEMEX.UI.Screens.Multiplayer_LobbySelect;
 using DORNEMEX.UI.Screens.Multiplayer_LobbyViewer;
 using DORNEMEX.UI.Screens.Multiplayer_RollingSeasonUpdate;
@@ -209,5 +211,45 @@ public class MultiplayerScreenTests
 			Assert.False(handler.GetReturnValue().connected);
 		}
 		finally { f.SetValue(proxy, was); }
+	}
+
+	[Fact]
+	public void ALeaderboardRefreshedWithNoEntriesSelectsNoPlayer()
+	{
+		EventTests.in_quick_race(new[] { EventTests.ev("E1", EventTests.track("OVAL", "Oval"), 1) }, new Persona[0], league => {
+			// The league list's default league, as its asset names it.
+			var cup = ScriptableObject.CreateInstance<LeagueIdAsset>();
+			TestGame.Populate("{\"m_id\":{\"m_val\":\"Cup\"}}", cup);
+			EventTests.set(UnityEngine.Object.FindObjectOfType<LeagueInfoWarehouse>(), "m_defaultId", cup);
+			fill(MachStyleSupplier.Instance, 1);
+			s_made.Clear();
+			var go = made(new GameObject("Multiplayer_Leaderboards"));
+			go.AddComponent<CanvasGroup>();
+			var boards = go.AddComponent<Multiplayer_Leaderboards>();
+			fill(boards, 3);
+			// The board's ten rows, as its scene holds them.
+			var rows = typeof(Multiplayer_Leaderboards).GetField("m_leaderboard_controller", ALL).GetValue(boards);
+			var attach = (Transform)rows.GetType().GetField("m_button_attach_point", ALL).GetValue(rows);
+			for (int i = 0; i < 10; ++i) {
+				var row = made(new GameObject("Row")).AddComponent<DORNEMEX.UI.Elements.MachElements.MachMultiplayerGlobalLeaderboardRow>();
+				fill(row, 1);
+				row.transform.SetParent(attach);
+			}
+			IMachScreen screen = boards;
+			try {
+				((IMachScreenHandler)new Multiplayer_LeaderboardsHandler()).Init(screen);
+				var ann = new WebAPI.Responses.LeaderboardEntry { display_name = "Ann", platform_user_id = "ann-id", val = 12f };
+				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new[] { ann }, LeaderboardSearchParams.LeaderboardType.WINS));
+				Assert.Equal("ann-id", screen.GetValue<string>("GetSelectedUser"));
+
+				// The next query finds nobody: the first row, still selected, holds no player.
+				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new WebAPI.Responses.LeaderboardEntry[0], LeaderboardSearchParams.LeaderboardType.WINS));
+				Assert.Equal("", screen.GetValue<string>("GetSelectedUser"));
+			}
+			finally {
+				s_made.ForEach(UnityEngine.Object.DestroyImmediate);
+				s_made.Clear();
+			}
+		});
 	}
 }
