@@ -32,6 +32,10 @@ public class TapePittingOptionsController : AFloatPittingOptionController
 			{
 				m_leftArrow.SetActive(false);
 			}
+			if (!m_rightArrow.activeSelf)
+			{
+				m_rightArrow.SetActive(true);
+			}
 		}
 
 		else if (Mathf.Approximately(m_current_value, maxValue))
@@ -39,6 +43,10 @@ public class TapePittingOptionsController : AFloatPittingOptionController
 			if (m_rightArrow.activeSelf)
 			{
 				m_rightArrow.SetActive(false);
+			}
+			if (!m_leftArrow.activeSelf)
+			{
+				m_leftArrow.SetActive(true);
 			}
 		}
 		else
