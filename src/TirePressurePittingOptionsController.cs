@@ -29,6 +29,10 @@ public class TirePressurePittingOptionsController : AFloatPittingOptionControlle
 			{
 				m_leftArrow.SetActive(false);
 			}
+			if (!m_rightArrow.activeSelf)
+			{
+				m_rightArrow.SetActive(true);
+			}
 		}
 
 		else if (Mathf.Approximately(m_current_value, maxValue))
@@ -36,6 +40,10 @@ public class TirePressurePittingOptionsController : AFloatPittingOptionControlle
 			if (m_rightArrow.activeSelf)
 			{
 				m_rightArrow.SetActive(false);
+			}
+			if (!m_leftArrow.activeSelf)
+			{
+				m_leftArrow.SetActive(true);
 			}
 		}
 		else
