@@ -1302,9 +1302,12 @@ namespace DORNEMEX.UI.Screens.Common_CharacterCreator
             else
             {
                 string personaOutfitDefPath = TextureBuilder.TextureBuilder.Instance.GetPersonaOutfitDefPath(m_persona_id);
-                // The persona outfit file must exist, since File.ReadAllBytes throws when it is
-                // missing. Its JSON is the same format the save path writes.
-                outfit_def = TextureBuilder.TextureBuilder.OutfitDefinition.DeserializeFromJSON(Encoding.UTF8.GetString(File.ReadAllBytes(personaOutfitDefPath)));
+                // A missing file falls back to the default outfit. The JSON is the same format the
+                // save path writes.
+                if (File.Exists(personaOutfitDefPath))
+                    outfit_def = TextureBuilder.TextureBuilder.OutfitDefinition.DeserializeFromJSON(Encoding.UTF8.GetString(File.ReadAllBytes(personaOutfitDefPath)));
+                else
+                    outfit_def = TextureBuilder.TextureBuilder.OutfitDefinition.MakeDefault();
             }
             m_screen.DoImmediateAction("SetFromOutfitDef", outfit_def);
         }
