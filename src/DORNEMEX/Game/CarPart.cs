@@ -25,7 +25,7 @@ namespace DORNEMEX.Game
 		}
 		private CarPartInfo get_car_part_info()
 		{
-			return Array.Find(TeamDataLibrary.GetCarPartSeriesInfos(LeagueManager.GetCurrentLeagueId()), cpsi => cpsi.info.id == id).info;
+			return Array.Find(TeamDataLibrary.GetCarPartSeriesInfos(LeagueManager.GetCurrentLeagueId()), cpsi => cpsi != null && cpsi.info.id == id)?.info;
 		}
 
 		public CarPartId id;
