@@ -172,7 +172,7 @@ namespace DORNEMEX.Game
         //-------------------------------------------------------------------
         static int calc_original_purchase_cost(CarPart car_part, StaticTeamFacilityData static_data, float discount, CarPartBrand discount_brand)
         {
-            CarPartSeriesInfo cpsi = Array.Find(static_data.carPartSeriesPool, (cps) => (cps.info.id == car_part.id));
+            CarPartSeriesInfo cpsi = Array.Find(static_data.carPartSeriesPool, (cps) => (cps != null && cps.info.id == car_part.id));
 
             if (cpsi != null)
             {
@@ -190,7 +190,7 @@ namespace DORNEMEX.Game
         //-------------------------------------------------------------------
         static int calc_savings_amount(CarPart car_part, StaticTeamFacilityData static_data, float discount, CarPartBrand discount_brand)
         {
-            CarPartSeriesInfo cpsi = Array.Find(static_data.carPartSeriesPool, (cps) => (cps.info.id == car_part.id));
+            CarPartSeriesInfo cpsi = Array.Find(static_data.carPartSeriesPool, (cps) => (cps != null && cps.info.id == car_part.id));
 
             if (cpsi != null)
             {
