@@ -142,12 +142,13 @@ public class WearDisplay : MonoBehaviour
         if (start > end)
         {
             float time_counter = 0.0f;
+            float start_time = Time.time;
             
             while (time_counter < anim_duration)
             {
                 yield return new WaitForSeconds(0.015f);
 
-                time_counter += Time.deltaTime;
+                time_counter = Time.time - start_time;
                 float temp_lerpTime = DORNEMEXMath.Map(0.0f, anim_duration, 0.0f, 1.0f, time_counter);
 
                 // Triple SmoothStep gives a sharper ease-in-out. Inputs 0, 0.5 and 1 map to
