@@ -84,10 +84,11 @@ namespace DORNEMEX.UI.Elements.MachElements
             if (m_wear > 0)
             {
                 float time_counter = 0f;
+                float start_time = Time.time;
                 while (time_counter < anim_duration)
                 {
                     yield return new WaitForSeconds(0.015f);
-                    time_counter += Time.deltaTime;
+                    time_counter = Time.time - start_time;
                     // Maps elapsed time to 0..1, then applies SmoothStep three times for a steeper
                     // ease in and out.
                     float unmapped = global::DORNEMEXMath.Map(0, anim_duration, 0, 1, time_counter);
