@@ -118,6 +118,7 @@ namespace DORNEMEX.UI.Screens.CareerCompany_TeamRatingAward
 			DORNEMEXAudio.PlayUISound(UISound.PresentLong);
 
 			float time_counter = 0f;
+			float start_time = Time.time;
 
 			float animation_length = 0.25f;
 
@@ -125,9 +126,8 @@ namespace DORNEMEX.UI.Screens.CareerCompany_TeamRatingAward
 			{
 				yield return new WaitForSeconds(0.015f);
 
-				// Elapsed time adds Time.deltaTime, not the 0.015 s waited, so the step count
-				// depends on frame rate.
-				time_counter += Time.deltaTime;
+				// Elapsed time is measured from the start of the flight, whatever the frame rate.
+				time_counter = Time.time - start_time;
 
 				float original_t = DORNEMEXMath.Map(0f, animation_length, 0f, 1f, time_counter);
 
