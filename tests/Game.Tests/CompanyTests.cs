@@ -133,6 +133,54 @@ public class CompanyTests
 	}
 
 	[Fact]
+	public void ALeagueWithAnUnpricedPartStillOffersItsOtherParts()
+	{
+		with_leagues(new[] { "Cur" }, l =>
+		{
+			var lm = (LeagueManager)LeagueManager.Instance;
+			var info = (LeagueInfo)field(lm, "m_cur_league_info");
+			CarPartData part(string name, TeamDepartmentType type)
+			{
+				var p = make<CarPartData>();
+				set(p, "m_name", name);
+				set(p, "m_partType", type);
+				set(p, "m_rank", 1);
+				set(p, "m_performanceValues", new[] { 50, 40, 30, 20 });
+				set(p, "m_conditionMax", 100);
+				return p;
+			}
+			var pricing = make<CarPartPricingData>();
+			set(pricing, "m_departmentType", TeamDepartmentType.TDT_CHASSIS);
+			set(pricing, "m_pricingPerTickPerRank", new[] { 4, 5, 6 });
+			var career = make<CareerLeagueData>();
+			// The engine's department has no pricing entry, so its slot of the series pool is empty.
+			set(career, "m_partData", new[] { part("Engine", TeamDepartmentType.TDT_ENGINE), part("Chassis", TeamDepartmentType.TDT_CHASSIS) });
+			set(career, "m_carPartPrices", new[] { pricing });
+			set(info, "_career_data", career);
+			var go = new GameObject("Leagues");
+			var leagues = go.AddComponent<LeagueInfoWarehouse>();
+			set(leagues, "m_leagues", new List<LeagueInfo> { info });
+			object was_leagues = field(lm, "m_present_league_warehouse");
+			set(lm, "m_present_league_warehouse", leagues);
+			FieldInfo teams = typeof(BaseSingleton<TeamDataLibrary>).GetField("m_instance", ALL);
+			object was_teams = teams.GetValue(null);
+			teams.SetValue(null, null);
+			try
+			{
+				CarPart[] pool = TeamDataLibrary.GetCarPartPool(l[0]);
+				Assert.Equal(new[] { "Chassis" }, Array.ConvertAll(pool, p => p.GetName()));
+				Assert.Equal(100, pool[0].condition);
+			}
+			finally
+			{
+				set(lm, "m_present_league_warehouse", was_leagues);
+				teams.SetValue(null, was_teams);
+				Object.Destroy(go);
+			}
+		});
+	}
+
+	[Fact]
 	public void TheWalletKeepsALedgerPerLeagueAndEarningsLeaveOutExpenses()
 	{
 		with_leagues(new[] { "Cup", "Pro" }, l =>
