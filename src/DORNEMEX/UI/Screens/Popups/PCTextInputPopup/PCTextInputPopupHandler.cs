@@ -106,46 +106,44 @@ namespace DORNEMEX.UI.Screens.Popups.PCTextInputPopup
                 DORNEMEX.Input.IMGIKeyboard keyboard = InputSys.Global().GetKeyboard();
 
                 // Keys are read only when a keyboard is present; controller buttons are always read.
+                bool accept_pressed = false;
+                for(int ix = 0; keyboard != null && ix < ACCEPT_KEYS.Length; ++ix)
                 {
-                    bool accept_pressed = false;
-                    for(int ix = 0; keyboard != null && ix < ACCEPT_KEYS.Length; ++ix)
+                    if(keyboard.GetKeyDown(ACCEPT_KEYS[ix]))
                     {
-                        if(keyboard.GetKeyDown(ACCEPT_KEYS[ix]))
-                        {
-                            accept_pressed = true;
-                            break;
-                        }
+                        accept_pressed = true;
+                        break;
                     }
+                }
 
-                    bool cancel_pressed = false;
-                    for(int ix = 0; keyboard != null && ix < CANCEL_KEYS.Length; ++ix)
+                bool cancel_pressed = false;
+                for(int ix = 0; keyboard != null && ix < CANCEL_KEYS.Length; ++ix)
+                {
+                    if(keyboard.GetKeyDown(CANCEL_KEYS[ix]))
                     {
-                        if(keyboard.GetKeyDown(CANCEL_KEYS[ix]))
-                        {
-                            cancel_pressed = true;
-                            break;
-                        }
+                        cancel_pressed = true;
+                        break;
                     }
+                }
 
-                    if(accept_pressed || m_input_state.ACCEPT_BTN)
-                    {
-                        // The text is read on the frame accept is seen, before the screen
-                        // transitions off.
-                        string text = m_screen.GetValue<string>("GetText");
-                        retval = new PCTextInputReturn(text, false, HandlerAction.HA_ACCEPT_NO_ANIM);
+                if(accept_pressed || m_input_state.ACCEPT_BTN)
+                {
+                    // The text is read on the frame accept is seen, before the screen
+                    // transitions off.
+                    string text = m_screen.GetValue<string>("GetText");
+                    retval = new PCTextInputReturn(text, false, HandlerAction.HA_ACCEPT_NO_ANIM);
 
-                        should_exit = true;
-                        SetReturnValue(retval);
-                    }
-                    else if(cancel_pressed || m_input_state.CANCEL_BTN || m_cancel_requested)
-                    {
-                        ClearInput();
+                    should_exit = true;
+                    SetReturnValue(retval);
+                }
+                else if(cancel_pressed || m_input_state.CANCEL_BTN || m_cancel_requested)
+                {
+                    ClearInput();
 
-                        retval = new PCTextInputReturn("", true, HandlerAction.HA_BACK);
+                    retval = new PCTextInputReturn("", true, HandlerAction.HA_BACK);
 
-                        should_exit = true;
-                        SetReturnValue(retval);
-                    }
+                    should_exit = true;
+                    SetReturnValue(retval);
                 }
 
                 // Keys and buttons are polled once per frame.
