@@ -144,8 +144,8 @@ namespace DORNEMEX {
       // *********************
       Matrix4x4 bone_spoiler;
       {
-        // Kept outside the block. It keeps no pivot shift, as the helper works on a copy; the front
-        // wheel points below follow the pivot-shifted bone 2 instead.
+        // bone_spoiler keeps no pivot shift, as the helper works on a copy; the front wheel points
+        // below follow the pivot-shifted bone 2 instead.
         bone_spoiler = default;
 
         // Project rear wheel into plane of spoiler bone
