@@ -214,7 +214,7 @@ public class MultiplayerScreenTests
 	}
 
 	[Fact]
-	public void ALeaderboardRefreshedWithNoEntriesSelectsNoPlayer()
+	public void ALeaderboardRanksItsTopEntryFirstAndARefreshWithNoEntriesSelectsNoPlayer()
 	{
 		EventTests.in_quick_race(new[] { EventTests.ev("E1", EventTests.track("OVAL", "Oval"), 1) }, new Persona[0], league => {
 			// The league list's default league, as its asset names it.
@@ -235,56 +235,23 @@ public class MultiplayerScreenTests
 				fill(row, 1);
 				row.transform.SetParent(attach);
 			}
-			IMachScreen screen = boards;
-			try {
-				((IMachScreenHandler)new Multiplayer_LeaderboardsHandler()).Init(screen);
-				var ann = new WebAPI.Responses.LeaderboardEntry { display_name = "Ann", platform_user_id = "ann-id", val = 12f };
-				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new[] { ann }, LeaderboardSearchParams.LeaderboardType.WINS));
-				Assert.Equal("ann-id", screen.GetValue<string>("GetSelectedUser"));
-
-				// The next query finds nobody: the first row, still selected, holds no player.
-				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new WebAPI.Responses.LeaderboardEntry[0], LeaderboardSearchParams.LeaderboardType.WINS));
-				Assert.Equal("", screen.GetValue<string>("GetSelectedUser"));
-			}
-			finally {
-				s_made.ForEach(UnityEngine.Object.DestroyImmediate);
-				s_made.Clear();
-			}
-		});
-	}
-	[Fact]
-	public void ALeaderboardShowsItsTopEntryFirstWhenBuiltAndWhenRefreshed()
-	{
-		EventTests.in_quick_race(new[] { EventTests.ev("E1", EventTests.track("OVAL", "Oval"), 1) }, new Persona[0], league => {
-			var cup = ScriptableObject.CreateInstance<LeagueIdAsset>();
-			TestGame.Populate("{\"m_id\":{\"m_val\":\"Cup\"}}", cup);
-			EventTests.set(UnityEngine.Object.FindObjectOfType<LeagueInfoWarehouse>(), "m_defaultId", cup);
-			fill(MachStyleSupplier.Instance, 1);
-			s_made.Clear();
-			var go = made(new GameObject("Multiplayer_Leaderboards"));
-			go.AddComponent<CanvasGroup>();
-			var boards = go.AddComponent<Multiplayer_Leaderboards>();
-			fill(boards, 3);
-			var rows = typeof(Multiplayer_Leaderboards).GetField("m_leaderboard_controller", ALL).GetValue(boards);
-			var attach = (Transform)rows.GetType().GetField("m_button_attach_point", ALL).GetValue(rows);
-			var first = made(new GameObject("Row")).AddComponent<DORNEMEX.UI.Elements.MachElements.MachMultiplayerGlobalLeaderboardRow>();
-			fill(first, 1);
-			first.transform.SetParent(attach);
-			for (int i = 1; i < 10; ++i) {
-				var row = made(new GameObject("Row")).AddComponent<DORNEMEX.UI.Elements.MachElements.MachMultiplayerGlobalLeaderboardRow>();
-				fill(row, 1);
-				row.transform.SetParent(attach);
-			}
+			var first = attach.GetChild(0).GetComponent<DORNEMEX.UI.Elements.MachElements.MachMultiplayerGlobalLeaderboardRow>();
 			var rank = (TMPro.TextMeshProUGUI)first.GetType().GetField("m_position", ALL).GetValue(first);
 			IMachScreen screen = boards;
 			try {
 				((IMachScreenHandler)new Multiplayer_LeaderboardsHandler()).Init(screen);
 				var ann = new WebAPI.Responses.LeaderboardEntry { display_name = "Ann", platform_user_id = "ann-id", val = 12f };
 				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new[] { ann }, LeaderboardSearchParams.LeaderboardType.WINS));
+				Assert.Equal("ann-id", screen.GetValue<string>("GetSelectedUser"));
 				Assert.Equal("1<sup>st</sup>", rank.text);
 
+				// A refresh with the same entry ranks it as the first build did.
 				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new[] { ann }, LeaderboardSearchParams.LeaderboardType.WINS));
 				Assert.Equal("1<sup>st</sup>", rank.text);
+
+				// The next query finds nobody: the first row, still selected, holds no player.
+				screen.DoImmediateAction("SetLeaderboards", new LeaderboardEntryInfo(new WebAPI.Responses.LeaderboardEntry[0], LeaderboardSearchParams.LeaderboardType.WINS));
+				Assert.Equal("", screen.GetValue<string>("GetSelectedUser"));
 			}
 			finally {
 				s_made.ForEach(UnityEngine.Object.DestroyImmediate);
