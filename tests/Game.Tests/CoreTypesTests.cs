@@ -38,5 +38,9 @@ public class CoreTypesTests
 		Assert.Equal(2, loaded.Count);
 		Assert.True(loaded[0] == LeagueId.FabricateLeagueId("L2"));
 		Assert.True(loaded[1] == LeagueId.Invalid);
+
+		// A save that names a type from outside the game loads nothing.
+		var altered = new MemoryStream(System.Text.Encoding.ASCII.GetBytes("{\"$type\":\"System.Text.StringBuilder, System.Private.CoreLib\"}"));
+		Assert.Null(serializer.Deserialize<object>(altered));
 	}
 }

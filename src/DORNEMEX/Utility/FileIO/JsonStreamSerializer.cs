@@ -39,7 +39,8 @@ namespace DORNEMEX.Utility.FileIO
             {
                 return JsonConvert.DeserializeObject<T>(json, new JsonSerializerSettings {
                     TypeNameHandling = TypeNameHandling.All,
-                    ObjectCreationHandling = ObjectCreationHandling.Replace
+                    ObjectCreationHandling = ObjectCreationHandling.Replace,
+                    SerializationBinder = new SaveTypeBinder()
                 });
             }
             catch(System.Exception e)
