@@ -36,6 +36,7 @@ namespace DORNEMEX.Utility.FileIO
         public T Deserialize<T>(Stream stream)
         {
             BinaryFormatter b_formatter = new BinaryFormatter();
+            b_formatter.Binder = new SaveTypeBinder();
             try
             {
                 return (T)b_formatter.Deserialize(stream);
