@@ -171,6 +171,30 @@ public class CareerTests
 	}
 
 	[Fact]
+	public void ARaceInALeagueWithNoIncentiveSignedGivesNoIncentiveResult()
+	{
+		// The career progress of a league whose season is under way, as the career builds it.
+		TestGame.Start();
+		LeagueManager lm = InterfaceSingleton<LeagueManager, ILeagueManager>.Instance as LeagueManager ?? new LeagueManager();
+		FieldInfo valid = typeof(LeagueManager).GetField("m_valid_ids", BindingFlags.Instance | BindingFlags.NonPublic);
+		object was = valid.GetValue(lm);
+		valid.SetValue(lm, new List<LeagueId>());
+		var progress = new CareerProgress(LeagueId.Invalid);
+		valid.SetValue(lm, was);
+		var season = (SeasonProgress)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SeasonProgress));
+		set(season, "m_season_info", ScriptableObject.CreateInstance<SeasonInfo>());
+		var series = (CareerSeriesManager)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CareerSeriesManager));
+		var mod_data = System.Activator.CreateInstance(typeof(CareerSeriesManager).GetNestedType("ModData", BindingFlags.NonPublic));
+		mod_data.GetType().GetField("seasonProgressBundle").SetValue(mod_data, new DORNEMEX.Game.SeasonProgressBundle(season));
+		set(series, "m_mod_data", mod_data);
+		set(progress, "m_career_series_manager", series);
+
+		typeof(CareerProgress).GetMethod("fill_incentive_result_display", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(progress, new object[] { new PlayerRaceResult(new TrackRecord()), 3 });
+		Assert.Null(((ICareerProgress)progress).GetIncentiveResult());
+	}
+
+	[Fact]
 	public void IncentiveMoneyScalesWithRacesAndTheStandingsStepReached()
 	{
 		var schedule = ScriptableObject.CreateInstance<IncentivePayoutSchedule>();

@@ -1368,6 +1368,12 @@ namespace DORNEMEX.GameState
 					m_incentive_result_display.goals[goal_idx].initialGoal = new IncentiveGoalDisplay( incentive.goals[goal_idx] );
 				}
 			}
+			else
+			{
+				// No incentive signed in this league, so there is no incentive result.
+				m_incentive_result_display = null;
+				return;
+			}
 
 			update_incentive( pr, actual_finish );
 
