@@ -136,6 +136,25 @@ public class OnlineTests
 	}
 
 	[Fact]
+	public void TheHomeScreensHalfMinuteRefreshGetsFreshStats()
+	{
+		int asked = 0;
+		using (var service = new Service(request => "{\"active_players\":" + (++asked) + "}")) {
+			INetGameModel m = started_model();
+			Assert.Equal(1, run<StatsResponse>(m.GetStats()).active_players);
+			Assert.Equal(1, run<StatsResponse>(m.GetStats()).active_players);
+
+			// The home screen asks again after 30 seconds.
+			float then = UnityEngine.Time.time;
+			while (UnityEngine.Time.time < then + 30f)
+				UnityEngine.StandInPlayer.Step();
+			Assert.Equal(2, run<StatsResponse>(m.GetStats()).active_players);
+			Assert.Equal(2, service.requests.Count);
+			m.Dispose();
+		}
+	}
+
+	[Fact]
 	public void TheServicesRefusalsReachThePlayerWithTheirOwnMeaning()
 	{
 		using (var service = new Service(409, "{\"description\":\"Lobby is full\",\"show\":true}", 499, "{\"description\":\"Kicked\"}",

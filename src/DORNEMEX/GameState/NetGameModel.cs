@@ -386,7 +386,7 @@ namespace DORNEMEX.GameState
             // resulting in a blocked screen.
             // To nullify this entirely and cause a case where uncached busy-hours may never leave you blocked,
             // we'd need to be cognizant of cache lifetime whilst managing the MessageDialog.
-            m_stats_cache = new ResponseCache<WebAPI.Responses.StatsResponse>(60.0f);
+            m_stats_cache = new ResponseCache<WebAPI.Responses.StatsResponse>(5.0f);
 
             // n.b. in the player history screen, we need information that is up to three minutes old when
             // results are actually highly anticipated.
