@@ -81,9 +81,7 @@ namespace DORNEMEX.UI.Screens.Multiplayer_CreateLobby
 
 		void catch_bounce_error(INetError e)
 		{
-			// Reset first, so only the latest reported error decides whether the player is
-			// bounced.
-			m_needs_to_drop_out = false;
+			// Any one bounce error is enough, and the flag is never cleared.
 			if (e.UserShouldGetBouncedToMainMenu())
 			{
 				m_needs_to_drop_out = true;
