@@ -147,9 +147,9 @@ public class VSCareerPayout : MonoBehaviour
 		IEventInfo eventInfo = DORNEMEXOptionsHub.GetGlobal().GetEventInfo();
 		int payout = careerStatus.CalcEventPayoutBasedOnPosition(eventInfo, finishPosition, CarList.GetGlobal().GetRacingCarCount());
 		m_payout_infos.Add(new TeamPayout(payout, eventInfo.eventLogo, false));
-		m_payout_infos.Add(teamPayout);
 		TeamPayout merchPayout = careerStatus.GetMerchPayout();
 		m_payout_infos.Add(merchPayout);
+		m_payout_infos.Add(teamPayout);
 		int practiceAwardMoney = careerStatus.GetPracticeAwardMoney();
 		m_payout_infos.Add(new TeamPayout(practiceAwardMoney, null, false));
 		m_payout_total = 0f;

@@ -4,6 +4,7 @@ using System.Reflection;
 using Overlay;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class HudTests
@@ -265,6 +266,48 @@ public class HudTests
 		{
 			Object.DestroyImmediate(summary.gameObject);
 			Object.DestroyImmediate(leader.gameObject);
+		}
+	}
+
+	static T child<T>(Transform parent, string name) where T : Component
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent, false);
+		return go.AddComponent<T>();
+	}
+
+	[Fact]
+	public void TheCareerPayoutShowsEachPayoutInTheRowNamedForIt()
+	{
+		// The game master's career status outside the game project: a team payout of 10000 and a
+		// merchandise payout of 100000.
+		var gm = new DORNEMEXGameMaster();
+		typeof(DORNEMEXGameMaster).GetField("m_career_status_state", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gm, new DORNEMEXFakeCareerStatusState());
+		DORNEMEXOptionsHub.Create(ScriptableObject.CreateInstance<EventInfo>());
+		// The payout panel as its prefab holds it: each row with its logo, amount and animator.
+		var panel = new GameObject("CareerPayout");
+		panel.SetActive(false);
+		foreach (var name in new[] { "EventPurseRow", "MerchandisePayoutRow", "TeamPayoutRow", "PracticePayoutRow" })
+		{
+			var r = child<Transform>(panel.transform, name);
+			child<Image>(r, "Logo");
+			child<TextMeshProUGUI>(r, "MoneyText");
+			child<Animator>(r, "PayoutRow");
+			child<TextMeshProUGUI>(r, name == "EventPurseRow" ? "FinishText" : "PracticePayoutTitle");
+		}
+		child<TextMeshProUGUI>(panel.transform, "TotalMoneyText");
+		panel.AddComponent<VSCareerPayout>();
+		try
+		{
+			panel.SetActive(true);
+			Assert.Equal("$100,000", panel.transform.Find("MerchandisePayoutRow/MoneyText").GetComponent<TextMeshProUGUI>().text);
+			Assert.Equal("$10,000", panel.transform.Find("TeamPayoutRow/MoneyText").GetComponent<TextMeshProUGUI>().text);
+		}
+		finally
+		{
+			Object.DestroyImmediate(panel);
+			DORNEMEXOptionsHub.GetGlobal().Destroy();
+			typeof(DORNEMEXGameMaster).GetField("g_global", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		}
 	}
 }
