@@ -1115,7 +1115,7 @@ public class DORNEMEXReplayHighlightsController : IReplayableElement, ICarCollis
 	}
 	
 	public string GetCurrentClipDescription() {
-		if(m_current_clip_idx < 0 || m_replay_clips == null) {
+		if(m_current_clip_idx < 0 || !we_have_valid_clips()) {
 			return "";
 		}
 		
@@ -1125,7 +1125,7 @@ public class DORNEMEXReplayHighlightsController : IReplayableElement, ICarCollis
 	}
 
 	public int GetCurrentClipInterestScore() {
-		if(m_replay_clips == null) {
+		if(!we_have_valid_clips()) {
 			return 0;
 		}
 
