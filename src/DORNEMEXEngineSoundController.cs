@@ -582,6 +582,10 @@ public class DORNEMEXEngineSoundController : MonoBehaviour, IPauseListener {
 			
 		}
 		
+		if ( DORNEMEXPauseController.TryGlobal() != null ) {
+			DORNEMEXPauseController.TryGlobal().Unregister( this );
+		}
+		
 		m_events.DestroyEvents();
 		
 		safe_destroy_inst( m_cockpit_filter );
