@@ -16,6 +16,17 @@ public class VSYFFreePassWaveAround: MonoBehaviour
 	private void update_state()
 	{
 		YellowFlagCarActionSummary new_summary = YellowFlagCarActionSummary.Pitted;
+		YFLeaderboard leaderboard;
+		PhysDLL.YFGetLeaderboard(out leaderboard);
+		// An Invalid summary keeps the default, so that an enable always sets both objects.
+		for (int i = 0; i < leaderboard.cnt; ++i)
+		{
+			if (DORNEMEXGameMaster.GetGlobal().IsFocusCar(leaderboard.e[i].car) && leaderboard.e[i].action_summary != YellowFlagCarActionSummary.Invalid)
+			{
+				new_summary = leaderboard.e[i].action_summary;
+				break;
+			}
+		}
 		if (m_focus_state == new_summary)
 			return; // nothing to do here
 		m_focus_state = new_summary;
