@@ -293,6 +293,102 @@ public class CareerScreenTests
 		});
 	}
 
+	// The popup scene's screen as its scene root holds it, keeping what its handler sends it.
+	class PopupScreen : KeptScreen, IMachScreen
+	{
+		public GameObject root;
+		public new GameObject GetGameObject() { return root; }
+	}
+
+	class Attach : IUIAttachPoint
+	{
+		public GameObject go = new GameObject("Attach");
+		public GameObject GetPopupAttachPoint() { return go; }
+		public GameObject GetScreenAttachPoint() { return go; }
+		public GameObject GetScreenDarkenerAttachPoint() { return go; }
+	}
+
+	// Runs the handler's update with the window manager up for at most 60 frames; each popup it
+	// brings up gets `popup_input`. Returns the popups' screens.
+	static List<PopupScreen> run_with_popups(IMachScreenHandler handler, TestScreen screen, MachUIInputState input, MachUIInputState popup_input)
+	{
+		new MachUIWindowManager();
+		var attach = new Attach();
+		MachUIWindowManager.SetUIAttachPoint(attach);
+		var popups = new List<PopupScreen>();
+		StandInPlayer.PopulateScene = scene =>
+		{
+			var root = new GameObject(scene.name);
+			root.AddComponent<Canvas>();
+			root.AddComponent<UnityEngine.UI.CanvasScaler>();
+			popups.Add(new PopupScreen { root = root, is_popup = true, payload = DORNEMEX.UI.Screens.Popups.BasicPopup.OptionChosen.OPTION1 });
+			MachUIWindowManager.RegisterScreen(popups[popups.Count - 1]);
+		};
+		try
+		{
+			var stack = (Stack<IMachScreenHandler>)field(MachUIWindowManager.Instance, "m_screen_handler_stack");
+			handler.Init(screen);
+			handler.NotifyInput(input);
+			var update = new DORNEMEX.Utility.Coroutines.NestedCoroutineIterator(handler.Update());
+			for (int frame = 0; frame < 60 && update.Update(); ++frame)
+			{
+				StandInPlayer.Step();
+				(stack.Count > 0 ? stack.Peek() : handler).NotifyInput(stack.Count > 0 ? popup_input : new MachUIInputState());
+			}
+			return popups;
+		}
+		finally
+		{
+			StandInPlayer.PopulateScene = null;
+			Object.DestroyImmediate(attach.go);
+		}
+	}
+
+	[Fact]
+	public void ReplacingTheManagerOfAnotherSeriesNamesThatSeriesAndHiresThere()
+	{
+		var manager = ScriptableObject.CreateInstance<BusinessManagerInfo>();
+		var trucks = LeagueId.FabricateLeagueId("Trucks");
+		ICompanyManagerTeam team = new CompanyManagerTeam();
+		team.AssignManager(DORNEMEX.CompanyManagerType.BUSINESS, ScriptableObject.CreateInstance<BusinessManagerInfo>());
+		var company = Fake<ICareerCompany>.Make(
+			("GetCompanyManagerLead", Fake<ICompanyManagerLead>.Make(("GetHireableCompanyManager", manager))),
+			("GetLeagueTeamSummaries", (Func<object[], object>)(_ => new List<LeagueTeamSummaryData> {
+				new LeagueTeamSummaryData(trucks, 0, 0, 0, 0, true, true, true) })),
+			("GetCareerProgressByLeague", Fake<ICareerProgress>.Make(("GetCompanyManagerTeam", team))),
+			("GetWallet", Fake<IWallet>.Make()));
+		var info = ScriptableObject.CreateInstance<LeagueInfo>();
+		var ida = ScriptableObject.CreateInstance<LeagueIdAsset>();
+		JsonConvert.PopulateObject("{\"m_id\":{\"m_val\":\"Trucks\"}}", ida);
+		set_field(info, "_id_asset", ida);
+		set_field(info, "_short_name", "Trucks");
+		var leagues = new GameObject("Leagues").AddComponent<LeagueInfoWarehouse>();
+		set_field(leagues, "m_leagues", new List<LeagueInfo> { info });
+		in_career(company, null, league("Cup", "Cup Series"), () =>
+		{
+			var lm = (LeagueManager)LeagueManager.Instance;
+			object was = field(lm, "m_present_league_warehouse");
+			set_field(lm, "m_present_league_warehouse", leagues);
+			try
+			{
+				var screen = new KeptScreen();
+				screen.values["GetSelectedLeague"] = trucks;
+				var handler = new CareerCompany_ManagerHireHandler();
+				var popup = Assert.Single(run_with_popups(handler, screen, ACCEPT, ACCEPT));
+
+				Assert.Equal("Are you sure you want to fire your existing Trucks Manager and hire this new one?",
+					((DORNEMEX.UI.Screens.Popups.BasicPopup.PopupDisplayParams)popup.sent["SetDisplay"]).messageText);
+				Assert.Equal(HandlerAction.HA_CONFIRM, handler.GetReturnValue().actionToExit);
+				Assert.Same(manager, team.GetManager(DORNEMEX.CompanyManagerType.BUSINESS));
+			}
+			finally
+			{
+				set_field(lm, "m_present_league_warehouse", was);
+				Object.Destroy(leagues.gameObject);
+			}
+		});
+	}
+
 	[Fact]
 	public void TheFirstSeriesIsFreeWhenTheCareerStartsAndLaterMustFitTheWallet()
 	{

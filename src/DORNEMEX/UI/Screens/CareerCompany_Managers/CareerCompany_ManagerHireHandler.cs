@@ -118,11 +118,11 @@ namespace DORNEMEX.UI.Screens.CareerCompany_Managers
 					{
 						//Do Popups n' Stuff
 
-						//Get Cur Lg Info
-						ILeagueInfo cur_lg_info = LeagueManager.Instance.GetCurrentLeagueInfo();
+						//Get Selected Lg Info
+						ILeagueInfo selected_lg_info = LeagueManager.Instance.GetLeagueInfo(selected_league);
 
 						//Generate Message
-						string message = $"Are you sure you want to fire your existing {cur_lg_info.shortName} Manager and hire this new one?";
+						string message = $"Are you sure you want to fire your existing {selected_lg_info.shortName} Manager and hire this new one?";
 
 						// The screen animates off behind the popup and back on afterwards, whether
 						// or not the replacement was confirmed.
