@@ -13,6 +13,7 @@ using DORNEMEX.UI.Screens.CareerCompany_LeagueCareerSelection;
 using DORNEMEX.UI.Screens.CareerCompany_Managers;
 using DORNEMEX.UI.Screens.CareerCompany_TeamSummary;
 using DORNEMEX.UI.Screens.Career_LogoSelection;
+using DORNEMEX.UI.Screens.Career_NewsHeadlines;
 using DORNEMEX.UI.Screens.Championship_SeasonScheduleUpdate;
 using DORNEMEX.UI.Screens.Career_PostSeasonConfirm;
 using DORNEMEX.UI.Screens.Career_PostSeasonSplash;
@@ -472,5 +473,30 @@ public class CareerScreenTests
 			Assert.Equal(4, screen.sent["SetResult"]);
 			Assert.Equal(HandlerAction.HA_UNPRESENT, handler.GetReturnValue().actionToExit);
 		});
+	}
+
+	[Fact]
+	public void ANewsArticleShowsOnlyTheLayoutOfItsStyle()
+	{
+		var news = new GameObject("Career_NewsHeadlines", typeof(CanvasGroup)).AddComponent<Career_NewsHeadlines>();
+		var layouts = new[] { new GameObject("Single"), new GameObject("Double"), new GameObject("BigPhoto") };
+		set_field(news, "m_single_driver_article", layouts[0]);
+		set_field(news, "m_double_driver_article", layouts[1]);
+		set_field(news, "m_big_photo_article", layouts[2]);
+		IMachScreen screen = news;
+		screen.Init();
+		try
+		{
+			screen.DoImmediateAction("SetArticleStyle", NewsMessageStyle.SINGLE);
+			Assert.Equal(new[] { true, false, false }, Array.ConvertAll(layouts, l => l.activeSelf));
+			screen.DoImmediateAction("SetArticleStyle", NewsMessageStyle.DOUBLE);
+			screen.DoImmediateAction("SetArticleStyle", NewsMessageStyle.BIG_PHOTO);
+			Assert.Equal(new[] { false, false, true }, Array.ConvertAll(layouts, l => l.activeSelf));
+		}
+		finally
+		{
+			Object.DestroyImmediate(news.gameObject);
+			Array.ForEach(layouts, Object.DestroyImmediate);
+		}
 	}
 }

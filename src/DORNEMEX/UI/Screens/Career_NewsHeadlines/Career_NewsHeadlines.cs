@@ -110,12 +110,11 @@ namespace DORNEMEX.UI.Screens.Career_NewsHeadlines
         }
 
         /// <summary>
-        /// Single and big-photo layouts are hidden first. A style not matched below leaves both
-        /// hidden.
+        /// All three layouts are hidden first. A style not matched below leaves them all hidden.
         /// </summary>
         void set_display_style(NewsMessageStyle message_style)
         {
-            m_single_driver_article.SetActive(false); m_big_photo_article.SetActive(false);
+            m_single_driver_article.SetActive(false); m_double_driver_article.SetActive(false); m_big_photo_article.SetActive(false);
 
             if (message_style == NewsMessageStyle.SINGLE)
             {
