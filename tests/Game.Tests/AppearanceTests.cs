@@ -191,6 +191,77 @@ public class AppearanceTests
 		Assert.Equal(2, src[0].panel_set);
 	}
 
+	// Sets a field of the game's object as the engine does when it loads the asset or scene.
+	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+	static void set(object o, string field, object v)
+	{
+		for (var t = o.GetType(); ; t = t.BaseType)
+			if (t.GetField(field, FIELDS) is FieldInfo f) { f.SetValue(o, v); return; }
+	}
+
+	static object get(object o, string field) { return o.GetType().GetField(field, FIELDS).GetValue(o); }
+
+	[Fact]
+	public void APaintKitSavedToAllSeriesGivesANewSeriesOneDecalPerSlotOfItsOwnCar()
+	{
+		TestGame.Start();
+		var lm = (LeagueManager)LeagueManager.Instance;
+		var go = new GameObject("TextureBuilder");
+		var builder = go.AddComponent<TextureBuilder>();
+		var make = ScriptableObject.CreateInstance<ManufacturerInfo>();
+		make.id_asset = asset(ScriptableObject.CreateInstance<ManufacturerIdAsset>(), "{'m_id':{'m_val':'Make'}}");
+		System.Type set_type = typeof(TextureBuilder).Assembly.GetType("DORNEMEX.PaintKitDecalSet");
+		var sets = System.Array.CreateInstance(set_type, 2);
+		var leagues = go.AddComponent<LeagueInfoWarehouse>();
+		var infos = new List<LeagueInfo>();
+		// The cup car has two decal slots, the truck three.
+		foreach (var (name, slots) in new[] { ("Cup", 2), ("Trucks", 3) })
+		{
+			var chassis_id = asset(ScriptableObject.CreateInstance<ChassisIdAsset>(), "{'m_id':{'m_val':'" + name + "'}}");
+			var chassis = ScriptableObject.CreateInstance<ChassisInfo>();
+			set(chassis, "id_asset", chassis_id);
+			set(chassis, "_manufacturers", new List<ManufacturerInfo> { make });
+			set(chassis, "_misc_data", asset(ScriptableObject.CreateInstance<MiscChassisData>(), "{'m_startingPaintkitDecalIdx':" + JsonConvert.SerializeObject(new int[slots]) + "}"));
+			var info = ScriptableObject.CreateInstance<LeagueInfo>();
+			set(info, "_id_asset", asset(ScriptableObject.CreateInstance<LeagueIdAsset>(), "{'m_id':{'m_val':'" + name + "'}}"));
+			set(info, "_chassis_info", chassis);
+			infos.Add(info);
+			var decal_set = go.AddComponent(set_type);
+			set(decal_set, "m_manufacturer", make.id_asset);
+			set(decal_set, "m_chassis", chassis_id);
+			set(decal_set, "m_decals", System.Array.ConvertAll(new int[slots], _ => new DecalSlotInfo()));
+			set(decal_set, "m_number_panel_sets", new NumberPanelSet[0]);
+			sets.SetValue(decal_set, infos.Count - 1);
+		}
+		set(leagues, "m_leagues", infos);
+		set(builder, "m_decal_sets", sets);
+		set(builder, "m_decal_sets_future", sets);
+		var was = new List<(object, string, object)>();
+		void put(object o, string f, object v) { was.Insert(0, (o, f, get(o, f))); set(o, f, v); }
+		put(lm, "m_valid_ids", infos.ConvertAll(i => i.id));
+		put(lm, "m_present_league_warehouse", leagues);
+		put(lm, "m_future_league_warehouse", leagues);
+		object save = get(GSProxy.playerState, "m_save");
+		put(save, "custom_pkd", new List<TextureBuilder.PaintKitDefinition>());
+		put(save, "career_pkd", new List<TextureBuilder.PaintKitDefinition>());
+		try
+		{
+			foreach (bool career in new[] { false, true })
+			{
+				builder.SwitchToCareerMode(career);
+				GSProxy.playerState.SetPaintKitDefinitionOnAllSeries(new TextureBuilder.PaintKitDefinition(make.id, infos[0].chassisInfo.id));
+				var saved = (List<TextureBuilder.PaintKitDefinition>)get(save, career ? "career_pkd" : "custom_pkd");
+				Assert.Equal(new[] { 2, 3 }, saved.ConvertAll(p => p.decals.Count));
+			}
+		}
+		finally
+		{
+			foreach (var (o, f, v) in was)
+				set(o, f, v);
+			Object.DestroyImmediate(go);
+		}
+	}
+
 	[Fact]
 	public void AColourIsItsPaletteEntryShadedAndAnOutOfRangeOneFallsBackToTheLastEntryUnshaded()
 	{

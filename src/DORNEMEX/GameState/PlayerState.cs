@@ -271,11 +271,11 @@ public class PlayerState : IMemCardSavable, IPreferredDriverSaveData
 				
 				if (in_career_mode)
 				{
-					dest.CopyCareerDecals(dest, src);
+					dest.CopyCareerDecals(TextureBuilder.PaintKitDefinition.MakeDefault(chassis.id), src);
 				}
 				else
 				{
-					dest.CopyDecals(dest.decals.Count, src.decals); 
+					dest.CopyDecals(chassis.GetMiscData().GetStartingPaintkitDecalIndexes().Length, src.decals); 
 				}
 				dest.ValidateAfterCopy();
 				pk_defs.Add(dest);				

@@ -1315,7 +1315,7 @@ namespace DORNEMEX.UI.Screens.Common_PaintKit
 					var league_paint_kit_def = new TextureBuilder.TextureBuilder.PaintKitDefinition();
 					league_paint_kit_def.CopyPaintKitDefinition( saving_paint_kit_def );
 					league_paint_kit_def.chassis = chassis.id;
-					league_paint_kit_def.CopyDecals( league_paint_kit_def.decals.Count, saving_paint_kit_def.decals );
+					league_paint_kit_def.CopyDecals( chassis.GetMiscData().GetStartingPaintkitDecalIndexes().Length, saving_paint_kit_def.decals );
 					league_paint_kit_def.ValidateAfterCopy();
 					// Files that cannot be written are skipped silently. The loop carries on with
 					// the outfit and the remaining leagues.
