@@ -1,6 +1,10 @@
 using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using DORNEMEX.Utility.FileIO;
+using DORNEMEX.UI.ElementControllers.MachElementControllers;
+using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Championship_SeriesSelectionPopup;
 using DORNEMEX.UI.Screens.Championship_TabRoot;
@@ -54,6 +58,50 @@ public class ChampionshipTests
 
 		Assert.Equal(HandlerAction.HA_ACCEPT, handler.GetReturnValue().actionToExit);
 		Assert.Equal(Championship_TypePopupReturn.ReturnValue.SEASON_SELECTED, handler.GetReturnValue().selection);
+	}
+
+	static void set(object o, string field, object v)
+	{
+		for (var t = o.GetType(); ; t = t.BaseType)
+			if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is FieldInfo f) { f.SetValue(o, v); return; }
+	}
+
+	[Fact]
+	public void ASeriesTileScrolledOntoADisabledSeriesShowsThatSeries()
+	{
+		var palette = new GameObject("Palette").AddComponent<DORNEMEX.MachStyleSupplierInstance>();
+		var style = typeof(MachStyleSupplier).GetField("m_style_supplier", BindingFlags.Instance | BindingFlags.NonPublic);
+		object was = style.GetValue(MachStyleSupplier.Instance);
+		style.SetValue(MachStyleSupplier.Instance, palette);
+		// The list as the popup's prefab holds it: one tile in view, scrolling through the series.
+		var list = new GameObject("List", typeof(RectTransform)).AddComponent<ChampionshipSeriesSelectHorizontalListController>();
+		TestGame.Populate("{'m_list_scrolls':true,'m_window_size':1,'m_list_loops':false,'m_plays_sound':false,'m_does_not_listen_to_screen_history':true}".Replace('\'', '"'), list);
+		set(list, "m_rect_transform", list.GetComponent<RectTransform>());
+		set(list, "m_button_attach_point", list.transform);
+		var tile = new GameObject("Tile", typeof(RectTransform));
+		tile.transform.SetParent(list.transform);
+		var anim = tile.AddComponent<OverlapingButtonAnimationSystem>();
+		TestGame.Populate("{'m_button_scaler_anims':[],'m_selection_colorized_images':[],'m_extra_canvas_groups_that_fade':[],'m_extra_label_texts':[],'m_recolorizing_icons':[]}".Replace('\'', '"'), anim);
+		var element = tile.AddComponent<ChampionshipSeriesSelectElement>();
+		var title = tile.AddComponent<TMPro.TextMeshProUGUI>();
+		set(element, "m_title_text", title);
+		set(element, "m_logos", new UnityEngine.UI.Image[0]);
+		set(element, "m_overlaping_button_anim_sys", anim);
+		try
+		{
+			var trucks = new ChampionshipSeriesDataElement("Trucks", null, "TRUCKS");
+			((IMachMenuButtonDisplayable)trucks).SetIsEnabled(false);
+			list.Initialize(new List<ChampionshipSeriesDataElement> { new ChampionshipSeriesDataElement("Cup", null, "CUP"), trucks }, "CUP", new DORNEMEXAnimationSystem());
+			Assert.Equal("Cup", title.text);
+			list.SelectRight();
+			Assert.Equal("Trucks", title.text);
+		}
+		finally
+		{
+			style.SetValue(MachStyleSupplier.Instance, was);
+			Object.DestroyImmediate(list.gameObject);
+			Object.DestroyImmediate(palette.gameObject);
+		}
 	}
 
 	[Fact]

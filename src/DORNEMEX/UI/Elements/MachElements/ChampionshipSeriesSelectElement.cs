@@ -43,12 +43,10 @@ namespace DORNEMEX.UI.Elements.MachElements {
         void IMachListable<IMachMenuButtonDisplayable>.SetData(IMachMenuButtonDisplayable data) {
             m_data = data;
 
-            // Logo and title are refreshed only for enabled data. A disabled tile keeps whatever
-            // an earlier call showed.
-            if (m_data.IsEnabled()) {
-                Array.ForEach(m_logos, image => image.sprite = m_data.GetImage());
-                m_title_text.text = m_data.GetTitle();
+            Array.ForEach(m_logos, image => image.sprite = m_data.GetImage());
+            m_title_text.text = m_data.GetTitle();
 
+            if (m_data.IsEnabled()) {
                 // Keeps the highlight across data reloads. The regular state snaps instantly,
                 // while the selected state animates.
                 if (m_overlaping_button_anim_sys.GetSelected())
