@@ -69,7 +69,7 @@ class OverlayRunner {
             InputMap im = m_input[i];
             if(im.test_func(pc)) {
                OverlayMessage k = OverlayMessage.MakeControlMessage(im.key, player_indx);
-               m_cur = m_cur.Update(k);
+               m_cur = OverlaySet.FundamentalOverlayUpdate(m_cur, k);
                overlay_consumed = true;
                // Once Update has turned the message into something other than a control message,
                // this player's remaining buttons are skipped. Later players are still polled.
@@ -83,7 +83,7 @@ class OverlayRunner {
       // None is sent only on frames with no hits. On frames with hits, overlays are driven by the
       // button messages alone, so a fade advances once per hit.
       if(!overlay_consumed) {
-         m_cur = m_cur.Update(OverlayMessage.None);
+         m_cur = OverlaySet.FundamentalOverlayUpdate(m_cur, OverlayMessage.None);
       }
    }
 

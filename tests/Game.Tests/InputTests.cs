@@ -1,9 +1,11 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using DORNEMEX;
 using DORNEMEX.Input;
 using DORNEMEX.Platform.PC;
+using Overlay;
 using Xunit;
 
 public class InputTests
@@ -168,5 +170,47 @@ public class InputTests
 		Assert.True(joy.button_is_down(35));
 		Assert.False(joy.button_is_down(-1));
 		Assert.False(joy.button_is_down(256 + 35));
+	}
+
+	// The race's overlay runner as the overlay system drives it each frame, with a pad on player 0.
+	[Fact]
+	public void AButtonHitThatHandsTheTopOverlayOnDeactivatesItAndActivatesTheNext()
+	{
+		TestGame.Start();
+		var fw = new Framework(new OverlayFactory.Library(), new VisualManager());
+		var pad = new Device();
+		var vc = new VirtualPCController(0);
+		vc.AddController(pad);
+		((IVirtualPCController)vc).LoadDefaultXInputMappings();
+		var controls = (PlayerControls)InputSys.Global().GetPlayerControls(0);
+		// The frame's input update at the track: the pad is read, then the hits are taken.
+		Action frame = () => { vc.Update(); controls.UpdateState(); controls.StorePrevState(); };
+		bool ui = InputSys.Global().IsUIEnabled();
+		InputSys.Global().SetUIEnabled(true);
+		InputSys.Global().RegisterDevice(vc);
+		((IPlayerControls)controls).AssociateDevice(vc);
+		try
+		{
+			var heard = new List<string>();
+			IOverlay pit = new GenericOverlay("Pitting", new IVisual[0], k => { heard.Add("Pitting " + k.msg); return null; });
+			IOverlay top = new GenericOverlay("InGame", new IVisual[0], k => { heard.Add("InGame " + k.msg); return k.msg == Message.PrimarySelect ? pit : null; });
+			var type = typeof(OverlaySys).Assembly.GetType("Overlay.OverlayRunner");
+			object runner = Activator.CreateInstance(type, 1);
+			type.GetMethod("SetOverlay").Invoke(runner, new object[] { top });
+
+			frame();
+			pad.pad.wButtons = (short)XInputImport.ButtonMask.A;
+			frame();
+			type.GetMethod("Tick").Invoke(runner, null);
+
+			Assert.Equal(new[] { "InGame PrimarySelect", "InGame Deactivate", "Pitting Activate" }, heard);
+		}
+		finally
+		{
+			InputSys.Global().DeregisterDevice(vc);
+			frame();
+			InputSys.Global().SetUIEnabled(ui);
+			fw.Destroy();
+		}
 	}
 }
