@@ -1,8 +1,12 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using DORNEMEX;
 using DORNEMEX.AudioSystem;
 using DORNEMEX.GameState;
+using DORNEMEX.UI.ElementControllers.MachElementControllers;
+using DORNEMEX.UI.Elements;
+using DORNEMEX.UI.Elements.MachElements;
 using DORNEMEX.UI.MachUI;
 using DORNEMEX.UI.Screens.Options_ControllerSettings;
 using DORNEMEX.UI.Screens.Options_DrivingSettings;
@@ -10,6 +14,8 @@ using DORNEMEX.UI.Screens.Options_SoundSettings;
 using DORNEMEX.UI.Screens.Options_VisualSettings;
 using DORNEMEX.UI.Screens.Options_VisualSettingsPC;
 using DORNEMEX.Utility.Coroutines;
+using TMPro;
+using UnityEngine;
 using Xunit;
 
 // The options pages as the tabbed options screen joins them: each page asks its screen for the
@@ -118,6 +124,81 @@ public class OptionsScreenTests
 		}
 		finally
 		{
+			restore();
+			restore_patch();
+		}
+	}
+
+	// Sets a field as the engine does when it loads an object's serialized data.
+	static void set(object target, string field, object value)
+	{
+		FieldInfo info = null;
+		for (Type type = target.GetType(); info == null; type = type.BaseType)
+			info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+		info.SetValue(target, value);
+	}
+
+	// The driving page's screen as its scene holds it: a list with a row for each of the 22 lines
+	// it lists, the prompts, the help panel and the aid presets, with every aid adjustable.
+	static Options_DrivingSettings driving_screen()
+	{
+		var screen = new GameObject("Options_DrivingSettings", typeof(RectTransform), typeof(CanvasGroup)).AddComponent<Options_DrivingSettings>();
+		var list = new GameObject("List").AddComponent<MachBasicVerticalListController>();
+		list.transform.SetParent(screen.transform, false);
+		var rows = new GameObject("Rows", typeof(RectTransform));
+		rows.transform.SetParent(list.transform, false);
+		for (int i = 0; i < 22; i++)
+			new GameObject("Row").AddComponent<MachVerticalList_Wrapper>().transform.SetParent(rows.transform, false);
+		set(list, "m_wrapper_attach_point", rows.transform);
+		var uad = ScriptableObject.CreateInstance<UIDrivingAidsAsset>();
+		foreach (string preset in new[] { "m_easy", "m_normal", "m_hard", "m_expert", "m_custom" })
+		{
+			var data = ScriptableObject.CreateInstance<DrivingAidConfigurationAsset>();
+			set(data, "m_data", new DrivingAidConfiguration());
+			set(uad, preset, data);
+		}
+		uad.m_DrivingAssist = uad.m_StabilityHelp = uad.m_SteeringHelp = uad.m_OffThrottleOversteer = uad.m_BrakeOversteer = uad.m_WallAvoidance = true;
+		var prompt = new GameObject("Default").AddComponent<ButtonPrompt>();
+		prompt.myTextField = prompt.gameObject.AddComponent<TextMeshProUGUI>();
+		prompt.transform.SetParent(screen.transform, false);
+		var help = new GameObject("Help").AddComponent<HelpText>();
+		help.transform.SetParent(screen.transform, false);
+		set(screen, "m_settings_controller", list);
+		set(screen, "m_uad", uad);
+		set(screen, "m_default_button", prompt);
+		set(screen, "m_back_button", prompt);
+		set(screen, "m_help_text", help);
+		return screen;
+	}
+
+	[Fact]
+	public void CustomAidsSetOnTheDrivingPageAreTheOnesItSaves()
+	{
+		var player = TestGame.Start();
+		var data = player.GetSettingsData();
+		var patch = player.GetSettingsAddenda().GetSettingsAddendum1Data();
+		var restore = keep(data);
+		var restore_patch = keep(patch);
+		var screen = driving_screen();
+		try
+		{
+			IMachScreenHandler page = new Options_DrivingSettingsHandler();
+			page.Init(screen);
+			var type = typeof(Options_DrivingSettingsHandler).Assembly.GetType("DORNEMEX.UI.Screens.Options_DrivingSettings.DrivingSettings");
+			object custom = type.GetMethod("GetDrivingSettingsFromSettings").Invoke(null, new object[] { data, patch });
+			type.GetField("drivingAidPreset").SetValue(custom, DrivingAidPreset.CUSTOM);
+			var aids = new DrivingAidConfiguration { drivingAssist = data.customDrivingAids.drivingAssist == 0.5f ? 0.25f : 0.5f };
+			type.GetField("customDrivingAids").SetValue(custom, aids);
+			typeof(IMachScreen).GetMethods().First(m => m.Name == "DoImmediateAction" && m.IsGenericMethod)
+				.MakeGenericMethod(type).Invoke(screen, new object[] { "SetDrivingSettings", custom });
+
+			run(page.SaveChanges(false));
+			Assert.Equal(DrivingAidPreset.CUSTOM, data.drivingAidsPreset);
+			Assert.True(aids.IsEqual(data.customDrivingAids));
+		}
+		finally
+		{
+			UnityEngine.Object.DestroyImmediate(screen.gameObject);
 			restore();
 			restore_patch();
 		}

@@ -403,10 +403,10 @@ public class Options_DrivingSettings : AMachScreen
 
 	private void set_drivingsettings(DrivingSettings gs)
 	{
-		set_driving_aids(gs);
-		// Replaces the custom backup with the values from gs, so later preset switches restore
-		// these values.
+		// Replaces the custom backup with the values from gs first: under CUSTOM the aid rows show
+		// the backup, and later preset switches restore these values.
 		backup_custom_driver_aid_values(gs);
+		set_driving_aids(gs);
 	}
 
 	private void set_driving_aids(DrivingSettings gs)
