@@ -262,6 +262,64 @@ public class MachUITests
 		}
 	}
 
+	// An option list that scrolls its settings through a window of two rows: each row a wrapper
+	// around a switch with its two arrows.
+	static MachBasicVerticalListController option_list(List<GameObject> made)
+	{
+		var palette = add<DORNEMEX.MachStyleSupplierInstance>("Palette");
+		set(MachStyleSupplier.Instance, "m_style_supplier", palette);
+		var list = add<MachBasicVerticalListController>("List");
+		var rows = add<RectTransform>("Rows");
+		rows.SetParent(list.transform, false);
+		for (int i = 0; i < 2; i++)
+		{
+			var row = add<MachVerticalList_Wrapper>("Row");
+			row.transform.SetParent(rows, false);
+			var toggle = add<MachVerticalList_HorizontalSwitch>("Switch");
+			toggle.transform.SetParent(row.transform, false);
+			set(toggle, "switch_text", toggle.gameObject.AddComponent<TextMeshProUGUI>());
+			foreach (string arrow in new[] { "ArrowLeft", "ArrowRight" })
+				add<Animator>(arrow).transform.SetParent(toggle.transform, false);
+			set(row, "m_switch", toggle);
+		}
+		set(list, "m_wrapper_attach_point", rows);
+		set(list, "m_list_scrolls", true);
+		set(list, "m_window_size", 2);
+		set(list, "m_does_not_listen_to_screen_history", true);
+		made.Add(list.gameObject);
+		made.Add(palette.gameObject);
+		return list;
+	}
+
+	static bool arrow_is_off(MachBasicVerticalListController list, int row, string arrow)
+	{
+		var animator = list.transform.Find("Rows").GetChild(row).Find("Switch").Find(arrow).GetComponent<Animator>();
+		return animator.GetCurrentAnimatorStateInfo(0).IsName("HorizArrowMachTurnOff");
+	}
+
+	[Fact]
+	public void ASubControlSetInAScrolledOptionListMovesTheArrowsOfTheRowThatShowsIt()
+	{
+		var made = new List<GameObject>();
+		try
+		{
+			var list = option_list(made);
+			var data = new List<MachVListSubDataElement>();
+			for (int i = 0; i < 4; i++)
+				data.Add(MachDataElementUtil.MakeVListSubDataElement("Setting " + i, MachDataElementUtil.CreateControlNodes(new[] { "Low", "Mid", "High" }), "2"));
+			list.Initialize(data, "Setting 3", new DORNEMEXAnimationSystem());
+			Assert.True(arrow_is_off(list, 1, "ArrowRight"));
+
+			list.SetSubControlSelectedById("Setting 3", "0");
+			Assert.True(arrow_is_off(list, 1, "ArrowLeft"));
+			Assert.False(arrow_is_off(list, 1, "ArrowRight"));
+		}
+		finally
+		{
+			made.ForEach(go => UnityEngine.Object.DestroyImmediate(go));
+		}
+	}
+
 	// A bar with its count label, as its prefab holds it.
 	[Fact]
 	public void AnAnimatedFillBarLabelsItsCountAsASnappedOneDoes()

@@ -14,8 +14,9 @@ using System;
 namespace DORNEMEX.UI.ElementControllers.MachElementControllers
 {
 /// <summary>
-/// A vertical list whose rows are adjustable option controls. The data control at index i is always
-/// paired with the visual control at the same index, both for value changes and for lookups by id.
+/// A vertical list whose rows are adjustable option controls. The visual control at index i shows
+/// the data control at the same index, except in a windowed list, whose visual controls show the
+/// data controls from the window's low index on.
 /// </summary>
 public class MachVerticalListController<TDataElement, TVisualElement> : 
     AMachListController<TDataElement, TVisualElement>
@@ -64,6 +65,15 @@ public class MachVerticalListController<TDataElement, TVisualElement> :
             retList.Add(vis_el);
         }
         return retList;
+    }
+
+    /// <summary>
+    /// The visual control that shows data_idx, or -1 when a windowed list has it out of view.
+    /// </summary>
+    private int get_visual_idx(int data_idx)
+    {
+        int visual_idx = is_scrolling_canvas() ? data_idx : data_idx - DORNEMEXMath.iMax(0, m_display_low_idx);
+        return (visual_idx >= 0 && visual_idx < m_visual_controls.Count) ? visual_idx : -1;
     }
 
     protected override void init_list_controller(        
@@ -271,12 +281,15 @@ public class MachVerticalListController<TDataElement, TVisualElement> :
     // Allows control of the sub controls from outside the menu
     public void SetSubControlSelectedById(string wrapper_id, string control_id)
     {
-        // The same index is used for data and visuals, so this relies on the index pairing above.
         int idx = get_idx_of(wrapper_id);
         m_data_controls[idx].SetSelectedById(control_id);
-        m_visual_controls[idx].SetArrowStatus(
-            m_data_controls[idx].IsAtLowEdge(), 
-            m_data_controls[idx].IsAtHighEdge());
+        int visual_idx = get_visual_idx(idx);
+        if(visual_idx >= 0)
+        {
+            m_visual_controls[visual_idx].SetArrowStatus(
+                m_data_controls[idx].IsAtLowEdge(), 
+                m_data_controls[idx].IsAtHighEdge());
+        }
     }
 
     public int GetSubControlNumberOfChoices(string wrapper_id)
@@ -291,15 +304,19 @@ public class MachVerticalListController<TDataElement, TVisualElement> :
         int idx = get_idx_of(wrapper_id);
 
         // The choice count is left untouched when it already matches. The arrows are refreshed
-        // either way.
+        // either way while the row is in view.
         if(m_data_controls[idx].GetCurrentNumberOfChoices() != max_choices)
         {
             m_data_controls[idx].SetNumberOfChoices(max_choices);
         }
 
-        m_visual_controls[idx].SetArrowStatus(
-            m_data_controls[idx].IsAtLowEdge(), 
-            m_data_controls[idx].IsAtHighEdge());
+        int visual_idx = get_visual_idx(idx);
+        if(visual_idx >= 0)
+        {
+            m_visual_controls[visual_idx].SetArrowStatus(
+                m_data_controls[idx].IsAtLowEdge(), 
+                m_data_controls[idx].IsAtHighEdge());
+        }
     }
 
     public bool IsVisible(string wrapper_id)
@@ -315,7 +332,11 @@ public class MachVerticalListController<TDataElement, TVisualElement> :
 
         m_data_controls[idx].SetTitle(title);
 
-        m_visual_controls[idx].SetTitle(title);
+        int visual_idx = get_visual_idx(idx);
+        if(visual_idx >= 0)
+        {
+            m_visual_controls[visual_idx].SetTitle(title);
+        }
     }
 
     public void SaveSnapshot()
