@@ -211,4 +211,34 @@ public class UtilityTests
 		Assert.Null(pc.GetUsernameOverride());
 		Assert.True(pc.IsCareerResetAllowed());
 	}
+
+	class RecordingLog : DORNEMEX.Debug.ILogHandler
+	{
+		public readonly List<string> messages = new List<string>();
+		public void LogStructured(DORNEMEX.Debug.LogLevel l, string message, DORNEMEX.Debug.LogFields fields) { messages.Add(message); }
+		public void Log(DORNEMEX.Debug.LogLevel l, UnityEngine.Object context, string fmt, params object[] args) { }
+		public void Close() { }
+	}
+
+	[Fact]
+	public void AStructuredLogWithBracesReachesTheConsoleAndTheHandlersAfterIt()
+	{
+		var after = new RecordingLog();
+		var log = new DORNEMEX.Debug.MultiLog();
+		log.Add(new DORNEMEX.Debug.UnityLog());
+		log.Add(after);
+		var console = new List<string>();
+		Application.LogCallback seen = (text, stack, type) => console.Add(text);
+		Application.logMessageReceivedThreaded += seen;
+		try
+		{
+			log.LogStructured(DORNEMEX.Debug.LogLevel.Report, "lobby {open}", new DORNEMEX.Debug.LogFields().Add("name", "{0}"));
+		}
+		finally
+		{
+			Application.logMessageReceivedThreaded -= seen;
+		}
+		Assert.Contains(console, text => text.StartsWith("lobby {open}") && text.Contains("{0}"));
+		Assert.Equal(new[] { "lobby {open}" }, after.messages);
+	}
 }

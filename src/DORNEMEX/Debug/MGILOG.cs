@@ -229,9 +229,9 @@ namespace DORNEMEX.Debug
             var sb = new StringBuilder();
             sb.Append(message);
             HumanReadableFormatter.AddFields(sb, fields);
-            // The built text is passed as a format string with no args, so a brace in the message
-            // or a field value makes the console formatter throw.
-            get_nocontext_log_f(l)(sb.ToString());
+            // The built text is passed as the argument of a plain format, so a brace in the message
+            // or a field value is written as it is.
+            get_nocontext_log_f(l)("{0}", sb.ToString());
         }
 
         void ILogHandler.Log(LogLevel l, UnityEngine.Object context, string fmt, params object[] args)
