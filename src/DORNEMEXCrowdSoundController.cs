@@ -78,6 +78,18 @@ public class DORNEMEXCrowdSoundController :
         m_cheers.Remove(m_cheer);
     }
 
+    private void OnDestroy() {
+        if (DORNEMEXRaceMessageRelayer.IsInstantiated) {
+            DORNEMEXRaceMessageRelayer.Instance.e_OnStart -= cb_start;
+            DORNEMEXRaceMessageRelayer.Instance.e_OnUpdate -= cb_update;
+        }
+        if (m_cheer != null) {
+            m_cheer.Stop();
+            DORNEMEXPauseController pauser = DORNEMEXPauseController.TryGlobal();
+            if (pauser != null) pauser.Unregister(this);
+        }
+    }
+
     private
     void cb_start() {
         DORNEMEXGameMaster.TryGlobal();
@@ -185,6 +197,11 @@ public class DORNEMEXCrowdSoundController :
 
         public void Pause(bool p) {
             m_event.Pause(p);
+        }
+
+        public void Stop() {
+            m_event.Stop();
+            m_event.DestroyInstance();
         }
 
         public void SetParams(float excitement, float vehicle_speed) {

@@ -60,6 +60,20 @@ public class MediaTests
 	}
 
 	[Fact]
+	public void ACrowdCheerLeavesThePauseListenersWhenItsTrackGoes()
+	{
+		var pause = new DORNEMEXPauseController();
+		var listeners = (System.Collections.IList)typeof(DORNEMEXPauseController).GetField("m_status_listeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pause);
+		var crowd = new GameObject("Crowd").AddComponent<DORNEMEXCrowdSoundController>();
+		typeof(DORNEMEXCrowdSoundController).GetMethod("cb_start", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(crowd, null);
+		Assert.True(crowd.HasCrowdCheer());
+		Assert.Equal(1, listeners.Count);
+		Object.DestroyImmediate(crowd.gameObject);
+		Assert.Equal(0, listeners.Count);
+		pause.Destroy();
+	}
+
+	[Fact]
 	public void ARampedVolumeTakesThreeSecondsAUnitAndANewRampStartsFromWhereTheOldOneStood()
 	{
 		wake_audio();
