@@ -87,7 +87,7 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
         TireLoader loader = CarManager.GetTireLoader(chassis_info.id);
         for (int i = 0; i < WHEELS_PER_CAR; ++i) {
             m_wheel_gfx[i] = loader.GetWheelGraphicsForInstancing(i);
-            m_pacecar_wheel_gfx[i] = null;
+            m_pacecar_wheel_gfx[i] = loader.GetWheelGraphicsForInstancing(i);
         }
 
         m_filth_settings = chassis_info.filthSettings;
@@ -199,8 +199,8 @@ public class DORNEMEXWheelDrawer : MonoSingleton<DORNEMEXWheelDrawer> { // Singl
     }
 
     /// <summary>
-    /// The pace car's wheels use their own graphics and get the previous matrix through the
-    /// property block per draw, not through the instanced buffers.
+    /// The pace car's wheels use their own copy of the series' tire graphics and get the previous
+    /// matrix through the property block per draw, not through the instanced buffers.
     /// </summary>
     void draw_pacecar_wheel(int wheel_n, int cam_idx, Camera cam) {
         int wheel_idx = m_normal_wheels_end + wheel_n;
